@@ -1,0 +1,29 @@
+using UnityEngine;
+using ClashOfClickers.Event;
+using ClashOfClickers.Items;
+using ClashOfClickers.Utils;
+using TaldeNor.Utils;
+using TaldeNor.Serialization;
+using TaldeNor.DesignPatterns;
+using ClashOfClickers.Documents.User;
+using ClashOfClickers.Documents;
+using PluginsTemplate.Managers.ServicesManager.Common;
+using PluginsTemplate.Managers;
+
+namespace ClashOfClickers.Managers
+{
+    /// <summary>
+    /// Pairs an offer document with the crow id that brought it, for payment and analytics.
+    /// </summary>
+    public class OfferingCrowData
+    {
+        public DocOfferingCrow DocOffer;
+        public int CrowId;
+
+        public OfferingCrowData(DocOfferingCrow docOffering, int crowId)
+        {
+            this.DocOffer = docOffering;
+            this.CrowId = crowId;
+        }
+    }
+}
