@@ -19,6 +19,8 @@ namespace ClashOfClickers
         public static string[] PrettyStringOrders =
             { string.Empty, "K", "M", "B", "T", "Q", "QU", "SX", "SP", "OC", "NO" };
 
+        public static CocDouble Zero => new CocDouble();
+
         public CocDouble() { ConstructFrom(0, 0); }
 
         public CocDouble(int mantissa, int order = 0) { ConstructFrom(mantissa, order); }
@@ -348,7 +350,7 @@ namespace ClashOfClickers
         /// <summary>
         /// -- +
         /// </summary>
-        public static explicit operator CocDouble(double value)
+        public static implicit operator CocDouble(double value)
         {
             return new CocDouble(value);
         }

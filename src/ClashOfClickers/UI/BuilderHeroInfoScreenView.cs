@@ -412,7 +412,7 @@ namespace ClashOfClickers.UI
             float fraction = 1f;
             // A zero threshold leaves fraction at 1, so the division by zero is skipped and the
             // bar shows full.
-            if (nextLevelExperienceNeeded != CocDouble.zero)
+            if (nextLevelExperienceNeeded != CocDouble.Zero)
             {
                 CocDouble currentExpFraction = _heroSimulated.ExperiencePoints / nextLevelExperienceNeeded;
                 // The ratio is taken through the string form because the CocDouble value is only
