@@ -325,8 +325,14 @@ namespace UnityEngine
             if (depth > MaxDepth) return;
             foreach (var f in Serializer.Fields(obj.GetType()))
             {
-                if (Serializer.IsEngineType(f.DeclaringType) || (set != null && set.Contains(f.Name))) continue;
+                if (Serializer.IsEngineType(f.DeclaringType)) continue;
                 var v = f.GetValue(obj);
+                if (set != null && set.Contains(f.Name))
+                {
+                    // Set by the description: only what is inside it gets blank values.
+                    if (v != null && !(v is Object)) FillValue(v, f.FieldType, f.Name, owner, depth);
+                    continue;
+                }
                 var nv = FillValue(v, f.FieldType, f.Name, owner, depth);
                 if (!ReferenceEquals(nv, v)) f.SetValue(obj, nv);
             }

@@ -47,7 +47,7 @@ namespace UnityEngine
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             bool wasActive = m_GameObject.activeInHierarchy;
-            if ((object)m_Parent != null) m_Parent.m_Children.Remove(this);
+            if ((object)m_Parent != null) m_Parent.m_Children.RemoveRef(this);
             else World.RemoveRoot(m_GameObject);
             m_Parent = p;
             if ((object)p != null)
@@ -63,12 +63,12 @@ namespace UnityEngine
             World.OnHierarchyActiveChanged(m_GameObject, wasActive);
         }
 
-        public int GetSiblingIndex() => (object)m_Parent != null ? m_Parent.m_Children.IndexOf(this) : World.RootIndex(m_GameObject);
+        public int GetSiblingIndex() => (object)m_Parent != null ? m_Parent.m_Children.IndexOfRef(this) : World.RootIndex(m_GameObject);
         public void SetSiblingIndex(int index)
         {
             var list = (object)m_Parent != null ? m_Parent.m_Children : null;
             if (list == null) { World.SetRootIndex(m_GameObject, index); return; }
-            list.Remove(this);
+            list.RemoveRef(this);
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
@@ -239,14 +239,14 @@ namespace UnityEngine
             var go = m_GameObject;
             var rt = (RectTransform)Create(typeof(RectTransform), go);
             rt.m_Parent = m_Parent;
-            if ((object)m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(this)] = rt;
+            if ((object)m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOfRef(this)] = rt;
             rt.m_Children.AddRange(m_Children);
             foreach (var c in m_Children) c.m_Parent = rt;
             m_Children.Clear();
             rt.m_LocalRotation = m_LocalRotation;
             rt.m_LocalScale = m_LocalScale;
             rt.SetLocalPosition(m_LocalPosition);
-            go.m_Components[go.m_Components.IndexOf(this)] = rt;
+            go.m_Components[go.m_Components.IndexOfRef(this)] = rt;
             go.m_Transform = rt;
             m_Destroyed = true;
             return rt;

@@ -27,22 +27,22 @@ namespace UnityEngine
         internal static void AddRoot(GameObject go)
         {
             if (go.m_SceneHandle == 0) go.m_SceneHandle = SceneManagement.SceneManager.ActiveHandle;
-            if (!s_Roots.Contains(go)) s_Roots.Add(go);
+            if (!s_Roots.ContainsRef(go)) s_Roots.Add(go);
         }
-        internal static void RemoveRoot(GameObject go) => s_Roots.Remove(go);
+        internal static void RemoveRoot(GameObject go) => s_Roots.RemoveRef(go);
         internal static int RootIndex(GameObject go)
         {
             int i = 0;
             foreach (var r in s_Roots)
             {
-                if (r == go) return i;
+                if (ReferenceEquals(r, go)) return i;
                 if (r.m_SceneHandle == go.m_SceneHandle) i++;
             }
             return -1;
         }
         internal static void SetRootIndex(GameObject go, int index)
         {
-            s_Roots.Remove(go);
+            s_Roots.RemoveRef(go);
             int i = 0, at = s_Roots.Count;
             for (int k = 0; k < s_Roots.Count; k++)
                 if (s_Roots[k].m_SceneHandle == go.m_SceneHandle) { if (i == index) { at = k; break; } i++; }
@@ -209,7 +209,7 @@ namespace UnityEngine
                     break;
                 case Component c:
                     DestroyComponent(c);
-                    c.m_GameObject.m_Components.Remove(c);
+                    c.m_GameObject.m_Components.RemoveRef(c);
                     break;
                 case ScriptableObject so:
                     Send(so, "OnDisable");
@@ -232,7 +232,7 @@ namespace UnityEngine
             foreach (var g in all)
                 foreach (var c in g.m_Components.ToArray()) DestroyComponent(c);
             var parent = go.m_Transform.m_Parent;
-            if ((object)parent != null) parent.m_Children.Remove(go.m_Transform);
+            if ((object)parent != null) parent.m_Children.RemoveRef(go.m_Transform);
             else RemoveRoot(go);
             foreach (var g in all) g.m_Destroyed = true;
         }
@@ -365,5 +365,25 @@ namespace UnityEngine
             CoroutineRunner.Reset();
             AsyncOperation.Reset();
         }
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>List operations by reference: Object's Equals treats every destroyed object as equal to null.</summary>
+    internal static class RefList
+    {
+        internal static int IndexOfRef<T>(this System.Collections.Generic.List<T> list, T item) where T : class
+        {
+            for (int i = 0; i < list.Count; i++) if (ReferenceEquals(list[i], item)) return i;
+            return -1;
+        }
+        internal static bool RemoveRef<T>(this System.Collections.Generic.List<T> list, T item) where T : class
+        {
+            int i = list.IndexOfRef(item);
+            if (i >= 0) list.RemoveAt(i);
+            return i >= 0;
+        }
+        internal static bool ContainsRef<T>(this System.Collections.Generic.List<T> list, T item) where T : class => list.IndexOfRef(item) >= 0;
     }
 }
