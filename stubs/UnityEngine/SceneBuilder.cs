@@ -71,12 +71,11 @@ namespace UnityEngine
         /// <summary>Gives one component's unset serialized fields their blank values (see the file's header).</summary>
         public static void Fill(Component component) => FillComponent(component, null, 0);
 
-        internal static bool BuildSceneFile(string sceneName)
+        /// <summary>Builds the scene file Scenes/&lt;sceneName&gt;.scene.json under the Resources root now; null if there is none.</summary>
+        public static GameObject[] LoadSceneFile(string sceneName)
         {
             var file = Resources.FileOf("Scenes/" + sceneName, ".scene.json");
-            if (file == null) return false;
-            BuildScene(File.ReadAllText(file));
-            return true;
+            return file != null ? BuildScene(File.ReadAllText(file)) : null;
         }
 
         // ---- Prefabs and assets (Resources) ------------------------------------------------

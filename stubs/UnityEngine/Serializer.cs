@@ -13,6 +13,7 @@ namespace UnityEngine
     {
         internal static readonly Assembly EngineAssembly = typeof(Object).Assembly;
         internal static readonly object Skip = new object();
+        static bool s_GameLoaded;
         static readonly Dictionary<string, Type> s_TypesByName = new Dictionary<string, Type>();
         static readonly Dictionary<Type, List<FieldInfo>> s_Fields = new Dictionary<Type, List<FieldInfo>>();
         const BindingFlags Declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -23,7 +24,11 @@ namespace UnityEngine
         internal static Type FindType(string name)
         {
             if (s_TypesByName.TryGetValue(name, out var found)) return found;
-            try { Assembly.Load("Game"); } catch (Exception) { }
+            if (!s_GameLoaded)
+            {
+                s_GameLoaded = true;
+                try { Assembly.Load("Game"); } catch (Exception) { }
+            }
             var asms = AppDomain.CurrentDomain.GetAssemblies();
             foreach (var a in asms)
             {

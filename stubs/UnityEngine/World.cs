@@ -15,7 +15,10 @@ namespace UnityEngine
         static readonly List<Behaviour> s_StartQueue = new List<Behaviour>();
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
-        static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
+
+        /// <summary>Hooks for the stand-in's own per-frame state (Input's one-frame flags...): after Time advances, and after the frame's end.</summary>
+        internal static event Action FrameStarted, FrameEnded;
 
         sealed class InvokeEntry
         {
@@ -86,7 +89,7 @@ namespace UnityEngine
         /// <summary>The instance method of that name (any access, declared here or in a base class) with that many parameters.</summary>
         internal static MethodInfo FindMethod(Type type, string name, int argCount)
         {
-            var key = type.AssemblyQualifiedName + "|" + name + "|" + argCount;
+            var key = (type, name, argCount);
             if (s_Methods.TryGetValue(key, out var found)) return found;
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
             {
@@ -311,6 +314,7 @@ namespace UnityEngine
             Time.s_Realtime += frameTime;
             Time.s_FrameCount++;
 
+            FrameStarted?.Invoke();
             ProcessDestroyQueue();
             AsyncOperation.UpdateAll();
             RunStarts();
@@ -335,6 +339,7 @@ namespace UnityEngine
             ProcessDestroyQueue();
             CoroutineRunner.RunEndOfFrame();
             ProcessDestroyQueue();
+            FrameEnded?.Invoke();
             s_Behaviours.RemoveAll(b => b.m_Destroyed);
         }
 

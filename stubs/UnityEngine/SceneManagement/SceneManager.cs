@@ -101,7 +101,7 @@ namespace UnityEngine.SceneManagement
                 if (mode == LoadSceneMode.Single) s_Active = data.Handle;
                 var previous = s_Active;
                 s_Active = data.Handle;
-                try { SceneBuilder.BuildSceneFile(sceneName); }
+                try { SceneBuilder.LoadSceneFile(sceneName); }
                 finally { if (mode == LoadSceneMode.Additive) s_Active = previous; }
             });
         }
