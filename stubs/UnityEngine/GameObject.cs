@@ -48,11 +48,14 @@ namespace UnityEngine
         public Scene scene => new Scene(m_IsAsset ? 0 : transform.root.gameObject.m_SceneHandle);
 
         public bool activeSelf => m_ActiveSelf;
-        public bool activeInHierarchy
+        public bool activeInHierarchy => !m_IsAsset && ActiveForSearch;
+
+        /// <summary>Active in its own hierarchy (a prefab template's objects count as in their template): for the finds.</summary>
+        internal bool ActiveForSearch
         {
             get
             {
-                if (m_IsAsset || m_Destroyed) return false;
+                if (m_Destroyed) return false;
                 for (var t = m_Transform; (object)t != null; t = t.m_Parent)
                     if (!t.m_GameObject.m_ActiveSelf || t.m_GameObject.m_BeingDestroyed) return false;
                 return true;
@@ -126,7 +129,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy) return null;
+            if (!includeInactive && !ActiveForSearch) return null;
             var c = GetComponent(type);
             if (c != null) return c;
             foreach (var child in m_Transform.m_Children)
@@ -163,7 +166,7 @@ namespace UnityEngine
         }
         void CollectInChildren(Type type, bool includeInactive, List<Component> list)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!includeInactive && !ActiveForSearch) return;
             foreach (var c in m_Components)
                 if (IsAlive(c) && type.IsInstanceOfType(c)) list.Add(c);
             foreach (var child in m_Transform.m_Children.ToArray())
@@ -175,7 +178,7 @@ namespace UnityEngine
         {
             for (var t = m_Transform; (object)t != null; t = t.m_Parent)
             {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
+                if (!includeInactive && !t.m_GameObject.ActiveForSearch) continue;
                 var c = t.m_GameObject.GetComponent(type);
                 if (c != null) return c;
             }
@@ -189,7 +192,7 @@ namespace UnityEngine
             var list = new List<Component>();
             for (var t = m_Transform; (object)t != null; t = t.m_Parent)
             {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
+                if (!includeInactive && !t.m_GameObject.ActiveForSearch) continue;
                 list.AddRange(t.m_GameObject.GetComponents(type));
             }
             return list.ToArray();
