@@ -311,7 +311,8 @@ namespace UnityEngine
         /// For each serialized field of the game's own classes that the description did not set: null strings, arrays,
         /// lists and [Serializable] objects become empty ones; a null engine-object reference gets a blank placeholder:
         /// a component of that type already on the object or a parent, else a child GameObject named after the field
-        /// carrying a new one (a plain child for GameObject/Transform fields), or a blank asset.
+        /// carrying a new one (a plain child for GameObject/Transform fields), or a blank asset. A field of an abstract
+        /// type of the game's own stays null (an abstract engine type gets one of its concrete stand-ins).
         /// </summary>
         static void FillComponent(Component c, HashSet<string> set, int depth)
         {
@@ -382,6 +383,7 @@ namespace UnityEngine
                 if ((object)owner == null) return null;
                 var existing = owner.GetComponentInParent(t, true);
                 if (existing != null) return existing;
+                if (t.IsAbstract && !Serializer.IsEngineType(t)) return null;
                 var concrete = Serializer.Concrete(t);
                 if (concrete == null) return null;
                 var child = Child(owner, name);
@@ -389,7 +391,7 @@ namespace UnityEngine
                 foreach (var c in child.m_Components.ToArray()) FillComponent(c, null, depth + 1);
                 return comp;
             }
-            var type = Serializer.Concrete(t);
+            var type = t.IsAbstract && !Serializer.IsEngineType(t) ? null : Serializer.Concrete(t);
             if (type == null) return null;
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
