@@ -1,0 +1,111 @@
+// Stand-in for Unity's Canvas, CanvasGroup, CanvasRenderer, RenderMode and RectTransformUtility: the canvas
+// settings and the plain maths between screen points and rectangles. Nothing is drawn.
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+        public Camera worldCamera { get; set; }
+        public bool overrideSorting { get; set; }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public float scaleFactor { get; set; } = 1f;
+        public float planeDistance { get; set; } = 100f;
+
+        public bool isRootCanvas
+        {
+            get
+            {
+                for (var t = transform.parent; t != null; t = t.parent) if (t.GetComponent<Canvas>() != null) return false;
+                return true;
+            }
+        }
+
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas root = this;
+                for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) root = c; }
+                return root;
+            }
+        }
+
+        /// <summary>The camera the canvas is seen through: none for an overlay canvas (or one without a camera).</summary>
+        internal Camera EventCamera => rootCanvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : rootCanvas.worldCamera;
+
+        /// <summary>The screen area the canvas covers, in pixels.</summary>
+        public Rect pixelRect
+        {
+            get
+            {
+                var cam = EventCamera;
+                if (renderMode == RenderMode.WorldSpace || cam == null) return new Rect(0, 0, Screen.width, Screen.height);
+                return new Rect(cam.rect.x * Screen.width, cam.rect.y * Screen.height, cam.pixelWidth, cam.pixelHeight);
+            }
+        }
+
+        /// <summary>Brings every canvas up to date; here they always are.</summary>
+        public static void ForceUpdateCanvases() { }
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+
+    public class CanvasRenderer : Component
+    {
+        float _alpha = 1f;
+        Color _color = Color.white;
+
+        public void SetAlpha(float alpha) { _alpha = alpha; }
+        public float GetAlpha() => _alpha;
+        public void SetColor(Color color) { _color = color; }
+        public Color GetColor() => _color;
+        public bool cull { get; set; }
+    }
+
+    public static class RectTransformUtility
+    {
+        /// <summary>Where a world point shows on the screen: through the camera, or as itself on an overlay canvas.</summary>
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+            => cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
+
+        /// <summary>Where the screen point meets the rectangle's plane, in world space.</summary>
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = Vector2.zero;
+            if (cam == null) { worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z); return true; }
+            Ray ray = cam.ScreenPointToRay(screenPoint);
+            Vector3 normal = rect.rotation * Vector3.back;
+            float denom = Vector3.Dot(normal, ray.direction);
+            if (Mathf.Abs(denom) < 1e-6f) return false;
+            float distance = Vector3.Dot(normal, rect.position - ray.origin) / denom;
+            if (distance < 0f) return false;
+            worldPoint = ray.GetPoint(distance);
+            return true;
+        }
+
+        /// <summary>The screen point in the rectangle's local space (its pivot at the origin).</summary>
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            Vector3 world;
+            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out world)) return false;
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+        {
+            Vector2 local;
+            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
+        }
+    }
+}
