@@ -15,13 +15,14 @@ namespace UnityEngine
         internal static bool s_IsDebugBuild;
         static string s_PersistentDataPath;
 
-        /// <summary>Where PlayerPrefs and the game's files are kept (default: a folder under the system's temp folder).</summary>
+        /// <summary>Where PlayerPrefs and the game's files are kept. The host sets it; the default is a fresh folder per
+        /// process under the system's temp folder, so runs that don't set it share nothing.</summary>
         public static string persistentDataPath
         {
             get
             {
                 if (s_PersistentDataPath == null)
-                    s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent");
+                    s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent-" + Environment.ProcessId);
                 Directory.CreateDirectory(s_PersistentDataPath);
                 return s_PersistentDataPath;
             }

@@ -97,13 +97,9 @@ namespace UnityEngine
                 t.position = pos.Value;
                 t.rotation = rot ?? Quaternion.identity;
             }
-            else if ((object)source != null && (object)source.m_Parent != null && ((object)parent == null || worldStays))
+            else if ((object)source != null && ((object)parent == null || worldStays))
             {
-                t.position = source.position;
-                t.rotation = source.rotation;
-            }
-            else if ((object)source != null && (object)parent != null && worldStays)
-            {
+                // Keeps the original's place in the world (a root original's local values already are).
                 t.position = source.position;
                 t.rotation = source.rotation;
             }
