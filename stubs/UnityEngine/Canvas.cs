@@ -6,13 +6,48 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
+        RenderMode _renderMode;
+        Camera _worldCamera;
+        float _scaleFactor = 1f, _planeDistance = 100f;
+
+        public RenderMode renderMode { get { return _renderMode; } set { _renderMode = value; DriveRootRect(); } }
+        public Camera worldCamera { get { return _worldCamera; } set { _worldCamera = value; DriveRootRect(); } }
+        public float scaleFactor { get { return _scaleFactor; } set { _scaleFactor = value; DriveRootRect(); } }
+        public float planeDistance { get { return _planeDistance; } set { _planeDistance = value; DriveRootRect(); } }
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public float scaleFactor { get; set; } = 1f;
-        public float planeDistance { get; set; } = 100f;
+
+        void OnEnable() { DriveRootRect(); }
+
+        // A root screen-space canvas covers the screen, as Unity keeps it: screen-sized (over scaleFactor), centred on the
+        // screen in pixels (overlay) or on the plane planeDistance in front of its camera, filling the view.
+        void DriveRootRect()
+        {
+            var rt = transform as RectTransform;
+            if (rt == null || _renderMode == RenderMode.WorldSpace || !isRootCanvas || _scaleFactor <= 0f) return;
+            Camera cam = _renderMode == RenderMode.ScreenSpaceCamera ? _worldCamera : null;
+            float w = cam != null ? cam.pixelWidth : Screen.width, h = cam != null ? cam.pixelHeight : Screen.height;
+            rt.anchorMin = rt.anchorMax = Vector2.zero;
+            rt.pivot = new Vector2(0.5f, 0.5f);
+            rt.sizeDelta = new Vector2(w, h) / _scaleFactor;
+            float scale = _scaleFactor;
+            if (cam == null)
+            {
+                rt.position = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+                rt.rotation = Quaternion.identity;
+            }
+            else
+            {
+                var ct = cam.transform;
+                rt.position = ct.position + ct.forward * _planeDistance;
+                rt.rotation = ct.rotation;
+                float worldHeight = cam.orthographic ? 2f * cam.orthographicSize : 2f * _planeDistance * (float)System.Math.Tan(cam.fieldOfView * 0.5f * Mathf.Deg2Rad);
+                scale = worldHeight / (h / _scaleFactor);
+            }
+            var parentScale = rt.parent != null ? rt.parent.lossyScale : Vector3.one;
+            rt.localScale = new Vector3(parentScale.x != 0f ? scale / parentScale.x : scale, parentScale.y != 0f ? scale / parentScale.y : scale, parentScale.z != 0f ? scale / parentScale.z : scale);
+        }
 
         public bool isRootCanvas
         {
@@ -47,8 +82,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Brings every canvas up to date; here they always are.</summary>
-        public static void ForceUpdateCanvases() { }
+        /// <summary>Brings every root canvas up to date with the screen.</summary>
+        public static void ForceUpdateCanvases()
+        {
+            foreach (var c in FindObjectsOfType<Canvas>()) c.DriveRootRect();
+        }
     }
 
     public class CanvasGroup : Behaviour

@@ -15,10 +15,15 @@ namespace UnityEngine
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
                 var members = new List<MemberInfo>();
+                // Base class fields first, each class's in declaration order.
                 for (var t = objectType; t != null && t != typeof(object); t = t.BaseType)
+                {
+                    var own = new List<MemberInfo>();
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         if ((f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && !f.IsNotSerialized && !f.IsInitOnly)
-                            members.Insert(0, f);
+                            own.Add(f);
+                    members.InsertRange(0, own);
+                }
                 return members;
             }
 
