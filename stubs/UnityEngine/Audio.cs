@@ -13,6 +13,8 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public int priority { get; set; } = 128;
+        public float panStereo { get; set; }
+        public float spatialBlend { get; set; }
 
         /// <summary>True from Play until Stop; a clip that does not loop ends after its length (when known).</summary>
         public bool isPlaying
