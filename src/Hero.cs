@@ -1,14 +1,12 @@
 using System;
 using TaldeNor.Audio;
 using ClashOfClickers.Documents.User;
-using ArabicSupport;
 using TaldeNor.DesignPatterns;
 using TaldeNor.Language;
 using ClashOfClickers.Managers;
 using States = TaldeNor.Factories.State;
 using UnityEngine;
 using UnityEngine.UI;
-using EnumsNS;
 using ClashOfClickers.Event;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using BreakInfinity;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
@@ -7,7 +6,6 @@ using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.Services;
 using TaldeNor.Utils;
-using SubjectNerd.Utilities;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

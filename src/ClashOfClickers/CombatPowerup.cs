@@ -1,5 +1,4 @@
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 using ClashOfClickers.Actors;
 using ClashOfClickers.Managers;
 using ClashOfClickers.SyncObjects;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PluginsTemplate.Managers;
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.UI;

@@ -8,7 +8,6 @@ using System;
 using Facebook.Unity;
 using ClashOfClickers.Tutorial;
 using ClashOfClickers.Documents.User;
-using Parse;
 using System.Collections;
 using Tapdaq;
 using TaldeNor.UI;

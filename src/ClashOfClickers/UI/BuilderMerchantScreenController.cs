@@ -7,7 +7,6 @@ using TaldeNor.Audio;
 using TaldeNor.Storage;
 using TaldeNor.Actions;
 using PluginsTemplate.Managers;
-using TMPro;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using TaldeNor.Animation.Tween;

@@ -3,7 +3,6 @@ using TaldeNor.UI;
 using UnityEngine.EventSystems;
 using ClashOfClickers.Databases;
 
-using Types = LibShared.Types;
 using PluginsTemplate.Managers;
 using ClashOfClickers.Managers;
 using Reports;

@@ -7,7 +7,6 @@ using UnityEngine.EventSystems;
 using ClashOfClickers.Databases;
 using System.Collections.Generic;
 
-using Types = LibShared.Types;
 using ClashOfClickers.Managers;
 
 namespace ClashOfClickers.UI

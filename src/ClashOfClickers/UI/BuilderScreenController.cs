@@ -1,4 +1,3 @@
-using ArabicSupport;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Pooling;
 using ClashOfClickers.Services;
@@ -20,9 +19,7 @@ using Reports;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Const;
 using ClashOfClickers.Parse;
-using Facebook.Unity;
 using ClashOfClickers.Tutorial.Action;
-using Parse;
 using DebugUtils = TaldeNor.DebugUtils;
 
 namespace ClashOfClickers.UI

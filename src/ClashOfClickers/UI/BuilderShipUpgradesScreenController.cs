@@ -9,7 +9,6 @@ using PluginsTemplate.Managers;
 using Reports;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using I2.Loc;
 using TaldeNor.Debugger;
 using ClashOfClickers.Documents.User;
 using PluginsTemplate.Managers.DebugUtilities;

@@ -5,7 +5,6 @@ using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using I2.Loc;
 using TaldeNor.Debugger;
 using ClashOfClickers.Managers;
 

@@ -1,4 +1,3 @@
-using Facebook.Unity;
 using TaldeNor.UI;
 using UnityEngine;
 

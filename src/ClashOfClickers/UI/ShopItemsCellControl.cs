@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 
 using ClashOfClickers.Documents;
 
-using Com.LuisPedroFonseca.ProCamera2D;
 using TaldeNor.Audio;
 using ClashOfClickers.Api;
 using TaldeNor.DesignPatterns;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Com.LuisPedroFonseca.ProCamera2D;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using TaldeNor.UI;

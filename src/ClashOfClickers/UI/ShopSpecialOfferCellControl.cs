@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
-using Com.LuisPedroFonseca.ProCamera2D;
 using TaldeNor.UI;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Documents.User.SpecialOffers;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Com.LuisPedroFonseca.ProCamera2D;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;

@@ -5,7 +5,6 @@ using ClashOfClickers.Documents;
 using ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
-using Com.LuisPedroFonseca.ProCamera2D;
 
 namespace ClashOfClickers.UI
 {

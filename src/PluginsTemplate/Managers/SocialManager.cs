@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using PMNiceJson;
-using Icbms;
 using TaldeNor.DesignPatterns;
 using ClashOfClickers.Managers;
 
