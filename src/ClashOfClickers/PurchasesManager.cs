@@ -282,9 +282,9 @@ namespace ClashOfClickers
 			if (hasGacha)
 			{
 				CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<BuilderGachaScreenController>(
-					showParams:
-					new ScreenManager.ShowParameters(ScreenPreloader.LayerID.DEFAULT, showMode: ScreenManager.ShowMode.Push),
-					onScreenShown: 
+					parameters:
+					new ScreenManager.ShowParameters((int)CocScreenManager.ScreenOrder.DEFAULT, showMode: ScreenManager.ShowMode.Push),
+					screenShownCallback: 
 					() =>
 					{
 						BuilderGachaScreenController gachaScreen = CocScreenManager.Instance.GetScreen<BuilderGachaScreenController>();

@@ -23,6 +23,28 @@ namespace ClashOfClickers.Managers
 			CollectSmall
 		}
 
+		/// <summary>
+		/// Screen channels by name. The number is the channel the screen is shown on and, through
+		/// it, the sorting order of its canvases (higher draws on top); the screens that are not
+		/// named here are shown on the plain numbers their callers pass.
+		/// </summary>
+		public enum ScreenOrder
+		{
+			DEFAULT = 0,
+			BUILDER_HUD = 25,
+			PREFIGHT_SCREEN = 29,
+			BUILDER_HERO_INFO = 34,
+			BUILDER_HERO_LEVEL_UP = 36,
+			BUILDER_HERO_ASCEND = 37,
+			BUILDER_HUD_MENU = 50,
+			BUILDER_MERCHANT_SCREEN = 55,
+			BUILDER_PANEL_MISSIONS = 57,
+			BUILDER_HUD_FREEMIUMBAR = 60,
+			BUILDER_REWARD = 62,
+			BUILDER_GACHA_MACHINE = 65,
+			POPUP = 75
+		}
+
 
 
 		/// <summary>
@@ -172,7 +194,7 @@ namespace ClashOfClickers.Managers
 		/// Returns the existing valid instance when there is one. Otherwise it creates an empty
 		/// host object, starts a Resources load by SceneName, and registers the screen as loading.
 		/// </summary>
-		public T LoadScreenPrefabAsync<T>(ScreenLoadedEventHandler screenLoadedCallback = null, bool showLoadingScreen = false, ScreenAssetType[] loadAssets = null) where T : ScreenController, new()
+		public T LoadScreenPrefabAsync<T>(ScreenLoadedEventHandler screenLoadedCallback = null, bool showLoadingScreen = false, params ScreenAssetType[] loadAssets) where T : ScreenController, new()
 		{
 			T screenController;
 
@@ -508,6 +530,11 @@ namespace ClashOfClickers.Managers
 
 			return isScreenStacked;
 			
+		}
+
+		public bool ShowScreen(ScreenController screenController, int channel = 0, bool waitForAllPendingLoads = false, ShowMode mode = ShowMode.Push)
+		{
+			return ShowScreen(screenController, new ShowParameters(channel, 0.0f, 0.0f, waitForAllPendingLoads, mode));
 		}
 
 		private bool StackAndShow(ScreenController screenController, ShowParameters parameters)

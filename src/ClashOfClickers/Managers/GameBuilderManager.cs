@@ -1020,11 +1020,11 @@ namespace ClashOfClickers.Managers
                 // before the prefight screen itself is closed.
                 if (CocScreenManager.Instance.IsScreenVisible<ClashOfClickers.UI.BuilderHeroInfoScreenController>())
                 {
-                    CocScreenManager.Instance.CloseScreen(IDScreens.BuilderPrefightPopup);
+                    CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.BUILDER_HERO_INFO);
                 }
                 BuilderHUDScreenController.ScreenController.GoBackFromPrefight();
                 // If the prefight screen is opened, Close it.
-                CocScreenManager.Instance.CloseScreen(IDScreens.BuilderPrefightMenu);
+                CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.PREFIGHT_SCREEN);
             }
 
             // The shop can be open:

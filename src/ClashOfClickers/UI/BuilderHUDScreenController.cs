@@ -547,7 +547,7 @@ namespace ClashOfClickers.UI
 			GameBuilderManager.Instance.ResumePlaying();
 			ToggleButtonsForPreFight(false);
 
-			CocScreenManager.Instance.CloseScreen((int) CocScreenID.PRE_FIGHT);
+			CocScreenManager.Instance.CloseScreen((int) CocScreenManager.ScreenOrder.PREFIGHT_SCREEN);
 
 			_panelSelectedIndex = 10;
 

@@ -148,7 +148,7 @@ namespace ClashOfClickers.UI
         {
             BuilderHeroInfoScreenController.ScreenController.ConfigurePanel(_heroId);
             NotifyAscendDeactivate();
-            CocScreenManager.Instance.CloseScreen((int)CocScreens.BuilderHeroAscend, null, 0.0f);
+            CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.BUILDER_HERO_ASCEND, null, 0.0f);
         }
     }
 }

@@ -200,12 +200,12 @@ namespace ClashOfClickers.UI
             {
                 // Orders are set from the screen's enum value, so particles draw above that order
                 // and the front canvases above the particles.
-                particleRenderer.sortingOrder = (int)CocScreens.BuilderHeroAscend + 1;
+                particleRenderer.sortingOrder = (int)CocScreenManager.ScreenOrder.BUILDER_HERO_ASCEND + 1;
             }
 
             foreach (Canvas frontCanvas in _particleFrontCanvas)
             {
-                frontCanvas.sortingOrder = (int)CocScreens.BuilderHeroAscend + 2;
+                frontCanvas.sortingOrder = (int)CocScreenManager.ScreenOrder.BUILDER_HERO_ASCEND + 2;
             }
         }
 

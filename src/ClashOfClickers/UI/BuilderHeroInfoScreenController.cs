@@ -184,7 +184,7 @@ namespace ClashOfClickers.UI
                     {
                         BuilderHeroLevelUpScreenController.ScreenController.Configure(_builderHeroInfoScreenView.CurrentHeroData,heroLevelBeforUpgrade);
                         CocScreenManager.Instance.ShowScreen(BuilderHeroLevelUpScreenController.ScreenController,
-                            new ScreenManager.ShowParameters((int)BasicScreenID.BUILDER_HERO_LEVEL_UP, 0f, 0f, false, ScreenManager.ShowMode.Push, 0f, null, null));
+                            new ScreenManager.ShowParameters((int)CocScreenManager.ScreenOrder.BUILDER_HERO_LEVEL_UP, 0f, 0f, false, ScreenManager.ShowMode.Push, 0f, null, null));
                         _builderHeroInfoScreenView.OnFinishedMergeAnimation();
                     });
                 }
@@ -211,7 +211,7 @@ namespace ClashOfClickers.UI
             {
                 BuilderHeroAscendScreenController.ScreenController.Configure(_builderHeroInfoScreenView.CurrentHeroData);
                 CocScreenManager.Instance.ShowScreen(BuilderHeroAscendScreenController.ScreenController,
-                    new ScreenManager.ShowParameters((int)BasicScreenID.BUILDER_HERO_ASCEND, 0f, 0f, false, ScreenManager.ShowMode.Push, 0f, null, null));
+                    new ScreenManager.ShowParameters((int)CocScreenManager.ScreenOrder.BUILDER_HERO_ASCEND, 0f, 0f, false, ScreenManager.ShowMode.Push, 0f, null, null));
             });
             Singleton<AudioManager>.Instance.PlayAudioNewInstance(Sounds.AudioHeroAscend);
         }
@@ -254,7 +254,7 @@ namespace ClashOfClickers.UI
 
             // The screen is closed first. If the heroes panel behind it is visible, the list is
             // then re-sorted and its cards refreshed so merge and ascend results show there.
-            CocScreenManager.Instance.CloseScreen((int)BasicScreenID.BUILDER_HERO_INFO);
+            CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.BUILDER_HERO_INFO);
 
             if (CocScreenManager.Instance.IsScreenVisible<BuilderPanelHeroesScreenController>())
             {

@@ -152,7 +152,7 @@ namespace ClashOfClickers.UI
 			// Deactivate is notified before the close so listeners run while this screen is still
 			// in its layer.
 			NotifyLevelUpDeactivate();
-			CocScreenManager.Instance.CloseScreen((int)ScreenLayers.BUILDER_HERO_LEVEL_UP);
+			CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.BUILDER_HERO_LEVEL_UP);
 		}
 
 		#endregion

@@ -148,10 +148,10 @@ namespace ClashOfClickers.UI
 			{
 				// Particles draw one above the level-up layer and the front canvas two above, so
 				// effects sit over the screen and the front canvas over the particles.
-				r.sortingOrder = ((int)ScreenLayers.BUILDER_HERO_LEVEL_UP + 1);
+				r.sortingOrder = ((int)Managers.CocScreenManager.ScreenOrder.BUILDER_HERO_LEVEL_UP + 1);
 			}
 			
-			_particleFrontCanvas.sortingOrder = ((int)ScreenLayers.BUILDER_HERO_LEVEL_UP + 2);
+			_particleFrontCanvas.sortingOrder = ((int)Managers.CocScreenManager.ScreenOrder.BUILDER_HERO_LEVEL_UP + 2);
 		}
 
 		private void StartAnimation()

@@ -89,7 +89,7 @@ namespace ClashOfClickers.UI
 		public override void OnScreenActivate()
 		{
 			Singleton<AnalyticsManager>.Instance.SendScreen("MenuHeroes", true);
-			PluginsTemplate.Reports.BreadCrumbsReport.Log("MenuHeroes");
+			Reports.BreadCrumbsReport.Log("MenuHeroes");
 
 			// The stock list must exist before Init, because Init takes its count and
 			// ScrollCardConfigure indexes into it.
@@ -539,7 +539,7 @@ namespace ClashOfClickers.UI
 		/// </summary>
 		void HeroCardClicked(int heroId)
 		{
-			if(AnimState == PandorasBox.Animation.AnimatableUI.AnimState.SHOWN)
+			if(AnimState == AnimatedScreenController.State.Open)
 			{
 				if(_enabledCardClicking)
 				{
@@ -560,7 +560,7 @@ namespace ClashOfClickers.UI
 
 		void HeroCardTapAndHold(int heroId)
 		{
-			if(AnimState == PandorasBox.Animation.AnimatableUI.AnimState.SHOWN)
+			if(AnimState == AnimatedScreenController.State.Open)
 			{
 				HeroCardBeginDrag(heroId);
 			}

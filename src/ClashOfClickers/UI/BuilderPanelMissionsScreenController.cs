@@ -215,7 +215,7 @@ namespace ClashOfClickers.UI
             if (ClosePanelAllowed)
             {
                 Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIPanelClose, false, 1.0f, 0.0f);
-                CocScreenManager.Instance.CloseScreen(ScreenList.BuilderPanelMissions);
+                CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.BUILDER_PANEL_MISSIONS);
             }
         }
 

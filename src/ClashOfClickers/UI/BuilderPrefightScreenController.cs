@@ -198,7 +198,7 @@ namespace ClashOfClickers.UI
             // The HUD is notified before the screen is closed, so it can update while this screen
             // is still on top.
             BuilderHUDScreenController.ScreenController.GoBackFromPrefight();
-            CocScreenManager.Instance.CloseScreen(CocScreenManager.ScreenLevel.Level5);
+            CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.PREFIGHT_SCREEN);
         }
 
         private void OnInfoBttHandler(IControlInput controlInput, PointerEventData eventData)

@@ -216,7 +216,7 @@ namespace ClashOfClickers.UI
                 heroInfoPanel.ConfigurePanel(heroIndex);
                 CocScreenManager.Instance.SetUIMode(CocScreenManager.UIMode.FULL_SCREEN_MENU);
                 CocScreenManager.Instance.ShowScreen(heroInfoPanel,
-                        new CocScreenManager.ShowParameters(CocScreenManager.ScreenLevel.Level4, closePrevious: false, mode: CocScreenManager.ShowMode.Push));
+                        new CocScreenManager.ShowParameters((int)CocScreenManager.ScreenOrder.BUILDER_HERO_INFO, showMode: CocScreenManager.ShowMode.Push));
                 Singleton<TaldeNor.Audio.AudioManager>.Instance.PlayAudio(Sounds.AudioUIButtonSelectMenu);
                 // This expects heroIndex to be a valid ally id. Clicks come only from cards that
                 // SetupAllyDeckCard activated, which requires a non-negative id.

@@ -115,7 +115,7 @@ namespace ClashOfClickers.UI
 			{
 				Singleton<GameBuilderManager>.Instance.NotifyCloseReward(this, System.EventArgs.Empty);
 
-				CocScreenManager.Instance.CloseScreen((int) ScreenUIDs.SCR_BuilderReward, new ScreenTransitionAlpha(), 0.3f);
+				CocScreenManager.Instance.CloseScreen((int) CocScreenManager.ScreenOrder.BUILDER_REWARD, new ScreenTransitionAlpha(), 0.3f);
 			}
 			else
 			{
@@ -139,7 +139,7 @@ namespace ClashOfClickers.UI
 
 					Singleton<GameBuilderManager>.Instance.NotifyCloseReward(this, System.EventArgs.Empty);
 
-					CocScreenManager.Instance.CloseScreen((int) ScreenUIDs.SCR_BuilderReward, new ScreenTransitionAlpha(), 0.3f);
+					CocScreenManager.Instance.CloseScreen((int) CocScreenManager.ScreenOrder.BUILDER_REWARD, new ScreenTransitionAlpha(), 0.3f);
 
 					// In the tutorial (FTUE) mode, prefight unlocking follows the tutorial state
 					// instead of always being true.

@@ -923,7 +923,7 @@ namespace ClashOfClickers.UI
                     delegate ()
                     {
                         CocScreenManager.Instance.ShowScreen(BuilderMerchantScreenController.ScreenController, (int)CocScreenManager.ScreenOrder.BUILDER_MERCHANT_SCREEN, false, ScreenManager.ShowMode.Push);
-                    }, false, CocScreenManager.ScreenAssetType.NONE);
+                    }, false);
             }
         }
         public void GoToPrefight()

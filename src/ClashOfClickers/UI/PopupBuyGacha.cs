@@ -392,7 +392,7 @@ namespace ClashOfClickers.UI
             BuilderShopMainScreenController.ScreenController.LastSelectedGachaIndex = _parameters.GachaIndex;
 
             CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<BuilderGachaScreenController>(new ScreenManager.ShowParameters(
-                (int)ScreenIndex.BUILDER_GACHA_MACHINE,
+                (int)CocScreenManager.ScreenOrder.BUILDER_GACHA_MACHINE,
                 0f, 0f, true, ScreenManager.ShowMode.Push, 0f), delegate ()
             {
                 var gachaScreen = CocScreenManager.Instance.GetScreen<BuilderGachaScreenController>();

@@ -236,7 +236,7 @@ namespace ClashOfClickers.UI
         private void OnFreeButtonClick(IControlInput controlInput, PointerEventData eventData)
         {
             // Clicks are ignored while the shop screen is animating.
-            if (BuilderShopMainScreenController.ScreenController.AnimState != ShopScreenController.AnimStates.IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState != AnimatedScreenController.State.Open)
                 return;
                 
             // The ad is only shown if paying for the free chest succeeds; otherwise a
@@ -275,7 +275,7 @@ namespace ClashOfClickers.UI
         {
             // If the shop is still animating, the function returns before the chest is queued, so
             // no reward is added.
-            if (BuilderShopMainScreenController.ScreenController.AnimState != ShopScreenController.AnimStates.IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState != AnimatedScreenController.State.Open)
                 return;
 
             // The chest goes into pending rewards first, and the gacha screen hands them out after
@@ -283,7 +283,6 @@ namespace ClashOfClickers.UI
             UserManager.Instance.PendingRewards.Add(_gachaIndex);
             CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<BuilderGachaScreenController>(
                 new ScreenManager.ShowParameters(65,
-                    refreshScreenBehind: true,
                     showMode: ScreenManager.ShowMode.Push), () =>
                 {
                     CocScreenManager.Instance.GetScreen<BuilderGachaScreenController>().GivePendingGachas();
@@ -294,7 +293,7 @@ namespace ClashOfClickers.UI
 
         private void OnBuyX1ButtonClick(IControlInput controlInput, PointerEventData eventData)
         {
-            if (BuilderShopMainScreenController.ScreenController.AnimState != ShopScreenController.AnimStates.IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState != AnimatedScreenController.State.Open)
                 return;
                 
             // Skips the confirmation popup when the chest costs nothing, the free offer is shown,
@@ -311,7 +310,6 @@ namespace ClashOfClickers.UI
 
                 CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<BuilderGachaScreenController>(
                     new ScreenManager.ShowParameters(65,
-                        refreshScreenBehind: true,
                         showMode: ScreenManager.ShowMode.Push), () =>
                     {
                         CocScreenManager.Instance.GetScreen<BuilderGachaScreenController>().GivePendingGachas();

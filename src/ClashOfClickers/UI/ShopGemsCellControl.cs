@@ -53,7 +53,7 @@ namespace ClashOfClickers.UI
 
         private void OnPayButtonClick(IControlInput controlInput, PointerEventData eventData)
         {
-            if (BuilderShopMainScreenController.ScreenController.AnimState != ShopScreenController.AnimStates.IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState != AnimatedScreenController.State.Open)
                 return;
            
             FXScreenController.ScreenController.ConfigureFeedbackInformation(FXScreenController.FXFeedbackManager.Gem, 0,_icon.rectTransform);

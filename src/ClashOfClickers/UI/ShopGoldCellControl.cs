@@ -69,7 +69,7 @@ namespace ClashOfClickers.UI
 
         private void OnPayButtonClick(IControlInput controlInput, PointerEventData eventData)
         {
-            if (BuilderShopMainScreenController.ScreenController.AnimState != ShopScreenController.AnimStates.IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState != AnimatedScreenController.State.Open)
                 return;
                 
             FXScreenController.ScreenController.ConfigureFeedbackInformation(FXScreenController.FXFeedbackManager.Gold, 0,_goldIcon.rectTransform);

@@ -152,7 +152,7 @@ namespace ClashOfClickers.UI
         {
             // Clicks are ignored while the shop screen is animating, so a purchase cannot start
             // during a transition.
-            if (BuilderShopMainScreenController.ScreenController.AnimState == LoadAndShowCocScreenController.AnimStatesEnum.IN_IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open)
             {
                 TryPurchaseItem(_docShopItems.Id, _docShopItems.Quantity, _docShopItems.Price);
                 BuilderShopMainScreenController.ScreenController.Refresh();
@@ -161,7 +161,7 @@ namespace ClashOfClickers.UI
 
         private void OnPayDealButtonClick(IControlInput controlInput, PointerEventData eventData)
         {
-            if (BuilderShopMainScreenController.ScreenController.AnimState == LoadAndShowCocScreenController.AnimStatesEnum.IN_IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open)
             {
                 TryPurchaseItem(_docShopItems.Id, _docShopItems.DealQuantity, _docShopItems.DealPrice);
                 BuilderShopMainScreenController.ScreenController.Refresh();
@@ -174,7 +174,7 @@ namespace ClashOfClickers.UI
         /// </summary>
         private void OnBuyLifePotionSHandler(object sender, EventArgs e)
         {
-            if (BuilderShopMainScreenController.ScreenController.AnimState == LoadAndShowCocScreenController.AnimStatesEnum.IN_IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open)
             {
                 _totalAmount.text = string.Format(TextsInGameData.Instance.SHOP_ITEM_OWNED_AMOUNT, GetItemAmount(_docShopItems).ToString());
                 BuilderShopMainScreenController.ScreenController.Refresh();
@@ -191,7 +191,7 @@ namespace ClashOfClickers.UI
 
         private void OnBuyLifePotionMHandler(object sender, EventArgs e)
         {
-            if (BuilderShopMainScreenController.ScreenController.AnimState == LoadAndShowCocScreenController.AnimStatesEnum.IN_IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open)
             {
                 _totalAmount.text = string.Format(TextsInGameData.Instance.SHOP_ITEM_OWNED_AMOUNT, GetItemAmount(_docShopItems).ToString());
                 BuilderShopMainScreenController.ScreenController.Refresh();
@@ -206,7 +206,7 @@ namespace ClashOfClickers.UI
 
         private void OnBuyIdunAppleHandler(object sender, EventArgs e)
         {
-            if (BuilderShopMainScreenController.ScreenController.AnimState == LoadAndShowCocScreenController.AnimStatesEnum.IN_IDLE)
+            if (BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open)
             {
                 _totalAmount.text = string.Format(TextsInGameData.Instance.SHOP_ITEM_OWNED_AMOUNT, GetItemAmount(_docShopItems).ToString());
                 BuilderShopMainScreenController.ScreenController.Refresh();

@@ -140,7 +140,7 @@ namespace ClashOfClickers.UI
         {
             // Purchases are allowed whenever the shop screen is not loaded, and only while it is
             // idle when it is loaded.
-            if (!CocScreenManager.Instance.IsScreenLoaded<BuilderShopMainScreenController>() || BuilderShopMainScreenController.ScreenController.AnimState == LoadAndShowCocScreenController.AnimStatesEnum.IN_IDLE)
+            if (!CocScreenManager.Instance.IsScreenLoaded<BuilderShopMainScreenController>() || BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open)
             {
                 PurchasesManager.Instance.TryPurchaseOffer(_offerDoc);
             }

@@ -166,7 +166,7 @@ namespace ClashOfClickers.UI
 		{
 			// Selection changes are ignored while the screen is animating so the simulated hero
 			// does not change mid-animation.
-			if(_heroInfoController.AnimState!=BuilderHeroInfoScreenController.HeroInfoScreenAnimState.Idle)
+			if(_heroInfoController.AnimState!=AnimatedScreenController.State.Open)
 				return;
 
 			if (_heroesIdsToMerge.Contains(heroId))

@@ -96,9 +96,9 @@ namespace ClashOfClickers.UI
 
             // The panel closes only when fully animated in; a tap mid-animation takes the open
             // path instead.
-            if (CocScreenManager.Instance.IsScreenVisible<BuilderPanelMissionsScreenController>() && BuilderPanelMissionsScreenController.ScreenController.AnimState == ScreenController.State.ANIMATED_IN) {
+            if (CocScreenManager.Instance.IsScreenVisible<BuilderPanelMissionsScreenController>() && BuilderPanelMissionsScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open) {
                 AudioManager.Instance.PlayAudio(Sounds.AudioUIPanelClose);
-                CocScreenManager.Instance.CloseScreen(ScreenControllerList.ScreenType.BUILDER_PANEL_MISSIONS);
+                CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.BUILDER_PANEL_MISSIONS);
             }
             else {
                 _openButtonEnabled = false;
@@ -107,9 +107,9 @@ namespace ClashOfClickers.UI
                     // the only one shown.
                     BuilderHUDMenuScreenController.ScreenController.CloseOpenMenu();
                     if (CocScreenManager.Instance.IsScreenVisible<BuilderMerchantScreenController>()) {
-                        CocScreenManager.Instance.CloseScreen(ScreenControllerList.ScreenType.BUILDER_MERCHANT);
+                        CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.BUILDER_MERCHANT_SCREEN);
                     }
-                    CocScreenManager.Instance.ShowScreen(BuilderPanelMissionsScreenController.ScreenController, new ScreenManager.ShowParameters((int)ScreenControllerList.ScreenType.BUILDER_PANEL_MISSIONS));
+                    CocScreenManager.Instance.ShowScreen(BuilderPanelMissionsScreenController.ScreenController, new ScreenManager.ShowParameters((int)CocScreenManager.ScreenOrder.BUILDER_PANEL_MISSIONS));
                     _openButtonEnabled = true;
                 }, false, new CocScreenManager.ScreenAssetType[1]);
                 AudioManager.Instance.PlayAudioNewInstance(Sounds.AudioUIButtonSelectMenu);

@@ -45,7 +45,7 @@ namespace ClashOfClickers.UI
             // popup appears above the current screen.
             if (!GameBuilderManager.Instance.IsModeNormal()) {
                 CocScreenManager.Instance.CloseScreen(PopupsScreenController.ScreenController);
-                CocScreenManager.Instance.ShowScreen(PopupsScreenController.ScreenController, new ScreenManager.ShowParameters((int)ScreenControllerList.ScreenType.POPUP, 0, 0, true, ScreenManager.ShowMode.Push));
+                CocScreenManager.Instance.ShowScreen(PopupsScreenController.ScreenController, new ScreenManager.ShowParameters((int)CocScreenManager.ScreenOrder.POPUP, 0, 0, true, ScreenManager.ShowMode.Push));
             }
             PopupsScreenController.GetAndShowPopup(PopupsScreenController.SettingsPopup, true, true);
         }

@@ -59,13 +59,13 @@ namespace TaldeNor.UI
             ScreenTransition _transitionOut;            
             float _transitionDuration;
 
-            public ShowParameters(int channel = 0, float offsetX = 0.0f, float offsetY = 0.0f, bool waitForAllPendingLoads = false, ShowMode mode = ShowMode.Push, float transitionDuration = 0.0f, ScreenTransition transitionIn = null, ScreenTransition transitionOut = null)
+            public ShowParameters(int channel = 0, float offsetX = 0.0f, float offsetY = 0.0f, bool waitForAllPendingLoads = false, ShowMode showMode = ShowMode.Push, float transitionDuration = 0.0f, ScreenTransition transitionIn = null, ScreenTransition transitionOut = null)
             {
                 _channel = channel;
                 _offsetX = offsetX;
                 _offsetY = offsetY;
                 _waitForAllPendingLoads = waitForAllPendingLoads;
-                _mode = mode;
+                _mode = showMode;
                 _transitionDuration = transitionDuration;
                 _transitionIn = transitionIn;
                 _transitionOut = transitionOut;
