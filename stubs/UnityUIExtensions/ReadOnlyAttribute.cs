@@ -3,7 +3,7 @@
 namespace UnityEngine.UI.Extensions
 {
     [System.AttributeUsage(System.AttributeTargets.Field)]
-    public class ReadOnlyAttribute : System.Attribute
+    public class ReadOnlyAttribute : PropertyAttribute
     {
     }
 }
