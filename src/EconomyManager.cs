@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using ClashOfClickers.Data;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using AlleTro;
 using TaldeNor.Audio;

@@ -6,7 +6,7 @@ using System;
 using ClashOfClickers;
 using ClashOfClickers.Data;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using AlleTro;
 using TaldeNor;

@@ -1,6 +1,6 @@
 using System;
 using TaldeNor.Audio;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ArabicSupport;
 using TaldeNor.DesignPatterns;
 using TaldeNor.Language;

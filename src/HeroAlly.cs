@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
 using ClashOfClickers.Managers;
 using UnityEngine;

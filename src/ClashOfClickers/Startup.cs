@@ -7,7 +7,7 @@ using ClashOfClickers.Managers;
 using System;
 using Facebook.Unity;
 using ClashOfClickers.Tutorial;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using Parse;
 using System.Collections;
 using Tapdaq;

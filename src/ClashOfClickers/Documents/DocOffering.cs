@@ -1,5 +1,5 @@
 using ClashOfClickers.Managers;
-using ClashOfClickers.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
 
 namespace ClashOfClickers.Documents

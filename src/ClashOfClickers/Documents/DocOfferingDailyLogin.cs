@@ -1,4 +1,4 @@
-using ClashOfClickers.User;
+using static ClashOfClickers.Documents.User;
 
 namespace ClashOfClickers.Documents
 {

@@ -6,7 +6,7 @@ using PluginsTemplate.Managers;
 using ClashOfClickers.Event;
 using System;
 using TaldeNor.CustomExtensions;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 
 namespace ClashOfClickers.Managers
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ClashOfClickers.Definitions;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Event;
 using ClashOfClickers.Pooling;
 using ClashOfClickers.UI.BattleScreenController;

@@ -1,4 +1,4 @@
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Event;
 using ClashOfClickers.Tutorial;

@@ -1,7 +1,7 @@
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
 using UnityEngine;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 
 namespace ClashOfClickers.Managers
 {

@@ -5,7 +5,7 @@ using ClashOfClickers.Utils;
 using TaldeNor.Utils;
 using TaldeNor.Serialization;
 using TaldeNor.DesignPatterns;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Documents;
 using PluginsTemplate.Managers.ServicesManager.Common;
 using PluginsTemplate.Managers;

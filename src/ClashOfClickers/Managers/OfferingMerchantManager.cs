@@ -1,5 +1,5 @@
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Tutorial;
 using TaldeNor.DesignPatterns;
 using PluginsTemplate.Managers;

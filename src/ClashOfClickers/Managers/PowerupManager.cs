@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Event;
 using ClashOfClickers.PowerUps;
 using JetBrains.Annotations;

@@ -1,5 +1,5 @@
 using System;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using I2.Loc;
 using TaldeNor.DesignPatterns;
 

@@ -1,4 +1,4 @@
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Event;
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using TaldeNor.DesignPatterns;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 
 namespace ClashOfClickers.MissionSystem
 {

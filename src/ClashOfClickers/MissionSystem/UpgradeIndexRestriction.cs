@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
 
 namespace ClashOfClickers.MissionSystem

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using TaldeNor.UI;
 using TaldeNor.DesignPatterns;
 
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
 

@@ -5,7 +5,7 @@ using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using PluginsTemplate.Managers;
 using UnityEngine;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using UnityEngine.UI;
 
 namespace ClashOfClickers.Tutorial

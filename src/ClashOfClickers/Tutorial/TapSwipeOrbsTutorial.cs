@@ -1,7 +1,7 @@
 using ClashOfClickers.UI;
 using TaldeNor.UI;
 using UnityEngine;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
 

@@ -1,6 +1,6 @@
 using System.Collections;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using Fighter;
 using TaldeNor.Audio;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Pooling;
 using ClashOfClickers.Tutorial;

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.UI;
 
 namespace ClashOfClickers.UI

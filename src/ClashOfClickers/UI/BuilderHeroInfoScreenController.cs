@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using TaldeNor.Audio;
 using System;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using PluginsTemplate.Managers;
 using static UnityEngine.Debug;
 using I2.Loc;

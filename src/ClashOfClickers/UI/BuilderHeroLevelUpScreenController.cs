@@ -5,7 +5,7 @@ using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using PluginsTemplate.Managers;
 using Reports;
 

@@ -8,7 +8,7 @@ using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TweenManager = TaldeNor.UI.TweenManager;
 
 namespace ClashOfClickers.UI

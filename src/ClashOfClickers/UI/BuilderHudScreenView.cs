@@ -8,7 +8,7 @@ using ClashOfClickers.Utils;
 using TaldeNor.UI;
 using TaldeNor.Audio;
 using TaldeNor.CustomExtensions;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 
 namespace ClashOfClickers.UI
 {

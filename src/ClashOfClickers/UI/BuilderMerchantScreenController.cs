@@ -16,7 +16,7 @@ using Debug = UnityEngine.Debug;
 using System;
 using ClashOfClickers.Boosters;
 using System.Collections.Generic;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 
 namespace ClashOfClickers.UI
 {

@@ -5,7 +5,7 @@ using TaldeNor.DesignPatterns;
 using TaldeNor.Audio;
 using TaldeNor.Animation;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using PluginsTemplate.Managers;
 using ClashOfClickers.Interfaces;
 using ClashOfClickers.Event;

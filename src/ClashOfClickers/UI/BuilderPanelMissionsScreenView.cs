@@ -4,7 +4,7 @@ using TaldeNor.UI;
 using TaldeNor.DesignPatterns;
 using ClashOfClickers.Managers;
 using TaldeNor.CustomExtensions;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using System;
 using Math = System.Math;
 

@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using I2.Loc;
 using TaldeNor.Debugger;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using PluginsTemplate.Managers.DebugUtilities;
 using TaldeNor.Analytics;
 

@@ -1,5 +1,5 @@
 using System.Collections;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using TaldeNor.Audio;

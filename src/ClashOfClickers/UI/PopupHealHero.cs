@@ -1,6 +1,6 @@
 namespace ClashOfClickers.UI
 {
-	using ClashOfClickers.Documents.User;
+	using static ClashOfClickers.Documents.User;
 	using ClashOfClickers.Managers;
 	using TaldeNor.Audio;
 	using TaldeNor.DesignPatterns;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace ClashOfClickers.UI
 {
-	using Documents.User;
+	using static Documents.User;
 	using Managers;
 
 	/// <summary>

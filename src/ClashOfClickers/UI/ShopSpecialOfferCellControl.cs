@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Com.LuisPedroFonseca.ProCamera2D;
 using TaldeNor.UI;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User.SpecialOffers;
+using static ClashOfClickers.Documents.User.SpecialOffers;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Iap;
 using UnityEngine.EventSystems;

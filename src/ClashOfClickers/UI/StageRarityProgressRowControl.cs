@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
 using Com.LuisPedroFonseca.ProCamera2D;

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using ClashOfClickers.DailyLogin;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using ClashOfClickers.Managers;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;

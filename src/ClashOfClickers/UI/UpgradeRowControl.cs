@@ -3,7 +3,7 @@ using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using System;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

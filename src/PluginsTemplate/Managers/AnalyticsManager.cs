@@ -8,7 +8,7 @@ using ClashOfClickers;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Documents;
 using UnityEngine;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using System;
 using System.Collections;
 
