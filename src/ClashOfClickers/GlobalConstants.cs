@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ClashOfClickers.MissionSystem.Reward;
+using static ClashOfClickers.MissionSystem.Reward;
 
 namespace ClashOfClickers
 {

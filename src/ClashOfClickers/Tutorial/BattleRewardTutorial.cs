@@ -48,7 +48,7 @@ namespace ClashOfClickers.Tutorial
             {
                 AddSteps_PointControlInput(GetTapRewardControlInput, _tutorialData.GetPointer(0));
                 AddSteps_ShowMessage(Singleton<TextsInGameData>.Instance.TUTORIAL_CONTEXT_BATTLEREWARD, _tutorialData.GetOffset(0));
-                AddSteps_StartTapFeedback(() => { return true; });
+                AddSteps_StartTapFeedback(() => { return true; }, 1f, 0);
             }
 
             AddSteps_Custom((obj) =>

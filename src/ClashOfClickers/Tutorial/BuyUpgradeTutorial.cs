@@ -2,11 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using TaldeNor.UI;
 using ClashOfClickers.UI;
-using TaldeNor.Controls;
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
 using TaldeNor;
-using ClashOfClickers.Audio;
 using PluginsTemplate.Managers;
 
 namespace ClashOfClickers.Tutorial

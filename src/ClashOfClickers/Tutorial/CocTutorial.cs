@@ -193,7 +193,7 @@ namespace ClashOfClickers.Tutorial
 
 		protected void						AddSteps_WaitSeconds					( float seconds)
 		{
-			_timeline.AddTutorialStep( new TutorialStepWaitSeconds( seconds	
+			_timeline.AddTutorialStep( new TutorialStepWaitSeconds( seconds, false
 			));
 		}
 
@@ -404,7 +404,7 @@ namespace ClashOfClickers.Tutorial
 				));
 			}
 
-			_timeline.AddTutorialStep ( new TutorialStepWaitControlInputDelegate ( getControlInputDelegate));
+			_timeline.AddTutorialStep ( new TutorialStepWaitControlInputDelegate ( getControlInputDelegate, null));
 		}
 
 		protected void						AddSteps_DisableMaskAndPointer			()

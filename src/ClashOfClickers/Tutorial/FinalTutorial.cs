@@ -1,5 +1,4 @@
 using TaldeNor.DesignPatterns;
-using TaldeNor.Utils.NumbersAndWords;
 using TaldeNor.UI;
 using PluginsTemplate.Managers;
 using ClashOfClickers.Managers;
@@ -52,7 +51,7 @@ namespace ClashOfClickers.Tutorial
 			AddSteps_Custom(delegate(object customData) {
 				Singleton<GameBuilderManager>.Instance.SetMode(GameBuilderManager.BuilderMode.Normal);
 				Singleton<GameBattleManager>.Instance.SetMode(GameBattleManager.BattleMode.Normal);
-				Singleton<GameBuilderManager>.Instance.AllowFremiumBar(true, true, true);
+				Singleton<GameBuilderManager>.Instance.AllowFremiumBar(new bool[] { true, true, true });
 
 				CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<BuilderPanelMissionsScreenController>(
 					new ScreenManager.ShowParameters(57));

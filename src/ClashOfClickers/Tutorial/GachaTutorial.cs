@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Utils.NumbersAndWords;
 using TaldeNor.UI;
 using PluginsTemplate.Managers;
-using ClashOfClickers.ResearchLab;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
 using ClashOfClickers.Data;

@@ -1,7 +1,6 @@
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using UnityEngine;
-using ClashOfClickers.Data.Configuration;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
 using PluginsTemplate.Managers;
@@ -111,7 +110,7 @@ namespace ClashOfClickers.Tutorial
 			AddSteps_Custom((a) =>
 			{
 				UserManager.Instance.ActiveSave = true;
-				UserManager.Instance.TutorialProgress.CompletedFreeTutorials[(int)RotationBoostData.IdKey.PotionsUsage] = true;
+				UserManager.Instance.TutorialProgress.CompletedFreeTutorials[(int)PotionTutorialTrigger.BATTERIES_BUILDING_POPUP] = true;
                 AnalyticsManager.Instance.SendEventPostTutorial("Potions", false);
                 // Restores card dragging and removing, which were turned off when the heroes panel
                 // opened.

@@ -1,4 +1,3 @@
-using ClashOfClickers.Data.Configuration;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
 using TaldeNor.DesignPatterns;
@@ -210,7 +209,7 @@ namespace ClashOfClickers.Tutorial
 				UserManager.Instance.TutorialProgress.Prestige = Documents.User.TutorialProgressClass.PrestigeProgress.End;
 				
 				UserManager.Instance.ActiveSave = true;
-				UserManager.Instance.TutorialProgress.CompletedFreeTutorials[(int)RotationBoostData.IdKey.Skills] = true;
+				UserManager.Instance.TutorialProgress.CompletedFreeTutorials[(int)PotionTutorialTrigger.PRESTIGE_1_BUILDING_POPUP] = true;
 				UserManager.Instance.SavePlayerData(true);
 				
                 AnalyticsManager.Instance.SendEventPostTutorial("Prestige", false);

@@ -3,9 +3,7 @@ using UnityEngine;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 
-using ClashOfClickers.Components;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Settings.Json;
 using ClashOfClickers.UI;
 
 namespace ClashOfClickers.Tutorial
@@ -85,7 +83,7 @@ namespace ClashOfClickers.Tutorial
 			);
 			// Mission completion and analytics wait until the ascend screen reports a result.
 			AddSteps_WaitCustomEvent(SubscribeCustomEventResultAscend);
-			AddSteps_CompleteMission();
+			AddSteps_CompleteMission(string.Empty);
 			AddSteps_AnalyticsEvents("64", "Ascend_Screen", null, false);
 			//Close heroe info screen
 			AddSteps_WaitCustomEvent(SubscribeCustomEventCloseAscend);

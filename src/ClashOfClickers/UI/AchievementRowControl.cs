@@ -160,7 +160,7 @@ namespace ClashOfClickers.UI
                 Singleton<GameBuilderManager>.Instance.ModifyResource3Hard(Singleton<LeaderboardAchievementsManager>.Instance.GetReward(_achievement), "Achievements");
                 StartCoroutine(DelayCoroutine(_rewardAnimationDelay, () => 
                 {
-                    FXScreenController.ScreenController.ConfigureFeedbackInformation((int)FXScreenController.FeedbackType.RoundedBitcoins, 0, _rewardIcon.rectTransform);
+                    FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferGems, 0, _rewardIcon.rectTransform);
                     FXScreenController.ScreenController.StartFeedbackAnimation(null, null, null, null);
                 }));
                 // Passes the index before the increment below, so particles play on the star being

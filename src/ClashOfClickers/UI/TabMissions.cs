@@ -10,7 +10,6 @@ using ClashOfClickers.MissionSystem;
 using TaldeNor.Audio;
 using ClashOfClickers.Tutorial;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Utils;
 
 namespace ClashOfClickers.UI
 {
@@ -431,7 +430,7 @@ namespace ClashOfClickers.UI
         {
             if (!CocTutorialManager.Instance.IsRunningForcedTutorial)
             {
-                PopupsScreenController.ConfirmSkipMissionPopup.GetAndShowPopup(
+                PopupsScreenController.GetAndShowPopup(PopupsScreenController.ConfirmSkipMissionPopup,
                     true, true, mission);
 
                 Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIPanelEnter);
@@ -475,7 +474,7 @@ namespace ClashOfClickers.UI
             else
             {
                 DocGacha gacha = EconomyManager.Instance.GetGacha(checkChest.ChestId);
-                PopupsScreenController.BuyGachaPopup.GetAndShowPopup(true, true,
+                PopupsScreenController.GetAndShowPopup(PopupsScreenController.BuyGachaPopup, true, true,
                     new PopupBuyGacha.ShowParameters(checkChest.ChestId, gacha, false));
             }
         }
@@ -589,11 +588,12 @@ namespace ClashOfClickers.UI
 
             for (int i = 0; i < _missionRows.Length; i++)
             {
-                // Every claim button follows the chest mission: active only while the chest
-                // mission is complete, disabled otherwise.
+                // Every claim button follows the chest mission: disabled while the chest is
+                // complete and waits to be claimed, active otherwise (the two were swapped, which
+                // left an empty chest unable ever to fill).
                 _missionRows[i].ClaimRewardButton.SetState(
                     currentChestMission.MissionComplete ?
-                    CocButton.State.Active : CocButton.State.Disabled);
+                    CocButton.State.OFF : CocButton.State.ON);
             }
         }
 

@@ -314,7 +314,7 @@ namespace ClashOfClickers.UI
                 bool resetFeedback = false;
 
                 //Check if has pressed a screen and if tutorial doesn't meet his conditions
-                if (InputManager.Instance.GetLastFrameTaps() > 0 || !condition.Invoke())
+                if (InputManager.Instance.GetLastFrameTaps(true) > 0 || !condition.Invoke())
                 {
                     resetFeedback = true;
                 }
