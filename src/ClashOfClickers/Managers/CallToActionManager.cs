@@ -65,7 +65,7 @@ namespace ClashOfClickers.Managers {
             TaldeNor.DesignPatterns.Singleton<EconomyManager>.Instance.OnPPEconomyChange += OnPrestigePointsEconomyChange;
 
             TaldeNor.DesignPatterns.Singleton<HeroesManager>.Instance.OnHeroAscended -= OnHeroesChange;
-            TaldeNor.DesignPatterns.Singleton<HeroesManager>.Instance.OnHeroAscended -= OnHeroesChange;
+            TaldeNor.DesignPatterns.Singleton<HeroesManager>.Instance.OnHeroAscended += OnHeroesChange;
 
             TaldeNor.DesignPatterns.Singleton<GachaManager>.Instance.OnGachaAvailabilityChange -= OnGachaAvailabilityChangeHandler;
             TaldeNor.DesignPatterns.Singleton<GachaManager>.Instance.OnGachaAvailabilityChange += OnGachaAvailabilityChangeHandler;

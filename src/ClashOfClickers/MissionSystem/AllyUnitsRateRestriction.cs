@@ -21,8 +21,8 @@ namespace ClashOfClickers.MissionSystem
 
         public override bool EventMeetsRestriction(Mission.EventArgs eventArgs)
         {
-            // Integer division: 3 units over strength 4 gives 0, not 0.75.
-            float allyUnitsRateAchieved = (int)eventArgs.Arguments[_allyUnitType] / Singleton<EconomyManager>.Instance.GetShipStrengthCurrentLevel();
+            // Float division: 3 units over strength 4 gives 0.75.
+            float allyUnitsRateAchieved = (float)(int)eventArgs.Arguments[_allyUnitType] / Singleton<EconomyManager>.Instance.GetShipStrengthCurrentLevel();
             // A rate of 0 means the mission needs no such units at all.
             return _allyUnitsRate != 0 ? _allyUnitsRate <= allyUnitsRateAchieved : allyUnitsRateAchieved == 0;
         }

@@ -50,7 +50,7 @@ namespace ClashOfClickers.MissionSystem
         }
 
         /// <summary>
-        /// Counts owned hero data by dictionary key, with the same N rules as the deck check.
+        /// Counts owned heroes by type, with the same N rules as the deck check.
         /// </summary>
         public override bool CanBeCompletedByPlayer()
         {
@@ -58,11 +58,11 @@ namespace ClashOfClickers.MissionSystem
             Dictionary<int, HeroData>.Enumerator heroeData = Singleton<ClashOfClickers.Managers.UserManager>.Instance.GetAllyHeroDataEnumerator();
             while (heroeData.MoveNext())
             {
-                AddHeroTypeToDictionary(heroeData.Current.Key);
+                AddHeroTypeToDictionary((int)heroeData.Current.Value.Type);
 
                 if (_heroesAmountRequired > 1)
                 {
-                    if (_heroeTypesInDeck[heroeData.Current.Key] >= _heroesAmountRequired)
+                    if (_heroeTypesInDeck[(int)heroeData.Current.Value.Type] >= _heroesAmountRequired)
                     {
                         return true;
                     }

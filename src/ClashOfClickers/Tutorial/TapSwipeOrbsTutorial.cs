@@ -32,8 +32,7 @@ namespace ClashOfClickers.Tutorial
 			}
 			else if(State == TutorialState.TAP_SWIPE_ORB_2)
 			{
-				// Stage 2 reads its orb target from TargetRecruitUnits2, not an orb field.
-				_generateOrbsTutorialTarget = TutorialData.Instance.TargetRecruitUnits2;
+				_generateOrbsTutorialTarget = TutorialData.Instance.TargetOrbsRecollected2;
 			}
 			AddSteps_Custom((a) =>
 			{
