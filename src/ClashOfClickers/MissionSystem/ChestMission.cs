@@ -41,11 +41,6 @@ namespace ClashOfClickers.MissionSystem
 
         #region Private data
 
-        /// <summary>
-        /// The gacha screen's channel, as the other chest openings show it.
-        /// </summary>
-        private const int GachaScreenChannel = 65;
-
         private readonly List<DocMissionChest> _chests;
         private readonly PersistenceData _data;
 
@@ -122,7 +117,7 @@ namespace ClashOfClickers.MissionSystem
             Singleton<UserManager>.Instance.SavePlayerData();
             OnStateChanged();
 
-            CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<BuilderGachaScreenController>(new ScreenManager.ShowParameters(GachaScreenChannel, 0f, 0f, true, ScreenManager.ShowMode.Push, 0f, null, null), delegate
+            CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<BuilderGachaScreenController>(new ScreenManager.ShowParameters((int)CocScreenManager.ScreenOrder.BUILDER_GACHA_MACHINE, 0f, 0f, true, ScreenManager.ShowMode.Push, 0f, null, null), delegate
             {
                 CocScreenManager.Instance.GetScreen<BuilderGachaScreenController>().GivePendingGachas();
             });
