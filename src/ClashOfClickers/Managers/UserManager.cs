@@ -839,7 +839,7 @@ namespace ClashOfClickers.Managers
             LoadPlayerData();
 
             // add completed free tutorials until we have new list
-            while (_userData.TutorialProgress.CompletedFreeTutorials.Count < Enum.GetValues(typeof(User.FreeTutorials)).Length)
+            while (_userData.TutorialProgress.CompletedFreeTutorials.Count < Enum.GetValues(typeof(Tutorial.PotionTutorialTrigger)).Length)
             {
                 _userData.TutorialProgress.CompletedFreeTutorials.Add(false);
             }
@@ -1986,7 +1986,7 @@ namespace ClashOfClickers.Managers
 		{
 			// Counts each full load that happens after the tutorial is finished. The enum order
 			// defines what "finished" means.
-			if (CurrentTutorial >= User.TutorialState.TutorialFinished)
+			if (CurrentTutorial >= User.TutorialState.FREE_TIME)
             {
                 SessionsSinceTutorialFinished++;
             }

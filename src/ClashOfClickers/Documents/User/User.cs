@@ -53,17 +53,6 @@ namespace ClashOfClickers.Documents
             UPGRADES_2,
         }
 
-        /// <summary>
-        /// The optional lessons of the free time, one entry each in
-        /// TutorialProgressClass.CompletedFreeTutorials, in the order they are offered.
-        /// </summary>
-        public enum FreeTutorials
-        {
-            APPLES_BUILDING_POPUP,
-            BATTERIES_BUILDING_POPUP,
-            PRESTIGE_1_BUILDING_POPUP,
-        }
-
         public enum OfferPaymentType
         {
             FREE,
@@ -184,7 +173,8 @@ namespace ClashOfClickers.Documents
             }
 
             /// <summary>
-            /// One flag per FreeTutorials value; UserManager.Init pads a shorter saved list.
+            /// One flag per free lesson (Tutorial.PotionTutorialTrigger); UserManager.Init pads a
+            /// shorter saved list.
             /// </summary>
             public List<bool> CompletedFreeTutorials = new List<bool>();
             public PrestigeProgress Prestige;
