@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using ClashOfClickers.Designer;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Settings;
 using ClashOfClickers.UI;
 using TaldeNor.DesignPatterns;
 using PluginsTemplate.Managers;

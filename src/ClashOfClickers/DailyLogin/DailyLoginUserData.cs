@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ClashOfClickers.Designer;
 using ClashOfClickers.Managers;
 
 namespace ClashOfClickers.DailyLogin

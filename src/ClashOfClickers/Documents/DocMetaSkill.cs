@@ -1,5 +1,3 @@
-using TaldeNor.General.Utils;
-
 namespace ClashOfClickers.Documents
 {
 	/// <summary>

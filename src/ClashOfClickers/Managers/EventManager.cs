@@ -1,5 +1,4 @@
 using ClashOfClickers.Documents;
-using ClashOfClickers.Sound;
 using ClashOfClickers.Tutorial;
 using TaldeNor.DesignPatterns;
 using System;

@@ -10,7 +10,6 @@ using TaldeNor.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Border = TaldeNor.UI.Border;
 
 namespace ClashOfClickers.UI
 {
