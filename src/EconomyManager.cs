@@ -819,7 +819,7 @@ public class EconomyManager : Singleton<EconomyManager>
 
 	public DocOffering GetOffering(OfferingDealer offeringType, int index)
 	{
-		if (offeringType == OfferingDealer.MERCHANT)
+		if (offeringType == OfferingDealer.Merchandant)
 			return GetOfferingMerchandant(index);
 		return GetOfferingCrow(index);
 	}

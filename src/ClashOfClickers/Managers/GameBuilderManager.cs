@@ -482,7 +482,7 @@ namespace ClashOfClickers.Managers
         /// <summary>
         /// Update all the physical and displayed resources, plus directly updating the parameter economy.
         /// </summary>
-        public void UpdateResource1(CocDouble amount, bool updateBackPrestige) {
+        public void UpdateResource1(CocDouble amount, bool updateBackPrestige = false) {
             ModifyResource1(amount, updateBackPrestige, false);
             EconomyManager.Instance.CheckIfC1EconomyChanged();
         }

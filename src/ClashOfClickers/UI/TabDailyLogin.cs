@@ -129,7 +129,7 @@ namespace ClashOfClickers.UI
             if (reward.OfferKind == OfferingIdGacha)
             {
                 DocGacha docGacha = Singleton<EconomyManager>.Instance.GetGacha(reward.Subtype);
-                PopupsScreenController.GetAndShowPopup(PopupsScreenController.BuyGachaPopup, true, true, new PopupBuyGacha.ShowParameters(reward.Subtype, docGacha)); 
+                PopupsScreenController.GetAndShowPopup(PopupsScreenController.BuyGachaPopup, true, true, new PopupBuyGacha.ShowParameters(reward.Subtype, docGacha, false)); 
             }
         }
         
@@ -185,7 +185,7 @@ namespace ClashOfClickers.UI
         /// </summary>
         private void ConfigureDailyRewards()
         {
-            for (int i = 0; i < DailyLoginConstants.TotalDaysRewarded; ++i)
+            for (int i = 0; i < DailyLoginManager.AmountOfDailyRewards; ++i)
             {
                 DocOfferingDailyLogin docReward = Singleton<DailyLoginManager>.Instance.GetRewardForDay(i);
                 int subtypeCopyAsHero = GetUpdatedSubtypeIfItsAHero(i, docReward.OfferKind, docReward.Subtype);
@@ -219,7 +219,7 @@ namespace ClashOfClickers.UI
 
         private void UpdateStateOfDailyRewards()
         {
-            for (int i = 0; i < DailyLoginConstants.TotalDaysRewarded; ++i)
+            for (int i = 0; i < DailyLoginManager.AmountOfDailyRewards; ++i)
             {
                 UpdateStateOfDailyReward(i);
             }
@@ -236,7 +236,7 @@ namespace ClashOfClickers.UI
             
             EnableOutline(
                 day: day, 
-                shouldEnableOutline: day == Mathf.Clamp(Singleton<UserManager>.Instance.LastDailyLoginRewardClaimed + 1, 0, DailyLoginConstants.TotalDaysRewarded - 1));
+                shouldEnableOutline: day == Mathf.Clamp(Singleton<UserManager>.Instance.LastDailyLoginRewardClaimed + 1, 0, DailyLoginManager.AmountOfDailyRewards - 1));
         }
         
         /// <summary>
@@ -334,7 +334,7 @@ namespace ClashOfClickers.UI
 
             // The claimed cell is refreshed only once the animation ends, so the tick appears
             // after the feedback.
-            FXScreenController.ScreenController.StartFeedbackAnimation(onEnd: () => UpdateClaimedDayAndNextOne(), rewardInfo: rewardInfo);
+            FXScreenController.ScreenController.StartFeedbackAnimation(onFinishedCallback: () => UpdateClaimedDayAndNextOne(), rewardInfo: rewardInfo);
         }
         
         private void UpdateClaimedDayAndNextOne()
@@ -346,7 +346,7 @@ namespace ClashOfClickers.UI
                 
                 // The clamp keeps the index inside the calendar when the last day is the one
                 // claimed.
-                int currentDay = Mathf.Clamp(Singleton<UserManager>.Instance.LastDailyLoginRewardClaimed + 1, 0, DailyLoginConstants.TotalDaysRewarded - 1);
+                int currentDay = Mathf.Clamp(Singleton<UserManager>.Instance.LastDailyLoginRewardClaimed + 1, 0, DailyLoginManager.AmountOfDailyRewards - 1);
                 UpdateStateOfDailyReward(currentDay, true);
             }
         }
@@ -360,10 +360,10 @@ namespace ClashOfClickers.UI
         /// </summary>
         private void InstantiateDailyRewardGraphics()
         {
-            _dailyRewardGraphics = new DailyLoginRewardGraphics[DailyLoginConstants.TotalDaysRewarded];
+            _dailyRewardGraphics = new DailyLoginRewardGraphics[DailyLoginManager.AmountOfDailyRewards];
             
             int i = 0;
-            for (; i < DailyLoginConstants.TotalDaysRewarded - 1; ++i)
+            for (; i < DailyLoginManager.AmountOfDailyRewards - 1; ++i)
             {
                 DailyLoginRewardGraphics graphics = Instantiate(_dailyRewardGraphicsPrefab);
                 graphics.transform.SetParent(_rewardGrid.transform, false);
