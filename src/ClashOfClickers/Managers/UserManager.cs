@@ -24,7 +24,7 @@ namespace ClashOfClickers.Managers
             public HeroSortData()
             {
             }
-            public override bool Equals(Object obj)
+            public override bool Equals(object obj)
             {
                 if (obj == null) return false;
                 HeroSortData hs = obj as HeroSortData;
