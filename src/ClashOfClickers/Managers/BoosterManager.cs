@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User.BoostersData;
+using static ClashOfClickers.Documents.User.BoostersData;
 using TaldeNor.DesignPatterns;
 using UnityEngine;
 

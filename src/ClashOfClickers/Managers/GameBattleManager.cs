@@ -5,7 +5,7 @@ using ClashOfClickers.Definitions;
 using ClashOfClickers.Documents.User;
 using ClashOfClickers.Event;
 using ClashOfClickers.Pooling;
-using ClashOfClickers.UI.BattleScreenController;
+using static ClashOfClickers.UI.BattleScreenController;
 using TaldeNor.DesignPatterns;
 using UnityEngine;
 using PluginsTemplate.Managers;

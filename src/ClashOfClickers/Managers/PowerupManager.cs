@@ -6,7 +6,7 @@ using JetBrains.Annotations;
 using TaldeNor.DesignPatterns;
 using PluginsTemplate.Managers;
 using UnityEngine;
-using ClashOfClickers.UI.BattleScreenController;
+using static ClashOfClickers.UI.BattleScreenController;
 
 namespace ClashOfClickers.Managers
 {

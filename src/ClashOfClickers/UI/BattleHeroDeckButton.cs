@@ -2,7 +2,7 @@ using System.Collections;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
-using Fighter;
+using static Fighter;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;

@@ -1,6 +1,6 @@
 using System.Collections;
 using ClashOfClickers.UI.Text;
-using FXScreenController;
+using static ClashOfClickers.UI.FXScreenController;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;

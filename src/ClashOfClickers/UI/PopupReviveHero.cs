@@ -1,6 +1,6 @@
 using ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
-using FXScreenController;
+using static ClashOfClickers.UI.FXScreenController;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
