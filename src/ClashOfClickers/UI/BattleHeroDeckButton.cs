@@ -271,7 +271,7 @@ namespace ClashOfClickers.UI
                 _skillIconControl2.gameObject.SetActive(true);
                 SetSkillIcon(_skillIconControl2, _docHero.Skill2, _docHero.Skill2Type);
 
-                if (_docHero.Skill2Type == (int)HeroesManager.SkillType.POWER_UP)
+                if (_docHero.Skill2Type == (int)HeroesManager.SkillType.PowerUp)
                 {
                     // Only a POWER_UP skill gets the reference that powerup-mode, death and
                     // cooldown animations use. Other skill types skip those animations.
@@ -604,9 +604,9 @@ namespace ClashOfClickers.UI
                 {
                     // With tint on, only ATTACK and POWER_UP skills are reconfigured; any other
                     // skill type keeps its previous look.
-                    if (skillType == ((int)HeroesManager.SkillType.ATTACK))
+                    if (skillType == ((int)HeroesManager.SkillType.Combat))
                         skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.AFECTTING_ALLY, enableSkillFrame: true);
-                    else if (skillType == ((int)HeroesManager.SkillType.POWER_UP))
+                    else if (skillType == ((int)HeroesManager.SkillType.PowerUp))
                         skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.POWER_UP, enableSkillFrame: false);
                 }
                 else

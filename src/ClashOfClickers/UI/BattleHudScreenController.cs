@@ -717,7 +717,7 @@ namespace ClashOfClickers.UI
 
             for (int i = 0; i < heroDocument.SkillsCount; i++)
             {
-                if (heroDocument.GetSkillType(i) == DocHero.SkillType.Passive)
+                if (heroDocument.GetSkillType(i) == (int)HeroesManager.SkillType.Passive)
                 {
                     string modifierType = EconomyManager.Instance.GetBehaviourModifiers(heroDocument.GetSkillId(i)).Type;
                     // Enum.Parse throws if the modifier type string does not match a HeroSkill

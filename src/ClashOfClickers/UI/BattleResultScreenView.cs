@@ -272,7 +272,7 @@ namespace ClashOfClickers.UI
             // Synergy skills and any skill of a dead hero show neutral. Otherwise ally skills show
             // the ally color and enemy skills show power-up. Any other type leaves the icon
             // unconfigured.
-            if (skillType == (int)HeroesManager.SkillType.SKILL_SYNERGY)
+            if (skillType == (int)HeroesManager.SkillType.Passive)
             {
                 skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.NEUTRAL, true);
             }
@@ -280,11 +280,11 @@ namespace ClashOfClickers.UI
             {
                 skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.NEUTRAL, true);
             }
-            else if (skillType == (int)HeroesManager.SkillType.SKILL_ON_ALLY_HERO)
+            else if (skillType == (int)HeroesManager.SkillType.Combat)
             {
                 skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.AFECTTING_ALLY, true);
             }
-            else if (skillType == (int)HeroesManager.SkillType.SKILL_ON_ENEMY_HERO)
+            else if (skillType == (int)HeroesManager.SkillType.PowerUp)
             {
                 skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.POWER_UP, false);
             }
