@@ -21,7 +21,7 @@ public class FinishFX : MonoBehaviour
     /// warriors must hold at least two fighters when non-null, because SetPosition reads indices 0
     /// and 1.
     /// </summary>
-    public void Init(FXBattleSpawnManager fxBattleSpawnManager, Fighter[] warriors)
+    public void Init(FXBattleSpawnManager fxBattleSpawnManager, Fighter[] warriors = null)
     {
         _fxBattleSpawnManager = fxBattleSpawnManager;
         this.warriors = warriors;

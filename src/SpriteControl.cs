@@ -163,7 +163,7 @@ public class SpriteControl : MonoBehaviour
 		return null;
 	}
 
-	public virtual void EnableResurrectAnim(float duration)
+	public virtual void EnableResurrectAnim(float duration = 1f)
 	{
 	}
 

@@ -18,7 +18,7 @@ public class WarriorSpriteControl : SpriteControl
 
 	private Vector3 cachedScale;
 
-	public override void EnableResurrectAnim(float duration)
+	public override void EnableResurrectAnim(float duration = 1f)
 	{
 		StartCoroutine(ResurrectAnim(duration));
 	}

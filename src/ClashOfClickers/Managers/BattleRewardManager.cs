@@ -37,7 +37,7 @@ namespace ClashOfClickers.Managers
         {
             // The value granted is the cached one. CalculateBattleRewards must have run since the
             // stage or boosters changed.
-            Singleton<GameBuilderManager>.Instance.UpdateResource2(_rewardC2, true, true);
+            Singleton<GameBuilderManager>.Instance.UpdateResource2(_rewardC2, true, true, "GachaStage");
             Singleton<AnalyticsManager>.Instance.SendEventBalanceCurrency(true, "GachaStage", "C2", Singleton<BattleRewardManager>.Instance.RewardC2.ToString(), Singleton<UserManager>.Instance.Resource2.ToString());
 
             // The chest is queued as pending instead of opened, and the save that follows persists

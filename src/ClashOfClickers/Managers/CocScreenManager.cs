@@ -172,7 +172,7 @@ namespace ClashOfClickers.Managers
 		/// Returns the existing valid instance when there is one. Otherwise it creates an empty
 		/// host object, starts a Resources load by SceneName, and registers the screen as loading.
 		/// </summary>
-		public T LoadScreenPrefabAsync<T>(ScreenLoadedEventHandler screenLoadedCallback = null, bool showLoadingScreen = false, ScreenAssetType[] loadAssets = null) where T : ScreenController, new()
+		public T LoadScreenPrefabAsync<T>(ScreenLoadedEventHandler screenLoadedCallback = null, bool showLoadingScreen = false, params ScreenAssetType[] loadAssets) where T : ScreenController, new()
 		{
 			T screenController;
 

@@ -42,7 +42,7 @@ namespace ClashOfClickers.Managers
 		/// The indices pick reward, subtype and payment variant in that order. An out-of-range
 		/// value throws IndexOutOfRangeException.
 		/// </summary>
-		public FXRewardCustomControl AddRewardSpriteCompositionTo(RectTransform parent, int offerKind, int subType, int paymentType, bool shouldDeleteParentsChildren = true)
+		public FXRewardCustomControl AddRewardSpriteCompositionTo(RectTransform parent, int offerKind, int subType, int paymentType = 0, bool shouldDeleteParentsChildren = true)
 		{
 			if (shouldDeleteParentsChildren)
 			{

@@ -136,7 +136,7 @@ namespace ClashOfClickers.UI
                 go.SetActive(true);
             }
 
-            _boosterControl.ConfigOffering(_boosterId, BoosterManager.Instance.GetBonusValue(_boosterType));
+            _boosterControl.ConfigOffering(_boosterId, BoosterManager.Instance.GetBonusValue(_boosterType), null);
 
             if(_showTimer)
             {
