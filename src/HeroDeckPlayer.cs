@@ -15,7 +15,7 @@ public class HeroDeckPlayer : HeroDeck
     /// The parameterless base constructor runs first and calls SetHero(-1). SetHero(heroID) then
     /// runs.
     /// </summary>
-    public HeroDeckPlayer(int heroID, bool isInBattle) 
+    public HeroDeckPlayer(int heroID, bool isInBattle = false) 
     {
         SetHero(heroID);
     }

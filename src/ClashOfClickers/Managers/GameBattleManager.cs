@@ -349,8 +349,8 @@ namespace ClashOfClickers.Managers {
                 // multiplies it. A modifier of 0.5 gives (int)1.5 = 1, so the group size is
                 // unchanged, and it takes a modifier of at least 1.0 to double it. For example,
                 // with a modifier of 1.2 and a group size of 4, (int)2.2 * 4 = 8.
-                _alliesSpawnManager.UpdateSpawning (unitsPerSpawn: (int)(1f + Singleton<BehaviourModifiersManager>.Instance.SpawnTroopsRatioPlayerModifierValue) * Singleton<BattleData>.Instance.AllyUnitsSpawnedPerGroup);
-                _enemiesSpawnManager.UpdateSpawning (unitsPerSpawn: (int)(1f + Singleton<BehaviourModifiersManager>.Instance.SpawnTroopsRatioEnemyModifierValue) * Singleton<BattleData>.Instance.EnemyUnitsSpawnedPerGroup);
+                _alliesSpawnManager.UpdateSpawning (spawnsPerGroup: (int)(1f + Singleton<BehaviourModifiersManager>.Instance.SpawnTroopsRatioPlayerModifierValue) * Singleton<BattleData>.Instance.AllyUnitsSpawnedPerGroup);
+                _enemiesSpawnManager.UpdateSpawning (spawnsPerGroup: (int)(1f + Singleton<BehaviourModifiersManager>.Instance.SpawnTroopsRatioEnemyModifierValue) * Singleton<BattleData>.Instance.EnemyUnitsSpawnedPerGroup);
 				// The countdown and the base warning only run while at least one enemy troop or
 				// hero is alive. While the field is clear of enemies, time stands still even
 				// though spawning continues.

@@ -482,7 +482,7 @@ namespace ClashOfClickers.UI
                 var iniAlpha = (!activate) ? _inBattleStateActivatedAlpha : 0f;
                 var endAlpha = (!activate) ? 0f : _inBattleStateActivatedAlpha;
 
-                TweenManager.Instance.NewColorCurveAlpha(_heroInBattleOverlayImage, iniAlpha, endAlpha, 0.25f, TweenManager.Easing.Linear, 0f, disableAtTheEnd: !activate);
+                TweenManager.Instance.NewColorCurveAlpha(_heroInBattleOverlayImage, iniAlpha, endAlpha, 0.25f, TweenManager.Easing.Linear, 0f, disableWhenFinished: !activate);
             }
             else
             {
@@ -504,7 +504,7 @@ namespace ClashOfClickers.UI
                 var iniAlpha = (!activate) ? _deadStateActivatedAlpha : 0f; 
                 var endAlpha = (!activate) ? 0f : _deadStateActivatedAlpha;
 
-                TweenManager.Instance.NewColorCurveAlpha(_heroDeadOverlayImage, iniAlpha, endAlpha, 0.4f, TweenManager.Easing.Linear, 0.0f, disableAtTheEnd: !activate);
+                TweenManager.Instance.NewColorCurveAlpha(_heroDeadOverlayImage, iniAlpha, endAlpha, 0.4f, TweenManager.Easing.Linear, 0.0f, disableWhenFinished: !activate);
 
                 // Skull
 
@@ -605,13 +605,13 @@ namespace ClashOfClickers.UI
                     // With tint on, only ATTACK and POWER_UP skills are reconfigured; any other
                     // skill type keeps its previous look.
                     if (skillType == ((int)HeroesManager.SkillType.Combat))
-                        skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.AFECTTING_ALLY, enableSkillFrame: true);
+                        skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.AFECTTING_ALLY, simplifiedIcon: true);
                     else if (skillType == ((int)HeroesManager.SkillType.PowerUp))
-                        skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.POWER_UP, enableSkillFrame: false);
+                        skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.POWER_UP, simplifiedIcon: false);
                 }
                 else
                 {
-                    skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.NEUTRAL, enableSkillFrame: false);
+                    skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.NEUTRAL, simplifiedIcon: false);
                 }
             }
         }

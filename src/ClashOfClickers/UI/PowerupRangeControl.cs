@@ -268,7 +268,7 @@ namespace ClashOfClickers.UI
 			Singleton<TweenManager>.Instance.TryStopColorCurve(g);
 			// The tween starts from the current colour, so a change of state in mid-animation
 			// blends on from where the colour is, with no jump.
-			Singleton<TweenManager>.Instance.NewColorCurve(g, g.color, c, duration, easing, delay, onFinished: onFinished);
+			Singleton<TweenManager>.Instance.NewColorCurve(g, g.color, c, duration, easing, delay, onFinishedCallback: onFinished);
         }
 
         private void SetAlpha(Graphic g, float a)
@@ -284,7 +284,7 @@ namespace ClashOfClickers.UI
 			Singleton<TweenManager>.Instance.TryStopColorCurve(g);
 			// Alpha fades use the same colour curve slot as colours, so a fade cancels any running
 			// colour tween on the same graphic, and the other way round.
-			Singleton<TweenManager>.Instance.NewColorCurveAlpha(g, g.color.a, a, duration, easing, delay, onFinished: onFinished);
+			Singleton<TweenManager>.Instance.NewColorCurveAlpha(g, g.color.a, a, duration, easing, delay, onFinishedCallback: onFinished);
         }
 
         private void SetScale(Graphic g, float scale)
@@ -296,7 +296,7 @@ namespace ClashOfClickers.UI
 		private void AnimateScale(Graphic g, float scale, float duration, TweenManager.Easing easing, float delay = 0, Action onFinished = null)
         {
 			Singleton<TweenManager>.Instance.TryStopScaleCurve(g);
-			Singleton<TweenManager>.Instance.NewScaleCurve(g, g.transform.localScale, scale * Vector3.one, duration, easing, delay, onFinished: onFinished);
+			Singleton<TweenManager>.Instance.NewScaleCurve(g, g.transform.localScale, scale * Vector3.one, duration, easing, delay, onFinishedCallback: onFinished);
         }
 
         private void SetPosY(Graphic g, float posY)
@@ -311,7 +311,7 @@ namespace ClashOfClickers.UI
         {
 			Singleton<TweenManager>.Instance.TryStopPositionCurve(g);
 			// x is always driven to 0, whatever the graphic's current x is.
-			Singleton<TweenManager>.Instance.NewPositionCurve(g, g.rectTransform.anchoredPosition, new Vector2(0, posY), duration, easing, delay, onFinished: onFinished);
+			Singleton<TweenManager>.Instance.NewPositionCurve(g, g.rectTransform.anchoredPosition, new Vector2(0, posY), duration, easing, delay, onFinishedCallback: onFinished);
         }
     }
 }
