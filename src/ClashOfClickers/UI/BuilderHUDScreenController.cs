@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Pooling;
 using ClashOfClickers.Tutorial;
@@ -547,7 +547,7 @@ namespace ClashOfClickers.UI
 			GameBuilderManager.Instance.ResumePlaying();
 			ToggleButtonsForPreFight(false);
 
-			CocScreenManager.Instance.CloseScreen((int) CocScreenID.PRE_FIGHT);
+			CocScreenManager.Instance.CloseScreen((int) CocScreenManager.ScreenOrder.PREFIGHT_SCREEN);
 
 			_panelSelectedIndex = 10;
 

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.UI;
 
 namespace ClashOfClickers.UI
@@ -148,7 +148,7 @@ namespace ClashOfClickers.UI
         {
             BuilderHeroInfoScreenController.ScreenController.ConfigurePanel(_heroId);
             NotifyAscendDeactivate();
-            CocScreenManager.Instance.CloseScreen((int)CocScreens.BuilderHeroAscend, null, 0.0f);
+            CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.BUILDER_HERO_ASCEND, null, 0.0f);
         }
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TaldeNor.UI;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User.SpecialOffers;
+using static ClashOfClickers.Documents.User.SpecialOffers;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Iap;
 using UnityEngine.EventSystems;
@@ -139,7 +139,7 @@ namespace ClashOfClickers.UI
         {
             // Purchases are allowed whenever the shop screen is not loaded, and only while it is
             // idle when it is loaded.
-            if (!CocScreenManager.Instance.IsScreenLoaded<BuilderShopMainScreenController>() || BuilderShopMainScreenController.ScreenController.AnimState == LoadAndShowCocScreenController.AnimStatesEnum.IN_IDLE)
+            if (!CocScreenManager.Instance.IsScreenLoaded<BuilderShopMainScreenController>() || BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open)
             {
                 PurchasesManager.Instance.TryPurchaseOffer(_offerDoc);
             }

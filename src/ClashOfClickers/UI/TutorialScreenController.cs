@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Tutorial;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
@@ -314,7 +314,7 @@ namespace ClashOfClickers.UI
                 bool resetFeedback = false;
 
                 //Check if has pressed a screen and if tutorial doesn't meet his conditions
-                if (InputManager.Instance.GetLastFrameTaps() > 0 || !condition.Invoke())
+                if (InputManager.Instance.GetLastFrameTaps(true) > 0 || !condition.Invoke())
                 {
                     resetFeedback = true;
                 }
