@@ -2,7 +2,6 @@ using System;
 using TaldeNor.Audio;
 using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Language;
 using ClashOfClickers.Managers;
 using States = TaldeNor.Factories.State;
 using UnityEngine;

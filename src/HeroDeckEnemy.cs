@@ -1,6 +1,5 @@
 using TaldeNor.DesignPatterns;
 using UnityEngine;
-using Utils;
 
 /// <summary>
 /// Derived class specific for enemies

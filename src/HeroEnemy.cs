@@ -1,6 +1,5 @@
 using ClashOfClickers.Documents;
 using ClashOfClickers.Event;
-using ClashOfClickers.FTUE;
 using ClashOfClickers.Managers;
 using ClashOfClickers.PowerUps;
 using TaldeNor.CustomExtensions;

@@ -1,11 +1,8 @@
 using UnityEngine;
-using ClashOfClickers.Actors;
 using ClashOfClickers.Managers;
-using ClashOfClickers.SyncObjects;
 using TaldeNor.DesignPatterns;
 using TaldeNor;
 using ClashOfClickers.UI;
-using ClashOfClickers.Audio;
 using ClashOfClickers.Documents;
 
 namespace ClashOfClickers

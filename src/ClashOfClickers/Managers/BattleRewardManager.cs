@@ -1,4 +1,3 @@
-using ClashOfClickers.Models;
 using TaldeNor.DesignPatterns;
 using PluginsTemplate.Managers;
 using UnityEngine;

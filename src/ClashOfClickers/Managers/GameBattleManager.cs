@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ClashOfClickers.Definitions;
 using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Event;
 using ClashOfClickers.Pooling;
@@ -9,7 +8,6 @@ using static ClashOfClickers.UI.BattleScreenController;
 using TaldeNor.DesignPatterns;
 using UnityEngine;
 using PluginsTemplate.Managers;
-using PluginsTemplate.UI;
 
 namespace ClashOfClickers.Managers {
 	public class GameBattleManager : Singleton<GameBattleManager> {

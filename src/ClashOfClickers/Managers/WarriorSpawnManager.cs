@@ -1,4 +1,3 @@
-using ClashOfClickers.ConfigVariables;
 using ClashOfClickers.Event;
 using ClashOfClickers.PowerUps;
 using System;

@@ -7,8 +7,6 @@ using UnityEngine;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using ClashOfClickers.Tutorial;
-using TaldeNor.CloudAsyncMessages;
-using ClashOfClickers.ServerData;
 using PluginsTemplate.Managers;
 using UnityEngine.EventSystems;
 

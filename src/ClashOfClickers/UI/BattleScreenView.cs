@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TaldeNor;
 using TaldeNor.UI;
-using TaldeNor.Helpers;
 
 namespace ClashOfClickers.UI
 {

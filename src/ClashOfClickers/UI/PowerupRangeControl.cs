@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
-using TaldeNor.Input;
 
 namespace ClashOfClickers.UI
 {
