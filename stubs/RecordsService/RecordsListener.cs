@@ -1,0 +1,81 @@
+// Stand-in for the records service AlleTro.Analytics posts to (an AWS Kinesis Firehose
+// endpoint taking PutRecord requests). A small HTTP listener on a loopback port that keeps
+// every request it receives (headers and body) and answers as PutRecord does. It checks no
+// signature and stores nothing beyond this process.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace RecordsService
+{
+    /// <summary>One request as received: its headers (lowercase names) and its body.</summary>
+    public class ReceivedRecord
+    {
+        public Dictionary<string, string> Headers = new Dictionary<string, string>();
+        public string Body;
+    }
+
+    public class RecordsListener : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly List<ReceivedRecord> records = new List<ReceivedRecord>();
+
+        /// <summary>The URL to point the records endpoint setting at, e.g. "http://localhost:5123/".</summary>
+        public string Url { get; }
+
+        /// <summary>Starts listening on a free loopback port.</summary>
+        public RecordsListener()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            Url = "http://localhost:" + port + "/";
+            listener.Prefixes.Add(Url);
+            listener.Start();
+            listener.BeginGetContext(OnRequest, null);
+        }
+
+        /// <summary>A copy of the records received so far, in arrival order.</summary>
+        public List<ReceivedRecord> Records
+        {
+            get { lock (records) return new List<ReceivedRecord>(records); }
+        }
+
+        private void OnRequest(IAsyncResult result)
+        {
+            HttpListenerContext context;
+            try
+            {
+                context = listener.EndGetContext(result);
+            }
+            catch (Exception)
+            {
+                return; // stopped
+            }
+            listener.BeginGetContext(OnRequest, null);
+
+            var record = new ReceivedRecord();
+            foreach (string name in context.Request.Headers.AllKeys)
+                record.Headers[name.ToLowerInvariant()] = context.Request.Headers[name];
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                record.Body = reader.ReadToEnd();
+            lock (records) records.Add(record);
+
+            byte[] answer = Encoding.UTF8.GetBytes("{\"RecordId\":\"" + Guid.NewGuid().ToString("N") + "\",\"Encrypted\":false}");
+            context.Response.StatusCode = 200;
+            context.Response.ContentType = "application/x-amz-json-1.1";
+            context.Response.OutputStream.Write(answer, 0, answer.Length);
+            context.Response.Close();
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+    }
+}
