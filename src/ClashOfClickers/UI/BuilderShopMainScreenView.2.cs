@@ -125,6 +125,11 @@ namespace ClashOfClickers.UI
             _shopScroll.enabled = false;
         }
 
+        public void EnableAllCanvas(bool enable)
+        {
+            Debug.LogWarning("Deep into BuilderShopMainScreenView.");
+        }
+
         public Transform GetGachaCellTransform(int cellIndex)
         {
             return _shopGachaCells[cellIndex].transform;
@@ -210,7 +215,7 @@ namespace ClashOfClickers.UI
                     }
                     else if (section.Id == _gemsSection.Id)
                     {
-                        yield return InstantiateGemsPrefabs(_gachaSection.CellSizeDelta);
+                        yield return InstantiateGemsPrefabs(_gemsSection.CellSizeDelta);
                     }
                     else if (section.Id == _goldSection.Id)
                     {
