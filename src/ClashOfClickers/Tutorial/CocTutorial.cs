@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using TaldeNor.UI;
 using TaldeNor.DesignPatterns;
 
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
 
@@ -193,7 +193,7 @@ namespace ClashOfClickers.Tutorial
 
 		protected void						AddSteps_WaitSeconds					( float seconds)
 		{
-			_timeline.AddTutorialStep( new TutorialStepWaitSeconds( seconds	
+			_timeline.AddTutorialStep( new TutorialStepWaitSeconds( seconds, false
 			));
 		}
 
@@ -404,7 +404,7 @@ namespace ClashOfClickers.Tutorial
 				));
 			}
 
-			_timeline.AddTutorialStep ( new TutorialStepWaitControlInputDelegate ( getControlInputDelegate));
+			_timeline.AddTutorialStep ( new TutorialStepWaitControlInputDelegate ( getControlInputDelegate, null));
 		}
 
 		protected void						AddSteps_DisableMaskAndPointer			()

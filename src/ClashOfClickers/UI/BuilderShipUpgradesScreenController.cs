@@ -10,7 +10,7 @@ using Reports;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using TaldeNor.Debugger;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using PluginsTemplate.Managers.DebugUtilities;
 using TaldeNor.Analytics;
 
