@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using AlleTro;
+using AlleTro.Analytics.DesignPatterns;
 using UnityEngine;
 namespace AlleTro.IAPValidator {
     public class Validator : Singleton<Validator>

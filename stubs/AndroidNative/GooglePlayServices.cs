@@ -1,0 +1,111 @@
+// Stands in for Android Native's Google Play games services (GooglePlayConnection,
+// GooglePlayManager and their result types), as AlleTro.Bridge calls them. There is no Google
+// account on this machine: connecting answers "not connected" on the next frame, and loading
+// the leaderboards fails, as it does for a player who never signed in. The UI calls, score
+// submits and achievement calls are logged.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public enum GPConnectionState
+{
+    STATE_UNCONFIGURED,
+    STATE_DISCONNECTED,
+    STATE_CONNECTING,
+    STATE_CONNECTED
+}
+
+public enum GPBoardTimeSpan { TODAY, WEEK, ALL_TIME }
+
+public enum GPCollectionType { GLOBAL, FRIENDS }
+
+public class GooglePlayResult
+{
+    public bool IsSucceeded { get; private set; }
+    public string Message { get; private set; }
+
+    public GooglePlayResult(bool succeeded, string message)
+    {
+        IsSucceeded = succeeded;
+        Message = message;
+    }
+}
+
+public class GooglePlayConnectionResult : GooglePlayResult
+{
+    public GooglePlayConnectionResult(bool succeeded, string message) : base(succeeded, message) { }
+}
+
+public class GPScore
+{
+    public long LongScore;
+}
+
+public class GPLeaderBoard
+{
+    public string Id;
+    public Dictionary<GPBoardTimeSpan, GPScore> CurrentPlayerScores = new Dictionary<GPBoardTimeSpan, GPScore>();
+
+    public GPScore GetCurrentPlayerScore(GPBoardTimeSpan timeSpan, GPCollectionType collection)
+    {
+        CurrentPlayerScores.TryGetValue(timeSpan, out GPScore score);
+        return score;
+    }
+}
+
+public class GooglePlayConnection : SA.Common.Pattern.Singleton<GooglePlayConnection>
+{
+    public static event Action<GooglePlayConnectionResult> ActionConnectionResultReceived = delegate { };
+
+    public static GPConnectionState State { get; private set; } = GPConnectionState.STATE_DISCONNECTED;
+
+    private readonly Queue<Action> _pending = new Queue<Action>();
+
+    public void Connect()
+    {
+        Debug.Log("[Google Play] Connect");
+        State = GPConnectionState.STATE_CONNECTING;
+        _pending.Enqueue(() =>
+        {
+            State = GPConnectionState.STATE_DISCONNECTED;
+            ActionConnectionResultReceived(new GooglePlayConnectionResult(false, "SIGN_IN_REQUIRED"));
+        });
+    }
+
+    private void Update()
+    {
+        for (int n = _pending.Count; n > 0; n--) _pending.Dequeue()();
+    }
+}
+
+public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
+{
+    public static event Action<GooglePlayResult> ActionLeaderboardsLoaded = delegate { };
+
+    private readonly Queue<Action> _pending = new Queue<Action>();
+    private readonly List<GPLeaderBoard> _leaderBoards = new List<GPLeaderBoard>();
+
+    public GPLeaderBoard GetLeaderBoard(string leaderboardId)
+    {
+        return _leaderBoards.Find(l => l.Id == leaderboardId);
+    }
+
+    public void LoadLeaderBoards()
+    {
+        Debug.Log("[Google Play] LoadLeaderBoards");
+        _pending.Enqueue(() => ActionLeaderboardsLoaded(new GooglePlayResult(
+            GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED, "LoadLeaderBoards")));
+    }
+
+    public void ShowLeaderBoardById(string leaderboardId) { Debug.Log("[Google Play] ShowLeaderBoard " + leaderboardId); }
+    public void SubmitScoreById(string leaderboardId, long score) { Debug.Log("[Google Play] SubmitScore " + leaderboardId + " " + score); }
+    public void LoadAchievements() { Debug.Log("[Google Play] LoadAchievements"); }
+    public void ShowAchievementsUI() { Debug.Log("[Google Play] ShowAchievementsUI"); }
+    public void UnlockAchievementById(string achievementId) { Debug.Log("[Google Play] UnlockAchievement " + achievementId); }
+    public void ResetAllAchievements() { Debug.Log("[Google Play] ResetAllAchievements"); }
+
+    private void Update()
+    {
+        for (int n = _pending.Count; n > 0; n--) _pending.Dequeue()();
+    }
+}
