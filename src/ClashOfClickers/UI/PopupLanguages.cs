@@ -166,7 +166,7 @@ namespace ClashOfClickers.UI
 		private void OnLanguagesCloseButtonClick(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
 		{
 			Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIPanelClose);
-			Show(false);
+			Show(false, true);
 		}
 		private void OnLanguagesEnglishButtonClick(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
 		{

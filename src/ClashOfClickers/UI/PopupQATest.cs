@@ -215,9 +215,9 @@ namespace ClashOfClickers.UI
                 // Seeds zero with 1 first, since doubling zero would stay at zero forever.
                 if (UserManager.Instance.Resource1 == new CocDouble(0, 0))
                 {
-                    GameBuilderManager.Instance.UpdateResource1(new CocDouble(1, 0));
+                    GameBuilderManager.Instance.UpdateResource1(new CocDouble(1, 0), true);
                 }
-                GameBuilderManager.Instance.UpdateResource1(UserManager.Instance.Resource1);
+                GameBuilderManager.Instance.UpdateResource1(UserManager.Instance.Resource1, true);
                 // The first wait is 0.2 s; after that each wait is one frame's deltaTime. Holding
                 // for one second at 60 fps gives about 48 doublings.
                 yield return new WaitForSeconds(firstTime ? _waitPressed : Time.deltaTime);
@@ -299,9 +299,9 @@ namespace ClashOfClickers.UI
                 // Same doubling and zero seeding, for prestige points.
                 if (UserManager.Instance.PrestigePoints == new CocDouble(0, 0))
                 {
-                    GameBuilderManager.Instance.UpdatePrestigePoints(new CocDouble(1, 0));
+                    GameBuilderManager.Instance.UpdatePrestigePoints(new CocDouble(1, 0), true);
                 }
-                GameBuilderManager.Instance.UpdatePrestigePoints(UserManager.Instance.PrestigePoints);
+                GameBuilderManager.Instance.UpdatePrestigePoints(UserManager.Instance.PrestigePoints, true);
                 yield return new WaitForSeconds(firstTime ? _waitPressed : Time.deltaTime);
                 firstTime = false;
             }
@@ -496,12 +496,13 @@ namespace ClashOfClickers.UI
 
         void OnSpawnPremiunCrowButtonClick(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
         {
-            BuilderCrowRewardManager.Instance.SpawnCrow(BuilderCrowRewardManager.CrowType.PREMIUM);
+            // Crow ids follow the pooled crow prefabs: the normal crow first, the premium one next.
+            BuilderCrowRewardManager.Instance.SpawnCrow(1);
         }
 
         void OnSpawnNormalCrowButtonClick(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
         {
-            BuilderCrowRewardManager.Instance.SpawnCrow(BuilderCrowRewardManager.CrowType.NORMAL);
+            BuilderCrowRewardManager.Instance.SpawnCrow(0);
         }
         #endregion
     }

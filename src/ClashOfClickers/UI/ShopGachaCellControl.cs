@@ -331,7 +331,7 @@ namespace ClashOfClickers.UI
                 
                 AudioManager.Instance.PlayAudioNewInstance(Sounds.AudioUIButtonSelectMenu);
                 PopupsScreenController.GetAndShowPopup(PopupsScreenController.BuyGachaPopup, true, true,
-                    new PopupBuyGacha.ShowParameters(_gachaIndex, _docGacha));
+                    new PopupBuyGacha.ShowParameters(_gachaIndex, _docGacha, true));
             }
         }
 
