@@ -60,7 +60,7 @@ namespace ClashOfClickers.Managers
             {
                 get {
                     if (cocDoubleGoal1 == null)
-                        cocDoubleGoal1 = goal1;
+                        cocDoubleGoal1 = (CocDouble)goal1;
                     return cocDoubleGoal1;
                 }
             }
@@ -69,7 +69,7 @@ namespace ClashOfClickers.Managers
                 get
                 {
                     if (cocDoubleGoal2 == null)
-                        cocDoubleGoal2 = goal2;
+                        cocDoubleGoal2 = (CocDouble)goal2;
                     return cocDoubleGoal2;
                 }
             }
@@ -78,7 +78,7 @@ namespace ClashOfClickers.Managers
                 get
                 {
                     if (cocDoubleGoal3 == null)
-                        cocDoubleGoal3 = goal3;
+                        cocDoubleGoal3 = (CocDouble)goal3;
                     return cocDoubleGoal3;
                 }
             }
