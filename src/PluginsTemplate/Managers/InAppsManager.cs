@@ -85,6 +85,14 @@ namespace PluginsTemplate.Managers
 
 		#region Mono
 
+		/// <summary>
+		/// Startup's chain starts this manager, once PurchasesManager listens to its events.
+		/// </summary>
+		protected override bool InitOnAwake
+		{
+			get { return false; }
+		}
+
 		public override void Init()
 		{
 			base.Init();
