@@ -137,7 +137,7 @@ namespace PluginsTemplate.Managers
 		/// Registers an empty callback entry for the tag before fetching; state events for tags
 		/// with no entry are dropped by the handlers.
 		/// </summary>
-		public void Fetch(string tag, AdType adType)
+		public void Fetch(string tag, AdType adType = AdType.Rewarded)
 		{
 			if (!IsInitialized())
 			{
@@ -169,7 +169,7 @@ namespace PluginsTemplate.Managers
 			_mediator.Fetch(tag, adType);
 		}
 
-		public void Show(string tag, AdType adType)
+		public void Show(string tag, AdType adType = AdType.Rewarded)
 		{
 			if (!IsInitialized())
 			{
@@ -261,7 +261,7 @@ namespace PluginsTemplate.Managers
 		/// Creates an entry on demand, so callers can subscribe before the first fetch. Returns
 		/// null before Init or for an unknown ad type.
 		/// </summary>
-		public AdsCallbacks GetCallbacks(string tag, AdType adType)
+		public AdsCallbacks GetCallbacks(string tag, AdType adType = AdType.Rewarded)
 		{
 			if (!IsInitialized())
 			{
