@@ -77,8 +77,6 @@ namespace ClashOfClickers
 			if (offer.IsFree)
 			{
 				this.GiveOffer(offer, restored: false);
-
-				NotifySpecialOfferGiven(offer);
 			}
 			else
 			{
