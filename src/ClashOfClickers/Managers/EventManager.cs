@@ -91,7 +91,7 @@ namespace ClashOfClickers.Managers
 
             if (AreOffersInRestTime())
             {
-                DateTime? nextStart = Singleton<UserManager>.Instance.SpecialOffersStatus.LastTimeOfferEnded == null ? null :
+                DateTime? nextStart = Singleton<UserManager>.Instance.SpecialOffersStatus.LastTimeOfferEnded == null ? (DateTime?)null :
                 Singleton<UserManager>.Instance.SpecialOffersStatus.LastTimeOfferEnded.Value.AddMinutes(EconomyManager.GlobalParameters.SpecialOffersMinutesBetweenOffers);
 
                 return nextStart ?? TimeUtil.Instance.Now();

@@ -84,7 +84,7 @@ namespace ClashOfClickers.Managers
                 // The reward is granted before the premium cost is charged.
                 rewardInfo = _offeringManager.GiveReward(_currentOffering.DocOffer, payment, false);
 
-                if (payment == OfferPaymentType.Free)
+                if (payment == OfferPaymentType.FREE)
                 {
                     Singleton<UserManager>.Instance.CrowStats.FreeTimes++;
                     // Analytics code 1 is free, 2 is ad and 3 is premium currency.

@@ -39,7 +39,7 @@ namespace ClashOfClickers.UI
                 _offering = (OfferingCrowData)customData;
 
                 _rewardDescription.text = TextsInGameData.Instance.GetOfferingName(_offering.DocOffer.OfferKind, _offering.DocOffer.Subtype);
-                _rewardAmount.text = OfferingManager.Instance.OfferingInfoFuncs[_offering.DocOffer.OfferKind].Invoke(_offering.DocOffer.Subtype, _offering.DocOffer.ValAd, User.OfferingDealer.Crow);
+                _rewardAmount.text = OfferingManager.Instance.OfferingInfoFuncs[_offering.DocOffer.OfferKind].Invoke(_offering.DocOffer.Subtype, _offering.DocOffer.ValAd, Documents.User.OfferingDealer.Crow);
 
                 Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIPanelEnter);
             }
@@ -63,7 +63,7 @@ namespace ClashOfClickers.UI
         #region Auxiliary Methods
         private void OnCollectClick(IControlInput controlInput, PointerEventData eventData)
         {
-            OfferingManager.RewardInfo rewardInfo = OfferingManager.Instance.GiveCrowReward(User.OfferPaymentType.AD);
+            OfferingManager.RewardInfo rewardInfo = OfferingManager.Instance.GiveCrowReward(Documents.User.OfferPaymentType.AD);
 
             FXScreenController.ScreenController.StartFeedbackAnimation(_rewardIconRectTransform, null, null, rewardInfo);
             Singleton<AudioManager>.Instance.PlayAudio(Sounds.CrowReward);

@@ -204,6 +204,7 @@ namespace ClashOfClickers.Documents
                 public DateTime? LastTimeStarted;
                 public DateTime? LastTimeEnded;
                 public int Buys;
+                public int PopupShownTimes;
             }
 
             public List<OfferData> OffersData = new List<OfferData>();
