@@ -1,8 +1,7 @@
 using System;
 using TaldeNor.Audio;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Language;
 using ClashOfClickers.Managers;
 using States = TaldeNor.Factories.State;
 using UnityEngine;

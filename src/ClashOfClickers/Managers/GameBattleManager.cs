@@ -1,15 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ClashOfClickers.Definitions;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Event;
 using ClashOfClickers.Pooling;
-using ClashOfClickers.UI.BattleScreenController;
+using static ClashOfClickers.UI.BattleScreenController;
 using TaldeNor.DesignPatterns;
 using UnityEngine;
 using PluginsTemplate.Managers;
-using PluginsTemplate.UI;
 
 namespace ClashOfClickers.Managers {
 	public class GameBattleManager : Singleton<GameBattleManager> {
@@ -349,8 +347,8 @@ namespace ClashOfClickers.Managers {
                 // multiplies it. A modifier of 0.5 gives (int)1.5 = 1, so the group size is
                 // unchanged, and it takes a modifier of at least 1.0 to double it. For example,
                 // with a modifier of 1.2 and a group size of 4, (int)2.2 * 4 = 8.
-                _alliesSpawnManager.UpdateSpawning (unitsPerSpawn: (int)(1f + Singleton<BehaviourModifiersManager>.Instance.SpawnTroopsRatioPlayerModifierValue) * Singleton<BattleData>.Instance.AllyUnitsSpawnedPerGroup);
-                _enemiesSpawnManager.UpdateSpawning (unitsPerSpawn: (int)(1f + Singleton<BehaviourModifiersManager>.Instance.SpawnTroopsRatioEnemyModifierValue) * Singleton<BattleData>.Instance.EnemyUnitsSpawnedPerGroup);
+                _alliesSpawnManager.UpdateSpawning (spawnsPerGroup: (int)(1f + Singleton<BehaviourModifiersManager>.Instance.SpawnTroopsRatioPlayerModifierValue) * Singleton<BattleData>.Instance.AllyUnitsSpawnedPerGroup);
+                _enemiesSpawnManager.UpdateSpawning (spawnsPerGroup: (int)(1f + Singleton<BehaviourModifiersManager>.Instance.SpawnTroopsRatioEnemyModifierValue) * Singleton<BattleData>.Instance.EnemyUnitsSpawnedPerGroup);
 				// The countdown and the base warning only run while at least one enemy troop or
 				// hero is alive. While the field is clear of enemies, time stands still even
 				// though spawning continues.

@@ -1,8 +1,8 @@
 using System.Collections;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
-using Fighter;
+using static Fighter;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
@@ -271,7 +271,7 @@ namespace ClashOfClickers.UI
                 _skillIconControl2.gameObject.SetActive(true);
                 SetSkillIcon(_skillIconControl2, _docHero.Skill2, _docHero.Skill2Type);
 
-                if (_docHero.Skill2Type == (int)HeroesManager.SkillType.POWER_UP)
+                if (_docHero.Skill2Type == (int)HeroesManager.SkillType.PowerUp)
                 {
                     // Only a POWER_UP skill gets the reference that powerup-mode, death and
                     // cooldown animations use. Other skill types skip those animations.
@@ -482,7 +482,7 @@ namespace ClashOfClickers.UI
                 var iniAlpha = (!activate) ? _inBattleStateActivatedAlpha : 0f;
                 var endAlpha = (!activate) ? 0f : _inBattleStateActivatedAlpha;
 
-                TweenManager.Instance.NewColorCurveAlpha(_heroInBattleOverlayImage, iniAlpha, endAlpha, 0.25f, TweenManager.Easing.Linear, 0f, disableAtTheEnd: !activate);
+                TweenManager.Instance.NewColorCurveAlpha(_heroInBattleOverlayImage, iniAlpha, endAlpha, 0.25f, TweenManager.Easing.Linear, 0f, disableWhenFinished: !activate);
             }
             else
             {
@@ -504,7 +504,7 @@ namespace ClashOfClickers.UI
                 var iniAlpha = (!activate) ? _deadStateActivatedAlpha : 0f; 
                 var endAlpha = (!activate) ? 0f : _deadStateActivatedAlpha;
 
-                TweenManager.Instance.NewColorCurveAlpha(_heroDeadOverlayImage, iniAlpha, endAlpha, 0.4f, TweenManager.Easing.Linear, 0.0f, disableAtTheEnd: !activate);
+                TweenManager.Instance.NewColorCurveAlpha(_heroDeadOverlayImage, iniAlpha, endAlpha, 0.4f, TweenManager.Easing.Linear, 0.0f, disableWhenFinished: !activate);
 
                 // Skull
 
@@ -604,14 +604,14 @@ namespace ClashOfClickers.UI
                 {
                     // With tint on, only ATTACK and POWER_UP skills are reconfigured; any other
                     // skill type keeps its previous look.
-                    if (skillType == ((int)HeroesManager.SkillType.ATTACK))
-                        skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.AFECTTING_ALLY, enableSkillFrame: true);
-                    else if (skillType == ((int)HeroesManager.SkillType.POWER_UP))
-                        skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.POWER_UP, enableSkillFrame: false);
+                    if (skillType == ((int)HeroesManager.SkillType.Combat))
+                        skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.AFECTTING_ALLY, simplifiedIcon: true);
+                    else if (skillType == ((int)HeroesManager.SkillType.PowerUp))
+                        skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.POWER_UP, simplifiedIcon: false);
                 }
                 else
                 {
-                    skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.NEUTRAL, enableSkillFrame: false);
+                    skillIconControl.Configure((HeroesManager.SkillType)skillType, skillNum, SkillIconControl.ColorState.NEUTRAL, simplifiedIcon: false);
                 }
             }
         }
