@@ -5,12 +5,8 @@ using UnityEngine;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.UI;
-using ClashOfClickers.Storage;
-using ClashOfClickers.Utils.Extensions;
-using TaldeNor.Analytics;
 using TaldeNor.Utils;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Localization;
 using TaldeNor.UI;
 using ClashOfClickers.Tutorial;
 

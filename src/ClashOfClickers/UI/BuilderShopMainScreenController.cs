@@ -1,5 +1,4 @@
 using System;
-using ClashOfClickers.Core;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using I2.Loc;
@@ -10,9 +9,6 @@ using PluginsTemplate.Managers;
 using Reports;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using TaldeNor.Debugger;
-using PluginsTemplate.Managers.DebugUtilities;
-using ClashOfClickers.Components;
 
 namespace ClashOfClickers.UI
 {

@@ -7,9 +7,6 @@ using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Services;
-using TaldeNor.Services.AssetsFactory;
-using TaldeNor.Services.Data;
 
 namespace ClashOfClickers.UI
 {

@@ -7,7 +7,6 @@ using UnityEngine.EventSystems;
 using ClashOfClickers.Documents;
 
 using TaldeNor.Audio;
-using ClashOfClickers.Api;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using ClashOfClickers.Managers;

@@ -8,7 +8,6 @@ using TaldeNor.UI;
 using ClashOfClickers.Documents;
 using static ClashOfClickers.Documents.User.SpecialOffers;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Iap;
 using UnityEngine.EventSystems;
 using TaldeNor.DesignPatterns;
 using PluginsTemplate.Managers;
