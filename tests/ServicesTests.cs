@@ -33,7 +33,7 @@ namespace Game.Tests
             var clock = Stopwatch.StartNew();
             while (record == null && clock.Elapsed < TimeSpan.FromSeconds(20))
             {
-                Frames.Run(1);
+                PlayerLoopRunner.RunFrame();
                 System.Threading.Thread.Sleep(2);
                 foreach (var r in service.Records)
                 {
