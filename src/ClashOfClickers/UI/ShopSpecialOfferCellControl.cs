@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TaldeNor.UI;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User.SpecialOffers;
+using static ClashOfClickers.Documents.User.SpecialOffers;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Iap;
 using UnityEngine.EventSystems;
