@@ -3,7 +3,6 @@ using TaldeNor.Audio;
 using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
 using ClashOfClickers.Managers;
-using States = TaldeNor.Factories.State;
 using UnityEngine;
 using UnityEngine.UI;
 using ClashOfClickers.Event;

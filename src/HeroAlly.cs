@@ -5,7 +5,6 @@ using TaldeNor.DesignPatterns;
 using ClashOfClickers.Managers;
 using UnityEngine;
 using ClashOfClickers.Event;
-using States = TaldeNor.Factories.State;
 
 /// <summary>
 /// Player-side hero: stats come from the user's hero data and economy tables, scaled by player
