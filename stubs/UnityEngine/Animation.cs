@@ -1,5 +1,5 @@
-// Stand-in for Unity's Animator and the legacy Animation: they keep their parameters, triggers and playing state;
-// no pose is sampled.
+// Stand-in for Unity's Animator and the legacy Animation: they keep their parameters, triggers, current state and
+// what is playing; no pose is sampled.
 using System.Collections.Generic;
 using System.Text;
 
@@ -9,12 +9,9 @@ namespace UnityEngine
     {
         internal int m_Name;
         internal float m_NormalizedTime;
-        internal float m_Length;
 
         public int shortNameHash => m_Name;
-        public int fullPathHash => m_Name;
         public float normalizedTime => m_NormalizedTime;
-        public float length => m_Length;
         public bool IsName(string name) => Animator.StringToHash(name) == m_Name;
     }
 
@@ -22,7 +19,6 @@ namespace UnityEngine
     {
         readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
         readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
-        readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
         readonly HashSet<int> _triggers = new HashSet<int>();
         readonly Dictionary<int, AnimatorStateInfo> _states = new Dictionary<int, AnimatorStateInfo>();
 
@@ -43,8 +39,6 @@ namespace UnityEngine
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => _triggers.Add(id);
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => _triggers.Remove(id);
         /// <summary>Whether a trigger has been set and not reset (nothing consumes it here).</summary>
         public bool IsTriggerSet(string name) => _triggers.Contains(StringToHash(name));
 
@@ -55,13 +49,6 @@ namespace UnityEngine
 
         public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
         public void SetInteger(int id, int value) => _ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) { int v; return _ints.TryGetValue(id, out v) ? v : 0; }
-
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public void SetFloat(int id, float value) => _floats[id] = value;
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) { float v; return _floats.TryGetValue(id, out v) ? v : 0f; }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
 
@@ -78,98 +65,29 @@ namespace UnityEngine
         }
     }
 
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-
-    public class AnimationState
-    {
-        internal float startTime;
-        internal bool playing;
-
-        public string name { get; internal set; }
-        public AnimationClip clip { get; internal set; }
-        public float speed { get; set; } = 1f;
-        public bool enabled { get; set; }
-        public float weight { get; set; } = 1f;
-        public WrapMode wrapMode { get; set; }
-        public float length => clip != null ? clip.length : 0f;
-
-        public float time
-        {
-            get { return playing ? (Time.time - startTime) * speed : 0f; }
-            set { startTime = Time.time - (speed != 0f ? value / speed : 0f); }
-        }
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
-    }
-
     public class Animation : Behaviour
     {
-        readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
+        readonly HashSet<string> _playing = new HashSet<string>();
 
         /// <summary>The default clip, played by Play().</summary>
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
 
-        public AnimationState this[string name] { get { AnimationState s; return _states.TryGetValue(name, out s) ? s : null; } }
+        /// <summary>True while a clip played by name has not been stopped.</summary>
+        public bool isPlaying => _playing.Count > 0;
 
-        public void AddClip(AnimationClip clip, string newName)
+        public bool Play() => clip != null && Play(clip.name);
+
+        /// <summary>Plays the clip of that name, stopping the others.</summary>
+        public bool Play(string animation)
         {
-            _states[newName] = new AnimationState { name = newName, clip = clip, wrapMode = clip != null ? clip.wrapMode : WrapMode.Default };
-        }
-
-        public AnimationClip GetClip(string name) => this[name]?.clip;
-
-        AnimationState DefaultState()
-        {
-            if (clip == null) return null;
-            var name = clip.name;
-            if (!_states.ContainsKey(name)) AddClip(clip, name);
-            return _states[name];
-        }
-
-        // A clip that does not loop ends once its length has run (when its length is known).
-        bool Running(AnimationState s)
-        {
-            if (!s.playing) return false;
-            var wrap = s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
-            if (wrap != WrapMode.Loop && wrap != WrapMode.PingPong && wrap != WrapMode.ClampForever && s.length > 0f && s.time >= s.length)
-                s.playing = s.enabled = false;
-            return s.playing;
-        }
-
-        public bool isPlaying { get { foreach (var s in _states.Values) if (Running(s)) return true; return false; } }
-
-        public bool IsPlaying(string name) { var s = this[name]; return s != null && Running(s); }
-
-        public bool Play() => Play(PlayMode.StopSameLayer);
-
-        public bool Play(PlayMode mode) { var s = DefaultState(); return s != null && Play(s.name, mode); }
-
-        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
-
-        /// <summary>Starts a clip from its beginning, stopping the others.</summary>
-        public bool Play(string animation, PlayMode mode)
-        {
-            if (clip != null && clip.name == animation) DefaultState();
-            var s = this[animation];
-            if (s == null) return false;
-            foreach (var other in _states.Values) other.playing = other.enabled = false;
-            s.playing = s.enabled = true;
-            s.startTime = Time.time;
+            _playing.Clear();
+            _playing.Add(animation);
             return true;
         }
 
-        public void Stop() { foreach (var s in _states.Values) s.playing = s.enabled = false; }
+        public void Stop() { _playing.Clear(); }
 
-        public void Stop(string name) { var s = this[name]; if (s != null) s.playing = s.enabled = false; }
-
-        public void Rewind() { foreach (var s in _states.Values) s.startTime = Time.time; }
-
-        public void Rewind(string name) { var s = this[name]; if (s != null) s.startTime = Time.time; }
+        /// <summary>Puts the playing clips back to their start.</summary>
+        public void Rewind() { }
     }
 }

@@ -25,9 +25,6 @@ namespace UnityEngine
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-            => new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
-
         // The full-rectangle quad Unity makes for a sprite: corners in world units around the pivot.
         public Vector2[] vertices
         {
@@ -164,17 +161,7 @@ namespace UnityEngine
         }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+    public class AnimationClip : Object { }
 
-    public class AnimationClip : Object
-    {
-        public float length { get; set; }
-        public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
-        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
-    }
+    public class RuntimeAnimatorController : Object { }
 }

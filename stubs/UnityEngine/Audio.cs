@@ -10,7 +10,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public int priority { get; set; } = 128;
         public float panStereo { get; set; }
@@ -48,11 +47,6 @@ namespace UnityEngine
             _delay = delay;
         }
 
-        /// <summary>Plays a clip once on top of this source; it leaves the source's own clip and state alone.</summary>
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
         public void Stop() { _playing = false; _paused = false; }
 
         public void Pause() { _paused = true; }
@@ -65,6 +59,5 @@ namespace UnityEngine
         /// <summary>Pauses all sound.</summary>
         public static bool pause { get; set; }
 
-        public static float volume { get; set; } = 1f;
     }
 }

@@ -22,9 +22,7 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public float depth { get; set; }
         /// <summary>The part of the screen the camera draws on, in viewport units.</summary>
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 

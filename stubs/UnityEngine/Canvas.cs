@@ -1,4 +1,4 @@
-// Stand-in for Unity's Canvas, CanvasGroup, CanvasRenderer, RenderMode and RectTransformUtility: the canvas
+// Stand-in for Unity's Canvas, CanvasGroup, RenderMode and RectTransformUtility: the canvas
 // settings and the plain maths between screen points and rectangles. Nothing is drawn.
 namespace UnityEngine
 {
@@ -16,7 +16,6 @@ namespace UnityEngine
         public float planeDistance { get { return _planeDistance; } set { _planeDistance = value; DriveRootRect(); } }
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         void OnEnable() { DriveRootRect(); }
 
@@ -95,18 +94,6 @@ namespace UnityEngine
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
-    }
-
-    public class CanvasRenderer : Component
-    {
-        float _alpha = 1f;
-        Color _color = Color.white;
-
-        public void SetAlpha(float alpha) { _alpha = alpha; }
-        public float GetAlpha() => _alpha;
-        public void SetColor(Color color) { _color = color; }
-        public Color GetColor() => _color;
-        public bool cull { get; set; }
     }
 
     public static class RectTransformUtility

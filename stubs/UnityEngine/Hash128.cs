@@ -11,8 +11,6 @@ namespace UnityEngine
         public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3)
         { m_u32_0 = u32_0; m_u32_1 = u32_1; m_u32_2 = u32_2; m_u32_3 = u32_3; }
 
-        public bool isValid => m_u32_0 != 0 || m_u32_1 != 0 || m_u32_2 != 0 || m_u32_3 != 0;
-
         public bool Equals(Hash128 other) => m_u32_0 == other.m_u32_0 && m_u32_1 == other.m_u32_1 && m_u32_2 == other.m_u32_2 && m_u32_3 == other.m_u32_3;
         public override bool Equals(object obj) => obj is Hash128 h && Equals(h);
         public override int GetHashCode() => HashCode.Combine(m_u32_0, m_u32_1, m_u32_2, m_u32_3);

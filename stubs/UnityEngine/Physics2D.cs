@@ -90,8 +90,6 @@ namespace UnityEngine
             if (ignore) Ignored.Add(Pair(collider1, collider2)); else Ignored.Remove(Pair(collider1, collider2));
         }
 
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => Ignored.Contains(Pair(collider1, collider2));
-
         /// <summary>One physics step (the player loop runs it after FixedUpdate): colliders of bodies that touch,
         /// at least one body not kinematic, get OnCollisionEnter2D when they start touching and OnCollisionExit2D when they part.</summary>
         public static void Simulate(float step)

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
         public bool receiveShadows { get; set; } = true;
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
 
@@ -57,7 +56,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     public class MeshRenderer : Renderer { }
@@ -70,8 +68,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         Mesh _mesh;
-
-        public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
 
         public Mesh mesh
         {

@@ -3,23 +3,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-    public enum MoveDirection { Left = 0, Up = 1, Right = 2, Down = 3, None = 4 }
-
     public class BaseEventData
     {
-        readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
 
         public bool used { get; private set; }
         public void Use() { used = true; }
-        public void Reset() { used = false; }
-
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-        }
     }
 
     public struct RaycastResult
@@ -31,8 +20,6 @@ namespace UnityEngine.EventSystems
         public Vector3 worldPosition;
         public Vector2 screenPosition;
 
-        public bool isValid => gameObject != null;
-        public void Clear() { this = default(RaycastResult); }
     }
 
     public class PointerEventData : BaseEventData
@@ -53,7 +40,6 @@ namespace UnityEngine.EventSystems
         public float clickTime { get; set; }
         public bool dragging { get; set; }
         public bool eligibleForClick { get; set; }
-        public bool useDragThreshold { get; set; } = true;
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
         public GameObject rawPointerPress { get; set; }
@@ -66,8 +52,5 @@ namespace UnityEngine.EventSystems
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
     }
 }

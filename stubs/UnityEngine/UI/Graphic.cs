@@ -16,8 +16,6 @@ namespace UnityEngine.UI
 
     public abstract class Graphic : UIBehaviour
     {
-        CanvasRenderer _canvasRenderer;
-
         public virtual Color color { get; set; } = Color.white;
         public virtual bool raycastTarget { get; set; } = true;
         public virtual Material material { get; set; }
@@ -27,27 +25,9 @@ namespace UnityEngine.UI
         /// <summary>The nearest canvas above the graphic.</summary>
         public Canvas canvas => GetComponentInParent<Canvas>();
 
-        public CanvasRenderer canvasRenderer
-        {
-            get
-            {
-                if (_canvasRenderer == null) _canvasRenderer = GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
-                return _canvasRenderer;
-            }
-        }
-
         public virtual void SetAllDirty() { }
         public virtual void SetVerticesDirty() { }
         public virtual void SetMaterialDirty() { }
-
-        /// <summary>Fades the renderer's alpha; applied at once, since nothing is drawn in between.</summary>
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { canvasRenderer.SetAlpha(alpha); }
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            var c = canvasRenderer.GetColor();
-            canvasRenderer.SetColor(useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, c.a));
-        }
 
         protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
 
@@ -73,24 +53,15 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
-        public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-
         float _fillAmount = 1f;
         Sprite _overrideSprite;
 
@@ -100,27 +71,12 @@ namespace UnityEngine.UI
         public Sprite overrideSprite { get { return _overrideSprite != null ? _overrideSprite : sprite; } set { _overrideSprite = value; } }
 
         public float fillAmount { get { return _fillAmount; } set { _fillAmount = Mathf.Clamp01(value); } }
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; }
-        public bool preserveAspect { get; set; }
-
-        /// <summary>Sizes the rectangle to the sprite's pixel size.</summary>
-        public void SetNativeSize()
-        {
-            var s = overrideSprite;
-            if (s != null && rectTransform != null) rectTransform.sizeDelta = new Vector2(s.rect.width, s.rect.height);
-        }
     }
 
-    public class Mask : UIBehaviour
-    {
-        public bool showMaskGraphic { get; set; } = true;
-    }
+    public class Mask : UIBehaviour { }
 
     public class GraphicRaycaster : UIBehaviour
     {
-        public bool ignoreReversedGraphics { get; set; } = true;
-
         /// <summary>Adds the graphics of this raycaster's canvas under the pointer, with their drawing order.</summary>
         public void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {

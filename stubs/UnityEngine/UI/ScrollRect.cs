@@ -18,9 +18,6 @@ namespace UnityEngine.UI
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public bool inertia { get; set; } = true;
-        public float scrollSensitivity { get; set; } = 1f;
-        public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         bool _dragging;
@@ -77,22 +74,14 @@ namespace UnityEngine.UI
             if (Mathf.Abs(local[axis] - moved) <= 0.01f) return;
             local[axis] = moved;
             content.localPosition = local;
-            velocity = Vector2.zero;
             onValueChanged.Invoke(normalizedPosition);
         }
 
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 
-        public Vector2 normalizedPosition
-        {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
-            set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
-        }
+        Vector2 normalizedPosition => new Vector2(GetNormalized(0), GetNormalized(1));
 
-        public void StopMovement() { velocity = Vector2.zero; }
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { velocity = Vector2.zero; }
+        public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
@@ -122,7 +111,7 @@ namespace UnityEngine.UI
             delta.y *= -1;
             if (vertical && !horizontal) { if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y)) delta.y = delta.x; delta.x = 0; }
             if (horizontal && !vertical) { if (Mathf.Abs(delta.y) > Mathf.Abs(delta.x)) delta.x = delta.y; delta.y = 0; }
-            MoveContentTo(content.localPosition + (Vector3)(delta * scrollSensitivity));
+            MoveContentTo(content.localPosition + (Vector3)delta);
         }
 
         // Moves the content along the allowed axes, kept inside its bounds unless movement is unrestricted.
