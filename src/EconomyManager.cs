@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using ClashOfClickers.Data;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using AlleTro;
 using TaldeNor.Audio;
@@ -819,7 +819,7 @@ public class EconomyManager : Singleton<EconomyManager>
 
 	public DocOffering GetOffering(OfferingDealer offeringType, int index)
 	{
-		if (offeringType == OfferingDealer.MERCHANT)
+		if (offeringType == OfferingDealer.Merchandant)
 			return GetOfferingMerchandant(index);
 		return GetOfferingCrow(index);
 	}

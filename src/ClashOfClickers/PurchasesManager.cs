@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using PluginsTemplate.Managers;
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.UI;
-using ClashOfClickers.Storage;
-using ClashOfClickers.Utils.Extensions;
-using TaldeNor.Analytics;
 using TaldeNor.Utils;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Localization;
 using TaldeNor.UI;
 using ClashOfClickers.Tutorial;
 
@@ -78,8 +73,6 @@ namespace ClashOfClickers
 			if (offer.IsFree)
 			{
 				this.GiveOffer(offer, restored: false);
-
-				NotifySpecialOfferGiven(offer);
 			}
 			else
 			{
@@ -282,9 +275,9 @@ namespace ClashOfClickers
 			if (hasGacha)
 			{
 				CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<BuilderGachaScreenController>(
-					showParams:
-					new ScreenManager.ShowParameters(ScreenPreloader.LayerID.DEFAULT, showMode: ScreenManager.ShowMode.Push),
-					onScreenShown: 
+					parameters:
+					new ScreenManager.ShowParameters((int)CocScreenManager.ScreenOrder.DEFAULT, showMode: ScreenManager.ShowMode.Push),
+					screenShownCallback: 
 					() =>
 					{
 						BuilderGachaScreenController gachaScreen = CocScreenManager.Instance.GetScreen<BuilderGachaScreenController>();

@@ -6,7 +6,7 @@ using ClashOfClickers.Utils;
 using TaldeNor.Utils;
 using TaldeNor.Serialization;
 using TaldeNor.DesignPatterns;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Documents;
 using PluginsTemplate.Managers.ServicesManager.Common;
 using PluginsTemplate.Managers;
@@ -84,7 +84,7 @@ namespace ClashOfClickers.Managers
                 // The reward is granted before the premium cost is charged.
                 rewardInfo = _offeringManager.GiveReward(_currentOffering.DocOffer, payment, false);
 
-                if (payment == OfferPaymentType.Free)
+                if (payment == OfferPaymentType.FREE)
                 {
                     Singleton<UserManager>.Instance.CrowStats.FreeTimes++;
                     // Analytics code 1 is free, 2 is ad and 3 is premium currency.

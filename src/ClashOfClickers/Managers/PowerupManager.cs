@@ -1,12 +1,12 @@
 using System.Collections.Generic;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Event;
 using ClashOfClickers.PowerUps;
 using JetBrains.Annotations;
 using TaldeNor.DesignPatterns;
 using PluginsTemplate.Managers;
 using UnityEngine;
-using ClashOfClickers.UI.BattleScreenController;
+using static ClashOfClickers.UI.BattleScreenController;
 
 namespace ClashOfClickers.Managers
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TaldeNor.UI;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
@@ -200,12 +200,12 @@ namespace ClashOfClickers.UI
             {
                 // Orders are set from the screen's enum value, so particles draw above that order
                 // and the front canvases above the particles.
-                particleRenderer.sortingOrder = (int)CocScreens.BuilderHeroAscend + 1;
+                particleRenderer.sortingOrder = (int)CocScreenManager.ScreenOrder.BUILDER_HERO_ASCEND + 1;
             }
 
             foreach (Canvas frontCanvas in _particleFrontCanvas)
             {
-                frontCanvas.sortingOrder = (int)CocScreens.BuilderHeroAscend + 2;
+                frontCanvas.sortingOrder = (int)CocScreenManager.ScreenOrder.BUILDER_HERO_ASCEND + 2;
             }
         }
 

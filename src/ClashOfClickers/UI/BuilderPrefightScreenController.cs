@@ -3,7 +3,6 @@ using TaldeNor.UI;
 using UnityEngine.EventSystems;
 using ClashOfClickers.Databases;
 
-using Types = LibShared.Types;
 using PluginsTemplate.Managers;
 using ClashOfClickers.Managers;
 using Reports;
@@ -198,7 +197,7 @@ namespace ClashOfClickers.UI
             // The HUD is notified before the screen is closed, so it can update while this screen
             // is still on top.
             BuilderHUDScreenController.ScreenController.GoBackFromPrefight();
-            CocScreenManager.Instance.CloseScreen(CocScreenManager.ScreenLevel.Level5);
+            CocScreenManager.Instance.CloseScreen((int)CocScreenManager.ScreenOrder.PREFIGHT_SCREEN);
         }
 
         private void OnInfoBttHandler(IControlInput controlInput, PointerEventData eventData)

@@ -1,4 +1,3 @@
-using ArabicSupport;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Pooling;
 using ClashOfClickers.Services;
@@ -20,9 +19,7 @@ using Reports;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Const;
 using ClashOfClickers.Parse;
-using Facebook.Unity;
 using ClashOfClickers.Tutorial.Action;
-using Parse;
 using DebugUtils = TaldeNor.DebugUtils;
 
 namespace ClashOfClickers.UI
@@ -923,7 +920,7 @@ namespace ClashOfClickers.UI
                     delegate ()
                     {
                         CocScreenManager.Instance.ShowScreen(BuilderMerchantScreenController.ScreenController, (int)CocScreenManager.ScreenOrder.BUILDER_MERCHANT_SCREEN, false, ScreenManager.ShowMode.Push);
-                    }, false, CocScreenManager.ScreenAssetType.NONE);
+                    }, false);
             }
         }
         public void GoToPrefight()

@@ -9,9 +9,8 @@ using PluginsTemplate.Managers;
 using Reports;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using I2.Loc;
 using TaldeNor.Debugger;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using PluginsTemplate.Managers.DebugUtilities;
 using TaldeNor.Analytics;
 

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.UI;
-using Com.LuisPedroFonseca.ProCamera2D;
 using TaldeNor.UI;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User.SpecialOffers;
+using static ClashOfClickers.Documents.User.SpecialOffers;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Iap;
 using UnityEngine.EventSystems;
 using TaldeNor.DesignPatterns;
 using PluginsTemplate.Managers;
@@ -140,7 +138,7 @@ namespace ClashOfClickers.UI
         {
             // Purchases are allowed whenever the shop screen is not loaded, and only while it is
             // idle when it is loaded.
-            if (!CocScreenManager.Instance.IsScreenLoaded<BuilderShopMainScreenController>() || BuilderShopMainScreenController.ScreenController.AnimState == LoadAndShowCocScreenController.AnimStatesEnum.IN_IDLE)
+            if (!CocScreenManager.Instance.IsScreenLoaded<BuilderShopMainScreenController>() || BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open)
             {
                 PurchasesManager.Instance.TryPurchaseOffer(_offerDoc);
             }
