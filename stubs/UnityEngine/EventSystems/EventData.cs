@@ -5,10 +5,19 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
+        readonly EventSystem m_EventSystem;
+
+        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
 
         public bool used { get; private set; }
         public void Use() { used = true; }
+
+        /// <summary>The event system's selected object.</summary>
+        public GameObject selectedObject
+        {
+            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
+            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
+        }
     }
 
     public struct RaycastResult
