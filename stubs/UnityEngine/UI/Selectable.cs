@@ -11,11 +11,13 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor { get; set; }
+        public Color pressedColor { get; set; }
         public Color disabledColor { get; set; }
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = new Color32(255, 255, 255, 255), disabledColor = new Color32(200, 200, 200, 128),
+            normalColor = new Color32(255, 255, 255, 255), pressedColor = new Color32(200, 200, 200, 255),
+            disabledColor = new Color32(200, 200, 200, 128),
         };
     }
 
