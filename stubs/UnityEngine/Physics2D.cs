@@ -8,6 +8,8 @@ namespace UnityEngine
 {
     public class Collider2D : Component
     {
+        public Collider2D() { Physics2D.StepEachFrame(); }
+
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
@@ -78,6 +80,17 @@ namespace UnityEngine
     {
         public static bool autoSyncTransforms { get; set; } = true;
 
+        static bool s_Stepping;
+
+        // The player loop steps the 2D world at the start of each frame, so contacts made by the last frame's
+        // moves reach the scripts before this frame's FixedUpdate and Update.
+        internal static void StepEachFrame()
+        {
+            if (s_Stepping) return;
+            s_Stepping = true;
+            World.FrameStarted += () => Simulate(Time.fixedDeltaTime);
+        }
+
         static readonly HashSet<(Collider2D, Collider2D)> Ignored = new HashSet<(Collider2D, Collider2D)>();
         static HashSet<(Collider2D, Collider2D)> _touching = new HashSet<(Collider2D, Collider2D)>();
 
@@ -90,22 +103,26 @@ namespace UnityEngine
             if (ignore) Ignored.Add(Pair(collider1, collider2)); else Ignored.Remove(Pair(collider1, collider2));
         }
 
-        /// <summary>One physics step (the player loop runs it after FixedUpdate): colliders of bodies that touch,
+        /// <summary>One physics step (run each frame once a 2D collider exists): colliders of bodies that touch,
         /// at least one body not kinematic, get OnCollisionEnter2D when they start touching and OnCollisionExit2D when they part.</summary>
         public static void Simulate(float step)
         {
-            var colliders = new List<Collider2D>();
+            var live = new List<(Collider2D c, Rigidbody2D rb, Vector2 center, float radius)>();
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
-                if (c.IsLive && !c.isTrigger && c.attachedRigidbody != null) colliders.Add(c);
+            {
+                if (!c.IsLive || c.isTrigger) continue;
+                var rb = c.attachedRigidbody;
+                if (rb != null) live.Add((c, rb, c.WorldCenter, c.WorldRadius));
+            }
             var now = new HashSet<(Collider2D, Collider2D)>();
-            for (int i = 0; i < colliders.Count; i++)
-                for (int j = i + 1; j < colliders.Count; j++)
+            for (int i = 0; i < live.Count; i++)
+                for (int j = i + 1; j < live.Count; j++)
                 {
-                    Collider2D a = colliders[i], b = colliders[j];
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (ra == rb || (ra.isKinematic && rb.isKinematic) || Ignored.Contains(Pair(a, b))) continue;
-                    float reach = a.WorldRadius + b.WorldRadius;
-                    if ((a.WorldCenter - b.WorldCenter).sqrMagnitude <= reach * reach) now.Add(Pair(a, b));
+                    var a = live[i];
+                    var b = live[j];
+                    if (a.rb == b.rb || (a.rb.isKinematic && b.rb.isKinematic) || Ignored.Contains(Pair(a.c, b.c))) continue;
+                    float reach = a.radius + b.radius;
+                    if ((a.center - b.center).sqrMagnitude <= reach * reach) now.Add(Pair(a.c, b.c));
                 }
             var before = _touching;
             _touching = now;
