@@ -1,10 +1,8 @@
 using System;
 using TaldeNor.Audio;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Language;
 using ClashOfClickers.Managers;
-using States = TaldeNor.Factories.State;
 using UnityEngine;
 using UnityEngine.UI;
 using ClashOfClickers.Event;
