@@ -4,7 +4,6 @@ using ClashOfClickers.UI;
 using ClashOfClickers.UI.BuilderScreenController;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Services;
 using TaldeNor.Utils;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -7,7 +7,6 @@ using System;
 using UnityEngine.UI;
 using ClashOfClickers.UI;
 using ClashOfClickers.Pooling;
-using ClashOfClickers.Referencing;
 using ClashOfClickers.Event;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Tutorial;

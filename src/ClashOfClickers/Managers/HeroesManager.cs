@@ -9,7 +9,6 @@ using PluginsTemplate.Managers;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UserLibrary;
 using ClashOfClickers.UI;
 using TaldeNor.UI;
 

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using TaldeNor.UI;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Localization;
 using ClashOfClickers.Data;
 using ClashOfClickers.Managers;
 using UnityEngine.UI;

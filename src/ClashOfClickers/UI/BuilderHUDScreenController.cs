@@ -7,7 +7,6 @@ using ClashOfClickers.Managers;
 using ClashOfClickers.Pooling;
 using ClashOfClickers.Tutorial;
 using ClashOfClickers.UI;
-using ClashOfClickers.UI.Popups;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
 using UnityEngine.UI;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Utils;
 using TaldeNor.UI;
 using TaldeNor.Audio;
 using TaldeNor.CustomExtensions;

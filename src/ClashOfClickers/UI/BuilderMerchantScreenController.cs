@@ -4,16 +4,12 @@ using UnityEngine.Serialization;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using TaldeNor.Audio;
-using TaldeNor.Storage;
-using TaldeNor.Actions;
 using PluginsTemplate.Managers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
-using TaldeNor.Animation.Tween;
 using UnityEngine.EventSystems;
 using Debug = UnityEngine.Debug;
 using System;
-using ClashOfClickers.Boosters;
 using System.Collections.Generic;
 using static ClashOfClickers.Documents.User;
 

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using TaldeNor.UI;
 using TaldeNor.DesignPatterns;
 using TaldeNor.Audio;
-using TaldeNor.Animation;
 using ClashOfClickers.Managers;
 using static ClashOfClickers.Documents.User;
 using PluginsTemplate.Managers;
-using ClashOfClickers.Interfaces;
 using ClashOfClickers.Event;
 
 namespace ClashOfClickers.UI

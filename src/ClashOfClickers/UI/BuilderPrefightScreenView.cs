@@ -4,7 +4,6 @@ using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using System.Collections;
 using UnityEngine.EventSystems;
-using ClashOfClickers.Databases;
 using System.Collections.Generic;
 
 using ClashOfClickers.Managers;

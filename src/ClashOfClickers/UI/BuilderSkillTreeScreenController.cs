@@ -1,6 +1,5 @@
 using PluginsTemplate.Managers;
 using ClashOfClickers.Managers;
-using ClashOfClickers.UI.Components;
 using TaldeNor.UI;
 using System;
 using System.Runtime.CompilerServices;

@@ -1,5 +1,3 @@
-using ClashOfClickers._belvoTix.Scripts.Enumerators;
-using ClashOfClickers.UI.Components;
 using TaldeNor;
 using TaldeNor.CustomExtensions;
 using TaldeNor.DesignPatterns;
