@@ -88,7 +88,7 @@ namespace ClashOfClickers.UI
             Singleton<PurchasesManager>.Instance.TryPurchaseProduct(_docShopGems.Id);
 
             
-            FXScreenController.ScreenController.ConfigureFeedbackInformation((int)FXManager.FeedbackIndices.FEEDBACK_BUTTON_BUY_PLS,
+            FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferGems,
                                                                               0,
                                                                               controlInput.GameObject.GetComponent<Graphic>().rectTransform);
 

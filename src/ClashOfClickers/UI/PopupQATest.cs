@@ -491,7 +491,7 @@ namespace ClashOfClickers.UI
         void OnBoosterMoreHeroesButtonClick(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
         {
             // The booster enum is cast to int because ActivateBooster takes an index.
-            BoosterManager.Instance.ActivateBooster((int)BoosterManager.BoosterType.MOREHERO);
+            BoosterManager.Instance.ActivateBooster((int)Documents.DocBooster.EnumType.ExtraHeroCards);
         }
 
         void OnSpawnPremiunCrowButtonClick(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)

@@ -345,7 +345,7 @@ namespace ClashOfClickers.UI
             {
                 // Gem prices use dotted grouping, every other currency uses the short pretty
                 // format.
-                _payPriceText.text = _docGacha.Currency != (int) GachaManager.GachaTokenCurrency.GEM
+                _payPriceText.text = _docGacha.Currency != (int) GachaManager.GachaCurrency.HARD1
                     ? gachaPrice.ToPrettyString()
                     : gachaPrice.ToStringFormattedWithDots();
 

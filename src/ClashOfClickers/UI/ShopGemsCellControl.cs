@@ -56,7 +56,7 @@ namespace ClashOfClickers.UI
             if (BuilderShopMainScreenController.ScreenController.AnimState != AnimatedScreenController.State.Open)
                 return;
            
-            FXScreenController.ScreenController.ConfigureFeedbackInformation(FXScreenController.FXFeedbackManager.Gem, 0,_icon.rectTransform);
+            FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferGems, 0,_icon.rectTransform);
             AudioManager.Instance.PlayAudio(Sounds.AudioUIButtonSelectMenu);
             AudioManager.Instance.PlayAudioNewInstance(Sounds.AudioUIBuy);
             // The FX feedback and sounds are set up before the purchase starts.

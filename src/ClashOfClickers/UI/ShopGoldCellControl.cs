@@ -72,7 +72,7 @@ namespace ClashOfClickers.UI
             if (BuilderShopMainScreenController.ScreenController.AnimState != AnimatedScreenController.State.Open)
                 return;
                 
-            FXScreenController.ScreenController.ConfigureFeedbackInformation(FXScreenController.FXFeedbackManager.Gold, 0,_goldIcon.rectTransform);
+            FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferGold, 0,_goldIcon.rectTransform);
             
             TryPurchaseItem();
             // The whole shop is refreshed after the attempt so every cell's price colour matches
