@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
 using ClashOfClickers.Managers;
 using UnityEngine;
 using ClashOfClickers.Event;
-using States = TaldeNor.Factories.State;
 
 /// <summary>
 /// Player-side hero: stats come from the user's hero data and economy tables, scaled by player

@@ -1,12 +1,8 @@
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
-using ClashOfClickers.Actors;
 using ClashOfClickers.Managers;
-using ClashOfClickers.SyncObjects;
 using TaldeNor.DesignPatterns;
 using TaldeNor;
 using ClashOfClickers.UI;
-using ClashOfClickers.Audio;
 using ClashOfClickers.Documents;
 
 namespace ClashOfClickers

@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using PluginsTemplate.Managers;
 using UnityEngine;
-using CodeStage.AntiCheat.ObscuredTypes;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.UI;
-using ClashOfClickers.Storage;
-using ClashOfClickers.Utils.Extensions;
-using TaldeNor.Analytics;
 using TaldeNor.Utils;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Localization;
 using TaldeNor.UI;
 using ClashOfClickers.Tutorial;
 
@@ -78,8 +73,6 @@ namespace ClashOfClickers
 			if (offer.IsFree)
 			{
 				this.GiveOffer(offer, restored: false);
-
-				NotifySpecialOfferGiven(offer);
 			}
 			else
 			{

@@ -7,7 +7,6 @@ using TaldeNor.Audio;
 using TaldeNor.Storage;
 using TaldeNor.Actions;
 using PluginsTemplate.Managers;
-using TMPro;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using TaldeNor.Animation.Tween;
@@ -16,7 +15,7 @@ using Debug = UnityEngine.Debug;
 using System;
 using ClashOfClickers.Boosters;
 using System.Collections.Generic;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 
 namespace ClashOfClickers.UI
 {

@@ -6,9 +6,7 @@ using UnityEngine.EventSystems;
 
 using ClashOfClickers.Documents;
 
-using Com.LuisPedroFonseca.ProCamera2D;
 using TaldeNor.Audio;
-using ClashOfClickers.Api;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using ClashOfClickers.Managers;

@@ -2,10 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using ClashOfClickers.Documents;
-using ClashOfClickers.Documents.User;
+using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
-using Com.LuisPedroFonseca.ProCamera2D;
 
 namespace ClashOfClickers.UI
 {
