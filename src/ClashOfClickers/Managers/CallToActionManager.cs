@@ -263,7 +263,7 @@ namespace ClashOfClickers.Managers {
             }
         }
 
-        public void EnableHeroesNotification(bool enabled, int heroId, bool enableAscendNotifcation) {
+        public void EnableHeroesNotification(bool enabled, int heroId, bool enableAscendNotifcation = false) {
             TaldeNor.DesignPatterns.Singleton<GameBuilderManager>.Instance.NotificationBuilderMenu(UserManager.BuilderButtonType.Heroes, enabled);
             // Only one ascend flag is held for all heroes, so each call overwrites the previous
             // hero's value.

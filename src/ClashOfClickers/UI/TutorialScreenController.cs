@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using static ClashOfClickers.Documents.User;
+using ClashOfClickers.Managers;
 using ClashOfClickers.Tutorial;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;

@@ -300,7 +300,7 @@ namespace ClashOfClickers.UI
             TweenManager.Instance.TryStopCanvasGroupAlphaCurve(_visualMaskRootCanvasGroup);
             // Fades in from the current alpha, so re-masking while a fade-out is still running
             // continues smoothly instead of jumping.
-            TweenManager.Instance.NewCanvasGroupAlphaCurve(_visualMaskRootCanvasGroup, _visualMaskRootCanvasGroup.alpha, 1f, 1.5f);
+            TweenManager.Instance.NewCanvasGroupAlphaCurve(_visualMaskRootCanvasGroup, _visualMaskRootCanvasGroup.alpha, 1f, 1.5f, TweenManager.Easing.Linear);
 
             _colliderMasks[0].gameObject.SetActive(_currentMaskedGraphic != null);
             _colliderMasks[1].gameObject.SetActive(_currentMaskedGraphic != null);
@@ -389,7 +389,7 @@ namespace ClashOfClickers.UI
             }
 
             TweenManager.Instance.TryStopColorCurve(_pointerGraphic);
-            TweenManager.Instance.NewColorCurveAlpha(_pointerGraphic, 0f, 1f, 0.5f);
+            TweenManager.Instance.NewColorCurveAlpha(_pointerGraphic, 0f, 1f, 0.5f, TweenManager.Easing.Linear);
 
             AudioManager.Instance.PlayAudio(Sounds.AudioTutorialHand);
 
@@ -426,7 +426,7 @@ namespace ClashOfClickers.UI
             _pointerRoot.SetActive(true);
 
             TweenManager.Instance.TryStopColorCurve(_pointerGraphic);
-            TweenManager.Instance.NewColorCurveAlpha(_pointerGraphic, 0f, 1f, 0.5f);
+            TweenManager.Instance.NewColorCurveAlpha(_pointerGraphic, 0f, 1f, 0.5f, TweenManager.Easing.Linear);
 
             AudioManager.Instance.PlayAudio(Sounds.AudioTutorialHand);
 
