@@ -157,7 +157,7 @@ public abstract class Fighter : MonoBehaviour
         // Only trigger behaviour when in game
         if (_gameBattleManagerInstance.State == GameBattleManager.GameBattleState.Playing ||
             _gameBattleManagerInstance.State == GameBattleManager.GameBattleState.Paused ||
-            _gameBattleManagerInstance.State == GameBattleManager.GameBattleState.None)
+            _gameBattleManagerInstance.State == GameBattleManager.GameBattleState.Stopped)
         {
             // Stop all coroutines to avoid repeating them
             StopAllCoroutines();

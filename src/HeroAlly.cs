@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using static ClashOfClickers.Documents.User;
 using TaldeNor.DesignPatterns;
+using ClashOfClickers;
 using ClashOfClickers.Managers;
 using UnityEngine;
 using ClashOfClickers.Event;

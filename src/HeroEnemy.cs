@@ -1,3 +1,4 @@
+using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Event;
 using ClashOfClickers.Managers;

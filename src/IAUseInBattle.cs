@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using ClashOfClickers;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Event;
