@@ -51,9 +51,10 @@ namespace ClashOfClickers
 
         private void UpdateLoadingBar()
         {
-            // The time term grows by 0.25 over 20 seconds and is capped at 0.5; pool progress adds
-            // up to 0.25. For example, 8 seconds in with pool progress 0.4 gives 0.1 + 0.1 = 0.2.
-            _slider.value = Mathf.Clamp(0.25f * (Time.unscaledTime - _startTime) / 20, 0, 0.5f) + Singleton<PoolManager>.Instance.GetLoadingProgress()/4;
+            // The time term grows by 0.25 over 20 seconds and is capped there; pool progress adds
+            // up to 0.25, so this half of the bar ends at 0.5. For example, 8 seconds in with pool
+            // progress 0.4 gives 0.1 + 0.1 = 0.2.
+            _slider.value = Mathf.Clamp(0.25f * (Time.unscaledTime - _startTime) / 20, 0, 0.25f) + Singleton<PoolManager>.Instance.GetLoadingProgress()/4;
         }
 
         private void OnPoolLoadingStepFinishedHandler(PoolManager poolManager, EventArgs e)

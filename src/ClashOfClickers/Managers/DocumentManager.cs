@@ -970,6 +970,7 @@ namespace ClashOfClickers.Managers
                     docObject.TimeSinceBattleStartCondition = (float)jsonNode["TimeSinceBattleStartCondition"];
                     docObject.TimeSinceCondition = (float)jsonNode["TimeSinceCondition"];
                     docObject.AllyHeroSpawnedCondition = ((string)jsonNode["AllyHeroSpawnedCondition"] == "Si" ? 1 : 0) == 1;
+                    docObject.AllyPWSpawnedCondition = ((string)jsonNode["AllyPWSpawnedCondition"] == "Si" ? 1 : 0) == 1;
                     docObject.AllyReachedOffensiveAreaCondition = ((string)jsonNode["AllyReachedOffensiveAreaCondition"] == "Si" ? 1 : 0) == 1;
                     docObject.EnemyReachedOffensiveAreaCondition = ((string)jsonNode["EnemyReachedOffensiveAreaCondition"] == "Si" ? 1 : 0) == 1;
                     docObject.EnemyHeroDiedCondition = ((string)jsonNode["EnemyHeroDiedCondition"] == "Si" ? 1 : 0) == 1;
