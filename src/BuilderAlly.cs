@@ -45,7 +45,7 @@ public class BuilderAlly : BuilderUnits
 
         // Path, state and speed are reset only in these builder states; in any other state a
         // re-enabled pooled ally keeps its previous path and progress.
-        if (GameBuilderManager.Instance.State == GameBuilderManager.GameBuilderState.Init ||
+        if (GameBuilderManager.Instance.State == GameBuilderManager.GameBuilderState.Playing ||
             GameBuilderManager.Instance.State == GameBuilderManager.GameBuilderState.GoToPrefight ||
             GameBuilderManager.Instance.State == GameBuilderManager.GameBuilderState.Prefight)
         {

@@ -47,7 +47,7 @@ public class BuilderVillager : BuilderUnits
 
         // Setup runs only during the Init builder state; enabling in another state leaves the
         // animator and particles as they were.
-        if (GameBuilderManager.Instance.State == GameBuilderManager.GameBuilderState.Init)
+        if (GameBuilderManager.Instance.State == GameBuilderManager.GameBuilderState.Playing)
         {
             _area = GameBuilderManager.Instance.TapZone.gameObject;
             _unitSpeed = 0f;

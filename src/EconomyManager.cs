@@ -696,7 +696,7 @@ public class EconomyManager : Singleton<EconomyManager>
 	}
 
 
-	public DocUnitStats GetWarriorStats(int unitLevel, Type type)
+	public DocUnitStats GetWarriorStats(int unitLevel, Type type = null)
 	{
 		DocUnitStats stats = new DocUnitStats();
 		formulaManager.CalculateStatUnitsHPAtLevel(unitLevel, type != typeof(WarriorEnemy), out var hp, out var bigHp);
@@ -708,7 +708,7 @@ public class EconomyManager : Singleton<EconomyManager>
 		return stats;
 	}
 
-	public DocUnitStats GetWarriorStatsNext(int unitLevel, Type type)
+	public DocUnitStats GetWarriorStatsNext(int unitLevel, Type type = null)
 	{
 		return GetWarriorStats(unitLevel + GlobalParameters.NumberEnemyLevelsForPlayerLevel, type);
 	}

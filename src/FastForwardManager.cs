@@ -1,5 +1,4 @@
 using TaldeNor.DesignPatterns;
-using ClashOfClickers.Game.Ranking;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Event;
 

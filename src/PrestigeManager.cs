@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
-using ClashOfClickers.Actors;
 using ClashOfClickers.Managers;
 using ClashOfClickers;
-using ClashOfClickers.Storage;
 using ClashOfClickers.UI;
 using UnityEngine.UI;
 using ClashOfClickers.Documents;
@@ -12,9 +10,7 @@ using TaldeNor;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using TaldeNor.Utils;
-using TaldeNor.Localization;
 using PluginsTemplate.Managers;
-using PluginsTemplate.Utils;
 
 /// <summary>
 /// Prestige manager.

@@ -1,3 +1,4 @@
+using ClashOfClickers;
 public class UnitsBuilding : Building
 {
 	public override void Produce(ClashOfClickers.Managers.GameBuilderManager.BuildingType type, int amount, ClashOfClickers.CocDouble cost, int strengthInc)

@@ -1,10 +1,9 @@
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
-using ClashOfClickers.UI.BuilderScreenController;
+using static ClashOfClickers.UI.BuilderScreenController;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Services;
 using TaldeNor.Utils;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -1,7 +1,7 @@
 using System;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
-using ClashOfClickers.UI.BuilderScreenController;
+using static ClashOfClickers.UI.BuilderScreenController;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.Utils;
@@ -97,7 +97,7 @@ namespace ClashOfClickers
             if (_myCollider == null)
                 _myCollider = GetComponent<BoxCollider>();
 
-            if (Singleton<GameBuilderManager>.Instance.State == BuilderState.OnGoing)
+            if (Singleton<GameBuilderManager>.Instance.State == GameBuilderManager.GameBuilderState.Playing)
             {
                 SetActiveState();
 
@@ -125,7 +125,7 @@ namespace ClashOfClickers
 
         protected override void UpdateIA()
         {
-            if (Singleton<GameBuilderManager>.Instance.State == BuilderState.OnGoing)
+            if (Singleton<GameBuilderManager>.Instance.State == GameBuilderManager.GameBuilderState.Playing)
             {
                 if (_state == CrowState.Active)
                 {

@@ -108,7 +108,7 @@ namespace ClashOfClickers.Managers
                 if(!_crowActive && 
                     Time.time - _lastCrowT > _coolDown && 
                     _canSpawnCrow[i] && 
-                    Singleton<GameBuilderManager>.Instance.State == GameStateBuilder.IN_PROGRESS && 
+                    Singleton<GameBuilderManager>.Instance.State == GameBuilderManager.GameBuilderState.Playing && 
                     Singleton<GameBuilderManager>.Instance.IsModeNormal() && 
                     !CocScreenManager.Instance.IsScreenVisible<BuilderGachaScreenController>() &&
                     !Singleton<CocTutorialManager>.Instance.IsRunningAnyTutorial)

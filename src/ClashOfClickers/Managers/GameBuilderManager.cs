@@ -7,7 +7,6 @@ using System;
 using UnityEngine.UI;
 using ClashOfClickers.UI;
 using ClashOfClickers.Pooling;
-using ClashOfClickers.Referencing;
 using ClashOfClickers.Event;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Tutorial;
@@ -465,7 +464,7 @@ namespace ClashOfClickers.Managers
         /// <summary>
         /// Update all the physical and displayed resources, plus updating economy.
         /// </summary>
-        public void ModifyResource1(CocDouble amount, bool updateBackPrestige, bool updateEconomyNotify = true) {
+        public void ModifyResource1(CocDouble amount, bool updateBackPrestige = false, bool updateEconomyNotify = true) {
             // Modify* methods only record which economy check to run later. The Update* variants
             // pass false here and run the check immediately.
             UserManager.Instance.ModifyResource1(amount);

@@ -1,13 +1,9 @@
 using UnityEngine;
 using ClashOfClickers.Event;
-using ClashOfClickers.Items;
-using ClashOfClickers.Utils;
 using TaldeNor.Utils;
-using TaldeNor.Serialization;
 using TaldeNor.DesignPatterns;
 using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Documents;
-using PluginsTemplate.Managers.ServicesManager.Common;
 using PluginsTemplate.Managers;
 
 namespace ClashOfClickers.Managers

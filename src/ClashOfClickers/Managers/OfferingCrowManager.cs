@@ -1,14 +1,10 @@
 using UnityEngine;
 using System;
 using ClashOfClickers.Event;
-using ClashOfClickers.Items;
-using ClashOfClickers.Utils;
 using TaldeNor.Utils;
-using TaldeNor.Serialization;
 using TaldeNor.DesignPatterns;
 using static ClashOfClickers.Documents.User;
 using ClashOfClickers.Documents;
-using PluginsTemplate.Managers.ServicesManager.Common;
 using PluginsTemplate.Managers;
 
 namespace ClashOfClickers.Managers

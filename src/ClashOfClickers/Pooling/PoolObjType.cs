@@ -54,7 +54,7 @@ namespace ClashOfClickers.Pooling
         NotificationElementOrb,
         NotificationElementOrbBig,
         NotificationElementSmallOrb,
-        NotificationElementC,
+        NotificationElementC2Big,
         NotificationElementBuildingPowerGood,
         NotificationElementBuildingPowerBad,
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using TaldeNor;
 using TaldeNor.UI;
-using TaldeNor.Helpers;
 
 namespace ClashOfClickers.UI
 {

@@ -110,7 +110,7 @@ namespace ClashOfClickers.UI
 			// Stops any running tween on the graphic first so two position curves do not fight
 			// over it.
 			Singleton<TweenManager>.Instance.TryStopPositionCurve(_resourcesWidgetGraphic);
-			Singleton<TweenManager>.Instance.NewPositionCurve(_resourcesWidgetGraphic, new Vector2(x, beginY), new Vector2(x, endY));
+			Singleton<TweenManager>.Instance.NewPositionCurve(_resourcesWidgetGraphic, new Vector2(x, beginY), new Vector2(x, endY), 0.3f, TweenManager.Easing.EaseInOutQuart);
 		}
 
 		public void ActivateResources(bool activate)

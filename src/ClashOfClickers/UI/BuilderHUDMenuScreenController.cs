@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using TaldeNor.UI;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Localization;
 using ClashOfClickers.Data;
 using ClashOfClickers.Managers;
 using UnityEngine.UI;
@@ -284,7 +283,7 @@ namespace ClashOfClickers.UI
             return _openedMenuChannel != 0;
         }
 
-        public void ShowButtons(bool show, bool animate, float delay = 0.0f)
+        public void ShowButtons(bool show, bool animate = true, float delay = 0.0f)
         {
             _builderHUDMenuScreenView.ShowButtons(show, animate, delay);
         }

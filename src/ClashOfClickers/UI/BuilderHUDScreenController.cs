@@ -7,7 +7,6 @@ using ClashOfClickers.Managers;
 using ClashOfClickers.Pooling;
 using ClashOfClickers.Tutorial;
 using ClashOfClickers.UI;
-using ClashOfClickers.UI.Popups;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
@@ -403,7 +402,7 @@ namespace ClashOfClickers.UI
 
 		#endregion
 
-		public void BlockInput(bool block, bool animate)
+		public void BlockInput(bool block, bool animate = true)
 		{
 			_builderHUDScreenView.ShowBlockingForeground(block, animate);
 		}
@@ -678,7 +677,7 @@ namespace ClashOfClickers.UI
 		}
 
 		private void OpenSpecialOffer(string trigger) {
-			StartCoroutine(DelayAction(_builderHUDScreenView.SpecialOfferPopupAutoShowDelaySeconds, () => PopupsScreenController.GetAndShowPopup(PopupsScreenController.SpecialOfferPopup, trigger: trigger)));
+			StartCoroutine(DelayAction(_builderHUDScreenView.SpecialOfferPopupAutoShowDelaySeconds, () => PopupsScreenController.GetAndShowPopup(PopupsScreenController.SpecialOfferPopup, customData: trigger)));
 		}
 
 		private void OpenMerchantPopup() {
@@ -746,7 +745,7 @@ namespace ClashOfClickers.UI
 
         private void OnBlockingForegroundClick(IControlInput controlInput, PointerEventData eventData)
 		{
-			CocScreenManager.Instance.GetScreen<BuilderHUDMenuScreenController>().CloseOpenMenu(shouldNotify: false);
+			CocScreenManager.Instance.GetScreen<BuilderHUDMenuScreenController>().CloseOpenMenu();
 		}
 
 		private void OnButtonPlayPrefightClick(IControlInput controlInput, PointerEventData eventData)
@@ -1063,7 +1062,7 @@ namespace ClashOfClickers.UI
 
 		private void ShowSpecialOfferPopup()
 		{
-			PopupsScreenController.GetAndShowPopup(PopupsScreenController.SpecialOfferPopup, trigger: "PlayerTap");
+			PopupsScreenController.GetAndShowPopup(PopupsScreenController.SpecialOfferPopup, customData: "PlayerTap");
 			AudioManager.Instance.PlayAudioNewInstance(Sounds.AudioUIButtonSelectMenu);
 		}
 
@@ -1106,7 +1105,7 @@ namespace ClashOfClickers.UI
 				// Skip slots whose timer is already running, so an active booster's widget is not
 				// activated a second time.
 				if (BoosterManager.Instance.IsBoosterActive(i) && !_builderHUDScreenView.IsBoosterTimerActive(i)) {
-					_builderHUDScreenView.ActivateTemporalOffering(i, UserManager.Instance.BoostersStatus.Boosters[i].BonusValue);
+					_builderHUDScreenView.ActivateTemporalOffering(i, UserManager.Instance.BoostersStatus.Boosters[i].BonusValue, null);
 				}
 			}
 		}

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using UnityEngine;
 using UnityEngine.UI;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Utils;
 using TaldeNor.UI;
 using TaldeNor.Audio;
 using TaldeNor.CustomExtensions;
@@ -196,9 +195,9 @@ namespace ClashOfClickers.UI
             TweenManager.Instance.TryStopColorCurve(_blockingForegroundGraphic);
             // Stopping any running alpha tween first keeps two curves from fighting over the same
             // graphic. With animate false the duration is zero, so the target alpha is applied at
-            // once. When hiding, destroyAtEnd is set, so the foreground is only turned back on by
+            // once. When hiding, disableWhenFinished is set, so the foreground is only turned back on by
             // the SetActive call above when shown again.
-            TweenManager.Instance.NewColorCurveAlpha( _blockingForegroundGraphic, fromAlpha, toAlpha, animate ? 0.30f : 0f, TweenManager.Easing.EaseOutQuad, toAlpha: 100000.0f, destroyAtEnd: !show );
+            TweenManager.Instance.NewColorCurveAlpha( _blockingForegroundGraphic, fromAlpha, toAlpha, animate ? 0.30f : 0f, TweenManager.Easing.EaseOutQuad, loopedDurationSeconds: 100000.0f, disableWhenFinished: !show );
         }
 
         public void ShowFightButton(bool activate, bool animate = false, float delay = 0)
@@ -302,7 +301,7 @@ namespace ClashOfClickers.UI
                 // calls with true therefore do not restart the loop or replay the sound.
                 if(!TweenManager.Instance.HasScaleCurve(_fightTextGraphic))
                 {
-                    TweenManager.Instance.NewScaleCurve(_fightTextGraphic, Vector3.one, Vector3.one * 1.1f, 1f, TweenManager.Easing.EaseOutSineHalf, loopMode: TweenManager.LoopMode.Loop, toAlpha: 100000.0f);                    
+                    TweenManager.Instance.NewScaleCurve(_fightTextGraphic, Vector3.one, Vector3.one * 1.1f, 1f, TweenManager.Easing.EaseOutSineHalf, loopMode: TweenManager.LoopMode.Loop, loopedDurationSeconds: 100000.0f);                    
                     AudioManager.Instance.PlayAudio( Sounds.AudioUIButtonReadyFight );
                 }
             }
@@ -356,7 +355,7 @@ namespace ClashOfClickers.UI
             Color toColor = selected ? _upgradesButtonsSelectedColor : _upgradesButtonsUnselectedColor;
 
             TweenManager.Instance.TryStopColorCurve(button);
-            TweenManager.Instance.NewColorCurve(button, fromColor, toColor, 0.1f, TweenManager.Easing.EaseInOutCubic, toAlpha: 100000.0f);
+            TweenManager.Instance.NewColorCurve(button, fromColor, toColor, 0.1f, TweenManager.Easing.EaseInOutCubic, loopedDurationSeconds: 100000.0f);
         }
 
         public void StartEvolutionAnimation()
@@ -372,8 +371,8 @@ namespace ClashOfClickers.UI
             // from the same delay plus duration: with the defaults, 3 + 0.5 = 3.5 s.
             _evolutionParticle.transform.localScale = _evolutionParticleIniScale;
             
-            TweenManager.Instance.NewScaleCurve(_evolutionParticle, _evolutionParticleIniScale, _evolutionParticleEndScale, _evolutionParticleDuration, TweenManager.Easing.EaseOutCubic, _evolutionParticleDelay, toAlpha: 100000.0f);
-            TweenManager.Instance.NewColorCurveAlpha(_evolutionParticle, 1, 0, _evolutionParticleAlphaDuration, TweenManager.Easing.EaseOutCubic, _evolutionParticleAlphaDelay, toAlpha: 100000.0f);
+            TweenManager.Instance.NewScaleCurve(_evolutionParticle, _evolutionParticleIniScale, _evolutionParticleEndScale, _evolutionParticleDuration, TweenManager.Easing.EaseOutCubic, _evolutionParticleDelay, loopedDurationSeconds: 100000.0f);
+            TweenManager.Instance.NewColorCurveAlpha(_evolutionParticle, 1, 0, _evolutionParticleAlphaDuration, TweenManager.Easing.EaseOutCubic, _evolutionParticleAlphaDelay, loopedDurationSeconds: 100000.0f);
         
             // The explosion is started by name through Invoke, so renaming PlayExplosion breaks it
             // without a compile error.
@@ -588,9 +587,9 @@ namespace ClashOfClickers.UI
 
             // The lock rocks back and forth to 20 degrees, ping-ponging for 0.4 s. Then, after the
             // same 0.4 s delay, it grows to 1.5 times its size and fades out over 0.3 s.
-            TweenManager.Instance.NewRotationCurve(lockImage, new Vector3(0, 0, 0), new Vector3(0, 0, 20), 0.08f, TweenManager.Easing.EaseInOutSine, toAlpha: 0.4f, loopMode: TweenManager.LoopMode.PingPong);
-            TweenManager.Instance.NewScaleCurve(lockImage, new Vector3(1, 1, 1), new Vector3(1.5f, 1.5f, 1.5f), 0.3f, TweenManager.Easing.EaseOutQuart, 0.4f, toAlpha: 100000.0f);
-            TweenManager.Instance.NewColorCurveAlpha(lockImage, 1, 0, 0.3f, TweenManager.Easing.EaseOutQuart, 0.4f, toAlpha: 100000.0f);
+            TweenManager.Instance.NewRotationCurve(lockImage, new Vector3(0, 0, 0), new Vector3(0, 0, 20), 0.08f, TweenManager.Easing.EaseInOutSine, loopedDurationSeconds: 0.4f, loopMode: TweenManager.LoopMode.PingPong);
+            TweenManager.Instance.NewScaleCurve(lockImage, new Vector3(1, 1, 1), new Vector3(1.5f, 1.5f, 1.5f), 0.3f, TweenManager.Easing.EaseOutQuart, 0.4f, loopedDurationSeconds: 100000.0f);
+            TweenManager.Instance.NewColorCurveAlpha(lockImage, 1, 0, 0.3f, TweenManager.Easing.EaseOutQuart, 0.4f, loopedDurationSeconds: 100000.0f);
         }
 
         private void PlayExplosion()

@@ -4,16 +4,12 @@ using UnityEngine.Serialization;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using TaldeNor.Audio;
-using TaldeNor.Storage;
-using TaldeNor.Actions;
 using PluginsTemplate.Managers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
-using TaldeNor.Animation.Tween;
 using UnityEngine.EventSystems;
 using Debug = UnityEngine.Debug;
 using System;
-using ClashOfClickers.Boosters;
 using System.Collections.Generic;
 using static ClashOfClickers.Documents.User;
 
@@ -342,7 +338,7 @@ namespace ClashOfClickers.UI
 				// this offer's price.
 				if (cellData.State == MerchandOfferingState.READY_TO_CLAIM)
 				{
-					var reward_info = Singleton<OfferingManager>.Instance.OfferingMerchant.TryClaimOffer(cellIndex);
+					var reward_info = Singleton<OfferingManager>.Instance.OfferingMerchant.TryClaimOffer(cellIndex, false);
 					if (reward_info != null)
 					{
                         Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIBuy);

@@ -1,5 +1,4 @@
 using System;
-using ClashOfClickers.Audio;
 using ClashOfClickers.Managers;
 using TaldeNor;
 using TaldeNor.Audio;

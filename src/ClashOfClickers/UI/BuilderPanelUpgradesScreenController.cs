@@ -1,7 +1,6 @@
 using System;
 using ClashOfClickers.Managers;
 using TaldeNor.Audio;
-using TaldeNor.DataTypes;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using PluginsTemplate.Managers;

@@ -1,7 +1,6 @@
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using UnityEngine.EventSystems;
-using ClashOfClickers.Databases;
 
 using PluginsTemplate.Managers;
 using ClashOfClickers.Managers;

@@ -4,7 +4,6 @@ using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using System.Collections;
 using UnityEngine.EventSystems;
-using ClashOfClickers.Databases;
 using System.Collections.Generic;
 
 using ClashOfClickers.Managers;
@@ -165,7 +164,7 @@ namespace ClashOfClickers.UI
                 // The card index itself is passed as the enemy hero id, so enemy heroes are
                 // addressed by position in EnemyHeroes.
                 _enemyDeckCardControl[cardIndex].Configure(cardIndex, UserManager.Instance.GetEnemyHeroDataById(cardIndex),
-                                                            onCardClickCallBack: OnEnemyCardClick);
+                                                            onCardClickAction: OnEnemyCardClick);
             }
         }
 
@@ -259,11 +258,11 @@ namespace ClashOfClickers.UI
 
         public void RefreshAffinities()
         {
-            // An empty slot (negative id) maps to HeroType.None, so AffinityWith decides what an
+            // An empty slot (negative id) maps to HeroType -1, so AffinityWith decides what an
             // empty neighbour means.
-            int type0 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[0]<0 ? PoolManager.HeroType.None : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[0]).Type);
-            int type1 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[1]<0 ? PoolManager.HeroType.None : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[1]).Type);
-            int type2 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[2]<0 ? PoolManager.HeroType.None : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[2]).Type);
+            int type0 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[0]<0 ? (PoolManager.HeroType)(-1) : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[0]).Type);
+            int type1 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[1]<0 ? (PoolManager.HeroType)(-1) : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[1]).Type);
+            int type2 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[2]<0 ? (PoolManager.HeroType)(-1) : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[2]).Type);
             // Affinity is checked in both directions for each neighbouring pair, since
             // AffinityWith(a, b) and AffinityWith(b, a) drive separate sprites. Slots 0 and 2 are
             // never compared.

@@ -1,9 +1,6 @@
 using ClashOfClickers.Managers;
 using ClashOfClickers.Pooling;
-using ClashOfClickers.Services;
-using ClashOfClickers.Services.Interfaces;
 using ClashOfClickers.Tutorial;
-using ClashOfClickers.Utils;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
@@ -17,10 +14,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Reports;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Const;
-using ClashOfClickers.Parse;
-using ClashOfClickers.Tutorial.Action;
-using DebugUtils = TaldeNor.DebugUtils;
 
 namespace ClashOfClickers.UI
 {
@@ -634,7 +627,7 @@ namespace ClashOfClickers.UI
                     {
                         _tLastCrowTap = Time.time;
                         AudioManager.Instance.PlayAudio(Sounds.CrowTap);
-                        inputData.Object.GetComponent<Crow>().DropChest();
+                        inputData.Object.GetComponent<Crow>().DropChest(true);
                     }
                     break;
 

@@ -1,14 +1,11 @@
 using UnityEngine;
 using TaldeNor.Audio;
 using ClashOfClickers.Tutorial;
-using ClashOfClickers.Reward;
 using TaldeNor.DesignPatterns;
 using System.Collections;
 using UnityEngine.UI;
 using ClashOfClickers.Event;
 using TaldeNor;
-using ClashOfClickers.Talents;
-using ClashOfClickers.Utils;
 using System.Collections.Generic;
 using TaldeNor.UI;
 

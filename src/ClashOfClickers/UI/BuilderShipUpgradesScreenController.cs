@@ -1,5 +1,4 @@
 using System;
-using ClashOfClickers.Core;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using TaldeNor.Audio;
@@ -9,10 +8,7 @@ using PluginsTemplate.Managers;
 using Reports;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using TaldeNor.Debugger;
 using static ClashOfClickers.Documents.User;
-using PluginsTemplate.Managers.DebugUtilities;
-using TaldeNor.Analytics;
 
 namespace ClashOfClickers.UI
 {

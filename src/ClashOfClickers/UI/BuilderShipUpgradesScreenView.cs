@@ -5,7 +5,6 @@ using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using TaldeNor.Debugger;
 using ClashOfClickers.Managers;
 
 namespace ClashOfClickers.UI

@@ -8,9 +8,7 @@ using UnityEngine.UI;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
-using TaldeNor.Services.Data;
 using ClashOfClickers.Documents;
-using ClashOfClickers.Utils;
 
 using ClashOfClickers.Managers;
 

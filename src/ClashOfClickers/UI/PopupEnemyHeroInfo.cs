@@ -5,7 +5,6 @@ using TaldeNor.DesignPatterns;
 
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Utils;
 
 using UnityEngine.UI;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using ClashOfClickers.Managers;
 using TaldeNor.DesignPatterns;
-using TaldeNor.Threading;
 using TaldeNor.UI;
 using PluginsTemplate.Managers;
 using UnityEngine.EventSystems;

@@ -1,10 +1,8 @@
 using System.Collections;
-using ClashOfClickers.UI.Text;
 using static ClashOfClickers.UI.FXScreenController;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
-using TaldeNor.UI.TextManager;
 using Easing = TaldeNor.UI.TweenManager.Easing;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ClashOfClickers.AssetBundles;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Event;
 using ClashOfClickers.Managers;
-using ClashOfClickers.Resource;
 using ClashOfClickers.Tutorial;
 using TaldeNor.CustomExtensions;
 using TaldeNor.DesignPatterns;
