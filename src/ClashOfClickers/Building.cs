@@ -1,7 +1,7 @@
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
-using ClashOfClickers.UI.BuilderScreenController;
+using static ClashOfClickers.UI.BuilderScreenController;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.Utils;
