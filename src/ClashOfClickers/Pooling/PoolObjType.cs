@@ -53,6 +53,7 @@ namespace ClashOfClickers.Pooling
         NotificationElementText,
         NotificationElementOrb,
         NotificationElementOrbBig,
+        NotificationElementC2Big,
         NotificationElementSmallOrb,
         NotificationElementC,
         NotificationElementBuildingPowerGood,
