@@ -53,9 +53,8 @@ namespace ClashOfClickers.Pooling
         NotificationElementText,
         NotificationElementOrb,
         NotificationElementOrbBig,
-        NotificationElementC2Big,
         NotificationElementSmallOrb,
-        NotificationElementC,
+        NotificationElementC2Big,
         NotificationElementBuildingPowerGood,
         NotificationElementBuildingPowerBad,
 
