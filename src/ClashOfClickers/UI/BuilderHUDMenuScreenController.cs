@@ -283,7 +283,7 @@ namespace ClashOfClickers.UI
             return _openedMenuChannel != 0;
         }
 
-        public void ShowButtons(bool show, bool animate, float delay = 0.0f)
+        public void ShowButtons(bool show, bool animate = true, float delay = 0.0f)
         {
             _builderHUDMenuScreenView.ShowButtons(show, animate, delay);
         }

@@ -627,7 +627,7 @@ namespace ClashOfClickers.UI
                     {
                         _tLastCrowTap = Time.time;
                         AudioManager.Instance.PlayAudio(Sounds.CrowTap);
-                        inputData.Object.GetComponent<Crow>().DropChest();
+                        inputData.Object.GetComponent<Crow>().DropChest(true);
                     }
                     break;
 
