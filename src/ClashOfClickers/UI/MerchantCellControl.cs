@@ -111,8 +111,8 @@ namespace ClashOfClickers.UI
             // Only paid offers, ad or premium, get a remove button.
             _removeButtonControlInput.gameObject.SetActive(buttonOfferNotFree);
 
-            AnimationKey animationKey = _offerType == OfferPaymentType.FREE ? AnimationKey.OfferingMerchantSectionCell : AnimationKey.OfferingMerchantSectionCellReady;
-            Singleton<RewardsAssetsManager>.Instance.AddRewardSpriteCompositionTo(_imageRectTransform, _docOffer.OfferKind, _docOffer.Subtype, (int)animationKey, isButton: true);
+            OfferPaymentType animationKey = _offerType == OfferPaymentType.FREE ? OfferPaymentType.FREE : OfferPaymentType.AD;
+            Singleton<RewardsAssetsManager>.Instance.AddRewardSpriteCompositionTo(_imageRectTransform, _docOffer.OfferKind, _docOffer.Subtype, (int)animationKey);
 
             _title.text = Singleton<TextsInGameData>.Instance.GetOfferingName(_docOffer.OfferKind, _docOffer.Subtype);
             _description.text = Singleton<OfferingManager>.Instance.GetOfferingLocalizedDescription(_docOffer.OfferKind, _docOffer.Subtype, _docOffer.Val, _docOffer.GetTime(), OfferingDealer.Merchandant);

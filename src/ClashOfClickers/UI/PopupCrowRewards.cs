@@ -203,7 +203,7 @@ namespace ClashOfClickers.UI
         {
             OfferingManager.Instance.GiveAlternativeReward(User.OfferingDealer.Crow);
 
-            FXScreenController.ScreenController.ConfigureFeedbackInformation();
+            FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferOrbs);
             FXScreenController.ScreenController.StartFeedbackAnimation(_extraOptionIconRectTransform);
             AudioManager.Instance.PlayAudio(Sounds.CrowReward);
 
@@ -294,7 +294,7 @@ namespace ClashOfClickers.UI
                     // The extra option always shows the MONEYS reward scaled by the global
                     // alternative-reward multiplier, whatever the offer kind. Its icon uses kind
                     // 0, subtype 0.
-                    _extraOptionAmount.text = OfferingManager.Instance.OfferingInfoFuncs[(int)OfferingManager.OFFER_REWARDS.MONEYS].Invoke(_offering.DocOffer.Subtype, EconomyManager.GlobalParameters.OrbMultiplierRewardAlternativeToBoosterOffer, User.OfferingDealer.Crow);
+                    _extraOptionAmount.text = OfferingManager.Instance.OfferingInfoFuncs[GlobalConstants.OfferOrbs].Invoke(_offering.DocOffer.Subtype, EconomyManager.GlobalParameters.OrbMultiplierRewardAlternativeToBoosterOffer, User.OfferingDealer.Crow);
                 }
 
                 //Free option
@@ -307,7 +307,7 @@ namespace ClashOfClickers.UI
                 //AD option
                 if (_adParent.gameObject.activeSelf)
                 {
-                    RewardsAssetsManager.Instance.AddRewardSpriteCompositionTo(_adIconRectTransform, _offering.DocOffer.OfferKind, _offering.DocOffer.Subtype, (int)OfferingManager.RewardQuality.ADX2);
+                    RewardsAssetsManager.Instance.AddRewardSpriteCompositionTo(_adIconRectTransform, _offering.DocOffer.OfferKind, _offering.DocOffer.Subtype, (int)User.OfferPaymentType.AD);
                     _adAmount.text = OfferingManager.Instance.OfferingInfoFuncs[_offering.DocOffer.OfferKind].Invoke(_offering.DocOffer.Subtype, _offering.DocOffer.ValAd, User.OfferingDealer.Crow);
                     // The factor is truncated to a whole number, e.g. ValAd 250 / ValFree 100
                     // shows "x2". The ratio needs a non-zero ValFree.
@@ -317,7 +317,7 @@ namespace ClashOfClickers.UI
                 //HC option
                 if (_hcParent.gameObject.activeSelf)
                 {
-                    RewardsAssetsManager.Instance.AddRewardSpriteCompositionTo(_hcIconRectTransform, _offering.DocOffer.OfferKind, _offering.DocOffer.Subtype, (int)OfferingManager.RewardQuality.HC);
+                    RewardsAssetsManager.Instance.AddRewardSpriteCompositionTo(_hcIconRectTransform, _offering.DocOffer.OfferKind, _offering.DocOffer.Subtype, (int)User.OfferPaymentType.HC);
                     _hcAmount.text = OfferingManager.Instance.OfferingInfoFuncs[_offering.DocOffer.OfferKind].Invoke(_offering.DocOffer.Subtype, _offering.DocOffer.ValHc, User.OfferingDealer.Crow);
                     // Same truncated ratio against the free value, e.g. ValHc 500 / ValFree 100
                     // shows "x5".

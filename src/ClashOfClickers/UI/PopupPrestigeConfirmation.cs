@@ -110,7 +110,7 @@ namespace ClashOfClickers.UI
             // panel is turned off ahead of the reset animation.
             Show(false);
             Singleton<GameBuilderManager>.Instance.NotifyOnPrestige(this, System.EventArgs.Empty);
-            BuilderPanelPrestigeScreenController.ScreenController.View.PanelGeneral.SetActive(false);
+            ((BuilderPanelPrestigeScreenView)BuilderPanelPrestigeScreenController.ScreenController.View).PanelGeneral.SetActive(false);
             Singleton<GameBuilderManager>.Instance.NotifyPrestigeStartAnim();
             Singleton<BuilderCrowRewardManager>.Instance.ResetAllCrow();
         }

@@ -138,8 +138,8 @@ namespace ClashOfClickers.UI
                 {
                     EconomyManager.Instance.SetLastEconomyNotify(EconomyManager.Instance.CheckIfC2EconomyChanged);
 
-                    ScreenController.ConfigureFeedbackInformation((int)ScreenController.FeedbackType.GoldIconFlyToHUD, (int)ScreenController.AttachType.Close, _rewardIcon.rectTransform);
-                    ScreenController.StartFeedbackAnimation();
+                    FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferGold, 0, _rewardIcon.rectTransform);
+                    FXScreenController.ScreenController.StartFeedbackAnimation();
 
                     base.Show(show, animate);
                 }
