@@ -338,7 +338,7 @@ namespace ClashOfClickers.UI
 				// this offer's price.
 				if (cellData.State == MerchandOfferingState.READY_TO_CLAIM)
 				{
-					var reward_info = Singleton<OfferingManager>.Instance.OfferingMerchant.TryClaimOffer(cellIndex);
+					var reward_info = Singleton<OfferingManager>.Instance.OfferingMerchant.TryClaimOffer(cellIndex, false);
 					if (reward_info != null)
 					{
                         Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIBuy);
