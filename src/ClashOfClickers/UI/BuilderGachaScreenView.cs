@@ -271,7 +271,7 @@ namespace ClashOfClickers.UI
                     // NONE, which is hidden just below.
                     _currencyIconSprite.sprite = Singleton<GachaManager>.Instance.CurrencyIcons[(int) (gachaCurrency)];
 
-                    if (gachaCurrency == GachaManager.GachaCurrency.NONE)
+                    if (gachaCurrency == GachaManager.GachaCurrency.FREE)
                     {
                         _currencyGameObject.SetActive(false);
                     }
@@ -425,7 +425,7 @@ namespace ClashOfClickers.UI
                 _rewardItemBackground.color = Singleton<ItemsAssetsController>.Instance.GetItemBackgroundColor();
 
                 // Hard Currency
-                if (reward.Type == (int) GachaManager.GachaRewardType.CURRENCY)
+                if (reward.Type == (int) GachaManager.GachaRewardType.HARD_CURRENCY)
                 {
                     _rewardItemInfoName.text =
                         Singleton<TextsInGameData>.Instance.SHOP_GACHA_REWARD_HARDCURRENCY_LABEL;
@@ -433,7 +433,7 @@ namespace ClashOfClickers.UI
                     _rewardItemInfoCount.text = "x" + reward.Count;
                 }
                 // Powerup
-                else if (reward.Type == (int) GachaManager.GachaRewardType.POWERUP)
+                else if (reward.Type == (int) GachaManager.GachaRewardType.ITEM)
                 {
                     _rewardItemInfoName.text =
                         Singleton<TextsInGameData>.Instance.GetShopPowerupsItemName(reward.SubType);
@@ -450,7 +450,7 @@ namespace ClashOfClickers.UI
                     _rewardItemInfoCount.text = "x" + reward.Count.ToPrettyString();
                 }
                 // Collectible
-                else if (reward.Type == (int) GachaManager.GachaRewardType.COLLECTIBLE)
+                else if (reward.Type == (int) GachaManager.GachaRewardType.INVENTORY_ITEM)
                 {
                     _rewardItemInfoName.text =
                         Singleton<TextsInGameData>.Instance.GetInventoryItemName((Documents.User.UserInventory.Items) reward.SubType);

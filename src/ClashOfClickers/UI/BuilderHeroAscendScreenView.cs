@@ -283,7 +283,7 @@ namespace ClashOfClickers.UI
         /// </summary>
         private int GetSkillValueAnimation(int skillIndex, float lerpValue)
         {
-            float valueAtLevel = _heroData.GetSkillType(skillIndex) == (int)HeroesManager.SkillType.POWER_UP ? GetPowerUpValueAnimation(_heroData.GetSkillId(skillIndex)) : GetNormalSkillValueAnimation(_heroData.GetSkillId(skillIndex));
+            float valueAtLevel = _heroData.GetSkillType(skillIndex) == (int)HeroesManager.SkillType.PowerUp ? GetPowerUpValueAnimation(_heroData.GetSkillId(skillIndex)) : GetNormalSkillValueAnimation(_heroData.GetSkillId(skillIndex));
             return Mathf.CeilToInt(Mathf.Lerp(0, valueAtLevel, lerpValue));
         }
 

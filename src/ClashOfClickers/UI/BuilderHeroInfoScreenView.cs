@@ -143,7 +143,7 @@ namespace ClashOfClickers.UI
             _tabAscend = _tabManager.GetTabContent(1) as TabHeroInfoAscend;
         }
 
-        public void Init(int numItems, bool cascadeInstantiation)
+        public void Init(int numItems, bool cascadeInstantiation = true)
         {
             _tabLevelUp.Init();
         }

@@ -186,11 +186,11 @@ namespace ClashOfClickers.UI
 
         public void RefreshAffinities()
         {
-            // A negative deck id means an empty slot, and it maps to HeroType.None instead of
+            // A negative deck id means an empty slot, and it maps to HeroType -1 instead of
             // looking up hero data.
-            var type1 = UserManager.Instance.IdsDeckPlayerHeroes[0] < 0 ? PoolManager.HeroType.None : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[0]).Type;
-            var type2 = UserManager.Instance.IdsDeckPlayerHeroes[1] < 0 ? PoolManager.HeroType.None : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[1]).Type;
-            var type3 = UserManager.Instance.IdsDeckPlayerHeroes[2] < 0 ? PoolManager.HeroType.None : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[2]).Type;
+            int type1 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[0] < 0 ? (PoolManager.HeroType)(-1) : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[0]).Type);
+            int type2 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[1] < 0 ? (PoolManager.HeroType)(-1) : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[1]).Type);
+            int type3 = (int)(UserManager.Instance.IdsDeckPlayerHeroes[2] < 0 ? (PoolManager.HeroType)(-1) : UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[2]).Type);
 
             // Four markers, one for each direction between neighbouring slots: 0 is slot 1 toward
             // 2, 1 is 2 toward 1, 2 is 2 toward 3 and 3 is 3 toward 2. Slots 1 and 3 are never

@@ -110,7 +110,7 @@ namespace ClashOfClickers.UI
             {
                 // For skills the skill id is cast straight to the HeroSkill enum, so ids must
                 // match that enum's values.
-                return BehaviourModifiersManager.Instance.IsSkillAffectingSelf((BehaviourModifiersManager.HeroSkill)skillId) ? SkillIconControl.ColorState.SELF_BUFF : SkillIconControl.ColorState.HERO_BUFF;
+                return BehaviourModifiersManager.Instance.IsSkillAffectingSelf((BehaviourModifiersManager.HeroSkill)skillId) ? SkillIconControl.ColorState.AFECTTING_ALLY : SkillIconControl.ColorState.AFFECTING_ENEMY;
             }
         }
     }

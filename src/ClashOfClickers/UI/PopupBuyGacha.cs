@@ -285,12 +285,12 @@ namespace ClashOfClickers.UI
                 {
                     // The gem popup gets the full chest price and subtracts the player's current
                     // gems itself.
-                    PopupsScreenController.GetAndShowPopup(PopupsScreenController.BuyGemsPopup, waitPopupToClose: true, fillScreen: true, Singleton<GachaManager>.Instance.GetGachaPrice(_parameters.GachaIndex));
+                    PopupsScreenController.GetAndShowPopup(PopupsScreenController.BuyGemsPopup, open: true, animate: true, Singleton<GachaManager>.Instance.GetGachaPrice(_parameters.GachaIndex));
                 }
                 else if (currency == GachaManager.GachaCurrency.SOFT2)
                 {
                     PopupMoreGold moreGold = (PopupMoreGold)
-                        PopupsScreenController.GetAndShowPopup(PopupsScreenController.MoreGoldPopup, waitPopupToClose: true, fillScreen: true, Singleton<GachaManager>.Instance.GetGachaPrice(_parameters.GachaIndex));
+                        PopupsScreenController.GetAndShowPopup(PopupsScreenController.MoreGoldPopup, open: true, animate: true, Singleton<GachaManager>.Instance.GetGachaPrice(_parameters.GachaIndex));
                     // After gold is bought, the chest is granted through the same path as a direct
                     // purchase.
                     moreGold.SetSuccessAction(GiveGachaAndOpenGachaScreen);

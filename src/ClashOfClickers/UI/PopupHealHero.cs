@@ -149,7 +149,7 @@ namespace ClashOfClickers.UI
 				// Showing requires customData to be a HeroData; any other object fails this cast,
 				// and null fails on the next line when Id is read.
 				_heroData = (HeroData)customData;
-				_heroCard.Configure(_heroData.Id, _heroData, affectedByHpBar: true);
+				_heroCard.Configure(_heroData.Id, _heroData, showLifeBar: true);
 				UpdatePotionsInventory();
 				Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIButtonSelectMenu);
 			}

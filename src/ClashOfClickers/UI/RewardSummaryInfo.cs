@@ -75,7 +75,7 @@ namespace ClashOfClickers.UI
 				_heroCardControl.ConfigureGenericHero(reward.SubType, reward.Rarity, reward.Level);
 				_heroAmount.text = string.Format(RewardAmountFormat, reward.Count.ToPrettyString(2));
 			}
-            else if (reward.Type == (int)GachaManager.GachaRewardType.COLLECTIBLE)
+            else if (reward.Type == (int)GachaManager.GachaRewardType.INVENTORY_ITEM)
             {
 				var collectible = EconomyManager.Instance.GetCollectible(reward.SubType);
 				var colorId     = EconomyManager.Instance.GetCollectibleRarity(collectible.Rarity).BackgroundId;
@@ -95,7 +95,7 @@ namespace ClashOfClickers.UI
                     // index into the array passed to Init.
                     _genericIcon.sprite = _itemSprite[reward.SubType];
                 }
-                else if (reward.Type == (int)GachaManager.GachaRewardType.VIP_POINTS)
+                else if (reward.Type == (int)GachaManager.GachaRewardType.SOFT2)
                 {
                     _genericIcon.sprite = _soft2PointsSprite;
                 }
