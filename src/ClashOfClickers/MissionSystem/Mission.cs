@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using ClashOfClickers.Managers;
-using PluginsTemplate.Managers;
 using TaldeNor.DesignPatterns;
 using UnityEngine;
 
@@ -211,7 +210,6 @@ namespace ClashOfClickers.MissionSystem
                 _data.CurrentAmount = new CocDouble(_data.TargetAmount);
                 _data.State = State.Complete;
                 _statistics.CompleteMission();
-                Singleton<AnalyticsManager>.Instance.SendEventMission(Id, _statistics.TimesCompleted, TargetAmount, RewardAmount);
                 OnMissionUpdate();
                 OnMissionCompleted(this);
             }
