@@ -532,6 +532,9 @@ namespace ClashOfClickers.Managers
 			
 		}
 
+		/// <summary>
+		/// Shows the screen on a channel with no offset or transition.
+		/// </summary>
 		public bool ShowScreen(ScreenController screenController, int channel = 0, bool waitForAllPendingLoads = false, ShowMode mode = ShowMode.Push)
 		{
 			return ShowScreen(screenController, new ShowParameters(channel, 0.0f, 0.0f, waitForAllPendingLoads, mode));
