@@ -1,29 +1,28 @@
-using System.Numerics;
-
 namespace ClashOfClickers
 {
     /// <summary>
-    /// Whole number of any size, the integer counterpart of CocDouble.
+    /// Whole-number counterpart of CocDouble: an amount held as a long.
     /// </summary>
     public class CocInt
     {
-        private BigInteger value;
+        private long value;
 
-        public CocInt(long value) { this.value = value; }
+        public CocInt(long value)
+        {
+            this.value = value;
+        }
 
-        private CocInt(BigInteger value) { this.value = value; }
+        /// <summary>
+        /// The product truncated toward zero, like an int cast.
+        /// </summary>
+        public static CocInt operator *(CocInt l, float r)
+        {
+            return new CocInt((long)(l.value * (double)r));
+        }
 
         public override string ToString()
         {
             return value.ToString();
-        }
-
-        public static CocInt operator *(CocInt l, float r)
-        {
-            // Whole factors multiply exactly; a fraction truncates the product toward zero.
-            if (r == System.Math.Floor(r))
-                return new CocInt(l.value * new BigInteger(r));
-            return new CocInt(new BigInteger((double) l.value * r));
         }
     }
 }
