@@ -119,10 +119,10 @@ namespace ClashOfClickers.UI
 
         private string GetBoosterTooltipText(int boosterId, float offeringValue)
         {
-            // The text is always built with the ExpMultiplier formatter, whatever booster type the
+            // The text is always built with the booster offer formatter, whatever booster type the
             // id has. It receives the dealer stored by ConfigOffering, so call ConfigOffering
             // before anything else.
-            string values = OfferingManager.Instance.OfferingInfoFuncs[DocBooster.EnumType.ExpMultiplier].Invoke(boosterId, offeringValue, _dealer);
+            string values = OfferingManager.Instance.OfferingInfoFuncs[GlobalConstants.OfferBooster].Invoke(boosterId, offeringValue, _dealer);
             return string.Format(TextsInGameData.Instance.GetTooltipDescription(boosterId), values);
         }
 
