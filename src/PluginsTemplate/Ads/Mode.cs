@@ -1,8 +1,8 @@
 namespace PluginsTemplate.Ads
 {
 	/// <summary>
-	/// AUTOMATIC fetches the next ad of a tag as soon as the shown one closes; NON_AUTOMATIC
-	/// leaves every fetch to the game.
+	/// AUTOMATIC lets the ad network fetch ads by itself; NON_AUTOMATIC leaves every fetch to the
+	/// game.
 	/// </summary>
 	public enum Mode
 	{
