@@ -1,6 +1,7 @@
 // Stand-in for the Heyzap ads SDK (only what PluginsTemplate.Ads.HeyzapMediator calls).
 // No ad network is reached: an ad that is fetched is available at once, and showing it
-// reports "show" and then "hide" to the display listener, logging what it is given.
+// reports "show" and then "hide" to the display listener (and, with automatic fetching, is
+// fetched again), logging what it is given. Showing an ad that was not fetched reports "failed".
 using System;
 using System.Collections.Generic;
 
@@ -11,8 +12,12 @@ namespace Heyzap
         public const int FLAG_NO_OPTIONS = 0;
         public const int FLAG_DISABLE_AUTOMATIC_FETCHING = 1;
 
+        /// <summary>Unless FLAG_DISABLE_AUTOMATIC_FETCHING was given, a closed ad is fetched again.</summary>
+        public static bool AutomaticFetching { get; private set; } = true;
+
         public static void Start(string publisherId, int options)
         {
+            AutomaticFetching = (options & FLAG_DISABLE_AUTOMATIC_FETCHING) == 0;
             UnityEngine.Debug.Log("[Heyzap] Start " + publisherId + " options " + options);
         }
 
@@ -53,6 +58,7 @@ namespace Heyzap
             }
             Listener?.Invoke("show", options.Tag);
             Listener?.Invoke("hide", options.Tag);
+            if (HeyzapAds.AutomaticFetching) Fetch(options.Tag);
         }
     }
 
