@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using AlleTro.Analytics;
+using PluginsTemplate.Managers;
 using Newtonsoft.Json.Linq;
 using RecordsService;
 using UnityEngine;
@@ -72,6 +73,35 @@ namespace Game.Tests
 
             Assert.Equal("AWS4-HMAC-SHA256 Credential=" + Constants.AWSAccesKey + "/" + scope +
                          ", SignedHeaders=" + signed + ", Signature=" + signature, received.Headers["authorization"]);
+        }
+
+        /// <summary>
+        /// The ads manager starts itself, preloads the rewarded placements through its mediator,
+        /// freezes the game while an ad is on screen and tells the tag's and the "Ad-Any" listeners
+        /// when it closes; a second show with nothing fetched fails and tells the player.
+        /// </summary>
+        [Fact]
+        public void ARewardedAdFreezesTheGameWhileShownAndAnUnfetchedOneFails()
+        {
+            var ads = new GameObject("Ads").AddComponent<AdsManager>();
+            Assert.True(ads.IsInitialized());
+
+            float timeScaleWhileShown = -1;
+            int closed = 0, anyClosed = 0, failed = 0;
+            AndroidMessage.Open.Clear();
+            ads.GetCallbacks(ads.FreeGachaId, AdType.Rewarded).OnShow += () => timeScaleWhileShown = Time.timeScale;
+            ads.GetCallbacks(ads.FreeGachaId, AdType.Rewarded).OnClose += () => closed++;
+            ads.GetCallbacks(ads.FreeGachaId, AdType.Rewarded).OnFailed += () => failed++;
+            ads.GetCallbacks(ads.AnyAdId, AdType.Rewarded).OnClose += () => anyClosed++;
+
+            ads.Show(ads.FreeGachaId, AdType.Rewarded);
+            Assert.Equal(0f, timeScaleWhileShown);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal((1, 1, 0), (closed, anyClosed, failed));
+
+            ads.Show(ads.FreeGachaId, AdType.Rewarded);
+            Assert.Equal((1, 1, 1), (closed, anyClosed, failed));
+            Assert.Contains(AndroidMessage.Open, m => m.title == "Video not available");
         }
 
         private static string Hex(byte[] bytes) => Convert.ToHexString(bytes).ToLowerInvariant();
