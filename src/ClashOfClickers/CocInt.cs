@@ -1,28 +1,29 @@
+using System.Numerics;
+
 namespace ClashOfClickers
 {
     /// <summary>
-    /// Whole-number counterpart of CocDouble: an amount held as a long.
+    /// Whole number of any size, the integer counterpart of CocDouble.
     /// </summary>
     public class CocInt
     {
-        private long value;
+        private BigInteger value;
 
-        public CocInt(long value)
-        {
-            this.value = value;
-        }
+        public CocInt(long value) { this.value = value; }
 
-        /// <summary>
-        /// The product truncated toward zero, like an int cast.
-        /// </summary>
-        public static CocInt operator *(CocInt l, float r)
-        {
-            return new CocInt((long)(l.value * (double)r));
-        }
+        private CocInt(BigInteger value) { this.value = value; }
 
         public override string ToString()
         {
             return value.ToString();
+        }
+
+        public static CocInt operator *(CocInt l, float r)
+        {
+            // Whole factors multiply exactly; a fraction truncates the product toward zero.
+            if (r == System.Math.Floor(r))
+                return new CocInt(l.value * new BigInteger(r));
+            return new CocInt(new BigInteger((double) l.value * r));
         }
     }
 }
