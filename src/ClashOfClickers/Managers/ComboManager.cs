@@ -6,7 +6,7 @@ namespace ClashOfClickers.Managers
     /// <summary>
     /// The totem's tap combo, driven by the "Combo - Totem" steps: tapping a level's steps in turn,
     /// each within the level's step time, raises the combo level; a step that runs out of time
-    /// lowers it by one.
+    /// lowers it by one. Taps are the frame's taps on the "TapZone" that InputManager counted.
     /// </summary>
     public class ComboManager
     {
@@ -48,7 +48,8 @@ namespace ClashOfClickers.Managers
             if (_comboLv > 0 || _step > 0 || _stepTaps > 0 || taps > 0)
                 _stepTime += Time.deltaTime;
 
-            if (_stepTime > combo.StepTime)
+            // The skill tree's combo-time modifier lengthens every step's time.
+            if (_stepTime > combo.StepTime * (1f + BehaviourModifiersManager.Instance.ComboTimeModifierValue))
             {
                 ResetSteps();
                 if (_comboLv > 0)
