@@ -1,16 +1,32 @@
 using System;
+using System.IO;
 
 namespace Host
 {
     /// <summary>
     /// The start: plays the Unity player's part for the game's boot scene.
+    /// Usage: Host [--save DIR] [commands-file]; commands, one a line, come from the file or standard input:
+    /// wait SECONDS, tap PATH, touch X Y, show, quit.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            Console.Error.WriteLine("The boot scene cannot start yet: Startup is not in the build (see README).");
-            return 1;
+            string save = Path.Combine(Directory.GetCurrentDirectory(), "save"), file = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--save" && i + 1 < args.Length) save = args[++i];
+                else file = args[i];
+            }
+            Boot.Start(save);
+            using (var input = file != null ? new StreamReader(file) : Console.In)
+            {
+                string line;
+                while ((line = input.ReadLine()) != null)
+                    if (!Boot.Execute(line, Console.Out)) return 0;
+            }
+            Boot.Quit();
+            return 0;
         }
     }
 }

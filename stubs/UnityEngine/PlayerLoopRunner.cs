@@ -82,6 +82,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.Reset();
             Resources.UnloadAll();
             PlayerPrefs.Unload();
+            Input.Reset();
             HasQuit = false;
             s_QuitRequested = false;
         }

@@ -1,0 +1,132 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ClashOfClickers;
+using TaldeNor.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The Unity player's part: sets the save folder, builds the boot scene (Resources/Scenes/Boot.scene.json)
+    /// as a scene load does, runs the player loop and carries out the commands a player (or a script) gives.
+    /// </summary>
+    public static class Boot
+    {
+        /// <summary>True once Loading.OnAllLoaded has fired in this run.</summary>
+        public static bool AllLoaded { get; private set; }
+
+        /// <summary>Builds the boot scene with its save folder (null: the default one); its objects wake now and start
+        /// on the first frame.</summary>
+        public static GameObject[] Start(string saveFolder)
+        {
+            if (saveFolder != null) Application.persistentDataPath = Path.GetFullPath(saveFolder);
+            Loading.OnAllLoaded -= OnAllLoaded;
+            Loading.OnAllLoaded += OnAllLoaded;
+            AllLoaded = false;
+            var roots = SceneBuilder.LoadSceneFile("Boot");
+            if (roots == null) throw new FileNotFoundException("No Scenes/Boot.scene.json under " + Resources.RootPath);
+            return roots;
+        }
+
+        static void OnAllLoaded(Loading sender, EventArgs e) => AllLoaded = true;
+
+        /// <summary>Runs one command line; false once the run has ended (quit).</summary>
+        public static bool Execute(string line, TextWriter output)
+        {
+            var parts = line.Trim().Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return !PlayerLoopRunner.HasQuit;
+            var arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "wait":
+                    if (float.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds)) PlayerLoopRunner.RunSeconds(seconds);
+                    else output.WriteLine("wait: a number of seconds is needed");
+                    break;
+                case "tap":
+                    if (!EventSystem.Click(arg)) output.WriteLine("tap: nothing to tap at " + arg);
+                    else PlayerLoopRunner.RunFrame();
+                    break;
+                case "touch":
+                    var xy = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+                        && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var y))
+                    {
+                        Input.Tap(new Vector2(x, y));
+                        PlayerLoopRunner.RunFrames(2);
+                    }
+                    else output.WriteLine("touch: X and Y are needed");
+                    break;
+                case "show":
+                    output.Write(Show());
+                    break;
+                case "quit":
+                    Quit();
+                    break;
+                default:
+                    output.WriteLine("unknown command: " + parts[0] + " (wait SECONDS, tap PATH, touch X Y, show, quit)");
+                    break;
+            }
+            return !PlayerLoopRunner.HasQuit;
+        }
+
+        /// <summary>The player leaves: the app goes to the background, then quits (PlayerPrefs are written).</summary>
+        public static void Quit()
+        {
+            if (PlayerLoopRunner.HasQuit) return;
+            PlayerLoopRunner.Pause(true);
+            PlayerLoopRunner.Quit();
+        }
+
+        /// <summary>
+        /// The active screens (and other active canvases, such as the loading bar), each with its active objects that
+        /// show a text or take a tap, by the path a tap command names.
+        /// </summary>
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (var screen in UnityEngine.Object.FindObjectsOfType<ScreenController>())
+                if (screen.View != null && screen.gameObject.activeInHierarchy) ShowTree(sb, screen.gameObject, screen.name);
+            foreach (var canvas in UnityEngine.Object.FindObjectsOfType<Canvas>())
+            {
+                if ((object)canvas.transform.parent != null || canvas.GetComponentInParent<ScreenController>() != null) continue;
+                if (canvas.gameObject.activeInHierarchy) ShowTree(sb, canvas.gameObject, canvas.name);
+            }
+            return sb.ToString();
+        }
+
+        static void ShowTree(StringBuilder sb, GameObject root, string path)
+        {
+            sb.Append("== ").Append(path).AppendLine();
+            foreach (Transform child in root.transform) ShowObject(sb, child.gameObject, path + "/" + child.name);
+        }
+
+        static void ShowObject(StringBuilder sb, GameObject go, string path)
+        {
+            if (!go.activeSelf) return;
+            var state = State(go);
+            if (state.Length > 0) sb.Append("  ").Append(path).Append(state).AppendLine();
+            foreach (Transform child in go.transform) ShowObject(sb, child.gameObject, path + "/" + child.name);
+        }
+
+        static string State(GameObject go)
+        {
+            var s = new StringBuilder();
+            var text = go.GetComponent<Text>();
+            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) s.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+            var slider = go.GetComponent<Slider>();
+            if (slider != null) s.Append(" slider=").Append(slider.value.ToString("0.##", CultureInfo.InvariantCulture));
+            var toggle = go.GetComponent<Toggle>();
+            if (toggle != null) s.Append(toggle.isOn ? " [on]" : " [off]");
+            var control = go.GetComponent<ControlInput>();
+            var selectable = go.GetComponent<Selectable>();
+            if ((control != null && control.enabled) || (selectable != null && selectable.enabled))
+                s.Append(selectable != null && !selectable.interactable ? " [tap, off]" : " [tap]");
+            return s.ToString();
+        }
+    }
+}
