@@ -90,6 +90,8 @@ namespace ClashOfClickers.Managers
             {
                 ResetAllCanSpawn(false);
                 Singleton<GameBuilderManager>.Instance.BuilderCrowRewardSpawnManager.ReleaseAll();
+                // The released crows end here, so none holds the one-crow lock once the booster ends.
+                _crowActive = false;
             }
         }
 

@@ -158,10 +158,10 @@ namespace ClashOfClickers.UI
                     SetCellState(CellState.CLAIM_READY);
                 }
             }
-            else if (state == MerchandOfferingState.WAITING)
+            else if (state == MerchandOfferingState.WAITING || state == MerchandOfferingState.LOCKED)
             {
-                // A waiting offer that is not ad-paid changes no state here, so the cell keeps
-                // whatever visuals it had before.
+                // A locked (or waiting) ad offer shows the watch-ad button; only ad offers start
+                // locked.
                 if(_offerType == OfferPaymentType.AD)
                 {
                     SetCellState(CellState.VIEW_AD);

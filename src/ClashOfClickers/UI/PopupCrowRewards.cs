@@ -260,9 +260,9 @@ namespace ClashOfClickers.UI
 
         private void OnBoosterActivatedHandler(int boosterId)
         {
-            // A booster activating elsewhere closes this popup; the fourth argument is passed to
-            // the base Show overload.
-            Show(false, true, null, true);
+            // A booster activating elsewhere closes this popup as a popup, so it leaves the popups'
+            // stack.
+            Show(false, true);
         }
         #endregion
 

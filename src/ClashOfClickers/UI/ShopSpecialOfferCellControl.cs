@@ -276,10 +276,11 @@ namespace ClashOfClickers.UI
                         (_itemsParentsTransform[0].gameObject.activeInHierarchy && _itemsParentsTransform[2].gameObject.activeInHierarchy));
             }
 
-            // Hides the template slots used for cloning; the booster template is not hidden here.
+            // Hides the template slots used for cloning.
             _itemChestSlotReference.gameObject.SetActive(false);
             _itemGemsSlotReference.gameObject.SetActive(false);
             _itemGoldSlotReference.gameObject.SetActive(false);
+            _itemBoosterSlotReference.gameObject.SetActive(false);
 
         }
 
