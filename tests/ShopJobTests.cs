@@ -18,7 +18,6 @@ namespace Game.Tests
     static class GameBoot
     {
         static bool s_booted;
-        public static System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
 
         public static void Start()
         {
@@ -26,7 +25,6 @@ namespace Game.Tests
             {
                 s_booted = true;
                 Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "job-tests", Guid.NewGuid().ToString("N"));
-                Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error) Errors.Add(m + " " + st); };
                 SceneBuilder.LoadSceneFile("Boot");
                 Assert.True(PlayerLoopRunner.RunUntil(() => InAppsManager.Instance != null && InAppsManager.Instance.IsInitialized(), 60));
                 PlayerLoopRunner.RunSeconds(2);
@@ -165,6 +163,74 @@ namespace Game.Tests
             Assert.Equal(gems + EconomyManager.Instance.GetShopGems(5).Quantity, UserManager.Instance.Resource3Hard);
             // The purchase was consumed: nothing is left to restore.
             Assert.False(AlleTro.Bridge.IsProductPurchased(product));
+        }
+
+        /// <summary>
+        /// The scheduler (EventManager, once a second): offers unlock by record stage, one runs at a
+        /// time and the others queue; an unpaid offer purchase changes nothing, a paid one grants its
+        /// items, ends the offer and counts the buy (the starter pack sells once); the queued offer
+        /// waits out the rest between offers.
+        /// </summary>
+        [Fact]
+        public void OffersUnlockByStageRunOneAtATimeQueueTheRestAndStopSellingAtTheirBuyLimit()
+        {
+            GameBoot.Start();
+            var status = UserManager.Instance.SpecialOffersStatus;
+            var starter = status.OffersData[0];
+            var second = status.OffersData[1];
+            Assert.True(UserManager.Instance.RecordStage < 3);
+            PlayerLoopRunner.RunSeconds(1.5f);
+            Assert.Null(EventManager.Instance.RunningOffer);
+            Assert.Null(starter.UnlockedTime);
+
+            // Stage 3 unlocks the starter pack (shown at once), not the second offer (stage 5).
+            UserManager.Instance.SetStage(3);
+            PlayerLoopRunner.RunSeconds(1.5f);
+            Assert.Equal(0, EventManager.Instance.RunningOffer.Doc.Id);
+            Assert.Null(second.UnlockedTime);
+            // Stage 5 unlocks the second one, which waits in the queue.
+            UserManager.Instance.SetStage(5);
+            PlayerLoopRunner.RunSeconds(1.5f);
+            Assert.Equal(0, EventManager.Instance.RunningOffer.Doc.Id);
+            Assert.Equal(new[] { 1 }, status.PendingOffers);
+
+            // The running offer is the shop's banner; the store answers unpaid: nothing changes.
+            OpenShop(BuilderShopMainScreenController.GoldSectionId);
+            GameObject buy = GameObject.Find(Content + "ShopSpecialOfferCell(Clone)/_buyControlInput");
+            CocDouble gems = UserManager.Instance.Resource3Hard;
+            StartPurchase(buy);
+            Assert.Equal(0, EventManager.Instance.RunningOffer.Doc.Id);
+            Assert.Equal(0, starter.Buys);
+            Assert.Equal(gems, UserManager.Instance.Resource3Hard);
+
+            // Paid (the test's own call): gems, gold and the booster are given once, the offer ends.
+            AndroidInAppPurchaseManager.AllowTestPurchase(InAppsManager.Instance.GetProductID(6));
+            CocDouble gold = UserManager.Instance.Resource2;
+            StartPurchase(buy);
+            PlayerLoopRunner.RunSeconds(1.5f);
+            Assert.Equal(gems + EconomyManager.Instance.GetShopGems(0).Quantity, UserManager.Instance.Resource3Hard);
+            Assert.True(UserManager.Instance.Resource2 > gold);
+            Assert.True(BoosterManager.Instance.IsBoosterActive(3));
+            Assert.Equal(1, starter.Buys);
+            Assert.Null(EventManager.Instance.RunningOffer);
+            Assert.False(GameObject.Find(Content + "ShopSpecialOfferCell(Clone)"));
+
+            // The queued offer waits for the rest between offers to pass.
+            Assert.True(EventManager.Instance.AreOffersInRestTime());
+            Assert.Equal(new[] { 1 }, status.PendingOffers);
+            status.LastTimeOfferEnded = status.LastTimeOfferEnded.Value.AddMinutes(-EconomyManager.GlobalParameters.SpecialOffersMinutesBetweenOffers - 1);
+            PlayerLoopRunner.RunSeconds(1.5f);
+            Assert.Equal(1, EventManager.Instance.RunningOffer.Doc.Id);
+            Assert.Empty(status.PendingOffers);
+
+            // When it expires, the starter pack (bought once, its limit) never comes back.
+            second.LastTimeStarted = second.LastTimeStarted.Value.AddMinutes(-EconomyManager.Instance.GetSpecialOffer(1).MinutesDuration - 1);
+            starter.LastTimeEnded = starter.LastTimeEnded.Value.AddDays(-30);
+            status.LastTimeOfferEnded = null;
+            PlayerLoopRunner.RunSeconds(3.5f);
+            Assert.Null(EventManager.Instance.RunningOffer);
+            Assert.NotNull(second.LastTimeEnded);
+            Assert.Empty(status.PendingOffers);
         }
     }
 }
