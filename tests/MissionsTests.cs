@@ -5,6 +5,7 @@ using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using ClashOfClickers.MissionSystem;
+using PluginsTemplate.Managers;
 using UnityEngine;
 using Xunit;
 
@@ -64,6 +65,23 @@ namespace Game.Tests
             }
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
+            // Startup's order once the data and the profile are in; a tap's orbs need them.
+            if (BehaviourModifiersManager.Instance == null)
+            {
+                new GameObject("BehaviourModifiers").AddComponent<BehaviourModifiersManager>().Init();
+            }
+            EconomyManager.Instance.InitPostDocumentLoad();
+            UserManager.Instance.InitPostDocumentLoad();
+            EconomyManager.Instance.InitCaches();
+            if (BoosterManager.Instance == null)
+            {
+                new GameObject("Boosters").AddComponent<BoosterManager>().Init();
+            }
+            // Paying a currency reports it to analytics.
+            if (AnalyticsManager.Instance == null)
+            {
+                SceneBuilder.Create("Analytics", typeof(AnalyticsManager));
+            }
 
             List<DocMission> data = EconomyManager.Instance.Missions.Missions;
             savedDocs.AddRange(data);
