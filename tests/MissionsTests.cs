@@ -159,5 +159,53 @@ namespace Game.Tests
                 RestoreData(savedDocs);
             }
         }
+
+        [Fact]
+        public void TheRunningMissionsAndTheChestComeBackFromTheSavedProfile()
+        {
+            var savedDocs = new List<DocMission>();
+            try
+            {
+                MissionSystemManager missions = Boot(savedDocs, EarnGold);
+                EconomyManager.Instance.Missions.Missions.Add(PassiveOrbs);
+
+                // A skipped mission is replaced by another, at no chest points.
+                Mission skipped = missions.CurrentMissions[0];
+                Mission skippedEvent = null;
+                missions.OnMissionSkipped += (old, m) => skippedEvent = old;
+                missions.SkipMission(skipped);
+                Mission running = missions.CurrentMissions[0];
+                Assert.Same(skipped, skippedEvent);
+                Assert.Equal(PassiveOrbs.Id, running.Id);
+                Assert.Equal(0, missions.ChestMission.Progress);
+
+                GameBuilderManager.Instance.NotifyVisualGenerationOrb(new CocDouble(30));
+                missions.ChestMission.AddPoints(3);
+                Assert.Equal(3, missions.ChestMission.Progress);
+                UserManager.Instance.SavePlayerData();
+
+                // A restart: the profile read back from PlayerPrefs, the missions built again.
+                Application.persistentDataPath = Application.persistentDataPath;
+                UserManager.Instance.Init();
+                missions.Init();
+
+                Mission restored = missions.CurrentMissions[0];
+                Assert.NotSame(running, restored);
+                Assert.Equal(PassiveOrbs.Id, restored.Id);
+                Assert.Equal(new CocDouble(30), restored.CurrentAmount);
+                Assert.Equal(new CocDouble(100), restored.TargetAmount);
+                Assert.Equal(new CocDouble(7), restored.RewardAmount);
+                Assert.Equal(3, missions.ChestMission.Progress);
+
+                // The chest holds no more than it requires, and then waits to be claimed.
+                missions.ChestMission.AddPoints(10);
+                Assert.Equal(missions.ChestMission.MissionPointsRequired, missions.ChestMission.Progress);
+                Assert.True(missions.ChestMission.MissionComplete);
+            }
+            finally
+            {
+                RestoreData(savedDocs);
+            }
+        }
     }
 }
