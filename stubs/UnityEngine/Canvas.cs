@@ -129,6 +129,8 @@ namespace UnityEngine
 
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
+            // A rectangle scaled to nothing (a hidden widget) covers no screen point.
+            if (rect.lossyScale.x == 0f || rect.lossyScale.y == 0f) return false;
             Vector2 local;
             return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
         }
