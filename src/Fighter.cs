@@ -154,10 +154,12 @@ public abstract class Fighter : MonoBehaviour
 
     private void OnEnable()
     {
-        // Only trigger behaviour when in game
+        // Only trigger behaviour when in game. The pools activate their heroes and the first unit
+        // of each prefab during PreTransition (the first state, where the None this was written
+        // against stood), and those are never enabled again when spawned.
         if (_gameBattleManagerInstance.State == GameBattleManager.GameBattleState.Playing ||
             _gameBattleManagerInstance.State == GameBattleManager.GameBattleState.Paused ||
-            _gameBattleManagerInstance.State == GameBattleManager.GameBattleState.Stopped)
+            _gameBattleManagerInstance.State == GameBattleManager.GameBattleState.PreTransition)
         {
             // Stop all coroutines to avoid repeating them
             StopAllCoroutines();
@@ -536,7 +538,7 @@ public abstract class Fighter : MonoBehaviour
 
         // En base a unitDamage, DamageModifier y DefenseModifier del que recibe el dmg, calcular
         // el damage final
-        float finalDamage = (unitDamage + unitDamageModifier - unitDefenseModifier) * GetModifyDamageFactor(this);
+        float finalDamage = (unitDamage + unitDamageModifier - unitDefenseModifier) * attackedFighter.GetModifyDamageFactor(this);
 
         // Inliger al attackedFighter el damage
         attackedFighter.ApplyDamage(finalDamage);

@@ -17,6 +17,7 @@ public class HealingFX : PowerUpFX
     private Vector3 _offset;
 
     private float _secondsPassed;
+    private bool _finished;
     private Transform _originalParent;
 
     private void Update()
@@ -57,16 +58,17 @@ public class HealingFX : PowerUpFX
     protected override void InitEffects()
     {
         _secondsPassed = 0;
+        _finished = false;
         _particleSystem.Play();
     }
 
     protected override void UpdateParticles()
     {
         _secondsPassed += Time.deltaTime;
-        // This condition stays true on every later frame, so OnFXFinished and the end notification
-        // repeat each frame until the object is released.
-        if (_secondsPassed > _effectTime)
+        // The flag keeps OnFXFinished and the end notification to one per use.
+        if (_secondsPassed > _effectTime && !_finished)
         {
+            _finished = true;
             OnFXFinished(PoolObjType.HealingFX);
             Singleton<GameBattleManager>.Instance.NotifyOnPowerUpEnd(PoolObjType.HealingFX, null);
         }

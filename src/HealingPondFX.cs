@@ -65,7 +65,7 @@ public class HealingPondFX : PowerUpFX
         // Clearing the handle is needed for pooled reuse, otherwise the fade would never start
         // again.
         _fadeOutCoroutine = null;
-        _poolObjectType = isPlayer ? PoolObjType.PondFXAlly : PoolObjType.PondFXEnemy;
+        _poolObjectType = isPlayer ? PoolObjType.HealingPondFXAlly : PoolObjType.HealingFXEnemy;
     }
 
     public override void OnFXFinished(PoolObjType type)

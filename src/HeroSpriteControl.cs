@@ -184,9 +184,8 @@ public class HeroSpriteControl : SpriteControl
 
     public override void EnableDamageGlow(Color color, float duration)
     {
-        // The damage flash only plays while a death animation is running; at any other time this
-        // call does nothing.
-        if (_deathAnimation != null)
+        // The damage flash plays while no death animation is running.
+        if (_deathAnimation == null)
         {
             SetDragonBoneCache();
             SetDragonBoneGlowColor(color);

@@ -35,6 +35,8 @@ public class PondFX : PowerUpFX
     private float _effectTime;
     private float _secondsPassedSinceStart;
 
+    private ClashOfClickers.Pooling.PoolObjType _poolObjectType;
+
     private void Update()
     {
         UpdateParticles();
@@ -51,6 +53,7 @@ public class PondFX : PowerUpFX
         // The duration is counted from spawn, so a duration shorter than _pondSpawnTime is only
         // checked once the intro ends.
         _effectTime = (powerUpInfo as FighterEffectOverTimePowerUpInfo).Duration;
+        _poolObjectType = isPlayer ? ClashOfClickers.Pooling.PoolObjType.PondFXAlly : ClashOfClickers.Pooling.PoolObjType.PondFXEnemy;
     }
 
     public override void OnFXFinished(ClashOfClickers.Pooling.PoolObjType type)
@@ -93,11 +96,11 @@ public class PondFX : PowerUpFX
 
         if (_fxstate == FXState.FX && _secondsPassedSinceStart >= _effectTime)
         {
-            // Always released as the ally pool type, even when the pond was spawned for the enemy.
-            OnFXFinished(ClashOfClickers.Pooling.PoolObjType.PondFXAlly);
+            // Released under the pool type of the side it was spawned for.
+            OnFXFinished(_poolObjectType);
             // The OUTRO state stops the release from running again on later frames.
             _fxstate = FXState.OUTRO;
-            Singleton<GameBattleManager>.Instance.NotifyOnPowerUpEnd(ClashOfClickers.Pooling.PoolObjType.PondFXAlly, null);
+            Singleton<GameBattleManager>.Instance.NotifyOnPowerUpEnd(_poolObjectType, null);
         }
     }
 }

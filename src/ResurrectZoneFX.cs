@@ -95,7 +95,7 @@ public class ResurrectZoneFX : PowerUpFX
         _spawnManager.OnResurrectedAllWarriorsSpawn -= OnResurrectedAllWarriorsHandler;
         _spawnManager.OnResurrectedAllWarriorsSpawn += OnResurrectedAllWarriorsHandler;
 
-        _poolObjectType = isPlayer ? PoolObjType.NormalAllyZone : PoolObjType.NormalEnemyZone;
+        _poolObjectType = isPlayer ? PoolObjType.ResurrectFXAlly : PoolObjType.ResurrectFXEnemy;
 
         InitEffects();
     }

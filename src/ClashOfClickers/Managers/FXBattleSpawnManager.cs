@@ -66,6 +66,8 @@ namespace ClashOfClickers.Managers
 
                 this.Release(objType, _currentSpawns[i]);
             }
+            // The fight effects were released above: none may still block or be released again.
+            _listPoolWarriors.Clear();
         }
 
         public void ReleaseFX(PoolObjType type, Transform t)

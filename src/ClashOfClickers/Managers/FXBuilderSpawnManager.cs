@@ -40,9 +40,8 @@ namespace ClashOfClickers.Managers
 
         public override void ReleaseAll()
         {
-            // Iterates forwards while releasing; if Release removes entries from _currentSpawns,
-            // every other effect is skipped.
-            for (int i = 0; i < this._currentSpawns.Count; i++)
+            // Walks backwards because Release removes the entry from _currentSpawns.
+            for (int i = this._currentSpawns.Count - 1; i >= 0; i--)
             {
                 this.Release(PoolObjType.BuilderFXBoard, _currentSpawns[i]);
             }

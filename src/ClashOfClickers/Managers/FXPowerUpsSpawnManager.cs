@@ -77,7 +77,10 @@ namespace ClashOfClickers.Managers
 
     public void ReleasePowerUpOfType(PoolObjType type, Transform transform)
     {
-      if (type == PoolObjType.PondFXAlly || type == PoolObjType.HealingPondFXAlly)
+      // Both sides' ponds start the masks (OnPowerUpSpawnHandler), so both stop them, by the mask
+      // name they were started under.
+      bool isPond = type == PoolObjType.PondFXAlly || type == PoolObjType.PondFXEnemy;
+      if (isPond || type == PoolObjType.HealingPondFXAlly || type == PoolObjType.HealingFXEnemy)
       {
         // The mixed mask only exists while both the pond and healing masks are up, so it has to
         // stop as soon as either pond effect goes.
@@ -86,7 +89,7 @@ namespace ClashOfClickers.Managers
           PondMaskController.Instance.StopPondMask(HealingAndPondFXName);
         }
 
-        PondMaskController.Instance.StopPondMask(type.ToString());
+        PondMaskController.Instance.StopPondMask(isPond ? PondFXName : HealingFXName);
       }
 
       // Removed before Release so ReleaseAll never tries to release this transform a second time.
@@ -102,10 +105,10 @@ namespace ClashOfClickers.Managers
           // The pond mask is set up before spawning so its glow is in place when the effect
           // appears.
           ConfigurePondMask(HealingFXName, BattleData.Instance.HealingGlowColors, PondFXName);
-          SpawnBattlePositionPowerUp(e.IsPlayer ? PoolObjType.HealingFX : PoolObjType.HealingFXEnemy, e.PowerupPosition, e.IsPlayer, e.DeckInd);
+          SpawnBattlePositionPowerUp(e.IsPlayer ? PoolObjType.HealingPondFXAlly : PoolObjType.HealingFXEnemy, e.PowerupPosition, e.IsPlayer, e.DeckInd);
           break;
         case PowerupManager.PowerupList.METEOR_POWERUP:
-          SpawnBattlePositionPowerUp(e.IsPlayer ? PoolObjType.MeteorFX : PoolObjType.MeteorFXEnemy, e.PowerupPosition, e.IsPlayer, e.DeckInd);
+          SpawnBattlePositionPowerUp(e.IsPlayer ? PoolObjType.MeteorFXAlly : PoolObjType.MeteorFXEnemy, e.PowerupPosition, e.IsPlayer, e.DeckInd);
           break;
         case PowerupManager.PowerupList.POND_POISON_POWERUP:
           ConfigurePondMask(PondFXName, BattleData.Instance.PondGlowColors, HealingFXName);

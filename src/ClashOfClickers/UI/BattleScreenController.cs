@@ -99,7 +99,8 @@ namespace ClashOfClickers.UI
 			else
 			#endregion
 			{
-				CocScreenManager.Instance.ShowScreen(BattleHUDScreenController.ScreenController, new ScreenManager.ShowParameters(10));
+				_battleHUDScreenController = BattleHUDScreenController.ScreenController;
+				CocScreenManager.Instance.ShowScreen(_battleHUDScreenController, new ScreenManager.ShowParameters(10));
 			}
 			
 			_battleScreenView.ShipCustomizer.Init();

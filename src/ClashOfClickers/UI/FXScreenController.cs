@@ -100,8 +100,8 @@ namespace ClashOfClickers.UI
 
         public override void OnScreenActivate()
         {
-            // Subscribes on every activation without unsubscribing first, so each extra activation
-            // adds another handler and the flash plays that many more times.
+            // Removed before it is added, so each activation keeps one handler.
+            GameBuilderManager.Instance.OnChangeHorgrAnimationBegin -= OnChangeHorgrAnimationBeginHandler;
             GameBuilderManager.Instance.OnChangeHorgrAnimationBegin += OnChangeHorgrAnimationBeginHandler;
         }
 

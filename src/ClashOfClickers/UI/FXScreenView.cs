@@ -172,7 +172,7 @@ namespace ClashOfClickers.UI
             TweenManager.Instance.TryStopPositionCurve(_ribbonDown);
             TweenManager.Instance.TryStopPositionCurve(_waterUp);
             TweenManager.Instance.NewPositionCurve(_cloudsUp, _cloudsInnerPos, _cloudsOuterPos, _cloudsOpenDuration, _cloudsOpenEasing, _cloudsOpenDelay);
-            TweenManager.Instance.NewPositionCurve(_cloudsDown, _cloudsInnerPos, -_cloudsOuterPos, _cloudsOpenDuration, _cloudsOpenEasing, _cloudsOpenDelay, TweenManager.LoopMode.None, 100000.0f, false, false, onFinishedCallback);
+            TweenManager.Instance.NewPositionCurve(_cloudsDown, _cloudsInnerPos, -_cloudsOuterPos, _cloudsOpenDuration, _cloudsOpenEasing, _cloudsOpenDelay, TweenManager.LoopMode.None, 100000.0f, false, false, OnOpenCloudsFinished);
             TweenManager.Instance.NewPositionCurve(_ribbonDown, _ribbonInnerPos, _ribbonOuterPos, _cloudsOpenDuration, _cloudsOpenEasing, _cloudsOpenDelay);
             TweenManager.Instance.NewPositionCurve(_waterUp, _waterInnerPos, _waterOuterPos, _cloudsOpenDuration, _cloudsOpenEasing, _cloudsOpenDelay);
         }

@@ -37,8 +37,6 @@ namespace ClashOfClickers.UI
             }
             else
             {
-			    // Show(false) already plays the close sound, so a click on close also plays it in
-			    // OnCloseButtonClick, and the sound is heard twice.
 			    Singleton<AudioManager>.Instance.PlayAudioNewInstance(Sounds.AudioUIPanelClose);
             }
 
@@ -66,7 +64,6 @@ namespace ClashOfClickers.UI
 
 		private void OnCloseButtonClick(IControlInput controlInput, PointerEventData eventData)
 		{
-			Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIPanelClose);
 			Show(false);
 		}
 
