@@ -38,7 +38,11 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id) => _triggers.Add(id);
+        public void SetTrigger(int id)
+        {
+            _triggers.Add(id);
+            PlayClip(id);
+        }
         /// <summary>Whether a trigger has been set and not reset (nothing consumes it here).</summary>
         public bool IsTriggerSet(string name) => _triggers.Contains(StringToHash(name));
 
@@ -62,6 +66,52 @@ namespace UnityEngine
         {
             AnimatorStateInfo info;
             return _states.TryGetValue(layerIndex, out info) ? info : default(AnimatorStateInfo);
+        }
+
+        // ---- Clips and their events ---------------------------------------------------------
+        // A trigger plays the controller's clip of the same name (the state it leads to); while the
+        // animator is live the clip's time runs with Time.deltaTime * speed, and each event whose
+        // time is passed is sent, as a message, to the scripts on the animator's object.
+
+        static readonly List<Animator> s_Playing = new List<Animator>();
+        static bool s_Hooked;
+        AnimationClip _clip;
+        float _clipTime;
+
+        void PlayClip(int id)
+        {
+            var clips = runtimeAnimatorController != null ? runtimeAnimatorController.animationClips : null;
+            if (clips == null) return;
+            foreach (var c in clips)
+            {
+                if (c == null || StringToHash(c.name) != id) continue;
+                _clip = c;
+                _clipTime = -1f;
+                if (!s_Playing.Contains(this)) s_Playing.Add(this);
+                if (!s_Hooked) { s_Hooked = true; World.FrameStarted += Tick; }
+                return;
+            }
+        }
+
+        static void Tick()
+        {
+            foreach (var a in s_Playing.ToArray()) a.Advance(Time.deltaTime);
+            s_Playing.RemoveAll(a => a._clip == null);
+        }
+
+        void Advance(float deltaTime)
+        {
+            // A disabled or inactive animator drops its state, as Unity's does by default.
+            if (this == null || !isActiveAndEnabled) { _clip = null; return; }
+            var clip = _clip;
+            float from = _clipTime, to = from < 0f ? 0f : from + deltaTime * speed;
+            _clipTime = to;
+            foreach (var e in clip.events ?? new AnimationEvent[0])
+            {
+                if (_clip != clip || this == null || !isActiveAndEnabled) return;
+                if (e.time > from && e.time <= to) gameObject.SendMessage(e.functionName, e.Parameter, SendMessageOptions.DontRequireReceiver);
+            }
+            if (_clip == clip && to >= clip.length) _clip = null;
         }
     }
 

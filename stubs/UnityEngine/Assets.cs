@@ -161,7 +161,28 @@ namespace UnityEngine
         }
     }
 
-    public class AnimationClip : Object { }
+    /// <summary>A clip's length and events (what an Animator playing it sends); no curves.</summary>
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
 
-    public class RuntimeAnimatorController : Object { }
+    /// <summary>A function called on the animator's object when a playing clip passes its time.</summary>
+    public class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+        public int intParameter { get; set; }
+        public string stringParameter { get; set; }
+
+        // What the receiver gets: the string if one is set, else the int (an enum parameter takes it).
+        internal object Parameter => stringParameter ?? (object)intParameter;
+    }
+
+    /// <summary>The clips of an animator's states, each named after the trigger that plays it.</summary>
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
 }
