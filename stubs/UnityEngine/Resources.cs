@@ -75,11 +75,9 @@ namespace UnityEngine
                     return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : go;
                 if (!any) return null;
             }
-            if (any || typeof(ScriptableObject).IsAssignableFrom(type) || !IsBuiltIn(type))
-            {
-                var asset = LoadAssetFile(path);
-                if ((object)asset != null) return type.IsInstanceOfType(asset) ? asset : null;
-            }
+            // An asset file gives any asset type its data (an engine clip or controller too); without one, art is a blank placeholder.
+            var asset = LoadAssetFile(path);
+            if ((object)asset != null) return type.IsInstanceOfType(asset) ? asset : null;
             if (any || type == typeof(TextAsset))
             {
                 var text = LoadText(path);
@@ -90,8 +88,6 @@ namespace UnityEngine
                 return null;
             return Placeholder(path, type);
         }
-
-        static bool IsBuiltIn(Type t) => Serializer.IsEngineType(t);
 
         static GameObject LoadPrefab(string path)
         {
