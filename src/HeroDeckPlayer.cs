@@ -38,8 +38,9 @@ public class HeroDeckPlayer : HeroDeck
     {
         get
         {
-            // Ids outside the ally hero data count give rank 0.
-            if (HeroId < 0 || HeroId >= Singleton<UserManager>.Instance.GetAllyHeroDataCount())
+            // An empty slot or an id with no ally hero data gives rank 0. Ids are not positions:
+            // they keep growing while merged heroes leave the data.
+            if (HeroId < 0 || Singleton<UserManager>.Instance.GetAllyHeroDataById(HeroId) == null)
             {
                 return 0;
             }

@@ -512,8 +512,10 @@ namespace ClashOfClickers.Managers {
 					ModifySpeedHeroesContrary(skillValue, isPlayer);
 					break;
 				case HeroSkill.HEALTH_SELF_HEROES:
+					ModifyLifeHeroesSelf(skillValue, isPlayer);
 					break;
 				case HeroSkill.HEALTH_CONTRARY_HEROES:
+					ModifyLifeHeroesContrary(skillValue, isPlayer);
 					break;
 				case HeroSkill.DAMAGE_SELF_HEROES:
 					ModifyDamageHeroesSelf(skillValue, isPlayer);
@@ -533,9 +535,11 @@ namespace ClashOfClickers.Managers {
 					break;
 				case HeroSkill.HEALTH_SELF_ALL:
 					ModifyLifeSelf(BuildHeroSkillArrayValues(skillValue, 0, 3), isPlayer);
+					ModifyLifeHeroesSelf(skillValue, isPlayer);
 					break;
 				case HeroSkill.HEALTH_CONTRARY_ALL:
 					ModifyLifeContrary(BuildHeroSkillArrayValues(skillValue, 0, 3), isPlayer);
+					ModifyLifeHeroesContrary(skillValue, isPlayer);
 					break;
 				case HeroSkill.DAMAGE_SELF_ALL:
 					ModifyDamageSelf(BuildHeroSkillArrayValues(skillValue, 0, 3), isPlayer);

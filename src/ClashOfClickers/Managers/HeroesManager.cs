@@ -729,8 +729,7 @@ namespace ClashOfClickers.Managers
         {
             CheckAddLifeAllyHero(heroData);
             float timeAddLife = Singleton<EconomyManager>.Instance.GetDocTierHeroes(heroData.Rank, (int)heroData.Type, heroData.Level).TimeAddLife;
-            timeAddLife *= (1 + Singleton<BehaviourModifiersManager>.Instance.SpeedTimeRecoveryLifeHeroesModifierValue);
-            timeAddLife *= (1 + Singleton<EconomyManager>.Instance.GetPerkModifierValue(EconomyManager.PerkTypes.PerkHeroLifeRecoverTimeModifier));
+            timeAddLife *= (1 + Singleton<BehaviourModifiersManager>.Instance.SpeedTimeRecoveryLifeHeroesModifierValue + Singleton<EconomyManager>.Instance.GetPerkModifierValue(EconomyManager.PerkTypes.PerkHeroLifeRecoverTimeModifier));
             return ((1 - heroData.Hp) / EconomyManager.GlobalParameters.HeroesAmountAddLife) * timeAddLife;
         }
 
@@ -1067,17 +1066,17 @@ namespace ClashOfClickers.Managers
         }
         
         /// <summary>
-        /// The event's HeroId carries a hero type here. Only the first enemy slot with that type is
-        /// marked as in battle.
+        /// The event's HeroId carries the enemy slot index, which enemy slots keep as their HeroId
+        /// (see AddHeroEnemyDeck). Only that slot is marked as in battle.
         /// </summary>
         private void SpawnHeroEnemyHandler(GameBattleManager g, SpawnHeroEventArgs e)
         {
-            int heroType = e.HeroId;
-            if (heroType != -1)
+            int heroId = e.HeroId;
+            if (heroId != -1)
             {
                 for (int i = 0; i < DeckEnemyHeroes.Length; i++)
                 {
-                    if (DeckEnemyHeroes[i].HeroType == heroType)
+                    if (DeckEnemyHeroes[i].HeroId == heroId)
                     {
                         DeckEnemyHeroes[i].IsInBattle = true;
                         Singleton<BehaviourModifiersManager>.Instance.ComputeGlobalModifiers();
@@ -1113,8 +1112,8 @@ namespace ClashOfClickers.Managers
 
         /// <summary>
         /// Combat skills apply only to living deck heroes that are currently in battle, while
-        /// passive skills below need only a living deck hero. Enemy skills are passed false to mark
-        /// them as not from the player's side.
+        /// passive skills below need only a living deck hero. Player skills are passed true and enemy
+        /// skills false, the side each one's values go to.
         /// </summary>
         private void OnComputeGlobalCombatModifiersHandler(BehaviourModifiersManager sender, EventArgs e)
         {
@@ -1132,7 +1131,7 @@ namespace ClashOfClickers.Managers
                     {
                         if (heroDoc.GetSkillType(j) == (int)SkillType.Combat)
                         {
-                            Singleton<BehaviourModifiersManager>.Instance.RunSkillHero(heroDoc.GetSkillId(j), hero.Rank);
+                            Singleton<BehaviourModifiersManager>.Instance.RunSkillHero(heroDoc.GetSkillId(j), hero.Rank, true);
                         }
                     }
                 }
@@ -1172,7 +1171,7 @@ namespace ClashOfClickers.Managers
                     {
                         if (heroDoc.GetSkillType(j) == (int)SkillType.Passive)
                         {
-                            Singleton<BehaviourModifiersManager>.Instance.RunSkillHero(heroDoc.GetSkillId(j), hero.Rank);
+                            Singleton<BehaviourModifiersManager>.Instance.RunSkillHero(heroDoc.GetSkillId(j), hero.Rank, true);
                         }
                     }
                 }
@@ -1282,9 +1281,9 @@ namespace ClashOfClickers.Managers
         {
             TimeSpan timeSpanFromAddLife = TimeUtil.Instance.Now() - heroData.AddLifeDate;
             var secondsFromAddLife = (float)timeSpanFromAddLife.TotalSeconds;
-            // The battle modifier and the perk are added into a single factor here, while
-            // GetHeroSecondsLeftToMaxHP multiplies them as two separate factors. With modifiers of
-            // 0.1 and 0.2, this gives 1.3 and that gives 1.32.
+            // The battle modifier and the perk are added into a single factor, as in
+            // GetHeroSecondsLeftToMaxHP: with modifiers of 0.1 and 0.2 the tick lasts 1.3 times
+            // the tier's time.
             var timeAddLife = Singleton<EconomyManager>.Instance.GetDocTierHeroes(heroData.Rank, (int)heroData.Type, heroData.Level).TimeAddLife *
                 (1 + Singleton<BehaviourModifiersManager>.Instance.SpeedTimeRecoveryLifeHeroesModifierValue + Singleton<EconomyManager>.Instance.GetPerkModifierValue(EconomyManager.PerkTypes.PerkHeroLifeRecoverTimeModifier));
 

@@ -108,9 +108,9 @@ namespace ClashOfClickers.UI
             }
             else
             {
-                // For skills the skill id is cast straight to the HeroSkill enum, so ids must
-                // match that enum's values.
-                return BehaviourModifiersManager.Instance.IsSkillAffectingSelf((BehaviourModifiersManager.HeroSkill)skillId) ? SkillIconControl.ColorState.AFECTTING_ALLY : SkillIconControl.ColorState.AFFECTING_ENEMY;
+                // For skills the id is a behaviour modifier row, whose Type names the HeroSkill, as in
+                // ConfigureSkill.
+                return BehaviourModifiersManager.Instance.IsSkillAffectingSelf(BehaviourModifiersManager.Instance.GetIndexSkillByName(Singleton<EconomyManager>.Instance.GetBehaviourModifiers(skillId).Type)) ? SkillIconControl.ColorState.AFECTTING_ALLY : SkillIconControl.ColorState.AFFECTING_ENEMY;
             }
         }
     }

@@ -121,14 +121,18 @@ namespace ClashOfClickers.UI
             _lifeText.text = "x " + _docTierHero.Health.ToString();
             _damageText.text = "x " + _docTierHero.Damage.ToString();
 
-            _heroCardControl.Configure((int)_heroData.Type, _heroData);
+            // An enemy hero is no owned hero: its card has no id, so no player-deck state shows.
+            _heroCardControl.ConfigureGenericHero((int)_heroData.Type, _heroData.Rank, _heroData.Level);
         }
 
         private void SetSkill(int skillId, int skillType, int skillIndex)
         {
-            bool skillAffectingSelf = BehaviourModifiersManager.Instance.IsSkillAffectingSelf((BehaviourModifiersManager.HeroSkill)skillId);
+            // A skill id is a behaviour modifier row, whose Type names the HeroSkill; a power-up id
+            // names no skill and takes the power-up colour, as in HeroSkillInfoControl.
+            bool isPowerUp = skillType == (int)HeroesManager.SkillType.PowerUp;
+            bool skillAffectingSelf = !isPowerUp && BehaviourModifiersManager.Instance.IsSkillAffectingSelf(BehaviourModifiersManager.Instance.GetIndexSkillByName(EconomyManager.Instance.GetBehaviourModifiers(skillId).Type));
 
-            _skillsIcons[skillIndex].Configure((HeroesManager.SkillType)skillType, skillId, skillAffectingSelf ? SkillIconControl.ColorState.AFECTTING_ALLY : SkillIconControl.ColorState.AFFECTING_ENEMY);
+            _skillsIcons[skillIndex].Configure((HeroesManager.SkillType)skillType, skillId, isPowerUp ? SkillIconControl.ColorState.POWER_UP : skillAffectingSelf ? SkillIconControl.ColorState.AFECTTING_ALLY : SkillIconControl.ColorState.AFFECTING_ENEMY);
 
             // The level label shows the rank's rarity name, not a numeric skill level.
             _skillsLevel[skillIndex].text = TextsInGameData.Instance.GetHeroRarity(_heroData.Rank);
