@@ -537,6 +537,8 @@ namespace ClashOfClickers.Managers
             {
                 DeckEnemyHeroes[indexDeck].SetHero(indexDeck);
                 DeckEnemyHeroes[indexDeck].SetType(heroType);
+                // SetHero marks the slot not alive; an enemy hero joins the battle alive.
+                DeckEnemyHeroes[indexDeck].IsAlive = true;
                 Singleton<BehaviourModifiersManager>.Instance.ComputeGlobalModifiers();
                 ComputePowerUps();
                 return true;
@@ -1045,6 +1047,8 @@ namespace ClashOfClickers.Managers
                 HeroEnemy heroEnemy = fighter as HeroEnemy;
                 if (ExistsInDeck(DeckEnemyHeroes, heroEnemy.HeroId))
                 {
+                    // The enemy counterpart of the ally's Hp 0: its skills stop with the recompute.
+                    ((HeroDeckEnemy)GetHeroInDeck(DeckEnemyHeroes, heroEnemy.HeroId)).IsAlive = false;
                     Singleton<BehaviourModifiersManager>.Instance.ComputeGlobalModifiers();
                 }
             }
