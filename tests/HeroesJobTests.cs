@@ -200,5 +200,114 @@ namespace Game.Tests
             User.ModifyIdunApples(apples);
             Assert.False(Heroes.UseIdunApple(id));
         }
+
+        [Fact]
+        public void MergeRules()
+        {
+            Boot();
+            int cap = GlobalConstants.NumLevelsInRarity[0];
+            List<int> ids = Add(0, 2, level: cap - 1);
+            int top = Add(0, level: cap)[0];
+            int fresh = Add(0, 2).Count;
+            User.HeroData hero = Hero(ids[0]);
+            var one = new List<int> { ids[1] };
+
+            // The experience is capped at what the rank's last level still needs, and the price
+            // is the price of that experience.
+            CocDouble left = EconomyManager.Instance.CalculateExperiencePointsThresholdForLevelAndRank(hero) - hero.ExperiencePoints;
+            Assert.True(EconomyManager.Instance.CalculateExperiencePointsByMerge(hero, Hero(ids[1])) > left);
+            Assert.Equal(left, Heroes.CalculateExperience(hero, one));
+            Assert.Equal(EconomyManager.Instance.CalculateC2ByMergeHeroes(hero, left), Heroes.GetMergePrice(hero, one));
+            // A hero at its last level takes no experience.
+            Assert.Equal(new CocDouble(0), Heroes.CalculateExperience(Hero(top), one));
+
+            // The preview changes a copy only; the merge stops at the last level and drops the rest.
+            User.HeroData preview = Heroes.SimulateMerge(hero, one);
+            Assert.Equal(cap, preview.Level);
+            Assert.Equal(cap - 1, hero.Level);
+            SetGold(Heroes.GetMergePrice(hero, one));
+            Assert.True(Heroes.TryBuyMerge(hero, one));
+            Assert.Equal(cap, hero.Level);
+            Assert.Equal(new CocDouble(0), hero.ExperiencePoints);
+
+            // A preview taken back gives the hero as it was.
+            User.HeroData low = Hero(top + 1);
+            User.HeroData previewLow = Heroes.SimulateMerge(low, top + 2, true);
+            Assert.True(previewLow.Level > low.Level);
+            Heroes.UnsimulateMerge(previewLow, top + 2, false);
+            Assert.Equal(low.Level, previewLow.Level);
+            Assert.Equal(low.ExperiencePoints, previewLow.ExperiencePoints);
+        }
+
+        [Fact]
+        public void AscendRules()
+        {
+            Boot();
+            int id = Add(0, level: GlobalConstants.NumLevelsInRarity[0])[0];
+            User.HeroData hero = Hero(id);
+            foreach (var requisite in Heroes.GetHeroAscendRequisites(hero)) User.ModifyUserInventoryItem(requisite.Collectable, requisite.Amount, "Test");
+
+            // No rank above the highest rarity the record stage unlocks (stage 1: the first).
+            Assert.False(Heroes.CanAscend(hero));
+            User.SetStage(6);
+            Assert.True(Heroes.CanAscend(hero));
+            // Only at the rank's last level.
+            hero.Level--;
+            Assert.False(Heroes.CanAscend(hero));
+            hero.Level++;
+
+            // A dead hero ascends alive.
+            User.SetAllyHeroHp(id, 0f);
+            Heroes.Ascend(hero);
+            Assert.True(hero.IsAlive);
+            Assert.Equal(1f, hero.Hp);
+
+            hero.Level = GlobalConstants.NumLevelsInRarity[1];
+            foreach (var requisite in Heroes.GetHeroAscendRequisites(hero)) User.ModifyUserInventoryItem(requisite.Collectable, requisite.Amount, "Test");
+            Assert.False(Heroes.CanAscend(hero));
+            User.SetStage(16);
+            Assert.True(Heroes.CanAscend(hero));
+        }
+
+        [Fact]
+        public void AffinityBetweenNeighboursBoostsTheSkillsOfTheHeroesInBattle()
+        {
+            Boot();
+            var modifiers = BehaviourModifiersManager.Instance;
+            Assert.True(Heroes.AffinityWith(0, 1));
+            Assert.False(Heroes.AffinityWith(1, 0));
+            Assert.False(Heroes.AffinityWith(-1, 1));
+
+            // Ids keep growing while heroes leave: the deck finds a hero's rank by its id.
+            foreach (int gone in Add(5, 2)) User.RemoveHero(gone);
+            int a = Add(0, rank: 1)[0], b = Add(1)[0];
+            Heroes.AddHeroAllyDeck(0, a);
+            Heroes.AddHeroAllyDeck(2, b);
+            Assert.Equal(0f, Heroes.AffinityModifier(0));
+            Heroes.RemoveHeroAllyDeck(2);
+            Heroes.AddHeroAllyDeck(1, b);
+            float affinity = EconomyManager.Instance.GetHeroesAffinity(0)[0].Values[0];
+            Assert.Equal(affinity, Heroes.AffinityModifier(0), 4);
+            Assert.Equal(0f, Heroes.AffinityModifier(1));
+
+            // A combat skill (SPEED_SELF_ALLUNITS) counts once its hero is in battle, at its rank,
+            // boosted by the affinity.
+            Assert.Equal(0f, modifiers.SpeedPlayerUnitsModifierValues[0]);
+            Heroes.DeckPlayerHeroes[0].IsInBattle = true;
+            modifiers.ComputeGlobalModifiers();
+            float speed = EconomyManager.Instance.GetBehaviourModifiers(0).ValueFunctionals[1];
+            Assert.Equal(speed * (1 + affinity), modifiers.SpeedPlayerUnitsModifierValues[0], 4);
+            Assert.Equal(0f, modifiers.SpeedEnemyUnitsModifierValues[0]);
+
+            // An enemy hero spawns by its slot and counts for the enemy, without affinity.
+            User.SetStage(7);
+            Heroes.AddHeroEnemyDeck(0, 1);
+            Heroes.AddHeroEnemyDeck(1, 0);
+            GameBattleManager.Instance.NotifySpawnHeroEnemy(0);
+            Assert.True(Heroes.DeckEnemyHeroes[0].IsInBattle);
+            Assert.False(Heroes.DeckEnemyHeroes[1].IsInBattle);
+            float enemySpeed = EconomyManager.Instance.GetBehaviourModifiers(0).ValueFunctionals[Heroes.DeckEnemyHeroes[0].Rank];
+            Assert.Equal(enemySpeed, modifiers.SpeedEnemyUnitsModifierValues[0], 4);
+        }
     }
 }
