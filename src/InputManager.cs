@@ -45,7 +45,11 @@ public class InputManager : Singleton<InputManager>
     private Vector2 _tp = Vector2.zero;
     
     //Last touch register pos
-    private Vector3 _lastPos;
+    /// <summary>
+    /// Starts at the sentinel and is set back to it when a touch begins, so a swipe's first move
+    /// is not measured from (0,0) or from the end of the previous stroke.
+    /// </summary>
+    private Vector3 _lastPos = new Vector3(-10000, -10000, -10000);
     /// <summary>
     /// Sentinel meaning "no previous swipe position".
     /// </summary>
@@ -66,7 +70,12 @@ public class InputManager : Singleton<InputManager>
         for (int i = 0; i < Input.touchCount; i++)
         {
             //Count the number of taps
-            if (Input.GetTouch(i).phase == TouchPhase.Began) _lastFrameTaps++;
+            if (Input.GetTouch(i).phase == TouchPhase.Began)
+            {
+                _lastFrameTaps++;
+                // A new finger starts a new swipe: its first move is measured from no stale point.
+                _lastPos = _posNull;
+            }
         }
 
         //Add the taps to the user's counter

@@ -375,15 +375,16 @@ namespace ClashOfClickers.Managers
 			
 	        // When production is not free, or the player still has some resource, the charge is
 	        // capped at what the player holds. Free production with an empty balance charges
-	        // nothing. Strength always grows by strengthUnit * amount.
+	        // nothing. Strength always grows by strengthUnit * amount. Produce charges the cost
+	        // per unit times amount, so the cap compares the whole batch and splits the balance.
 	        if (!_freeUnitProduction || UserManager.Instance.Resource1>0.0)
-		        if (UserManager.Instance.Resource1 > prodResource1)
+		        if (UserManager.Instance.Resource1 > prodResource1 * amount)
 			        _unitsBuilding.Produce(type, amount, prodResource1, strengthUnit*amount);
 		        else
 				{
 					// This branch also covers a balance exactly equal to the cost, where it
 					// charges the same amount.
-					_unitsBuilding.Produce(type, amount, UserManager.Instance.Resource1, strengthUnit*amount);
+					_unitsBuilding.Produce(type, amount, UserManager.Instance.Resource1 / amount, strengthUnit*amount);
 				}
 	        else
 		        _unitsBuilding.Produce(type, amount, 0.0, strengthUnit*amount);
@@ -1071,13 +1072,12 @@ namespace ClashOfClickers.Managers
         private void UpdatePassiveResourceProduction() {
 			
             // The timer grows by PassiveFrequencyProduction per second and fires when it reaches
-            // that same value, so for any positive setting it fires about once per second. For
-            // example, with a value of 2 and 0.016 s frames it adds 0.032 per frame and reaches 2
-            // after about 62 frames.
+            // 1, so the setting is the number of batches a second. For example, with a value of 2
+            // and 0.016 s frames it adds 0.032 per frame and reaches 1 after about 31 frames.
             _passiveResourceProductionTime += EconomyManager.GlobalParameters.PassiveFrequencyProduction * Time.deltaTime;
             // When a tick fires, only one batch is generated, even if a long frame pushed the
             // timer well past the threshold.
-            if (_passiveResourceProductionTime >= EconomyManager.GlobalParameters.PassiveFrequencyProduction) {
+            if (_passiveResourceProductionTime >= 1f) {
                 CocDouble resource1 = GetPassiveResourceGeneration(ComboTotemResource1Multiplier(_comboTotemManager.ComboLv));
                 if(resource1 > (CocDouble)0d)
                 {
