@@ -52,9 +52,9 @@ public class BuilderVillagersManager : MonoBehaviour
     private void OnUpgradeLevelUpHandler(int upgradeIndex, int levelUpsCount)
     {
         DataSingleUpgradeResources upgradeResources = UserManager.Instance.UpgradeResources.DataUpgradeResourcesList[upgradeIndex];
-        // Only a first purchase, level 1, counts, and a villager appears when the bought total
-        // hits a multiple of the step.
-        if (upgradeResources.Level == 1 && UserManager.Instance.GetNumberOfBoughtUpgrades() % _spawnVillagerEveryNewUpgradeCount == 0)
+        // Only a first purchase counts (the level is then just the levels bought, 1, 10 or 50),
+        // and a villager appears when the bought total hits a multiple of the step.
+        if (upgradeResources.Level == levelUpsCount && UserManager.Instance.GetNumberOfBoughtUpgrades() % _spawnVillagerEveryNewUpgradeCount == 0)
         {
             ActivateNewVillager();
         }
