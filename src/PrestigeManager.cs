@@ -121,7 +121,7 @@ public class PrestigeManager : Singleton<PrestigeManager>
 		UserManager.Instance.UpgradeResources.NumUpgradeResources = 0;
 
 		// Analytics event
-		AnalyticsManager.Instance.SendEventPrestige(UserManager.Instance.NumPrestigeDone+1,
+		AnalyticsManager.Instance.SendEventPrestige(UserManager.Instance.NumPrestigeDone,
 			this.GetPrestigePrestigePoints(), UserManager.Instance.Stage);
 
 		AppsFlyerManager.Instance.SendCustomRichEvent ("af_Prestige");

@@ -90,6 +90,8 @@ namespace ClashOfClickers.Managers
 
 		public void Feedback()
 		{
+			_userAnswer = true;
+
 			Singleton<SocialManager>.Instance.ShowMail();
 
 			int rateComboSolutionTimes = Singleton<UserManager>.Instance.GetRateComboSolutionTimes(RateComboSolution.No_Yes);
@@ -238,10 +240,9 @@ namespace ClashOfClickers.Managers
 					}
 					else
 					{
-						// _isOpen blocks a re-show on every poll while the popup is up. If a
-						// tutorial stops OpenMainPanel, the shown counter is still incremented on
-						// each poll.
-						if(!_isOpen)
+						// _isOpen blocks a re-show on every poll while the popup is up; while a
+						// tutorial runs OpenMainPanel shows nothing, so nothing is counted.
+						if(!_isOpen && !Singleton<CocTutorialManager>.Instance.IsRunningAnyTutorial)
 						{
 							Singleton<UserManager>.Instance.NumberTimesPopUpRateShown = Singleton<UserManager>.Instance.NumberTimesPopUpRateShown + 1;
 							Singleton<UserManager>.Instance.SavePlayerData(false);

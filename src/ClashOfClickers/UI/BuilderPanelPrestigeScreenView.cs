@@ -149,7 +149,7 @@ namespace ClashOfClickers.UI
             _bigRay.gameObject.SetActive(true);
             // Alpha is reset to 1 because the earlier sequence faded it to 0.
             _bigRay.color = new Color(_bigRay.color.r, _bigRay.color.g, _bigRay.color.b, 1f);
-            TweenManager.Instance.TryStopPositionCurve(_bigRay);
+            TweenManager.Instance.TryStopScaleCurve(_bigRay);
             // Scale is reset before the new curve so the ray starts from its initial size even if
             // an earlier tween left it elsewhere.
             _bigRay.transform.localScale = _bigRayIniScale;
