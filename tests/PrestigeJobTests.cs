@@ -1,0 +1,233 @@
+using System;
+using System.IO;
+using System.Linq;
+using ClashOfClickers;
+using ClashOfClickers.Managers;
+using ClashOfClickers.UI;
+using Newtonsoft.Json.Linq;
+using TaldeNor.DesignPatterns;
+using TaldeNor.UI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The boot scene's managers that the prestige, skill tree, fast forward, settings and rating jobs
+    /// reach, each made from its description in Resources/Scenes/Boot.scene.json unless an earlier
+    /// test made it (a singleton can't be made again once destroyed), initialised in Startup's order,
+    /// with a new profile past the tutorial.
+    /// </summary>
+    internal static class MetaJobBoot
+    {
+        static readonly Type[] Managers =
+        {
+            typeof(CocScreenManager), typeof(BehaviourModifiersManager), typeof(GachaManager), typeof(GameBuilderManager),
+            typeof(GameBattleManager), typeof(BoosterManager), typeof(MetaSkillManager), typeof(PowerupManager),
+            typeof(FastForwardManager), typeof(LeaderboardAchievementsManager), typeof(RateManager), typeof(CallToActionManager),
+            typeof(TaldeNor.Audio.AudioManager), typeof(ClashOfClickers.Tutorial.CocTutorialManager), typeof(PrestigeManager),
+            typeof(PluginsTemplate.Managers.AnalyticsManager), typeof(AppsFlyerManager), typeof(TextsInGameData), typeof(TweenManager),
+            typeof(PluginsTemplate.Managers.SocialManager), typeof(PluginsTemplate.Managers.NativeManager), typeof(EventManager),
+        };
+
+        static bool s_initialised;
+
+        internal static void Boot()
+        {
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "meta-job-tests", Guid.NewGuid().ToString("N"));
+            if (EconomyManager.Instance == null)
+            {
+                var managers = new GameObject("Managers");
+                managers.AddComponent<HeroesManager>();
+                managers.AddComponent<EconomyManager>().Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
+                managers.AddComponent<UserManager>();
+                EconomyManager.Instance.LoadData();
+            }
+            var scene = JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")));
+            var descriptions = scene["roots"].First(r => (string)r["name"] == "Managers")["children"];
+            foreach (var type in Managers)
+            {
+                var singleton = type;
+                while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
+                if (singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object != null && (type != typeof(CocScreenManager) || CocScreenManager.Instance != null)) continue;
+                SceneBuilder.Build(descriptions.First(d => (string)d["name"] == type.Name).ToString());
+            }
+
+            UserManager.Instance.Init();
+            UserManager.Instance.ActiveSave = true;
+            while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.FREE_TIME) UserManager.Instance.GoToNextTutorial();
+            EconomyManager.Instance.InitPostDocumentLoad();
+            UserManager.Instance.InitPostDocumentLoad();
+            EconomyManager.Instance.InitCaches();
+            if (!s_initialised)
+            {
+                s_initialised = true;
+                PluginsTemplate.Managers.AnalyticsManager.Instance.Init();
+                EventManager.Instance.Init();
+                BehaviourModifiersManager.Instance.Init();
+                GachaManager.Instance.Init();
+                GameBuilderManager.Instance.Init();
+                GameBattleManager.Instance.Init();
+                BoosterManager.Instance.Init();
+                HeroesManager.Instance.Init();
+                MetaSkillManager.Instance.Init();
+                PowerupManager.Instance.Init();
+                FastForwardManager.Instance.Init();
+                LeaderboardAchievementsManager.Instance.Init();
+                PrestigeManager.Instance.Init();
+                RateManager.Instance.enabled = false;
+                Sounds.LoadData();
+            }
+            BehaviourModifiersManager.Instance.ComputeGlobalModifiers();
+            EconomyManager.Instance.UpdateGlobalResourcesProductionRatio();
+            FastForwardManager.Instance.RecalculateFastForward();
+        }
+    }
+
+    /// <summary>
+    /// Prestige (souls for the gold earned since the last one), the skill tree bought with souls in
+    /// dependency order, and fast forward after a prestige.
+    /// </summary>
+    [Collection("BootData")]
+    public class PrestigeJobTests
+    {
+        static UserManager User => UserManager.Instance;
+
+        internal static double D(CocDouble value) => double.Parse(value.ToStringDouble(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture);
+
+        /// <summary>
+        /// Souls are the square root of the gold earned since the last prestige (none before the
+        /// first), shown by the confirmation popup; they raise the orb multiplier by 0.1 each.
+        /// </summary>
+        [Fact]
+        public void PrestigeSoulsAreTheRootOfTheGoldEarnedSinceTheLastOneAndRaiseTheMultiplier()
+        {
+            MetaJobBoot.Boot();
+            var prestige = PrestigeManager.Instance;
+            Assert.Equal(0.0, D(prestige.GetBasePrestigePoints()), 6);
+            Assert.Equal(1.0, D(EconomyManager.Instance.CalculatePrestigeMultiplier()), 6);
+
+            GameBuilderManager.Instance.UpdateResource2(400, true, true, "Battle");
+            GameBuilderManager.Instance.UpdateResource2(-150, false, false, "Shop");
+            Assert.Equal(20.0, D(prestige.GetBasePrestigePoints()), 6);
+            Assert.Equal(1 + 0.1 * 20, D(EconomyManager.Instance.CalculatePrestigeMultiplier(prestige.GetBasePrestigePoints())), 5);
+
+            // After a prestige the count starts again from the gold total then.
+            User.SetPreviousResource2Total(User.Resource2Total);
+            GameBuilderManager.Instance.ModifyPrestigePoints(20, true);
+            Assert.Equal(0.0, D(prestige.GetBasePrestigePoints()), 6);
+            GameBuilderManager.Instance.UpdateResource2(100, true, true, "Battle");
+            Assert.Equal(10.0, D(prestige.GetBasePrestigePoints()), 6);
+            Assert.Equal(1 + 0.1 * 20, D(EconomyManager.Instance.CalculatePrestigeMultiplier()), 5);
+
+            // Recommended once the record stage is reached again.
+            User.SetStage(6);
+            User.SetStage(5);
+            Assert.False(prestige.IsPrestigeRecommended());
+            User.SetStage(6);
+            Assert.True(prestige.IsPrestigeRecommended());
+        }
+
+        /// <summary>
+        /// A skill costs souls at its next level's price, needs its parent learned, stops at its
+        /// last level, and its value applies (passive orbs +10% at level 1).
+        /// </summary>
+        [Fact]
+        public void ASkillIsBoughtWithSoulsAfterItsParentAndItsEffectApplies()
+        {
+            MetaJobBoot.Boot();
+            var skills = MetaSkillManager.Instance;
+            var economy = EconomyManager.Instance;
+            GameBuilderManager.Instance.UpdateResource1(100000);
+            economy.TryToBuyNextUpgradeLevelsOrEvolve(0, economy.CalculateMaxUpgradableLevels(0, 1));
+            CocDouble passive = economy.GetPassiveResourceGeneration(1);
+            Assert.True(D(passive) > 0);
+
+            GameBuilderManager.Instance.UpdatePrestigePoints(25, true);
+            Assert.False(skills.IsMetaSkillAvailable(1));
+            Assert.False(skills.TryToBuyMetaSkill(1));
+            Assert.Equal(-1, User.MetaSkillState[1]);
+
+            Assert.True(skills.TryToBuyMetaSkill(0));
+            Assert.Equal(0, User.MetaSkillState[0]);
+            Assert.Equal(15.0, D(User.PrestigePoints), 6);
+            Assert.Equal(D(passive) * 1.1, D(economy.GetPassiveResourceGeneration(1)), 3);
+            Assert.True(skills.IsMetaSkillAvailable(1));
+
+            // Level 2 of the root and level 1 of the child cost 20 each: not enough souls.
+            Assert.False(skills.TryToBuyMetaSkill(0));
+            Assert.False(skills.TryToBuyMetaSkill(1));
+            Assert.Equal(15.0, D(User.PrestigePoints), 6);
+
+            GameBuilderManager.Instance.UpdatePrestigePoints(100, true);
+            Assert.True(skills.TryToBuyMetaSkill(1));
+            Assert.Equal(0.25, BehaviourModifiersManager.Instance.ResOfflineTimeModifierValue, 5);
+            Assert.True(skills.TryToBuyMetaSkill(0));
+            Assert.True(skills.TryToBuyMetaSkill(0));
+            Assert.True(skills.IsMetaSkillMaxed(0));
+            Assert.False(skills.TryToBuyMetaSkill(0));
+            Assert.Equal(115.0 - 20 - 20 - 40, D(User.PrestigePoints), 6);
+            Assert.Equal(D(passive) * 1.3, D(economy.GetPassiveResourceGeneration(1)), 3);
+        }
+
+        /// <summary>
+        /// Fast forward opens after a prestige below the record stage minus its offset, jumps to the
+        /// first fifth of that range past the stage, costs orbs (more each prestige) or gems, needs
+        /// the ship for the target stage, and pays the battles' gold it skips.
+        /// </summary>
+        [Fact]
+        public void FastForwardAfterAPrestigeSkipsStagesForOrbsOrGemsAndPaysTheirGold()
+        {
+            MetaJobBoot.Boot();
+            var fastForward = FastForwardManager.Instance;
+            var economy = EconomyManager.Instance;
+            User.SetStage(20);
+            User.SetStage(1);
+            fastForward.RecalculateFastForward();
+            Assert.False(fastForward.CheckCanFastForward());
+
+            User.NumPrestigeDone = 1;
+            fastForward.RecalculateFastForward();
+            Assert.True(fastForward.CheckCanFastForward());
+            // Record 20 less offset 5 in 5 steps: 3, 6, 9, 12, 15.
+            Assert.Equal(3, economy.GetFastForwardTargetStage());
+            CocDouble reward = economy.CalculateEnemyArmyRewardAtStage(1) + economy.CalculateEnemyArmyRewardAtStage(2);
+            Assert.Equal(D(reward), D(economy.GetFastForwardReward()), 6);
+            CocDouble cost = economy.GetFastForwardC1Cost(true);
+            User.NumPrestigeDone = 2;
+            Assert.Equal(D(cost) * 1.2 / 1.1, D(economy.GetFastForwardC1Cost(true)), 2);
+            User.NumPrestigeDone = 1;
+
+            // The ship must be ready for the target stage.
+            GameBuilderManager.Instance.UpdateResource1(cost);
+            Assert.False(fastForward.CanDoFastForwardSpendingC1());
+            GameBuilderManager.Instance.UpdateResource1(100000);
+            while (User.Ship.CurrentLevel < economy.GetFastForwardShipLevel()) economy.TryShipLevelUp();
+            GameBuilderManager.Instance.UpdateResource1(-User.Resource1 + cost - 1);
+            Assert.False(fastForward.CanDoFastForwardSpendingC1());
+            GameBuilderManager.Instance.UpdateResource1(1);
+            Assert.True(fastForward.CanDoFastForwardSpendingC1());
+
+            CocDouble gold = User.Resource2;
+            fastForward.DoFastForwardSpendingC1();
+            Assert.Equal(0.0, D(User.Resource1), 3);
+            Assert.Equal(3, User.Stage);
+            Assert.Equal(D(gold + reward), D(User.Resource2), 6);
+            Assert.Equal(6, economy.GetFastForwardTargetStage());
+
+            // Gems: a flat price.
+            Assert.False(fastForward.CanDoFastForwardSpendingC3());
+            GameBuilderManager.Instance.UpdateResource3Hard(EconomyManager.GlobalParameters.SkipStageGemPrice, "Test");
+            while (User.Ship.CurrentLevel < economy.GetFastForwardShipLevel()) { GameBuilderManager.Instance.UpdateResource1(100000); economy.TryShipLevelUp(); }
+            Assert.True(fastForward.CanDoFastForwardSpendingC3());
+            fastForward.DoFastForwardSpendingC3();
+            Assert.Equal(0.0, D(User.Resource3Hard), 6);
+            Assert.Equal(6, User.Stage);
+
+            // No skipping at or past record less offset (15).
+            User.SetStage(15);
+            fastForward.RecalculateFastForward();
+            Assert.False(fastForward.CheckCanFastForward());
+        }
+    }
+}
