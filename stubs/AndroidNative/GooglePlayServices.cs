@@ -1,7 +1,8 @@
 // Stands in for Android Native's Google Play games services (GooglePlayConnection,
-// GooglePlayManager and their result types), as AlleTro.Bridge calls them. There is no Google
-// account on this machine: connecting answers "not connected" on the next frame, and loading
-// the leaderboards fails, as it does for a player who never signed in. The UI calls, score
+// GooglePlayManager and their result types), as AlleTro.Bridge calls them. No games service is
+// reached: connecting signs the player in on the next frame, a submitted score is kept as the
+// player's all-time score on that leaderboard (a better one replaces it), and loading the
+// leaderboards answers those scores on the next frame while signed in. The UI calls, score
 // submits and achievement calls are logged.
 using System;
 using System.Collections.Generic;
@@ -67,8 +68,8 @@ public class GooglePlayConnection : SA.Common.Pattern.Singleton<GooglePlayConnec
         State = GPConnectionState.STATE_CONNECTING;
         _pending.Enqueue(() =>
         {
-            State = GPConnectionState.STATE_DISCONNECTED;
-            ActionConnectionResultReceived(new GooglePlayConnectionResult(false, "SIGN_IN_REQUIRED"));
+            State = GPConnectionState.STATE_CONNECTED;
+            ActionConnectionResultReceived(new GooglePlayConnectionResult(true, "SUCCESS"));
         });
     }
 
@@ -98,7 +99,14 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
     }
 
     public void ShowLeaderBoardById(string leaderboardId) { Debug.Log("[Google Play] ShowLeaderBoard " + leaderboardId); }
-    public void SubmitScoreById(string leaderboardId, long score) { Debug.Log("[Google Play] SubmitScore " + leaderboardId + " " + score); }
+    public void SubmitScoreById(string leaderboardId, long score)
+    {
+        Debug.Log("[Google Play] SubmitScore " + leaderboardId + " " + score);
+        GPLeaderBoard board = GetLeaderBoard(leaderboardId);
+        if (board == null) _leaderBoards.Add(board = new GPLeaderBoard { Id = leaderboardId });
+        GPScore best = board.GetCurrentPlayerScore(GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
+        if (best == null || score > best.LongScore) board.CurrentPlayerScores[GPBoardTimeSpan.ALL_TIME] = new GPScore { LongScore = score };
+    }
     public void LoadAchievements() { Debug.Log("[Google Play] LoadAchievements"); }
     public void ShowAchievementsUI() { Debug.Log("[Google Play] ShowAchievementsUI"); }
     public void UnlockAchievementById(string achievementId) { Debug.Log("[Google Play] UnlockAchievement " + achievementId); }

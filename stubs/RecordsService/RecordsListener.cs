@@ -1,7 +1,7 @@
 // Stand-in for the records service AlleTro.Analytics posts to (an AWS Kinesis Firehose
 // endpoint taking PutRecord requests). A small HTTP listener on a loopback port that keeps
-// every request it receives (headers and body) and answers as PutRecord does. It checks no
-// signature and stores nothing beyond this process.
+// every request it receives (headers and body), logs its target, stream and record data, and
+// answers as PutRecord does. It checks no signature and stores nothing beyond this process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,12 +65,30 @@ namespace RecordsService
             using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                 record.Body = reader.ReadToEnd();
             lock (records) records.Add(record);
+            Console.Error.WriteLine("[Records] " + Describe(record));
 
             byte[] answer = Encoding.UTF8.GetBytes("{\"RecordId\":\"" + Guid.NewGuid().ToString("N") + "\",\"Encrypted\":false}");
             context.Response.StatusCode = 200;
             context.Response.ContentType = "application/x-amz-json-1.1";
             context.Response.OutputStream.Write(answer, 0, answer.Length);
             context.Response.Close();
+        }
+
+        /// <summary>The target header, the stream and the record's data (base64 in the body) as text.</summary>
+        private static string Describe(ReceivedRecord record)
+        {
+            record.Headers.TryGetValue("x-amz-target", out string target);
+            try
+            {
+                var body = Newtonsoft.Json.Linq.JObject.Parse(record.Body);
+                string data = (string)body["Record"]?["Data"];
+                return target + " " + body["DeliveryStreamName"] + " " +
+                    (data == null ? "" : Encoding.UTF8.GetString(Convert.FromBase64String(data)));
+            }
+            catch (Exception e)
+            {
+                return target + " unreadable body (" + e.Message + ")";
+            }
         }
 
         public void Dispose()
