@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ClashOfClickers;
+using ClashOfClickers.Documents;
+using ClashOfClickers.Managers;
+using ClashOfClickers.Tutorial;
+using PluginsTemplate.Managers;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Ads, analytics and the games services joined to the game: what the game sends reaches the
+    /// stand-ins (seen in their log lines) with the player's data.
+    /// </summary>
+    [Collection("BootData")]
+    public class AdsAnalyticsJobTests
+    {
+        const string AchievementsJson = "{\"name\": \"LeaderboardAchievementsManager\", \"components\": [{\"type\": \"LeaderboardAchievementsManager\", " +
+            "\"fields\": {\"_leaderboardIdAndroid\": \"leaderboard_stage\", \"_achievementsIdAndroid\": [\"a0\", \"a1\", \"a2\", \"a3\", \"a4\", \"a5\", \"a6\", \"a7\", \"a8\", \"a9\"]}}]}";
+
+        /// <summary>
+        /// A new player with the economy loaded, as Startup leaves them, and the analytics, AppsFlyer,
+        /// tutorial and achievements managers of the boot scene.
+        /// </summary>
+        static void Boot()
+        {
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ads-analytics-tests", Guid.NewGuid().ToString("N"));
+            if (EconomyManager.Instance == null)
+            {
+                var managers = new GameObject("Managers");
+                managers.AddComponent<HeroesManager>();
+                var economy = managers.AddComponent<EconomyManager>();
+                managers.AddComponent<UserManager>();
+                economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
+                economy.LoadData();
+            }
+            UserManager.Instance.Init();
+            if (BehaviourModifiersManager.Instance == null) new GameObject("BehaviourModifiers").AddComponent<BehaviourModifiersManager>().Init();
+            EconomyManager.Instance.InitPostDocumentLoad();
+            UserManager.Instance.InitPostDocumentLoad();
+            EconomyManager.Instance.InitCaches();
+            if (CocTutorialManager.Instance == null) new GameObject("CocTutorialManager").AddComponent<CocTutorialManager>();
+            if (AnalyticsManager.Instance == null) SceneBuilder.Create("AnalyticsManager", typeof(AnalyticsManager));
+            if (AppsFlyerManager.Instance == null) new GameObject("AppsFlyerManager").AddComponent<AppsFlyerManager>();
+            if (LeaderboardAchievementsManager.Instance == null) SceneBuilder.Build(AchievementsJson);
+        }
+
+        /// <summary>The stand-ins' log lines written while the action runs.</summary>
+        static List<string> Logged(Action action)
+        {
+            var lines = new List<string>();
+            Application.LogCallback onLog = (message, stack, type) => lines.Add(message);
+            Application.logMessageReceived += onLog;
+            try { action(); }
+            finally { Application.logMessageReceived -= onLog; }
+            return lines;
+        }
+
+        /// <summary>The Google Analytics event with this category, split as category, action, label and its dimensions.</summary>
+        static (string action, string label, string[] dimensions) GaEvent(List<string> lines, string category)
+        {
+            var m = lines.Select(l => Regex.Match(l, @"^\[GoogleAnalytics\] event " + category + @" / (.*) / (.*) \[cd1=(.*), cd2=(.*), cd3=(.*), cd4=(.*)\]$"))
+                .Single(x => x.Success);
+            return (m.Groups[1].Value, m.Groups[2].Value, new[] { m.Groups[3].Value, m.Groups[4].Value, m.Groups[5].Value, m.Groups[6].Value });
+        }
+
+        /// <summary>
+        /// A claimed achievement star goes to Google Analytics with the four custom dimensions of
+        /// the moment: the player's stats (prestiges, stage, record, wins, losses... in their
+        /// fixed order), the shots of each chest, the measured frame rates and the advertising id.
+        /// The first launch sends Install once; labels carry "_ftue" only in the first ten minutes
+        /// after install.
+        /// </summary>
+        [Fact]
+        public void AGameEventReachesGoogleAnalyticsWithThePlayersDimensionsAndFtueOnlyAtFirst()
+        {
+            Boot();
+            UserManager user = UserManager.Instance;
+            user.CurrentTutorial = User.TutorialState.DONE;
+            user.UpdateWinBattle();
+            user.UpdateWinBattle();
+            user.IncreaseLoses();
+            user.NumPrestigeDone = 2;
+            user.SetGachaNumShots(0, 3);
+            user.SetGachaNumShots(1, 5);
+
+            var firstLaunch = Logged(() =>
+            {
+                AnalyticsManager.Instance.Init();
+                PlayerLoopRunner.RunSeconds(16f);
+                LeaderboardAchievementsManager.Instance.ClaimStar(LeaderboardAchievementsManager.Achieve.Conquistador);
+            });
+
+            Assert.Equal("-_ftue", GaEvent(firstLaunch, "Install").label);
+            var (action, label, dims) = GaEvent(firstLaunch, "Achievement");
+            Assert.Equal(("A09", "1_ftue"), (action, label));
+            string[] stats = dims[0].Split('_');
+            Assert.Equal(15, stats.Length);
+            Assert.Equal(new[] { "2", "3", "3" }, stats.Skip(6).Take(3));
+            Assert.Equal(new[] { "2", "1" }, stats.Skip(13));
+            int gachas = EconomyManager.Instance.GetGachasCount();
+            Assert.Equal(string.Join("_", new[] { "3", "5" }.Concat(Enumerable.Repeat("0", gachas - 2))), dims[1]);
+            Assert.True(float.Parse(dims[2].Split('_')[0], System.Globalization.CultureInfo.InvariantCulture) > 0f);
+
+            // A later launch, an hour after install: no Install, no "_ftue".
+            PlayerPrefs.SetString("dateInstallEvent", TimeUtil.Instance.Now().AddHours(-1).ToString());
+            var laterLaunch = Logged(() =>
+            {
+                AnalyticsManager.Instance.Init();
+                LeaderboardAchievementsManager.Instance.ClaimStar(LeaderboardAchievementsManager.Achieve.Conquistador);
+            });
+            Assert.DoesNotContain(laterLaunch, l => l.Contains("event Install"));
+            Assert.Equal(("A09", "2"), (GaEvent(laterLaunch, "Achievement").action, GaEvent(laterLaunch, "Achievement").label));
+        }
+    }
+}
