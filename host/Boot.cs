@@ -35,6 +35,23 @@ namespace Host
 
         static void OnAllLoaded(Loading sender, EventArgs e) => AllLoaded = true;
 
+        /// <summary>Boots with that save folder and carries out the commands, one a line, until quit or their end (then
+        /// the player quits as well).</summary>
+        public static void Run(string saveFolder, TextReader commands, TextWriter output)
+        {
+            Start(saveFolder);
+            bool loaded = false;
+            string line;
+            while ((line = commands.ReadLine()) != null)
+            {
+                bool goesOn = Execute(line, output);
+                if (AllLoaded && !loaded) output.WriteLine("(Loading.OnAllLoaded: the game is loaded)");
+                loaded = AllLoaded;
+                if (!goesOn) return;
+            }
+            Quit();
+        }
+
         /// <summary>Runs one command line; false once the run has ended (quit).</summary>
         public static bool Execute(string line, TextWriter output)
         {

@@ -18,14 +18,8 @@ namespace Host
                 if (args[i] == "--save" && i + 1 < args.Length) save = args[++i];
                 else file = args[i];
             }
-            Boot.Start(save);
             using (var input = file != null ? new StreamReader(file) : Console.In)
-            {
-                string line;
-                while ((line = input.ReadLine()) != null)
-                    if (!Boot.Execute(line, Console.Out)) return 0;
-            }
-            Boot.Quit();
+                Boot.Run(save, input, Console.Out);
             return 0;
         }
     }

@@ -1,0 +1,69 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The start (host/) boots the game from its boot scene as a player launch does: each launch is the host program in
+    /// a process of its own (a launch ends by destroying the whole world, and the game's singletons are process-wide),
+    /// given a save folder and its commands on standard input.
+    /// </summary>
+    public class BootTests
+    {
+        const string TotemTap = "touch 540 1160";
+
+        static string NewSaveFolder() => Path.Combine(Path.GetTempPath(), "boot-tests", Guid.NewGuid().ToString("N"));
+
+        static string Launch(string save, params string[] commands)
+        {
+            var host = typeof(Host.Boot).Assembly.Location;
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            foreach (var arg in new[] { host, "--save", save }) start.ArgumentList.Add(arg);
+            using (var process = Process.Start(start))
+            {
+                process.ErrorDataReceived += (sender, e) => { };
+                process.BeginErrorReadLine();
+                process.StandardInput.Write(string.Join("\n", commands) + "\n");
+                process.StandardInput.Close();
+                var output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(120000));
+                Assert.Equal(0, process.ExitCode);
+                return output;
+            }
+        }
+
+        [Fact]
+        public void ANewSaveBootsToTheBuilderWithItsHudAndTheTutorialsFirstLesson()
+        {
+            var output = Launch(NewSaveFolder(), "wait 10", "tap Nowhere/Button", "show", "quit");
+
+            Assert.Contains("(Loading.OnAllLoaded: the game is loaded)", output);
+            Assert.Contains("tap: nothing to tap at Nowhere/Button", output);
+            Assert.Contains("== SCR_Builder\n", output);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Resources/Orbs/_orbsText \"0\"", output);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_goldText \"0\"", output);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gems/_gemsText \"0\"", output);
+            Assert.Contains("SCR_Tutorial/Canvas/MissionPanel/Name \"Collect orbs\"", output);
+            Assert.Contains("SCR_Tutorial/Canvas/Message/Text \"Welcome, chief! Tap the totem to collect orbs.\"", output);
+        }
+
+        [Fact]
+        public void ASecondLaunchOnTheSameSaveGoesOnFromWhatTheFirstSaved()
+        {
+            var save = NewSaveFolder();
+            var first = new[] { "wait 10", "tap SCR_Tutorial/Canvas/ScreenMask", "wait 2" }
+                .Concat(Enumerable.Repeat(TotemTap, 55)).Concat(new[] { "wait 2", "quit" }).ToArray();
+            Assert.Contains("(Loading.OnAllLoaded", Launch(save, first));
+
+            var output = Launch(save, "wait 10", "show", "quit");
+
+            Assert.Contains("(Loading.OnAllLoaded", output);
+            Assert.DoesNotContain("\"Collect orbs\"", output);
+            Assert.Contains("SCR_Tutorial/Canvas/MissionPanel/Progress \"0/10\"", output);
+            Assert.DoesNotContain("Orbs/_orbsText \"0\"", output);
+        }
+    }
+}
