@@ -5,6 +5,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using AlleTro.Analytics;
+using PluginsTemplate.Managers;
 using Newtonsoft.Json.Linq;
 using RecordsService;
 using UnityEngine;
@@ -72,6 +73,80 @@ namespace Game.Tests
 
             Assert.Equal("AWS4-HMAC-SHA256 Credential=" + Constants.AWSAccesKey + "/" + scope +
                          ", SignedHeaders=" + signed + ", Signature=" + signature, received.Headers["authorization"]);
+        }
+
+        /// <summary>
+        /// The ads manager starts itself, preloads the rewarded placements through its mediator,
+        /// freezes the game while an ad is on screen and tells the tag's and the "Ad-Any" listeners
+        /// when it closes; a second show with nothing fetched fails and tells the player.
+        /// </summary>
+        [Fact]
+        public void ARewardedAdFreezesTheGameWhileShownAndAnUnfetchedOneFails()
+        {
+            var ads = new GameObject("Ads").AddComponent<AdsManager>();
+            Assert.True(ads.IsInitialized());
+
+            float timeScaleWhileShown = -1;
+            int closed = 0, anyClosed = 0, failed = 0;
+            AndroidMessage.Open.Clear();
+            ads.GetCallbacks(ads.FreeGachaId, AdType.Rewarded).OnShow += () => timeScaleWhileShown = Time.timeScale;
+            ads.GetCallbacks(ads.FreeGachaId, AdType.Rewarded).OnClose += () => closed++;
+            ads.GetCallbacks(ads.FreeGachaId, AdType.Rewarded).OnFailed += () => failed++;
+            ads.GetCallbacks(ads.AnyAdId, AdType.Rewarded).OnClose += () => anyClosed++;
+
+            ads.Show(ads.FreeGachaId, AdType.Rewarded);
+            Assert.Equal(0f, timeScaleWhileShown);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal((1, 1, 0), (closed, anyClosed, failed));
+
+            ads.Show(ads.FreeGachaId, AdType.Rewarded);
+            Assert.Equal((1, 1, 1), (closed, anyClosed, failed));
+            Assert.Contains(AndroidMessage.Open, m => m.title == "Video not available");
+        }
+
+        /// <summary>
+        /// The store plumbing: InAppsManager registers its products with the Bridge and loads the
+        /// store; a purchase goes to the billing stand-in, which answers unpaid, so the product is
+        /// not bought, the player is told, and the transaction still ends.
+        /// </summary>
+        [Fact]
+        public void AStorePurchaseAnswersUnpaidSoTheProductIsNotBoughtAndTheTransactionEnds()
+        {
+            var inApps = SceneBuilder.Build("{\"name\": \"InApps\", \"components\": [{\"type\": \"InAppsManager\", \"fields\": " +
+                "{\"_IDs\": [\"Gems1\"], \"_names\": [\"Gems 1\"]}}]}").GetComponent<InAppsManager>();
+            string notBought = null, bought = null;
+            int completed = 0;
+            Action<string> onNotBought = id => notBought = id, onBought = id => bought = id;
+            Action onCompleted = () => completed++;
+            InAppsManager.OnProductNotBought += onNotBought;
+            InAppsManager.OnProductBought += onBought;
+            InAppsManager.OnTransactionCompleted += onCompleted;
+            AndroidMessage.AutoClose = false;
+            try
+            {
+                Assert.False(inApps.IsInitialized());
+                inApps.Init();
+                PlayerLoopRunner.RunFrames(3);
+                Assert.True(AlleTro.Bridge.IsConnected && AlleTro.Bridge.IsStoreLoaded);
+
+                string productId = inApps.Prefix + "gems1";
+                Assert.Equal(productId, inApps.GetProductID(0));
+                Assert.Equal(InAppsManager.NULL_PRICE, inApps.GetStringPrice(productId));
+
+                inApps.BuyProduct(productId);
+                PlayerLoopRunner.RunFrames(2);
+                Assert.Equal(productId, notBought);
+                Assert.Null(bought);
+                Assert.Equal(1, completed);
+                Assert.Contains(AndroidMessage.Open, m => m.title == "Purchase Failed");
+            }
+            finally
+            {
+                AndroidMessage.AutoClose = true;
+                InAppsManager.OnProductNotBought -= onNotBought;
+                InAppsManager.OnProductBought -= onBought;
+                InAppsManager.OnTransactionCompleted -= onCompleted;
+            }
         }
 
         private static string Hex(byte[] bytes) => Convert.ToHexString(bytes).ToLowerInvariant();
