@@ -2,7 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using ClashOfClickers.Managers;
+using UnityEngine;
 using Xunit;
+using static ClashOfClickers.Documents.User;
 
 namespace Game.Tests
 {
@@ -14,6 +17,10 @@ namespace Game.Tests
     public class BootTests
     {
         const string TotemTap = "touch 540 1160";
+
+        /// <summary>The tutorial's first lesson played: its message dismissed, then the totem tapped for the orbs it asks.</summary>
+        static readonly string[] FirstLesson = new[] { "wait 10", "tap SCR_Tutorial/Canvas/ScreenMask", "wait 2" }
+            .Concat(Enumerable.Repeat(TotemTap, 55)).Concat(new[] { "wait 2", "quit" }).ToArray();
 
         static string NewSaveFolder() => Path.Combine(Path.GetTempPath(), "boot-tests", Guid.NewGuid().ToString("N"));
 
@@ -46,6 +53,7 @@ namespace Game.Tests
             Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Resources/Orbs/_orbsText \"0\"", output);
             Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_goldText \"0\"", output);
             Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gems/_gemsText \"0\"", output);
+            Assert.DoesNotContain("_moreGoldControlInput", output);
             Assert.Contains("SCR_Tutorial/Canvas/MissionPanel/Name \"Collect orbs\"", output);
             Assert.Contains("SCR_Tutorial/Canvas/Message/Text \"Welcome, chief! Tap the totem to collect orbs.\"", output);
         }
@@ -54,9 +62,7 @@ namespace Game.Tests
         public void ASecondLaunchOnTheSameSaveGoesOnFromWhatTheFirstSaved()
         {
             var save = NewSaveFolder();
-            var first = new[] { "wait 10", "tap SCR_Tutorial/Canvas/ScreenMask", "wait 2" }
-                .Concat(Enumerable.Repeat(TotemTap, 55)).Concat(new[] { "wait 2", "quit" }).ToArray();
-            Assert.Contains("(Loading.OnAllLoaded", Launch(save, first));
+            Assert.Contains("(Loading.OnAllLoaded", Launch(save, FirstLesson));
 
             var output = Launch(save, "wait 10", "show", "quit");
 
@@ -64,6 +70,27 @@ namespace Game.Tests
             Assert.DoesNotContain("\"Collect orbs\"", output);
             Assert.Contains("SCR_Tutorial/Canvas/MissionPanel/Progress \"0/10\"", output);
             Assert.DoesNotContain("Orbs/_orbsText \"0\"", output);
+        }
+
+        [Fact]
+        public void ASavePastTheTutorialBootsToTheBuilderWithEveryMenuUnlocked()
+        {
+            var save = NewSaveFolder();
+            Launch(save, FirstLesson);
+            // The player finishes the tutorial: the saved profile says so.
+            Application.persistentDataPath = save;
+            var user = UserManager.Instance ?? new GameObject("Managers").AddComponent<UserManager>();
+            user.Init();
+            user.CurrentTutorial = TutorialState.DONE;
+            user.SavePlayerData(true);
+
+            var output = Launch(save, "wait 10", "show", "quit");
+
+            Assert.Contains("(Loading.OnAllLoaded", output);
+            Assert.Contains("== SCR_Builder\n", output);
+            Assert.DoesNotContain("== SCR_Tutorial", output);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_moreGoldControlInput [tap]", output);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Settings/_settingsControlInput [tap]", output);
         }
     }
 }
