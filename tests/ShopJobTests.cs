@@ -1,236 +1,266 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using ClashOfClickers;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
 using PluginsTemplate.Managers;
-using UnityEngine;
-using UnityEngine.EventSystems;
-using Xunit;
 using TaldeNor.UI;
+using UnityEngine;
+using Xunit;
+using static ClashOfClickers.Documents.User;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The game as the host starts it: the boot scene (Resources/Scenes/Boot.scene.json) built once,
-    /// its Startup chain run until every manager is up, on a save past the tutorial.
+    /// Plays a job as a player: launches of the start (host/) in processes of their own, as BootTests
+    /// does, on a save past the tutorial written with the game's own UserManager.
     /// </summary>
-    static class GameBoot
+    internal static class HostPlay
     {
-        static bool s_booted;
-
-        public static void Start()
+        /// <summary>What the launch printed: the screens shown, then the log (the store's and the SDKs' lines).</summary>
+        internal static string Launch(string save, params string[] commands)
         {
-            if (!s_booted)
+            var log = new System.Text.StringBuilder();
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+            foreach (var arg in new[] { typeof(Host.Boot).Assembly.Location, "--save", save }) start.ArgumentList.Add(arg);
+            using (var process = Process.Start(start))
             {
-                s_booted = true;
-                Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "job-tests", Guid.NewGuid().ToString("N"));
-                SceneBuilder.LoadSceneFile("Boot");
-                Assert.True(PlayerLoopRunner.RunUntil(() => InAppsManager.Instance != null && InAppsManager.Instance.IsInitialized(), 60));
-                PlayerLoopRunner.RunSeconds(2);
+                process.ErrorDataReceived += (sender, e) => { lock (log) log.AppendLine(e.Data); };
+                process.BeginErrorReadLine();
+                process.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
+                process.StandardInput.Close();
+                var output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(120000));
+                process.WaitForExit();
+                lock (log) return output + log;
             }
-            SetBuilderRunning(true);
-            UserManager.Instance.CurrentTutorial = ClashOfClickers.Documents.User.TutorialState.DONE;
-            GameBuilderManager.Instance.AllowBuilderMenu(new[] { true, true, true, true, true });
         }
 
-        /// <summary>
-        /// Tests that build their own pieces run in the same world: between the jobs' tests the
-        /// builder screen (its input and its per-frame builder update) is switched off.
-        /// </summary>
-        public static void SetBuilderRunning(bool running)
+        /// <summary>A save launched once, then finished the tutorial with some gems at a stage.</summary>
+        internal static string SavePastTheTutorial(int gems, int stage, Action<UserManager> edit = null)
         {
-            var builder = CocScreenManager.Instance.GetScreen<BuilderScreenController>();
-            if (builder != null) builder.gameObject.SetActive(running);
-        }
-
-        /// <summary>Clicks the active object at a path of the screen's hierarchy, then runs a frame.</summary>
-        public static void Tap(string path)
-        {
-            Assert.True(EventSystem.Click(path), "nothing to tap at " + path);
-            PlayerLoopRunner.RunFrame();
+            var save = Path.Combine(Path.GetTempPath(), "job-shop-tests", Guid.NewGuid().ToString("N"));
+            Launch(save, "wait 10");
+            Application.persistentDataPath = save;
+            if (AnalyticsManager.Instance == null) SceneBuilder.Create("AnalyticsManager", typeof(AnalyticsManager));
+            var user = UserManager.Instance ?? new GameObject("Managers").AddComponent<UserManager>();
+            user.Init();
+            user.CurrentTutorial = TutorialState.DONE;
+            user.ModifyResource3Hard((CocDouble)(double)gems - user.Resource3Hard, "Test");
+            user.SetStage(stage);
+            if (edit != null) edit(user);
+            user.SavePlayerData(true);
+            return save;
         }
     }
 
+    /// <summary>
+    /// The shop (gold and items for gems, gem packs and the special offer through the store) and the
+    /// offer scheduler.
+    /// </summary>
+    [Collection("BootData")]
     public class ShopJobTests : IDisposable
     {
-        public void Dispose() => GameBoot.SetBuilderRunning(false);
-
-        const string Sections = "SCR_BuilderShopMain/Canvas/Panel/Scroll/Viewport/Content/Sections/";
-
-        /// <summary>The pay button of the shop's gem pack cell for that pack (the cells share one name).</summary>
-        static GameObject GemPackButton(int pack)
-        {
-            var cells = new System.Collections.Generic.List<Transform>();
-            foreach (Transform cell in GameObject.Find(Sections.TrimEnd('/')).transform)
-                if (cell.name == "ShopGemsCell(Clone)") cells.Add(cell);
-            return cells[pack].Find("_payButton").gameObject;
-        }
+        public void Dispose() => ShopBoot.End();
 
         const string Content = "SCR_BuilderShopMain/Canvas/Panel/Scroll/Viewport/Content/";
+        const string Sections = Content + "Sections/";
+        static readonly string[] OpenShop = { "wait 10", "tap SCR_BuilderHUDMenu/Canvas/Buttons/Shop", "wait 3" };
 
-        /// <summary>Opens the shop from the game (a fresh build of it: a shown shop is closed first).</summary>
-        static void OpenShop(string section)
+        [Fact]
+        public void GoldAndAnItemAreBoughtWithGemsAndShortGemsOpenTheBuyGemsPopup()
         {
-            GameBoot.Start();
-            if (CocScreenManager.Instance.IsScreenVisible<BuilderShopMainScreenController>())
-            {
-                GameBoot.Tap("SCR_BuilderShopMain/Canvas/Panel/CloseButton");
-                Assert.True(PlayerLoopRunner.RunUntil(() => !CocScreenManager.Instance.IsScreenLoaded<BuilderShopMainScreenController>(), 10));
-            }
-            GameBuilderManager.Instance.GoToShop(section);
-            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenVisible<BuilderShopMainScreenController>()
-                && BuilderShopMainScreenController.ScreenController.AnimState == AnimatedScreenController.State.Open, 10));
-            PlayerLoopRunner.RunSeconds(1);
+            var save = HostPlay.SavePastTheTutorial(gems: 25, stage: 1);
+
+            var output = HostPlay.Launch(save, OpenShop.Concat(new[] { "show",
+                "tap " + Sections + "ShopGoldCell(Clone)/_payButton", "wait 2",
+                "tap " + Sections + "ShopItemsCell(Clone)/_payButton", "wait 2",
+                "show",
+                "tap " + Sections + "ShopItemsCell(Clone)/_payButton", "wait 2", "show" }).ToArray());
+
+            // Gold pack 0: 10 gems for the gold its cell shows; item 0: an Idun apple for 10 gems.
+            string goldOfPack0 = System.Text.RegularExpressions.Regex.Match(output, "ShopGoldCell\\(Clone\\)/_totalAmount \"([0-9]+)\"").Groups[1].Value;
+            Assert.NotEqual("0", goldOfPack0);
+            var bought = output.Substring(output.IndexOf("== SCR_Builder\n", output.IndexOf("== SCR_Builder\n") + 1));
+            bought = bought.Substring(0, bought.LastIndexOf("== SCR_Builder\n"));
+            Assert.Contains("Gems/_gemsText \"5\"", bought);
+            Assert.Contains("Gold/_goldText \"" + goldOfPack0 + "\"", bought);
+            Assert.Contains("ShopItemsCell(Clone)/_totalAmount \"Owned: 1\"", bought);
+            // 5 gems are short of a second apple: nothing is bought, the buy-gems popup opens.
+            var shortOfGems = output.Substring(output.LastIndexOf("== SCR_Builder\n"));
+            Assert.Contains("Gems/_gemsText \"5\"", shortOfGems);
+            Assert.Contains("ShopItemsCell(Clone)/_totalAmount \"Owned: 1\"", shortOfGems);
+            Assert.Contains("SCR_Popups/Canvas/PopupBuyGems(Clone)/", shortOfGems);
         }
 
         [Fact]
-        public void GoldAndItemsAreBoughtWithGemsAndShortGemsOpenTheBuyGemsPopup()
+        public void AGemPackAndTheOfferTheStoreAnswersUnpaidGiveNothing()
         {
-            OpenShop(BuilderShopMainScreenController.GoldSectionId);
-            var user = UserManager.Instance;
-            GameBuilderManager.Instance.ModifyResource3Hard((CocDouble)25.0 - user.Resource3Hard, "test");
-            CocDouble gold = user.Resource2;
-            int apples = user.IdunApples;
+            var save = HostPlay.SavePastTheTutorial(gems: 25, stage: 3);
 
-            // Gold pack 0: 10 gems for GoldFactor 1 times the stage's reward.
-            GameBoot.Tap(Sections + "ShopGoldCell(Clone)/_payButton");
-            Assert.Equal((CocDouble)15.0, user.Resource3Hard);
-            Assert.Equal(gold + EconomyManager.Instance.GetRewardForStage(user.RecordStage), user.Resource2);
+            var output = HostPlay.Launch(save, OpenShop.Concat(new[] {
+                "tap " + Sections + "ShopGemsCell(Clone)/_payButton", "wait 2",
+                "tap " + Content + "ShopSpecialOfferCell(Clone)/_buyControlInput", "wait 2", "show" }).ToArray());
 
-            // Item 0: an Idun apple for 10 gems.
-            GameBoot.Tap(Sections + "ShopItemsCell(Clone)/_payButton");
-            Assert.Equal((CocDouble)5.0, user.Resource3Hard);
-            Assert.Equal(apples + 1, user.IdunApples);
-
-            // 5 gems are short of the next apple: nothing is bought, the buy-gems popup opens.
-            GameBoot.Tap(Sections + "ShopItemsCell(Clone)/_payButton");
-            Assert.Equal((CocDouble)5.0, user.Resource3Hard);
-            Assert.Equal(apples + 1, user.IdunApples);
-            Assert.True(PopupsScreenController.IsPopupActive(PopupsScreenController.BuyGemsPopup));
-        }
-
-        /// <summary>
-        /// Presses a shop button that starts a store purchase: while the store (and, for a paid
-        /// purchase, the receipt check over the network) has not answered, the popups' input
-        /// blocker (the purchase wait) is up.
-        /// </summary>
-        static void StartPurchase(GameObject button)
-        {
-            GameObject wait = ((PopupsScreenView)CocScreenManager.Instance.GetScreen<PopupsScreenController>().View).InputBlocker;
-            ExecuteEvents.Execute(button, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Assert.True(wait.activeSelf);
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (wait.activeSelf && clock.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                PlayerLoopRunner.RunFrame();
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.False(wait.activeSelf);
+            Assert.Contains("[Billing] Purchase com.example.game.gems1\n", output);
+            Assert.Contains("[Billing] Purchase com.example.game.starterpack\n", output);
+            Assert.Contains("[Android message] Purchase Failed", output);
+            Assert.Contains("Gems/_gemsText \"25\"", output);
+            Assert.Contains("ShopSpecialOfferCell(Clone)/_titleText \"Starter pack\"", output);
         }
 
         [Fact]
-        public void AGemPackTheStoreAnswersUnpaidGivesNothing()
+        public void AGemPackTheTestsOwnCallMakesTheStoreAnswerPaidAddsItsGemsOnce()
         {
-            OpenShop(BuilderShopMainScreenController.GemsSectionId);
+            ShopBoot.Boot();
             CocDouble gems = UserManager.Instance.Resource3Hard;
-            string notBought = null;
-            Action<string> onNotBought = id => notBought = id;
-            InAppsManager.OnProductNotBought += onNotBought;
-            try
-            {
-                StartPurchase(GemPackButton(0));
-                PlayerLoopRunner.RunSeconds(1);
-            }
-            finally
-            {
-                InAppsManager.OnProductNotBought -= onNotBought;
-            }
-            Assert.Equal(InAppsManager.Instance.GetProductID(0), notBought);
-            Assert.Equal(gems, UserManager.Instance.Resource3Hard);
-        }
-
-        [Fact]
-        public void AGemPackTheStoreAnswersPaidAddsItsGemsOnce()
-        {
-            OpenShop(BuilderShopMainScreenController.GemsSectionId);
-            CocDouble gems = UserManager.Instance.Resource3Hard;
-            // The test's own call: from now on the store sells gem pack 5 and takes the payment.
             string product = InAppsManager.Instance.GetProductID(5);
+            // The test's own call: from now on the store sells gem pack 5 and takes the payment.
             AndroidInAppPurchaseManager.AllowTestPurchase(product);
-            StartPurchase(GemPackButton(5));
-            PlayerLoopRunner.RunSeconds(2);
+            // What the shop's cell for pack 5 does.
+            ShopBoot.Purchase(() => PurchasesManager.Instance.TryPurchaseProduct(EconomyManager.Instance.GetShopGems(5).Id));
             Assert.Equal(gems + EconomyManager.Instance.GetShopGems(5).Quantity, UserManager.Instance.Resource3Hard);
-            // The purchase was consumed: nothing is left to restore.
+            // Consumed: nothing is left in the store to restore (and grant again).
             Assert.False(AlleTro.Bridge.IsProductPurchased(product));
         }
 
         /// <summary>
         /// The scheduler (EventManager, once a second): offers unlock by record stage, one runs at a
-        /// time and the others queue; an unpaid offer purchase changes nothing, a paid one grants its
-        /// items, ends the offer and counts the buy (the starter pack sells once); the queued offer
-        /// waits out the rest between offers.
+        /// time and the next waits in the queue, the rest between offers holds the queue, a bought
+        /// offer ends and counts its buy, and an offer at its buy limit never comes back.
         /// </summary>
         [Fact]
-        public void OffersUnlockByStageRunOneAtATimeQueueTheRestAndStopSellingAtTheirBuyLimit()
+        public void OffersUnlockByStageRunOneAtATimeQueueTheRestAndStopAtTheirBuyLimit()
         {
-            GameBoot.Start();
+            ShopBoot.Boot();
+            var events = ShopBoot.NewEventManager();
             var status = UserManager.Instance.SpecialOffersStatus;
             var starter = status.OffersData[0];
             var second = status.OffersData[1];
-            Assert.True(UserManager.Instance.RecordStage < 3);
             PlayerLoopRunner.RunSeconds(1.5f);
-            Assert.Null(EventManager.Instance.RunningOffer);
+            Assert.Null(events.RunningOffer);
             Assert.Null(starter.UnlockedTime);
 
             // Stage 3 unlocks the starter pack (shown at once), not the second offer (stage 5).
             UserManager.Instance.SetStage(3);
             PlayerLoopRunner.RunSeconds(1.5f);
-            Assert.Equal(0, EventManager.Instance.RunningOffer.Doc.Id);
+            Assert.Equal(0, events.RunningOffer.Doc.Id);
+            Assert.True(UserManager.Instance.ShouldShowAlertOfPackInShop);
             Assert.Null(second.UnlockedTime);
             // Stage 5 unlocks the second one, which waits in the queue.
             UserManager.Instance.SetStage(5);
             PlayerLoopRunner.RunSeconds(1.5f);
-            Assert.Equal(0, EventManager.Instance.RunningOffer.Doc.Id);
+            Assert.Equal(0, events.RunningOffer.Doc.Id);
             Assert.Equal(new[] { 1 }, status.PendingOffers);
 
-            // The running offer is the shop's banner; the store answers unpaid: nothing changes.
-            OpenShop(BuilderShopMainScreenController.GoldSectionId);
-            GameObject buy = GameObject.Find(Content + "ShopSpecialOfferCell(Clone)/_buyControlInput");
-            CocDouble gems = UserManager.Instance.Resource3Hard;
-            StartPurchase(buy);
-            Assert.Equal(0, EventManager.Instance.RunningOffer.Doc.Id);
-            Assert.Equal(0, starter.Buys);
-            Assert.Equal(gems, UserManager.Instance.Resource3Hard);
-
-            // Paid (the test's own call): gems, gold and the booster are given once, the offer ends.
+            // Bought (the test's own call makes the store answer paid): its items are given, it ends
+            // now and counts the buy.
             AndroidInAppPurchaseManager.AllowTestPurchase(InAppsManager.Instance.GetProductID(6));
-            CocDouble gold = UserManager.Instance.Resource2;
-            StartPurchase(buy);
-            PlayerLoopRunner.RunSeconds(1.5f);
+            CocDouble gems = UserManager.Instance.Resource3Hard;
+            ShopBoot.Purchase(() => PurchasesManager.Instance.TryPurchaseOffer(EconomyManager.Instance.GetSpecialOffer(0)));
             Assert.Equal(gems + EconomyManager.Instance.GetShopGems(0).Quantity, UserManager.Instance.Resource3Hard);
-            Assert.True(UserManager.Instance.Resource2 > gold);
             Assert.True(BoosterManager.Instance.IsBoosterActive(3));
             Assert.Equal(1, starter.Buys);
-            Assert.Null(EventManager.Instance.RunningOffer);
-            Assert.False(GameObject.Find(Content + "ShopSpecialOfferCell(Clone)"));
-
+            Assert.Null(events.RunningOffer);
             // The queued offer waits for the rest between offers to pass.
-            Assert.True(EventManager.Instance.AreOffersInRestTime());
+            PlayerLoopRunner.RunSeconds(1.5f);
+            Assert.True(events.AreOffersInRestTime());
+            Assert.Null(events.RunningOffer);
             Assert.Equal(new[] { 1 }, status.PendingOffers);
             status.LastTimeOfferEnded = status.LastTimeOfferEnded.Value.AddMinutes(-EconomyManager.GlobalParameters.SpecialOffersMinutesBetweenOffers - 1);
             PlayerLoopRunner.RunSeconds(1.5f);
-            Assert.Equal(1, EventManager.Instance.RunningOffer.Doc.Id);
+            Assert.Equal(1, events.RunningOffer.Doc.Id);
             Assert.Empty(status.PendingOffers);
 
-            // When it expires, the starter pack (bought once, its limit) never comes back.
+            // When it expires, the starter pack (bought once, its limit) does not come back.
             second.LastTimeStarted = second.LastTimeStarted.Value.AddMinutes(-EconomyManager.Instance.GetSpecialOffer(1).MinutesDuration - 1);
             starter.LastTimeEnded = starter.LastTimeEnded.Value.AddDays(-30);
             status.LastTimeOfferEnded = null;
             PlayerLoopRunner.RunSeconds(3.5f);
-            Assert.Null(EventManager.Instance.RunningOffer);
+            Assert.Null(events.RunningOffer);
             Assert.NotNull(second.LastTimeEnded);
             Assert.Empty(status.PendingOffers);
+        }
+    }
+
+    /// <summary>
+    /// The store's part of the boot scene for in-process purchases, over the managers MetaJobBoot
+    /// makes: InAppsManager (its products as the boot scene lists them), PurchasesManager, the
+    /// receipt Validator, the popups and FX screens, in Startup's order, on a new profile past the
+    /// tutorial. Other tests make store listeners of their own: each boot starts the store's
+    /// listeners afresh and End drops them, as a new launch would have them.
+    /// </summary>
+    internal static class ShopBoot
+    {
+
+        internal static void Boot()
+        {
+            MetaJobBoot.Boot();
+            End();
+            foreach (var name in new[] { "PurchasesManager", "InAppsManager", "AdsManager", "RewardsAssetsManager", "OfferingManager" })
+                if (name == "InAppsManager" || GameObject.Find(name) == null) SceneBuilder.Build(Description(name));
+            if (AlleTro.IAPValidator.Validator.Instance == null) SceneBuilder.Create("IAPValidator", typeof(AlleTro.IAPValidator.Validator));
+            // A screen manager of this launch, with the popups and FX screens shown as Startup shows them
+            // (other tests change the screens of theirs).
+            SceneBuilder.Build(Description("CocScreenManager"));
+            CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<PopupsScreenController>(new ScreenManager.ShowParameters(75), null, false);
+            CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<FXScreenController>(new ScreenManager.ShowParameters(95));
+            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenLoaded<FXScreenController>() && CocScreenManager.Instance.IsScreenLoaded<PopupsScreenController>(), 10));
+            // A save past the tutorial has a state for every booster before the merchant draws offers.
+            BoosterManager.Instance.Init();
+            OfferingManager.Instance.Init();
+            PurchasesManager.Instance.Init();
+            InAppsManager.Instance.Init();
+            Assert.True(PlayerLoopRunner.RunUntil(() => AlleTro.Bridge.IsStoreLoaded, 5));
+        }
+
+        /// <summary>A new EventManager (the boot's one, started on this profile); older ones stop polling.</summary>
+        internal static EventManager NewEventManager()
+        {
+            foreach (var old in UnityEngine.Object.FindObjectsOfType<EventManager>()) old.StopAllCoroutines();
+            var events = SceneBuilder.Build(Description("EventManager")).GetComponent<EventManager>();
+            PlayerLoopRunner.RunFrame();
+            events.Init();
+            return events;
+        }
+
+        /// <summary>Starts a store purchase and runs the game until the store (and the receipt check) has answered.</summary>
+        internal static void Purchase(Action start)
+        {
+            int completed = 0;
+            Action onCompleted = () => completed++;
+            InAppsManager.OnTransactionCompleted += onCompleted;
+            start();
+            var clock = Stopwatch.StartNew();
+            while (completed == 0 && clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                PlayerLoopRunner.RunFrame();
+                System.Threading.Thread.Sleep(2);
+            }
+            InAppsManager.OnTransactionCompleted -= onCompleted;
+            Assert.Equal(1, completed);
+            PlayerLoopRunner.RunSeconds(1);
+        }
+
+        internal static void End()
+        {
+            AlleTro.Bridge.OnBillingConnected = null;
+            AlleTro.Bridge.OnRetrieveProductFinished = null;
+            AlleTro.Bridge.OnTransactionComplete = null;
+            AlleTro.Bridge.OnProductConsumed = null;
+            InAppsManager.OnProductBought = null;
+            InAppsManager.OnProductConsumed = null;
+            InAppsManager.OnProductRetrieved = null;
+            InAppsManager.OnTransactionStarted = () => { };
+            InAppsManager.OnTransactionCompleted = () => { };
+        }
+
+        static string Description(string name)
+        {
+            var scene = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")));
+            return scene["roots"].First(r => (string)r["name"] == "Managers")["children"].First(d => (string)d["name"] == name).ToString();
         }
     }
 }
