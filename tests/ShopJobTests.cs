@@ -202,17 +202,17 @@ namespace Game.Tests
             foreach (var name in new[] { "PurchasesManager", "InAppsManager", "AdsManager", "RewardsAssetsManager", "OfferingManager" })
                 if (name == "InAppsManager" || GameObject.Find(name) == null) SceneBuilder.Build(Description(name));
             if (AlleTro.IAPValidator.Validator.Instance == null) SceneBuilder.Create("IAPValidator", typeof(AlleTro.IAPValidator.Validator));
+            // A save past the tutorial has a state for every booster before the merchant draws offers.
+            BoosterManager.Instance.Init();
+            OfferingManager.Instance.Init();
+            PurchasesManager.Instance.Init();
+            InAppsManager.Instance.Init();
             // A screen manager of this launch, with the popups and FX screens shown as Startup shows them
             // (other tests change the screens of theirs).
             SceneBuilder.Build(Description("CocScreenManager"));
             CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<PopupsScreenController>(new ScreenManager.ShowParameters(75), null, false);
             CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<FXScreenController>(new ScreenManager.ShowParameters(95));
             Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenLoaded<FXScreenController>() && CocScreenManager.Instance.IsScreenLoaded<PopupsScreenController>(), 10));
-            // A save past the tutorial has a state for every booster before the merchant draws offers.
-            BoosterManager.Instance.Init();
-            OfferingManager.Instance.Init();
-            PurchasesManager.Instance.Init();
-            InAppsManager.Instance.Init();
             Assert.True(PlayerLoopRunner.RunUntil(() => AlleTro.Bridge.IsStoreLoaded, 5));
         }
 
