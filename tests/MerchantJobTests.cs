@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
 using ClashOfClickers;
+using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
+using ClashOfClickers.UI;
+using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using static ClashOfClickers.Documents.User;
 
@@ -60,6 +64,175 @@ namespace Game.Tests
             Assert.Contains("Gems/_gemsText \"7\"", shows[3]);
             Assert.Contains("SCR_Popups/Canvas/PopupBuyGems(Clone)/", shows[3]);
             Assert.Equal(3, shows[3].Split("MerchantCell(Clone)/Title").Length - 1);
+        }
+
+        static OfferingMerchantManager Merchant0 => OfferingManager.Instance.OfferingMerchant;
+
+        static void SetGems(int gems) => GameBuilderManager.Instance.ModifyResource3Hard((CocDouble)(double)gems - UserManager.Instance.Resource3Hard, "Test");
+
+        /// <summary>
+        /// The merchant's slots fill one offer per interval (a backlog at once) up to
+        /// MerchantNewOffersPerRefresh; taking an offer from a full list restarts the interval; an
+        /// ad offer is claimed only once its ad unlocked it, a paid one only with the gems, doubled
+        /// after the second ad; a refresh needs its price; a running booster keeps its offer out.
+        /// </summary>
+        [Fact]
+        public void TheMerchantRefillsOnItsTimerAndClaimsOnlyWhatIsUnlockedAndPaid()
+        {
+            ShopBoot.Boot();
+            var user = UserManager.Instance;
+            user.PendingMerchantOfferings.Clear();
+            user.LastTimeMerchantRefreshed = null;
+            PlayerLoopRunner.RunFrames(5);
+            Assert.Equal(3, user.PendingMerchantOfferings.Count);
+            Assert.True(Merchant0.IsFull());
+
+            Merchant0.RemovePendingOffer(0);
+            PlayerLoopRunner.RunFrames(3);
+            Assert.Equal(2, user.PendingMerchantOfferings.Count);
+            Assert.InRange(Merchant0.GetNextRefreshRemainingTimeSpan().TotalMinutes, 239, 240);
+            user.LastTimeMerchantRefreshed = TimeUtil.Instance.Now().AddMinutes(-241);
+            PlayerLoopRunner.RunFrames(3);
+            Assert.Equal(3, user.PendingMerchantOfferings.Count);
+
+            ThreeOffers(user);
+            int apples = user.IdunApples, potions = user.LifePotionS;
+            Assert.Null(Merchant0.TryClaimOffer(2, false));
+            SetGems(4);
+            Assert.Null(Merchant0.TryClaimOffer(1, false));
+            Assert.Equal(apples, user.IdunApples);
+            SetGems(10);
+            Assert.NotNull(Merchant0.TryClaimOffer(1, false));
+            Assert.Equal(apples + 1, user.IdunApples);
+            Assert.Equal(5.0, PrestigeJobTests.D(user.Resource3Hard), 4);
+            Merchant0.UnlockOffer(1);
+            Assert.NotNull(Merchant0.TryClaimOffer(1, true));
+            Assert.Equal(potions + 2, user.LifePotionS);
+            Assert.Single(user.PendingMerchantOfferings);
+
+            Assert.False(Merchant0.TryBuyRefreshOffers());
+            SetGems(15);
+            Assert.True(Merchant0.TryBuyRefreshOffers());
+            Assert.Equal(5.0, PrestigeJobTests.D(user.Resource3Hard), 4);
+            Assert.Equal(3, user.PendingMerchantOfferings.Count);
+
+            // The booster offer (4) is drawn unless its booster runs (nothing else to draw: offer 0).
+            user.PendingMerchantOfferings.Clear();
+            Assert.Equal(4, OfferingManager.Instance.ChooseRewardId(User.OfferingDealer.Merchandant, 5, new[] { 4 }));
+            BoosterManager.Instance.ActivateBooster(3);
+            Assert.Equal(0, OfferingManager.Instance.ChooseRewardId(User.OfferingDealer.Merchandant, 5, new[] { 4 }));
+        }
+
+        /// <summary>
+        /// A crow's bag brings an offer from its crow's list in the crow popup: taken free, doubled
+        /// by an ad or boosted for gems (each counted), and a booster offer also has the orbs
+        /// alternative; short gems open the buy-gems popup.
+        /// </summary>
+        [Fact]
+        public void TheCrowPopupOffersTheRewardFreeByAdForGemsOrTheAlternative()
+        {
+            ShopBoot.Boot();
+            var user = UserManager.Instance;
+            var crow = OfferingManager.Instance.OfferingCrow;
+            string popup = "SCR_Popups/Canvas/PopupCrowRewards(Clone)/";
+            Action<int> newCrowOffer = id => crow.CreateNewReward(new DocBuilderCrowReward { Id = 0, OfferingsId = new[] { id } });
+            Action<string> tap = path => ExecuteEvents.Execute(GameObject.Find(popup + path), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+
+            // The gems crow (free 2, ad 4, 8 for 5 gems): no alternative option.
+            SetGems(10);
+            newCrowOffer(1);
+            PlayerLoopRunner.RunFrames(2);
+            Assert.NotNull(GameObject.Find(popup + "_freeParent"));
+            Assert.NotNull(GameObject.Find(popup + "_adParent"));
+            Assert.NotNull(GameObject.Find(popup + "_hcParent"));
+            Assert.Null(GameObject.Find(popup + "_extraOptionParent"));
+            Assert.Equal("5", GameObject.Find(popup + "_hcPriceText").GetComponent<UnityEngine.UI.Text>().text);
+            tap("_freeButtonControlInput");
+            PlayerLoopRunner.RunFrames(2);
+            Assert.Equal(12.0, PrestigeJobTests.D(user.Resource3Hard), 4);
+            Assert.Equal(1, user.CrowStats.FreeTimes);
+            Assert.Null(crow.CurrentOffering);
+            Assert.Null(GameObject.Find(popup + "_freeParent"));
+
+            newCrowOffer(1);
+            PlayerLoopRunner.RunFrames(2);
+            tap("_hcButtonControlInput");
+            PlayerLoopRunner.RunFrames(2);
+            Assert.Equal(15.0, PrestigeJobTests.D(user.Resource3Hard), 4);
+            Assert.Equal(1, user.CrowStats.HCTimes);
+
+            // The ad: its close opens the result popup, whose collect gives the ad value.
+            newCrowOffer(1);
+            PlayerLoopRunner.RunFrames(2);
+            tap("_adButtonControlInput");
+            PlayerLoopRunner.RunFrames(2);
+            ExecuteEvents.Execute(GameObject.Find("SCR_Popups/Canvas/PopupCrowAdResult(Clone)/_collectControlInput"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            PlayerLoopRunner.RunFrames(2);
+            Assert.Equal(19.0, PrestigeJobTests.D(user.Resource3Hard), 4);
+            Assert.Equal(1, user.CrowStats.AdTimes);
+
+            // Short of the 5 gems: the buy-gems popup, nothing given.
+            SetGems(3);
+            newCrowOffer(1);
+            PlayerLoopRunner.RunFrames(2);
+            tap("_hcButtonControlInput");
+            PlayerLoopRunner.RunFrames(2);
+            Assert.Equal(3.0, PrestigeJobTests.D(user.Resource3Hard), 4);
+            Assert.NotNull(GameObject.Find("SCR_Popups/Canvas/PopupBuyGems(Clone)"));
+            PopupsScreenController.CloseAllPopUps();
+            PlayerLoopRunner.RunFrames(2);
+
+            // The booster crow: the alternative gives orbs instead of the booster.
+            newCrowOffer(2);
+            PlayerLoopRunner.RunFrames(2);
+            Assert.NotNull(GameObject.Find(popup + "_extraOptionParent"));
+            CocDouble orbs = user.Resource1;
+            tap("_extraOptionButtonControlInput");
+            PlayerLoopRunner.RunFrames(2);
+            Assert.True(user.Resource1 > orbs);
+            Assert.False(BoosterManager.Instance.IsBoosterActive(1));
+        }
+
+        /// <summary>
+        /// A booster (the crow's or the offer's) runs for its minutes, adds its bonus to its target
+        /// (offline earnings doubled), adds time when given again, and ends on its time.
+        /// </summary>
+        [Fact]
+        public void ABoosterMultipliesItsTargetUntilItsTimeEnds()
+        {
+            ShopBoot.Boot();
+            var boosters = BoosterManager.Instance;
+            var data = UserManager.Instance.BoostersStatus.Boosters[4];
+            int ended = -1;
+            Action<int> onEnd = id => ended = id;
+            BoosterManager.OnBoosterDeactivated += onEnd;
+            try
+            {
+                UserManager.Instance.MinutesOffline = 10;
+                CocDouble plain = GameBuilderManager.Instance.GetOfflineC1Earnings();
+                Assert.Equal(plain, GameBuilderManager.Instance.GetOfflineC1EarningsWithoutBoosters());
+
+                boosters.ActivateBooster(4);
+                Assert.True(boosters.IsBoosterActive(4));
+                Assert.Equal(1f, boosters.GetBonusValue(DocBooster.EnumType.ExtraOfflineEarnings));
+                Assert.Equal(2 * PrestigeJobTests.D(plain), PrestigeJobTests.D(GameBuilderManager.Instance.GetOfflineC1Earnings()), 4);
+                Assert.InRange(boosters.GetBoosterRemainingTime(4).TotalMinutes, 29.9, 30);
+                boosters.ActivateBooster(4);
+                Assert.InRange(boosters.GetBoosterRemainingTime(4).TotalMinutes, 59.9, 60);
+                Assert.Equal(1f, boosters.GetBonusValue(DocBooster.EnumType.ExtraOfflineEarnings));
+
+                // Its time passes: the next check ends it.
+                data.EndTime = DateTime.Now.AddSeconds(-1);
+                PlayerLoopRunner.RunSeconds(1.5f);
+                Assert.False(boosters.IsBoosterActive(4));
+                Assert.Equal(4, ended);
+                Assert.Equal(0f, boosters.GetBonusValue(DocBooster.EnumType.ExtraOfflineEarnings));
+                Assert.Equal(plain, GameBuilderManager.Instance.GetOfflineC1Earnings());
+            }
+            finally
+            {
+                BoosterManager.OnBoosterDeactivated -= onEnd;
+            }
         }
     }
 }

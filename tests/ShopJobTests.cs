@@ -121,7 +121,7 @@ namespace Game.Tests
             AndroidInAppPurchaseManager.AllowTestPurchase(product);
             // What the shop's cell for pack 5 does.
             ShopBoot.Purchase(() => PurchasesManager.Instance.TryPurchaseProduct(EconomyManager.Instance.GetShopGems(5).Id));
-            Assert.Equal(gems + EconomyManager.Instance.GetShopGems(5).Quantity, UserManager.Instance.Resource3Hard);
+            Assert.Equal(PrestigeJobTests.D(gems + EconomyManager.Instance.GetShopGems(5).Quantity), PrestigeJobTests.D(UserManager.Instance.Resource3Hard), 4);
             // Consumed: nothing is left in the store to restore (and grant again).
             Assert.False(AlleTro.Bridge.IsProductPurchased(product));
         }
@@ -160,7 +160,7 @@ namespace Game.Tests
             AndroidInAppPurchaseManager.AllowTestPurchase(InAppsManager.Instance.GetProductID(6));
             CocDouble gems = UserManager.Instance.Resource3Hard;
             ShopBoot.Purchase(() => PurchasesManager.Instance.TryPurchaseOffer(EconomyManager.Instance.GetSpecialOffer(0)));
-            Assert.Equal(gems + EconomyManager.Instance.GetShopGems(0).Quantity, UserManager.Instance.Resource3Hard);
+            Assert.Equal(PrestigeJobTests.D(gems + EconomyManager.Instance.GetShopGems(0).Quantity), PrestigeJobTests.D(UserManager.Instance.Resource3Hard), 4);
             Assert.True(BoosterManager.Instance.IsBoosterActive(3));
             Assert.Equal(1, starter.Buys);
             Assert.Null(events.RunningOffer);
@@ -212,7 +212,11 @@ namespace Game.Tests
             SceneBuilder.Build(Description("CocScreenManager"));
             CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<PopupsScreenController>(new ScreenManager.ShowParameters(75), null, false);
             CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<FXScreenController>(new ScreenManager.ShowParameters(95));
-            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenLoaded<FXScreenController>() && CocScreenManager.Instance.IsScreenLoaded<PopupsScreenController>(), 10));
+            // The HUD bars, where the FX fly the rewards to.
+            CocScreenManager.Instance.LoadScreenPrefabAsync<BuilderHUDFreemiumBarScreenController>();
+            CocScreenManager.Instance.LoadScreenPrefabAsync<BuilderHUDMenuScreenController>();
+            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenLoaded<FXScreenController>() && CocScreenManager.Instance.IsScreenLoaded<PopupsScreenController>()
+                && CocScreenManager.Instance.IsScreenLoaded<BuilderHUDFreemiumBarScreenController>() && CocScreenManager.Instance.IsScreenLoaded<BuilderHUDMenuScreenController>(), 10));
             Assert.True(PlayerLoopRunner.RunUntil(() => AlleTro.Bridge.IsStoreLoaded, 5));
         }
 
