@@ -119,7 +119,10 @@ namespace ClashOfClickers.Documents
 
         public class DataShip
         {
-            public int CurrentLevel;
+            /// <summary>
+            /// Ship levels count from 1: the building cost table and the ship cost start at level 1.
+            /// </summary>
+            public int CurrentLevel = 1;
             public int CurrentEvolve;
             public int LastEvolveLevel;
         }
