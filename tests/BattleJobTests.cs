@@ -22,55 +22,21 @@ namespace Game.Tests
     public class BattleJobTests
     {
         /// <summary>
-        /// The scene singletons the battle reaches, with the inspector values it needs (the boot
-        /// scene's, for the battle's part). Only those not made by an earlier test are built.
+        /// The boot scene's singletons that the battle reaches (Resources/Scenes/Boot.scene.json,
+        /// with their inspector values). Only those not made by an earlier test are built.
         /// </summary>
-        static readonly (Type type, string description)[] Singletons =
+        static readonly (Type type, string name)[] Singletons =
         {
-            (typeof(CocScreenManager), "{\"name\": \"CocScreenManager\", \"components\": [\"CocScreenManager\"]}"),
-            (typeof(BehaviourModifiersManager), "{\"name\": \"BehaviourModifiersManager\", \"components\": [\"BehaviourModifiersManager\"]}"),
-            (typeof(GachaManager), "{\"name\": \"GachaManager\", \"components\": [\"GachaManager\"]}"),
-            (typeof(GameBattleManager), "{\"name\": \"GameBattleManager\", \"components\": [\"GameBattleManager\", \"AlliesSpawnManager\", \"EnemiesSpawnManager\", \"HeroAlliesSpawnManager\", \"HeroEnemiesSpawnManager\", \"NotificationSpawnManager\", \"FXBattleSpawnManager\", \"FXPowerUpsSpawnManager\"]}"),
-            (typeof(BoosterManager), "{\"name\": \"BoosterManager\", \"components\": [\"BoosterManager\"]}"),
-            (typeof(BattleRewardManager), "{\"name\": \"BattleRewardManager\", \"components\": [\"BattleRewardManager\"]}"),
-            (typeof(PowerupManager), "{\"name\": \"PowerupManager\", \"components\": [\"PowerupManager\"]}"),
-            (typeof(PluginsTemplate.Managers.NativeManager), "{\"name\": \"NativeManager\", \"components\": [\"NativeManager\"]}"),
-            (typeof(LeaderboardAchievementsManager), "{\"name\": \"LeaderboardAchievementsManager\", \"components\": [{\"type\": \"LeaderboardAchievementsManager\", \"fields\": {\"_leaderboardIdAndroid\": \"leaderboard_stage\", " +
-                "\"_achievementsIdAndroid\": [\"achievement_zillionaire\", \"achievement_taphalla\", \"achievement_dreamteam\", \"achievement_scarecrow\", \"achievement_berserker\", \"achievement_believer\", \"achievement_armyghosts\", \"achievement_sacredtree\", \"achievement_gearup\", \"achievement_conquistador\"]}}]}"),
-            (typeof(TaldeNor.Audio.AudioManager), "{\"name\": \"AudioManager\", \"components\": [\"TaldeNor.Audio.AudioManager\"]}"),
-            (typeof(ClashOfClickers.Tutorial.CocTutorialManager), "{\"name\": \"CocTutorialManager\", \"components\": [\"CocTutorialManager\"]}"),
-            (typeof(PluginsTemplate.Managers.AnalyticsManager), "{\"name\": \"AnalyticsManager\", \"components\": [\"AnalyticsManager\"]}"),
-            (typeof(AppsFlyerManager), "{\"name\": \"AppsFlyerManager\", \"components\": [\"AppsFlyerManager\"]}"),
-            (typeof(TextsInGameData), "{\"name\": \"TextsInGameData\", \"components\": [\"TextsInGameData\"]}"),
-            (typeof(AIManager), "{\"name\": \"AIManager\", \"components\": [\"AIManager\"]}"),
-            (typeof(HeroSkillsAssetsController), "{\"name\": \"HeroSkillsAssetsController\", \"components\": [\"HeroSkillsAssetsController\"]}"),
-            (typeof(InputManager), "{\"name\": \"InputManager\", \"components\": [\"InputManager\"]}"),
-            (typeof(TaldeNor.UI.TweenManager), "{\"name\": \"TweenManager\", \"components\": [\"TweenManager\"]}"),
-            (typeof(PondMaskController), "{\"name\": \"PondMaskController\", \"components\": [\"PondMaskController\"]}"),
-            (typeof(BattleData), "{\"name\": \"BattleData\", \"components\": [{\"type\": \"BattleData\", \"fields\": {" +
-                "\"AllyDamageColor\": [1, 0.3, 0.3], \"EnemyDamageColor\": [1, 0.3, 0.3], \"DamageColorCurve\": {\"keys\": [{\"time\": 0, \"value\": 0}, {\"time\": 0.5, \"value\": 1}, {\"time\": 1, \"value\": 0}]}," +
-                "\"DamageFromHeroGlowSeconds\": 0.3, \"DamageFromUnitGlowSeconds\": 0.15, \"GlowAnimationColor\": [1, 1, 1], \"GlowAnimationDelaySeconds\": 0.5, \"GlowAnimationSeconds\": 1," +
-                "\"AlphaAnimationDelaySeconds\": 0, \"AlphaAnimationSeconds\": 2, \"AudioDelay\": 0.2, \"SpawnAllyGroupFrequency\": 2, \"SpawnEnemyGroupFrequency\": 2," +
-                "\"AllyUnitsSpawnedPerGroup\": 4, \"EnemyUnitsSpawnedPerGroup\": 4, \"MinSecondsBeforeUsePowerUp\": 3, \"MaxSecondsBeforeUsePowerUp\": 8, \"MaxHpToTriggerPowerUps\": 0.5," +
-                "\"MaxHpToTriggerHealingInmediatly\": 0.7, \"MinHeroesWithLessThanMaxHpToTriggerHealingInmediatly\": 2," +
-                "\"HealingGlowColors\": [{\"duration\": 0.25, \"color\": [0.5, 1, 0.5]}, {\"duration\": 0.25, \"color\": [1, 1, 1]}]," +
-                "\"PondGlowColors\": [{\"duration\": 0.25, \"color\": [0.7, 0.4, 1]}, {\"duration\": 0.25, \"color\": [1, 1, 1]}]," +
-                "\"MixedPondAndHealingGlowColors\": [{\"duration\": 0.25, \"color\": [0.5, 1, 0.5]}, {\"duration\": 0.25, \"color\": [0.7, 0.4, 1]}]}}]}"),
-            (typeof(UnitAssetsManager), "{\"name\": \"UnitAssetsManager\", \"components\": [{\"type\": \"UnitAssetsManager\", \"fields\": {" +
-                "\"_allyAnimatorControllers\": [\"@Battle/Animators/Warrior\", \"@Battle/Animators/Warrior\", \"@Battle/Animators/Warrior\"]," +
-                "\"_enemyAnimatorControllers\": [\"@Battle/Animators/Warrior\", \"@Battle/Animators/Warrior\", \"@Battle/Animators/Warrior\"]}}]}"),
-            (typeof(HeroAssetsManager), "{\"name\": \"HeroAssetsManager\", \"components\": [{\"type\": \"HeroAssetsManager\", \"fields\": {" +
-                "\"_heroAssetsReferences\": [" + string.Join(", ", Enumerable.Range(0, 12).Select(i => "{\"hero\": " + i + "}")) + "]," +
-                "\"_heroFXSettingsList\": [" + string.Join(", ", Enumerable.Range(0, 6).Select(i => "{\"_rarity\": " + i + ", \"_scale\": 1}")) + "]}}]}"),
-            (typeof(PoolManager), "{\"name\": \"PoolManager\", \"components\": [{\"type\": \"PoolManager\", \"fields\": {" +
-                "\"battleWarriorObject\": {\"prefabs\": [{\"prefab\": \"@Battle/Warrior\", \"amount\": 10}]}," +
-                "\"heroList\": [" + string.Join(", ", Enumerable.Range(0, 12).Select(i => "{\"_type\": " + i + ", \"_prefab\": \"@Battle/Hero\"}")) + "]," +
-                "\"poolList\": [" +
-                    "{\"type\": \"BattleFXFight\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Fight\", \"amount\": 5}]}," +
-                    "{\"type\": \"BattleBattleDead\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Dead\", \"amount\": 5}]}," +
-                    "{\"type\": \"BattleHeroDead\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Dead\", \"amount\": 1}]}," +
-                    "{\"type\": \"BattleHeroDamageAlly\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Dead\", \"amount\": 1}]}," +
-                    "{\"type\": \"BattleHeroDamageEnemy\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Dead\", \"amount\": 1}]}]}}]}"),
+            (typeof(CocScreenManager), "CocScreenManager"), (typeof(BehaviourModifiersManager), "BehaviourModifiersManager"),
+            (typeof(GachaManager), "GachaManager"), (typeof(GameBattleManager), "GameBattleManager"), (typeof(BoosterManager), "BoosterManager"), (typeof(OfferingManager), "OfferingManager"),
+            (typeof(BattleRewardManager), "BattleRewardManager"), (typeof(PowerupManager), "PowerupManager"),
+            (typeof(PluginsTemplate.Managers.NativeManager), "NativeManager"), (typeof(LeaderboardAchievementsManager), "LeaderboardAchievementsManager"),
+            (typeof(TaldeNor.Audio.AudioManager), "AudioManager"), (typeof(ClashOfClickers.Tutorial.CocTutorialManager), "CocTutorialManager"),
+            (typeof(PluginsTemplate.Managers.AnalyticsManager), "AnalyticsManager"), (typeof(AppsFlyerManager), "AppsFlyerManager"),
+            (typeof(TextsInGameData), "TextsInGameData"), (typeof(AIManager), "AIManager"), (typeof(PondMaskController), "PondMaskController"),
+            (typeof(HeroSkillsAssetsController), "HeroSkillsAssetsController"), (typeof(InputManager), "InputManager"),
+            (typeof(TaldeNor.UI.TweenManager), "TweenManager"), (typeof(BattleData), "BattleData"), (typeof(UnitAssetsManager), "UnitAssetsManager"),
+            (typeof(HeroAssetsManager), "HeroAssetsManager"), (typeof(PoolManager), "PoolManager"),
         };
 
         static bool s_booted;
@@ -106,8 +72,11 @@ namespace Game.Tests
             }
             if (!s_booted)
             {
-                foreach (var (type, description) in Singletons)
+                var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
+                    .First(r => (string)r["name"] == "Managers")["children"];
+                foreach (var (type, name) in Singletons)
                 {
+                    var description = bootManagers.First(m => (string)m["name"] == name).ToString();
                     var singleton = type;
                     while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
                     if (singleton.GetProperty("Instance").GetValue(null) == null) SceneBuilder.Build(description);
@@ -127,11 +96,14 @@ namespace Game.Tests
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
                 GameBattleManager.Instance.Init();
+                OfferingManager.Instance.Init();
                 BoosterManager.Instance.Init();
                 HeroesManager.Instance.Init();
                 BattleRewardManager.Instance.Init();
                 PowerupManager.Instance.Init();
                 LeaderboardAchievementsManager.Instance.Init();
+                CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<FXScreenController>(new TaldeNor.UI.ScreenManager.ShowParameters(95));
+                Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenVisible<FXScreenController>(), 5f), Errors);
             }
 
             while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.FREE_TIME) UserManager.Instance.GoToNextTutorial();
@@ -144,18 +116,19 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The builder's way into a battle (without the cloud transition): the battle screen and its
-        /// HUD loaded and shown, then a tap to fight.
+        /// The builder's way into a battle (BuilderScreenController.SwitchToBattleDelayed): the
+        /// battle screen loaded and shown, the clouds opening onto it and its HUD; then a tap to fight.
         /// </summary>
         static void StartBattle()
         {
-            CocScreenManager.Instance.LoadScreenPrefabAsync<BattleHUDScreenController>();
+            UnityEngine.Random.InitState(17);
             CocScreenManager.Instance.LoadScreenPrefabAsync<BattleScreenController>(() =>
             {
-                BattleScreenController.ScreenController.ConfigureBattle(false, true, GameBattleManager.BattleMode.Normal);
+                BattleScreenController.ScreenController.ConfigureBattle(true, true, GameBattleManager.BattleMode.Normal);
                 CocScreenManager.Instance.ShowScreen(BattleScreenController.ScreenController);
             });
             Assert.True(PlayerLoopRunner.RunUntil(() => GameBattleManager.Instance.State == GameBattleManager.GameBattleState.PreTransition, 5f), Errors);
+            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenVisible<BattleHUDScreenController>(), 5f), Errors);
             PlayerLoopRunner.RunSeconds(1f);
             Input.Tap(Vector2.zero);
             Assert.True(PlayerLoopRunner.RunUntil(() => GameBattleManager.Instance.State == GameBattleManager.GameBattleState.Playing, 2f), GameBattleManager.Instance.State + Errors);
@@ -180,6 +153,11 @@ namespace Game.Tests
             Assert.Equal(1, user.Victories);
             Assert.Equal(gold + reward, user.Resource2);
             Assert.Equal(new[] { BattleRewardManager.Instance.GachaIndex }, user.PendingRewards);
+
+            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenLoaded<BattleResultScreenController>() && CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>(), 5f), Errors);
+            var result = BattleResultScreenController.ScreenController.transform;
+            Assert.True(result.Find("Result/VictoryElements").gameObject.activeSelf);
+            Assert.Equal(reward.ToPrettyString(2), result.Find("Result/Rewards/Gold").GetComponent<UnityEngine.UI.Text>().text);
         }
     }
 }
