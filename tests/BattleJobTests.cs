@@ -86,6 +86,7 @@ namespace Game.Tests
             UserManager.Instance.ActiveSave = true;
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
+            EconomyManager.Instance.InitCaches();
             if (!s_booted)
             {
                 s_booted = true;
@@ -111,6 +112,7 @@ namespace Game.Tests
             foreach (var building in new[] { GameBuilderManager.BuildingType.A, GameBuilderManager.BuildingType.B, GameBuilderManager.BuildingType.C })
                 UserManager.Instance.IncreaseUnit(building, unitsPerBuilding, 1);
             EconomyManager.Instance.CacheEnemyArmy();
+            UserManager.Instance.IdsDeckPlayerHeroes[0] = UserManager.Instance.AddHero(PoolManager.HeroType.FREYJA_NORMAL, 1)[0];
             HeroesManager.Instance.Init();
             BattleRewardManager.Instance.Init();
         }
