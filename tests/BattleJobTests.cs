@@ -147,6 +147,11 @@ namespace Game.Tests
             CocDouble reward = EconomyManager.Instance.GetRewardForStage(0);
 
             StartBattle();
+            Assert.True(UnityEngine.EventSystems.EventSystem.Click("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/HeroButton"), Errors);
+            PlayerLoopRunner.RunFrame();
+            var hero = Assert.IsType<HeroAlly>(Assert.Single(GameBattleManager.Instance.HeroAlliesSpawned));
+            Assert.Equal(user.IdsDeckPlayerHeroes[0], hero.HeroId);
+            Assert.Equal(BattleHeroDeckButton.HeroState.IN_BATTLE, GameObject.Find("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1").GetComponent<BattleHeroDeckButton>().HeroCurrentState);
             Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
 
             Assert.Equal(GameBattleManager.GameBattleState.Win, GameBattleManager.Instance.State);
