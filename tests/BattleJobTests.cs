@@ -56,6 +56,14 @@ namespace Game.Tests
         /// </summary>
         static void Boot(int stage, int unitsPerBuilding)
         {
+            if (CocScreenManager.Instance != null && BattleScreenController.ScreenController != null)
+            {
+                // The result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
+                CocScreenManager.Instance.CloseScreen(15);
+                CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
+                CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
+                PlayerLoopRunner.RunSeconds(1f);
+            }
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battle-tests", Guid.NewGuid().ToString("N"));
             if (EconomyManager.Instance == null)
             {
@@ -68,7 +76,13 @@ namespace Game.Tests
             }
             if (GameBuilderManager.Instance == null)
             {
-                new GameObject("Builder").AddComponent<GameBuilderManager>().Init();
+                new GameObject("Builder").AddComponent<GameBuilderManager>();
+            }
+            if (GameBuilderManager.Instance.NotificationSpawnManager == null)
+            {
+                // The boot scene's builder carries its notifications (the battle HUD releases them).
+                GameBuilderManager.Instance.gameObject.AddComponent<NotificationSpawnManager>();
+                GameBuilderManager.Instance.Init();
             }
             if (!s_booted)
             {
@@ -161,10 +175,42 @@ namespace Game.Tests
             Assert.Equal(gold + reward, user.Resource2);
             Assert.Equal(new[] { BattleRewardManager.Instance.GachaIndex }, user.PendingRewards);
 
-            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenLoaded<BattleResultScreenController>() && CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>(), 5f), Errors);
-            var result = BattleResultScreenController.ScreenController.transform;
+            var result = ResultScreen();
             Assert.True(result.Find("Result/VictoryElements").gameObject.activeSelf);
             Assert.Equal(reward.ToPrettyString(2), result.Find("Result/Rewards/Gold").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        /// <summary>
+        /// The result screen once the battle has ended (it resets the battle when it shows).
+        /// </summary>
+        static Transform ResultScreen()
+        {
+            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenLoaded<BattleResultScreenController>() && CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>(), 5f), Errors);
+            return BattleResultScreenController.ScreenController.transform;
+        }
+
+        [Fact]
+        public void ABattleLostCountsTheTryAndPaysNothing()
+        {
+            Boot(1, 1);
+            var user = UserManager.Instance;
+            CocDouble gold = user.Resource2;
+
+            StartBattle();
+            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
+
+            Assert.Equal(GameBattleManager.GameBattleState.Lost, GameBattleManager.Instance.State);
+            Assert.Equal(1, user.Stage);
+            Assert.Equal(1, user.StageTries);
+            Assert.Equal(1, user.Loses);
+            Assert.Equal(0, user.Victories);
+            Assert.Equal(gold, user.Resource2);
+            Assert.Empty(user.PendingRewards);
+
+            var result = ResultScreen();
+            Assert.True(result.Find("Result/DefeatElements").gameObject.activeSelf);
+            Assert.False(result.Find("Result/Rewards").gameObject.activeSelf);
+            Assert.Equal(0, user.UnitAAmount + user.UnitBAmount + user.UnitCAmount);
         }
     }
 }
