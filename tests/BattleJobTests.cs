@@ -59,7 +59,7 @@ namespace Game.Tests
             if (CocScreenManager.Instance != null && BattleScreenController.ScreenController != null)
             {
                 // The result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
-                CocScreenManager.Instance.CloseScreen(15);
+                if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
                 CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
                 CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
                 PlayerLoopRunner.RunSeconds(1f);
@@ -135,12 +135,12 @@ namespace Game.Tests
         /// The builder's way into a battle (BuilderScreenController.SwitchToBattleDelayed): the
         /// battle screen loaded and shown, the clouds opening onto it and its HUD; then a tap to fight.
         /// </summary>
-        static void StartBattle()
+        static void StartBattle(GameBattleManager.BattleMode mode = GameBattleManager.BattleMode.Normal)
         {
             UnityEngine.Random.InitState(17);
             CocScreenManager.Instance.LoadScreenPrefabAsync<BattleScreenController>(() =>
             {
-                BattleScreenController.ScreenController.ConfigureBattle(true, true, GameBattleManager.BattleMode.Normal);
+                BattleScreenController.ScreenController.ConfigureBattle(true, true, mode);
                 CocScreenManager.Instance.ShowScreen(BattleScreenController.ScreenController);
             });
             Assert.True(PlayerLoopRunner.RunUntil(() => GameBattleManager.Instance.State == GameBattleManager.GameBattleState.PreTransition, 5f), Errors);
@@ -211,6 +211,92 @@ namespace Game.Tests
             Assert.True(result.Find("Result/DefeatElements").gameObject.activeSelf);
             Assert.False(result.Find("Result/Rewards").gameObject.activeSelf);
             Assert.Equal(0, user.UnitAAmount + user.UnitBAmount + user.UnitCAmount);
+        }
+
+        /// <summary>
+        /// A unit of the pool's prefab fighting for a side, started the way the pool starts its
+        /// units (enabled while the battle is on), away from the battlefield.
+        /// </summary>
+        static T Unit<T>(Fighter.FighterArquetype arquetype, float x) where T : Fighter
+        {
+            var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/Warrior"), new Vector3(x, 100, 0), Quaternion.identity);
+            go.SetActive(false);
+            var fighter = go.AddComponent<T>();
+            fighter.Arquetype = arquetype;
+            go.SetActive(true);
+            return fighter;
+        }
+
+        /// <summary>The hit point loss of a fighter struck once by another (its attack clip's damage frame).</summary>
+        static float Hit(Fighter attacker, Fighter attacked)
+        {
+            float before = attacked.Hp;
+            attacker.BeginAttack(attacked);
+            attacker.OnMakeDamageFrameCallback();
+            return before - attacked.Hp;
+        }
+
+        [Fact]
+        public void DamageFollowsTheArchetypeAffinityAndTheAttackedFightersModifier()
+        {
+            Boot(1, 1);
+            StartBattle();
+            var parameters = EconomyManager.GlobalParameters;
+            var ally = Unit<WarriorAlly>(Fighter.FighterArquetype.A, 50);
+            float damage = ally.Damage;
+
+            // A over C: the bonus; A against A: plain; B over A: the attacked one's defense.
+            Assert.Equal(damage * (1 + parameters.DamageModifier), Hit(ally, Unit<WarriorEnemy>(Fighter.FighterArquetype.C, 52)), 4);
+            Assert.Equal(damage, Hit(ally, Unit<WarriorEnemy>(Fighter.FighterArquetype.A, 54)), 4);
+            Assert.Equal(damage * (1 - parameters.DefenseModifier), Hit(ally, Unit<WarriorEnemy>(Fighter.FighterArquetype.B, 56)), 4);
+
+            // The ally hero (started by its pool) takes the enemy units' damage times its own modifier.
+            var hero = PoolManager.Instance.GetHeroInGame(PoolManager.Army.ALLY, UserManager.Instance.IdsDeckPlayerHeroes[0]).GetComponent<HeroAlly>();
+            var enemy = Unit<WarriorEnemy>(hero.Arquetype, 58);
+            Assert.Equal(enemy.Damage, Hit(enemy, hero), 4);
+            BehaviourModifiersManager.Instance.RunMetaSkill("META_COMBAT_ALLY_HERO_DAMAGE_BY_ENEMY_UNITS", 0.5f);
+            try
+            {
+                Assert.Equal(enemy.Damage * 1.5f, Hit(enemy, hero), 4);
+                // An ally unit striking the same hero's side gets no such factor.
+                Assert.Equal(damage, Hit(ally, Unit<WarriorEnemy>(Fighter.FighterArquetype.A, 60)), 4);
+            }
+            finally
+            {
+                BehaviourModifiersManager.Instance.ResetPassiveModifiers();
+            }
+            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
+            ResultScreen();
+        }
+
+        [Fact]
+        public void TheBattleIsLostWhenTheClockRunsOutAndAlwaysWonInTheTutorial()
+        {
+            var parameters = EconomyManager.GlobalParameters;
+            Boot(1, 20);
+            float countDown = EconomyManager.GlobalParameters.BattleCountDown;
+            EconomyManager.GlobalParameters.BattleCountDown = 3;
+            try
+            {
+                StartBattle();
+                Assert.True(PlayerLoopRunner.RunUntil(Ended, 10f));
+                Assert.Equal(GameBattleManager.GameBattleState.Lost, GameBattleManager.Instance.State);
+                Assert.Equal(0f, GameBattleManager.Instance.TimeRemaining);
+                Assert.Equal(1, UserManager.Instance.Loses);
+                ResultScreen();
+
+                // The tutorial's battle (Ftue) ends in a win whatever happens on the field.
+                Boot(1, 20);
+                StartBattle(GameBattleManager.BattleMode.Ftue);
+                Assert.True(PlayerLoopRunner.RunUntil(Ended, 10f));
+                Assert.Equal(GameBattleManager.GameBattleState.Win, GameBattleManager.Instance.State);
+                Assert.Equal(2, UserManager.Instance.Stage);
+                ResultScreen();
+            }
+            finally
+            {
+                EconomyManager.GlobalParameters.BattleCountDown = countDown;
+            }
         }
     }
 }
