@@ -5,6 +5,7 @@ using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using ClashOfClickers.MissionSystem;
+using PluginsTemplate.Managers;
 using UnityEngine;
 using Xunit;
 
@@ -64,6 +65,23 @@ namespace Game.Tests
             }
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
+            // Startup's order once the data and the profile are in; a tap's orbs need them.
+            if (BehaviourModifiersManager.Instance == null)
+            {
+                new GameObject("BehaviourModifiers").AddComponent<BehaviourModifiersManager>().Init();
+            }
+            EconomyManager.Instance.InitPostDocumentLoad();
+            UserManager.Instance.InitPostDocumentLoad();
+            EconomyManager.Instance.InitCaches();
+            if (BoosterManager.Instance == null)
+            {
+                new GameObject("Boosters").AddComponent<BoosterManager>().Init();
+            }
+            // Paying a currency reports it to analytics.
+            if (AnalyticsManager.Instance == null)
+            {
+                SceneBuilder.Create("Analytics", typeof(AnalyticsManager));
+            }
 
             List<DocMission> data = EconomyManager.Instance.Missions.Missions;
             savedDocs.AddRange(data);
@@ -135,6 +153,54 @@ namespace Game.Tests
                 Assert.Equal(new CocDouble(20), next.CurrentAmount);
                 Assert.Equal(EarnGold.Id, UserManager.Instance.CurrentMissions[0].Id);
                 Assert.Equal(new CocDouble(20), UserManager.Instance.CurrentMissions[0].CurrentAmount);
+            }
+            finally
+            {
+                RestoreData(savedDocs);
+            }
+        }
+
+        [Fact]
+        public void TheRunningMissionsAndTheChestComeBackFromTheSavedProfile()
+        {
+            var savedDocs = new List<DocMission>();
+            try
+            {
+                MissionSystemManager missions = Boot(savedDocs, EarnGold);
+                EconomyManager.Instance.Missions.Missions.Add(PassiveOrbs);
+
+                // A skipped mission is replaced by another, at no chest points.
+                Mission skipped = missions.CurrentMissions[0];
+                Mission skippedEvent = null;
+                missions.OnMissionSkipped += (old, m) => skippedEvent = old;
+                missions.SkipMission(skipped);
+                Mission running = missions.CurrentMissions[0];
+                Assert.Same(skipped, skippedEvent);
+                Assert.Equal(PassiveOrbs.Id, running.Id);
+                Assert.Equal(0, missions.ChestMission.Progress);
+
+                GameBuilderManager.Instance.NotifyVisualGenerationOrb(new CocDouble(30));
+                missions.ChestMission.AddPoints(3);
+                Assert.Equal(3, missions.ChestMission.Progress);
+                UserManager.Instance.SavePlayerData();
+
+                // A restart: the profile read back from PlayerPrefs, the missions built again.
+                Application.persistentDataPath = Application.persistentDataPath;
+                UserManager.Instance.Init();
+                missions.Init();
+
+                Mission restored = missions.CurrentMissions[0];
+                Assert.NotSame(running, restored);
+                Assert.Equal(PassiveOrbs.Id, restored.Id);
+                Assert.Equal(new CocDouble(30), restored.CurrentAmount);
+                Assert.Equal(new CocDouble(100), restored.TargetAmount);
+                Assert.Equal(new CocDouble(7), restored.RewardAmount);
+                Assert.Equal(3, missions.ChestMission.Progress);
+
+                // The chest holds no more than it requires, and then waits to be claimed.
+                missions.ChestMission.AddPoints(10);
+                Assert.Equal(missions.ChestMission.MissionPointsRequired, missions.ChestMission.Progress);
+                Assert.True(missions.ChestMission.MissionComplete);
             }
             finally
             {
