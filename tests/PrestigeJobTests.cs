@@ -55,7 +55,7 @@ namespace Game.Tests
 
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
-            while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.FREE_TIME) UserManager.Instance.GoToNextTutorial();
+            while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.DONE) UserManager.Instance.GoToNextTutorial();
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
             EconomyManager.Instance.InitCaches();

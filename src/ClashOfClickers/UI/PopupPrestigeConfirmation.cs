@@ -99,7 +99,7 @@ namespace ClashOfClickers.UI
         {
             Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIPanelClose);
 
-            Show(false);
+            Show(false, true);
         }
 
         private void OnAcceptButtonClick(IControlInput controlInput, UnityEngine.EventSystems.PointerEventData eventData)
@@ -108,7 +108,7 @@ namespace ClashOfClickers.UI
 
             // Order matters: the popup hides before the prestige notification, then the general
             // panel is turned off ahead of the reset animation.
-            Show(false);
+            Show(false, true);
             Singleton<GameBuilderManager>.Instance.NotifyOnPrestige(this, System.EventArgs.Empty);
             ((BuilderPanelPrestigeScreenView)BuilderPanelPrestigeScreenController.ScreenController.View).PanelGeneral.SetActive(false);
             Singleton<GameBuilderManager>.Instance.NotifyPrestigeStartAnim();
