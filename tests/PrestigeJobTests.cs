@@ -77,6 +77,10 @@ namespace Game.Tests
                 PrestigeManager.Instance.Init();
                 RateManager.Instance.enabled = false;
                 Sounds.LoadData();
+                // The top bar a prestige or a fast forward updates.
+                bool loaded = false;
+                CocScreenManager.Instance.LoadScreenPrefabAsync<BuilderHUDFreemiumBarScreenController>(() => loaded = true);
+                PlayerLoopRunner.RunUntil(() => loaded, 5f);
             }
             BehaviourModifiersManager.Instance.ComputeGlobalModifiers();
             EconomyManager.Instance.UpdateGlobalResourcesProductionRatio();
@@ -212,6 +216,8 @@ namespace Game.Tests
             fastForward.DoFastForwardSpendingC1();
             Assert.Equal(0.0, D(User.Resource1), 3);
             Assert.Equal(3, User.Stage);
+            var topBar = (BuilderHUDFreemiumBarScreenView)BuilderHUDFreemiumBarScreenController.ScreenController.View;
+            Assert.Equal("3", topBar.WidgetStage.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
             Assert.Equal(D(gold + reward), D(User.Resource2), 6);
             Assert.Equal(6, economy.GetFastForwardTargetStage());
 
