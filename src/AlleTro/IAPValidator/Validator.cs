@@ -50,6 +50,11 @@ namespace AlleTro.IAPValidator {
             }
         }
         const string SERVER_URL = "https://iap-validator.example";
+        /// <summary>
+        /// Where receipts are posted. A run or a test points it at another service before a
+        /// purchase.
+        /// </summary>
+        public static string ServerUrl = SERVER_URL;
         const string POST_RECEIPT_ROUTE_IOS = "/receipt";
         const string POST_RECEIPT_ROUTE_ANDROID = "/receiptAndroid";
 
@@ -60,7 +65,7 @@ namespace AlleTro.IAPValidator {
 
         public void ValidateReceipt(GooglePurchaseTemplate purchase, Action<bool, string, string> result)
         {
-            string url = SERVER_URL + POST_RECEIPT_ROUTE_ANDROID;
+            string url = ServerUrl + POST_RECEIPT_ROUTE_ANDROID;
 
 
 
