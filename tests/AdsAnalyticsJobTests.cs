@@ -21,7 +21,7 @@ namespace Game.Tests
     public class AdsAnalyticsJobTests
     {
         const string AchievementsJson = "{\"name\": \"LeaderboardAchievementsManager\", \"components\": [{\"type\": \"LeaderboardAchievementsManager\", " +
-            "\"fields\": {\"_leaderboardIdAndroid\": \"leaderboard_stage\", \"_achievementsIdAndroid\": [\"a0\", \"a1\", \"a2\", \"a3\", \"a4\", \"a5\", \"a6\", \"a7\", \"a8\", \"a9\"]}}]}";
+            "\"fields\": {\"_conquistadorGoals\": {\"Goal1\": 2, \"Goal2\": 3, \"Goal3\": 4}, \"_leaderboardIdAndroid\": \"leaderboard_stage\", \"_achievementsIdAndroid\": [\"a0\", \"a1\", \"a2\", \"a3\", \"a4\", \"a5\", \"a6\", \"a7\", \"a8\", \"a9\"]}}]}";
 
         /// <summary>
         /// A new player with the economy loaded, as Startup leaves them, and the analytics, AppsFlyer,
@@ -116,6 +116,42 @@ namespace Game.Tests
             });
             Assert.DoesNotContain(laterLaunch, l => l.Contains("event Install"));
             Assert.Equal(("A09", "2"), (GaEvent(laterLaunch, "Achievement").action, GaEvent(laterLaunch, "Achievement").label));
+        }
+
+        /// <summary>
+        /// The achievements manager signs the player in to the games service at start; after a won
+        /// battle the game reports the new stage to the leaderboard, and the stage achievement is
+        /// unlocked once its last goal is reached. Nothing goes out before the sign-in answers.
+        /// </summary>
+        [Fact]
+        public void AfterSignInAWonBattlesStageIsReportedAndTheStageAchievementUnlocks()
+        {
+            Boot();
+            if (NativeManager.Instance == null) new GameObject("NativeManager").AddComponent<NativeManager>();
+            UserManager user = UserManager.Instance;
+            var achievements = LeaderboardAchievementsManager.Instance;
+
+            // As GameBattleManager does after a win.
+            Action wonBattle = () =>
+            {
+                user.UpdateWinBattle();
+                achievements.CheckAchievement(LeaderboardAchievementsManager.Achieve.Conquistador);
+                achievements.ReportScore(user.Stage);
+            };
+            var beforeAnswer = Logged(() => { achievements.Init(); wonBattle(); });
+            Assert.Contains("[Google Play] Connect", beforeAnswer);
+            Assert.DoesNotContain(beforeAnswer, l => l.StartsWith("[Google Play] SubmitScore"));
+
+            var afterSignIn = Logged(() =>
+            {
+                PlayerLoopRunner.RunFrames(2);
+                wonBattle();
+                wonBattle();
+            });
+            Assert.True(NativeManager.Instance.IsAutenticated);
+            Assert.Equal(new[] { "[Google Play] SubmitScore leaderboard_stage 3", "[Google Play] SubmitScore leaderboard_stage 4" },
+                afterSignIn.Where(l => l.StartsWith("[Google Play] SubmitScore")));
+            Assert.Equal(new[] { "[Google Play] UnlockAchievement a9" }, afterSignIn.Where(l => l.StartsWith("[Google Play] UnlockAchievement")));
         }
     }
 }
