@@ -28,10 +28,15 @@ namespace Host
             Loading.OnAllLoaded -= OnAllLoaded;
             Loading.OnAllLoaded += OnAllLoaded;
             AllLoaded = false;
+            // The analytics records go to the records-service stand-in on this machine, never to the default remote URL.
+            s_records = s_records ?? new RecordsService.RecordsListener();
+            AlleTro.Analytics.NetworkManager.EndPoint = s_records.Url;
             var roots = SceneBuilder.LoadSceneFile("Boot");
             if (roots == null) throw new FileNotFoundException("No Scenes/Boot.scene.json under " + Resources.RootPath);
             return roots;
         }
+
+        static RecordsService.RecordsListener s_records;
 
         static void OnAllLoaded(Loading sender, EventArgs e) => AllLoaded = true;
 
