@@ -22,55 +22,21 @@ namespace Game.Tests
     public class BattleJobTests
     {
         /// <summary>
-        /// The scene singletons the battle reaches, with the inspector values it needs (the boot
-        /// scene's, for the battle's part). Only those not made by an earlier test are built.
+        /// The boot scene's singletons that the battle reaches (Resources/Scenes/Boot.scene.json,
+        /// with their inspector values). Only those not made by an earlier test are built.
         /// </summary>
-        static readonly (Type type, string description)[] Singletons =
+        static readonly (Type type, string name)[] Singletons =
         {
-            (typeof(CocScreenManager), "{\"name\": \"CocScreenManager\", \"components\": [\"CocScreenManager\"]}"),
-            (typeof(BehaviourModifiersManager), "{\"name\": \"BehaviourModifiersManager\", \"components\": [\"BehaviourModifiersManager\"]}"),
-            (typeof(GachaManager), "{\"name\": \"GachaManager\", \"components\": [\"GachaManager\"]}"),
-            (typeof(GameBattleManager), "{\"name\": \"GameBattleManager\", \"components\": [\"GameBattleManager\", \"AlliesSpawnManager\", \"EnemiesSpawnManager\", \"HeroAlliesSpawnManager\", \"HeroEnemiesSpawnManager\", \"NotificationSpawnManager\", \"FXBattleSpawnManager\", \"FXPowerUpsSpawnManager\"]}"),
-            (typeof(BoosterManager), "{\"name\": \"BoosterManager\", \"components\": [\"BoosterManager\"]}"),
-            (typeof(BattleRewardManager), "{\"name\": \"BattleRewardManager\", \"components\": [\"BattleRewardManager\"]}"),
-            (typeof(PowerupManager), "{\"name\": \"PowerupManager\", \"components\": [\"PowerupManager\"]}"),
-            (typeof(PluginsTemplate.Managers.NativeManager), "{\"name\": \"NativeManager\", \"components\": [\"NativeManager\"]}"),
-            (typeof(LeaderboardAchievementsManager), "{\"name\": \"LeaderboardAchievementsManager\", \"components\": [{\"type\": \"LeaderboardAchievementsManager\", \"fields\": {\"_leaderboardIdAndroid\": \"leaderboard_stage\", " +
-                "\"_achievementsIdAndroid\": [\"achievement_zillionaire\", \"achievement_taphalla\", \"achievement_dreamteam\", \"achievement_scarecrow\", \"achievement_berserker\", \"achievement_believer\", \"achievement_armyghosts\", \"achievement_sacredtree\", \"achievement_gearup\", \"achievement_conquistador\"]}}]}"),
-            (typeof(TaldeNor.Audio.AudioManager), "{\"name\": \"AudioManager\", \"components\": [\"TaldeNor.Audio.AudioManager\"]}"),
-            (typeof(ClashOfClickers.Tutorial.CocTutorialManager), "{\"name\": \"CocTutorialManager\", \"components\": [\"CocTutorialManager\"]}"),
-            (typeof(PluginsTemplate.Managers.AnalyticsManager), "{\"name\": \"AnalyticsManager\", \"components\": [\"AnalyticsManager\"]}"),
-            (typeof(AppsFlyerManager), "{\"name\": \"AppsFlyerManager\", \"components\": [\"AppsFlyerManager\"]}"),
-            (typeof(TextsInGameData), "{\"name\": \"TextsInGameData\", \"components\": [\"TextsInGameData\"]}"),
-            (typeof(AIManager), "{\"name\": \"AIManager\", \"components\": [\"AIManager\"]}"),
-            (typeof(HeroSkillsAssetsController), "{\"name\": \"HeroSkillsAssetsController\", \"components\": [\"HeroSkillsAssetsController\"]}"),
-            (typeof(InputManager), "{\"name\": \"InputManager\", \"components\": [\"InputManager\"]}"),
-            (typeof(TaldeNor.UI.TweenManager), "{\"name\": \"TweenManager\", \"components\": [\"TweenManager\"]}"),
-            (typeof(PondMaskController), "{\"name\": \"PondMaskController\", \"components\": [\"PondMaskController\"]}"),
-            (typeof(BattleData), "{\"name\": \"BattleData\", \"components\": [{\"type\": \"BattleData\", \"fields\": {" +
-                "\"AllyDamageColor\": [1, 0.3, 0.3], \"EnemyDamageColor\": [1, 0.3, 0.3], \"DamageColorCurve\": {\"keys\": [{\"time\": 0, \"value\": 0}, {\"time\": 0.5, \"value\": 1}, {\"time\": 1, \"value\": 0}]}," +
-                "\"DamageFromHeroGlowSeconds\": 0.3, \"DamageFromUnitGlowSeconds\": 0.15, \"GlowAnimationColor\": [1, 1, 1], \"GlowAnimationDelaySeconds\": 0.5, \"GlowAnimationSeconds\": 1," +
-                "\"AlphaAnimationDelaySeconds\": 0, \"AlphaAnimationSeconds\": 2, \"AudioDelay\": 0.2, \"SpawnAllyGroupFrequency\": 2, \"SpawnEnemyGroupFrequency\": 2," +
-                "\"AllyUnitsSpawnedPerGroup\": 4, \"EnemyUnitsSpawnedPerGroup\": 4, \"MinSecondsBeforeUsePowerUp\": 3, \"MaxSecondsBeforeUsePowerUp\": 8, \"MaxHpToTriggerPowerUps\": 0.5," +
-                "\"MaxHpToTriggerHealingInmediatly\": 0.7, \"MinHeroesWithLessThanMaxHpToTriggerHealingInmediatly\": 2," +
-                "\"HealingGlowColors\": [{\"duration\": 0.25, \"color\": [0.5, 1, 0.5]}, {\"duration\": 0.25, \"color\": [1, 1, 1]}]," +
-                "\"PondGlowColors\": [{\"duration\": 0.25, \"color\": [0.7, 0.4, 1]}, {\"duration\": 0.25, \"color\": [1, 1, 1]}]," +
-                "\"MixedPondAndHealingGlowColors\": [{\"duration\": 0.25, \"color\": [0.5, 1, 0.5]}, {\"duration\": 0.25, \"color\": [0.7, 0.4, 1]}]}}]}"),
-            (typeof(UnitAssetsManager), "{\"name\": \"UnitAssetsManager\", \"components\": [{\"type\": \"UnitAssetsManager\", \"fields\": {" +
-                "\"_allyAnimatorControllers\": [\"@Battle/Animators/Warrior\", \"@Battle/Animators/Warrior\", \"@Battle/Animators/Warrior\"]," +
-                "\"_enemyAnimatorControllers\": [\"@Battle/Animators/Warrior\", \"@Battle/Animators/Warrior\", \"@Battle/Animators/Warrior\"]}}]}"),
-            (typeof(HeroAssetsManager), "{\"name\": \"HeroAssetsManager\", \"components\": [{\"type\": \"HeroAssetsManager\", \"fields\": {" +
-                "\"_heroAssetsReferences\": [" + string.Join(", ", Enumerable.Range(0, 12).Select(i => "{\"hero\": " + i + "}")) + "]," +
-                "\"_heroFXSettingsList\": [" + string.Join(", ", Enumerable.Range(0, 6).Select(i => "{\"_rarity\": " + i + ", \"_scale\": 1}")) + "]}}]}"),
-            (typeof(PoolManager), "{\"name\": \"PoolManager\", \"components\": [{\"type\": \"PoolManager\", \"fields\": {" +
-                "\"battleWarriorObject\": {\"prefabs\": [{\"prefab\": \"@Battle/Warrior\", \"amount\": 10}]}," +
-                "\"heroList\": [" + string.Join(", ", Enumerable.Range(0, 12).Select(i => "{\"_type\": " + i + ", \"_prefab\": \"@Battle/Hero\"}")) + "]," +
-                "\"poolList\": [" +
-                    "{\"type\": \"BattleFXFight\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Fight\", \"amount\": 5}]}," +
-                    "{\"type\": \"BattleBattleDead\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Dead\", \"amount\": 5}]}," +
-                    "{\"type\": \"BattleHeroDead\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Dead\", \"amount\": 1}]}," +
-                    "{\"type\": \"BattleHeroDamageAlly\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Dead\", \"amount\": 1}]}," +
-                    "{\"type\": \"BattleHeroDamageEnemy\", \"prefabs\": [{\"prefab\": \"@Battle/FX/Dead\", \"amount\": 1}]}]}}]}"),
+            (typeof(CocScreenManager), "CocScreenManager"), (typeof(BehaviourModifiersManager), "BehaviourModifiersManager"),
+            (typeof(GachaManager), "GachaManager"), (typeof(GameBattleManager), "GameBattleManager"), (typeof(BoosterManager), "BoosterManager"), (typeof(OfferingManager), "OfferingManager"),
+            (typeof(BattleRewardManager), "BattleRewardManager"), (typeof(PowerupManager), "PowerupManager"),
+            (typeof(PluginsTemplate.Managers.NativeManager), "NativeManager"), (typeof(LeaderboardAchievementsManager), "LeaderboardAchievementsManager"),
+            (typeof(TaldeNor.Audio.AudioManager), "AudioManager"), (typeof(ClashOfClickers.Tutorial.CocTutorialManager), "CocTutorialManager"),
+            (typeof(PluginsTemplate.Managers.AnalyticsManager), "AnalyticsManager"), (typeof(AppsFlyerManager), "AppsFlyerManager"),
+            (typeof(TextsInGameData), "TextsInGameData"), (typeof(AIManager), "AIManager"), (typeof(PondMaskController), "PondMaskController"),
+            (typeof(HeroSkillsAssetsController), "HeroSkillsAssetsController"), (typeof(InputManager), "InputManager"),
+            (typeof(TaldeNor.UI.TweenManager), "TweenManager"), (typeof(BattleData), "BattleData"), (typeof(UnitAssetsManager), "UnitAssetsManager"),
+            (typeof(HeroAssetsManager), "HeroAssetsManager"), (typeof(PoolManager), "PoolManager"),
         };
 
         static bool s_booted;
@@ -90,6 +56,14 @@ namespace Game.Tests
         /// </summary>
         static void Boot(int stage, int unitsPerBuilding)
         {
+            if (CocScreenManager.Instance != null && BattleScreenController.ScreenController != null)
+            {
+                // The result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
+                if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
+                CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
+                CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
+                PlayerLoopRunner.RunSeconds(1f);
+            }
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battle-tests", Guid.NewGuid().ToString("N"));
             if (EconomyManager.Instance == null)
             {
@@ -102,12 +76,21 @@ namespace Game.Tests
             }
             if (GameBuilderManager.Instance == null)
             {
-                new GameObject("Builder").AddComponent<GameBuilderManager>().Init();
+                new GameObject("Builder").AddComponent<GameBuilderManager>();
+            }
+            if (GameBuilderManager.Instance.NotificationSpawnManager == null)
+            {
+                // The boot scene's builder carries its notifications (the battle HUD releases them).
+                GameBuilderManager.Instance.gameObject.AddComponent<NotificationSpawnManager>();
+                GameBuilderManager.Instance.Init();
             }
             if (!s_booted)
             {
-                foreach (var (type, description) in Singletons)
+                var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
+                    .First(r => (string)r["name"] == "Managers")["children"];
+                foreach (var (type, name) in Singletons)
                 {
+                    var description = bootManagers.First(m => (string)m["name"] == name).ToString();
                     var singleton = type;
                     while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
                     if (singleton.GetProperty("Instance").GetValue(null) == null) SceneBuilder.Build(description);
@@ -117,6 +100,7 @@ namespace Game.Tests
             UserManager.Instance.ActiveSave = true;
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
+            EconomyManager.Instance.InitCaches();
             if (!s_booted)
             {
                 s_booted = true;
@@ -127,11 +111,14 @@ namespace Game.Tests
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
                 GameBattleManager.Instance.Init();
+                OfferingManager.Instance.Init();
                 BoosterManager.Instance.Init();
                 HeroesManager.Instance.Init();
                 BattleRewardManager.Instance.Init();
                 PowerupManager.Instance.Init();
                 LeaderboardAchievementsManager.Instance.Init();
+                CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<FXScreenController>(new TaldeNor.UI.ScreenManager.ShowParameters(95));
+                Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenVisible<FXScreenController>(), 5f), Errors);
             }
 
             while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.FREE_TIME) UserManager.Instance.GoToNextTutorial();
@@ -139,23 +126,25 @@ namespace Game.Tests
             foreach (var building in new[] { GameBuilderManager.BuildingType.A, GameBuilderManager.BuildingType.B, GameBuilderManager.BuildingType.C })
                 UserManager.Instance.IncreaseUnit(building, unitsPerBuilding, 1);
             EconomyManager.Instance.CacheEnemyArmy();
+            UserManager.Instance.IdsDeckPlayerHeroes[0] = UserManager.Instance.AddHero(PoolManager.HeroType.FREYJA_NORMAL, 1)[0];
             HeroesManager.Instance.Init();
             BattleRewardManager.Instance.Init();
         }
 
         /// <summary>
-        /// The builder's way into a battle (without the cloud transition): the battle screen and its
-        /// HUD loaded and shown, then a tap to fight.
+        /// The builder's way into a battle (BuilderScreenController.SwitchToBattleDelayed): the
+        /// battle screen loaded and shown, the clouds opening onto it and its HUD; then a tap to fight.
         /// </summary>
-        static void StartBattle()
+        static void StartBattle(GameBattleManager.BattleMode mode = GameBattleManager.BattleMode.Normal)
         {
-            CocScreenManager.Instance.LoadScreenPrefabAsync<BattleHUDScreenController>();
+            UnityEngine.Random.InitState(17);
             CocScreenManager.Instance.LoadScreenPrefabAsync<BattleScreenController>(() =>
             {
-                BattleScreenController.ScreenController.ConfigureBattle(false, true, GameBattleManager.BattleMode.Normal);
+                BattleScreenController.ScreenController.ConfigureBattle(true, true, mode);
                 CocScreenManager.Instance.ShowScreen(BattleScreenController.ScreenController);
             });
             Assert.True(PlayerLoopRunner.RunUntil(() => GameBattleManager.Instance.State == GameBattleManager.GameBattleState.PreTransition, 5f), Errors);
+            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenVisible<BattleHUDScreenController>(), 5f), Errors);
             PlayerLoopRunner.RunSeconds(1f);
             Input.Tap(Vector2.zero);
             Assert.True(PlayerLoopRunner.RunUntil(() => GameBattleManager.Instance.State == GameBattleManager.GameBattleState.Playing, 2f), GameBattleManager.Instance.State + Errors);
@@ -172,6 +161,11 @@ namespace Game.Tests
             CocDouble reward = EconomyManager.Instance.GetRewardForStage(0);
 
             StartBattle();
+            Assert.True(UnityEngine.EventSystems.EventSystem.Click("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/HeroButton"), Errors);
+            PlayerLoopRunner.RunFrame();
+            var hero = Assert.IsType<HeroAlly>(Assert.Single(GameBattleManager.Instance.HeroAlliesSpawned));
+            Assert.Equal(user.IdsDeckPlayerHeroes[0], hero.HeroId);
+            Assert.Equal(BattleHeroDeckButton.HeroState.IN_BATTLE, GameObject.Find("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1").GetComponent<BattleHeroDeckButton>().HeroCurrentState);
             Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
 
             Assert.Equal(GameBattleManager.GameBattleState.Win, GameBattleManager.Instance.State);
@@ -180,6 +174,129 @@ namespace Game.Tests
             Assert.Equal(1, user.Victories);
             Assert.Equal(gold + reward, user.Resource2);
             Assert.Equal(new[] { BattleRewardManager.Instance.GachaIndex }, user.PendingRewards);
+
+            var result = ResultScreen();
+            Assert.True(result.Find("Result/VictoryElements").gameObject.activeSelf);
+            Assert.Equal(reward.ToPrettyString(2), result.Find("Result/Rewards/Gold").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        /// <summary>
+        /// The result screen once the battle has ended (it resets the battle when it shows).
+        /// </summary>
+        static Transform ResultScreen()
+        {
+            Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenLoaded<BattleResultScreenController>() && CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>(), 5f), Errors);
+            return BattleResultScreenController.ScreenController.transform;
+        }
+
+        [Fact]
+        public void ABattleLostCountsTheTryAndPaysNothing()
+        {
+            Boot(1, 1);
+            var user = UserManager.Instance;
+            CocDouble gold = user.Resource2;
+
+            StartBattle();
+            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
+
+            Assert.Equal(GameBattleManager.GameBattleState.Lost, GameBattleManager.Instance.State);
+            Assert.Equal(1, user.Stage);
+            Assert.Equal(1, user.StageTries);
+            Assert.Equal(1, user.Loses);
+            Assert.Equal(0, user.Victories);
+            Assert.Equal(gold, user.Resource2);
+            Assert.Empty(user.PendingRewards);
+
+            var result = ResultScreen();
+            Assert.True(result.Find("Result/DefeatElements").gameObject.activeSelf);
+            Assert.False(result.Find("Result/Rewards").gameObject.activeSelf);
+            Assert.Equal(0, user.UnitAAmount + user.UnitBAmount + user.UnitCAmount);
+        }
+
+        /// <summary>
+        /// A unit of the pool's prefab fighting for a side, started the way the pool starts its
+        /// units (enabled while the battle is on), away from the battlefield.
+        /// </summary>
+        static T Unit<T>(Fighter.FighterArquetype arquetype, float x) where T : Fighter
+        {
+            var go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/Warrior"), new Vector3(x, 100, 0), Quaternion.identity);
+            go.SetActive(false);
+            var fighter = go.AddComponent<T>();
+            fighter.Arquetype = arquetype;
+            go.SetActive(true);
+            return fighter;
+        }
+
+        /// <summary>The hit point loss of a fighter struck once by another (its attack clip's damage frame).</summary>
+        static float Hit(Fighter attacker, Fighter attacked)
+        {
+            float before = attacked.Hp;
+            attacker.BeginAttack(attacked);
+            attacker.OnMakeDamageFrameCallback();
+            return before - attacked.Hp;
+        }
+
+        [Fact]
+        public void DamageFollowsTheArchetypeAffinityAndTheAttackedFightersModifier()
+        {
+            Boot(1, 1);
+            StartBattle();
+            var parameters = EconomyManager.GlobalParameters;
+            var ally = Unit<WarriorAlly>(Fighter.FighterArquetype.A, 50);
+            float damage = ally.Damage;
+
+            // A over C: the bonus; A against A: plain; B over A: the attacked one's defense.
+            Assert.Equal(damage * (1 + parameters.DamageModifier), Hit(ally, Unit<WarriorEnemy>(Fighter.FighterArquetype.C, 52)), 4);
+            Assert.Equal(damage, Hit(ally, Unit<WarriorEnemy>(Fighter.FighterArquetype.A, 54)), 4);
+            Assert.Equal(damage * (1 - parameters.DefenseModifier), Hit(ally, Unit<WarriorEnemy>(Fighter.FighterArquetype.B, 56)), 4);
+
+            // The ally hero (started by its pool) takes the enemy units' damage times its own modifier.
+            var hero = PoolManager.Instance.GetHeroInGame(PoolManager.Army.ALLY, UserManager.Instance.IdsDeckPlayerHeroes[0]).GetComponent<HeroAlly>();
+            var enemy = Unit<WarriorEnemy>(hero.Arquetype, 58);
+            Assert.Equal(enemy.Damage, Hit(enemy, hero), 4);
+            BehaviourModifiersManager.Instance.RunMetaSkill("META_COMBAT_ALLY_HERO_DAMAGE_BY_ENEMY_UNITS", 0.5f);
+            try
+            {
+                Assert.Equal(enemy.Damage * 1.5f, Hit(enemy, hero), 4);
+                // An ally unit striking the same hero's side gets no such factor.
+                Assert.Equal(damage, Hit(ally, Unit<WarriorEnemy>(Fighter.FighterArquetype.A, 60)), 4);
+            }
+            finally
+            {
+                BehaviourModifiersManager.Instance.ResetPassiveModifiers();
+            }
+            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
+            ResultScreen();
+        }
+
+        [Fact]
+        public void TheBattleIsLostWhenTheClockRunsOutAndAlwaysWonInTheTutorial()
+        {
+            var parameters = EconomyManager.GlobalParameters;
+            Boot(1, 20);
+            float countDown = EconomyManager.GlobalParameters.BattleCountDown;
+            EconomyManager.GlobalParameters.BattleCountDown = 3;
+            try
+            {
+                StartBattle();
+                Assert.True(PlayerLoopRunner.RunUntil(Ended, 10f));
+                Assert.Equal(GameBattleManager.GameBattleState.Lost, GameBattleManager.Instance.State);
+                Assert.Equal(0f, GameBattleManager.Instance.TimeRemaining);
+                Assert.Equal(1, UserManager.Instance.Loses);
+                ResultScreen();
+
+                // The tutorial's battle (Ftue) ends in a win whatever happens on the field.
+                Boot(1, 20);
+                StartBattle(GameBattleManager.BattleMode.Ftue);
+                Assert.True(PlayerLoopRunner.RunUntil(Ended, 10f));
+                Assert.Equal(GameBattleManager.GameBattleState.Win, GameBattleManager.Instance.State);
+                Assert.Equal(2, UserManager.Instance.Stage);
+                ResultScreen();
+            }
+            finally
+            {
+                EconomyManager.GlobalParameters.BattleCountDown = countDown;
+            }
         }
     }
 }
