@@ -29,7 +29,7 @@ namespace Game.Tests
         /// <summary>
         /// Loaded, then the merchant that opens at start (no battle won in this run) closed.
         /// </summary>
-        static readonly string[] Start = { "wait 5", "tap SCR_BuilderMerchant/Merchant/Panel/Close", "wait 1" };
+        static readonly string[] Start = { "wait 5", "tap SCR_BuilderMerchant/Canvas/Panel/CloseButton", "wait 1" };
 
         /// <summary>
         /// A saved profile past the tutorial (its ship lesson leaves the ship and the units at
@@ -157,23 +157,28 @@ namespace Game.Tests
 
         /// <summary>
         /// Thirty minutes away with 1 orb a second: the start shows the offline popup with 1.80K
-        /// (3.60K doubled by an ad), and accepting pays it and closes it.
+        /// (3.60K doubled by an ad); accepting pays it and closes it, the ad pays the double.
         /// </summary>
         [Fact]
         public void ATimeAwayShowsTheOfflinePopupAndAcceptingPaysTheEarnings()
         {
             const string Popup = "SCR_Popups/Canvas/PopupOfflineEarnings(Clone)/";
-            string save = SavePastTheTutorial(0, user =>
+            Action<UserManager> away = user =>
             {
                 user.UpgradeResources.DataUpgradeResourcesList[0].Level = 1;
                 user.LastBuilderSessionDate = TimeUtil.Instance.Now().AddMinutes(-30);
-            });
+            };
 
-            string output = Play(save, "show", "tap " + Popup + "_acceptButtonControlInput", "wait 1", "show");
+            string output = Play(SavePastTheTutorial(0, away), "show", "tap " + Popup + "_acceptButtonControlInput", "wait 1", "show");
 
             Assert.Equal(new[] { "1.80K" }, Shown(output, Popup + "_totalC1Text"));
             Assert.Equal(new[] { "3.60K" }, Shown(output, Popup + "_doubleC1Text"));
             Assert.Equal("1.80K", Shown(output, Orbs).Last());
+
+            // The double: a rewarded ad, whose close pays twice.
+            output = Play(SavePastTheTutorial(0, away), "tap " + Popup + "_acceptDoubleButtonControlInput", "wait 1", "show");
+            Assert.Equal("3.60K", Shown(output, Orbs).Last());
+            Assert.Empty(Shown(output, Popup + "_totalC1Text"));
         }
 
         // ---- Troops (issue 15) --------------------------------------------------------------
@@ -233,7 +238,7 @@ namespace Game.Tests
         /// The upgrades panel buys upgrade 1 at x1, then at x10 up to its evolve level (10),
         /// where the button turns to Evolve at the level's cost times the perk's factor (2);
         /// the evolve unlocks the first perk and the next x10 buy runs to level 20. Upgrade 1
-        /// can't be bought with fewer orbs than its price.
+        /// can't be bought with fewer orbs than its price; its info panel shows it and its perks.
         /// </summary>
         [Fact]
         public void UpgradesBuyLevelsAtTheMultiplierStopAtTheEvolveAndEvolve()
@@ -259,9 +264,14 @@ namespace Game.Tests
             Assert.InRange(orbs[1] - orbs[2], 126, 130);
             Assert.InRange(orbs[2] - orbs[3], 39 - 12, 40);
 
-            string poor = Play(SavePastTheTutorial(5), "tap SCR_BuilderHUDMenu/Canvas/Buttons/Upgrades", "wait 2", "tap " + Row + "Buy", "wait 0.2", "show");
+            // Unpaid: nothing bought. The info button opens the upgrade's panel.
+            string poor = Play(SavePastTheTutorial(5), "tap SCR_BuilderHUDMenu/Canvas/Buttons/Upgrades", "wait 2",
+                "tap " + Row + "Buy", "tap " + Row + "Info", "wait 0.5", "show");
             Assert.Equal("Level 0", First(poor, "Level"));
             AssertOrbs(5, ShownOrbs(poor).Single());
+            const string Info = "SCR_BuilderPanelUpgrades/Upgrades/Panel/Info/";
+            Assert.Equal(new[] { "Upgrade 1", "Level 0", "0/s" }, new[] { "Title", "Level", "Ratio" }.Select(f => Shown(poor, Info + f).Single()));
+            Assert.Equal(5, Enumerable.Range(0, 5).Count(i => Shown(poor, Info + "Perk" + i + "/Description").Single().StartsWith("+10% ")));
         }
 
         /// <summary>
