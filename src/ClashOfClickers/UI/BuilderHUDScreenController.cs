@@ -721,7 +721,8 @@ namespace ClashOfClickers.UI
 			// Unsubscribe first, so a later gacha deactivation does not trigger this again.
 			BuilderGachaScreenController.OnGachaScreenDeactivate -= OnGachaScreenDeactivateEventHandler;
 
-			Invoke("ShowPopups", 3f);
+			// The start-up popups deferred in OnScreenActivate while a reward was pending.
+			Invoke("CheckInitialPopups", 3f);
 		}
 
 		private void ShowNotificationGlow(int nBuilding, int indCol)
