@@ -271,6 +271,8 @@ namespace Game.Tests
             AssertOrbs(5, ShownOrbs(poor).Single());
             const string Info = "SCR_BuilderPanelUpgrades/Upgrades/Panel/Info/";
             Assert.Equal(new[] { "Upgrade 1", "Level 0", "0/s" }, new[] { "Title", "Level", "Ratio" }.Select(f => Shown(poor, Info + f).Single()));
+            // Perk texts by perk type: upgrade 1's first perk raises the orbs of every upgrade.
+            Assert.Equal("+10% orbs of every upgrade", Shown(poor, Info + "Perk0/Description").Single());
             Assert.Equal(5, Enumerable.Range(0, 5).Count(i => Shown(poor, Info + "Perk" + i + "/Description").Single().StartsWith("+10% ")));
         }
 
