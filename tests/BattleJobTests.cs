@@ -84,17 +84,21 @@ namespace Game.Tests
                 GameBuilderManager.Instance.gameObject.AddComponent<NotificationSpawnManager>();
                 GameBuilderManager.Instance.Init();
             }
-            if (!s_booted)
+            var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
+                .First(r => (string)r["name"] == "Managers")["children"];
+            foreach (var (type, name) in Singletons)
             {
-                var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
-                    .First(r => (string)r["name"] == "Managers")["children"];
-                foreach (var (type, name) in Singletons)
-                {
-                    var description = bootManagers.First(m => (string)m["name"] == name).ToString();
-                    var singleton = type;
-                    while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
-                    if (singleton.GetProperty("Instance").GetValue(null) == null) SceneBuilder.Build(description);
-                }
+                var singleton = type;
+                while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
+                if (singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object != null && (type != typeof(CocScreenManager) || CocScreenManager.Instance != null)) continue;
+                SceneBuilder.Build(bootManagers.First(m => (string)m["name"] == name).ToString());
+            }
+            // An earlier test may have made the battle manager alone: it gets the boot scene's siblings.
+            if (GameBattleManager.Instance.GetComponent<AlliesSpawnManager>() == null)
+            {
+                foreach (var component in bootManagers.First(m => (string)m["name"] == "GameBattleManager")["components"].Skip(1))
+                    if (GameBattleManager.Instance.GetComponent((string)component) == null)
+                        GameBattleManager.Instance.gameObject.AddComponent(typeof(GameBattleManager).Assembly.GetTypes().First(t => t.Name == (string)component));
             }
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
@@ -110,13 +114,16 @@ namespace Game.Tests
                 PlayerLoopRunner.RunUntil(() => PoolManager.Instance.LoadingFinished(), 10f);
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
-                GameBattleManager.Instance.Init();
                 OfferingManager.Instance.Init();
                 BoosterManager.Instance.Init();
-                HeroesManager.Instance.Init();
                 BattleRewardManager.Instance.Init();
                 PowerupManager.Instance.Init();
                 LeaderboardAchievementsManager.Instance.Init();
+            }
+            GameBattleManager.Instance.Init();
+            DropEnemyHeroAIsNoBattleStarts();
+            if (!CocScreenManager.Instance.IsScreenVisible<FXScreenController>())
+            {
                 CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<FXScreenController>(new TaldeNor.UI.ScreenManager.ShowParameters(95));
                 Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenVisible<FXScreenController>(), 5f), Errors);
             }
@@ -129,6 +136,22 @@ namespace Game.Tests
             UserManager.Instance.IdsDeckPlayerHeroes[0] = UserManager.Instance.AddHero(PoolManager.HeroType.FREYJA_NORMAL, 1)[0];
             HeroesManager.Instance.Init();
             BattleRewardManager.Instance.Init();
+        }
+
+        /// <summary>
+        /// Startup calls GameBattleManager.Init once; other tests' fixtures call it on each boot, and
+        /// each call leaves an enemy-hero AI (IAUseInBattle) listening to the battle that no battle
+        /// will start. Only the manager's current one may listen.
+        /// </summary>
+        static void DropEnemyHeroAIsNoBattleStarts()
+        {
+            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            var current = typeof(GameBattleManager).GetField("_iaUseHeroes", flags).GetValue(GameBattleManager.Instance);
+            foreach (var owner in new object[] { GameBattleManager.Instance, PowerupManager.Instance })
+                foreach (var field in owner.GetType().GetFields(flags).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                    if (field.GetValue(owner) is Delegate handlers)
+                        foreach (var handler in handlers.GetInvocationList().Where(h => h.Target is IAUseInBattle && h.Target != current))
+                            field.SetValue(owner, Delegate.Remove((Delegate)field.GetValue(owner), handler));
         }
 
         /// <summary>
