@@ -28,12 +28,34 @@ namespace Host
             Loading.OnAllLoaded -= OnAllLoaded;
             Loading.OnAllLoaded += OnAllLoaded;
             AllLoaded = false;
+            // The analytics records go to the records-service stand-in on this machine, never to the default remote URL.
+            s_records = s_records ?? new RecordsService.RecordsListener();
+            AlleTro.Analytics.NetworkManager.EndPoint = s_records.Url;
             var roots = SceneBuilder.LoadSceneFile("Boot");
             if (roots == null) throw new FileNotFoundException("No Scenes/Boot.scene.json under " + Resources.RootPath);
             return roots;
         }
 
+        static RecordsService.RecordsListener s_records;
+
         static void OnAllLoaded(Loading sender, EventArgs e) => AllLoaded = true;
+
+        /// <summary>Boots with that save folder and carries out the commands, one a line, until quit or their end (then
+        /// the player quits as well).</summary>
+        public static void Run(string saveFolder, TextReader commands, TextWriter output)
+        {
+            Start(saveFolder);
+            bool loaded = false;
+            string line;
+            while ((line = commands.ReadLine()) != null)
+            {
+                bool goesOn = Execute(line, output);
+                if (AllLoaded && !loaded) output.WriteLine("(Loading.OnAllLoaded: the game is loaded)");
+                loaded = AllLoaded;
+                if (!goesOn) return;
+            }
+            Quit();
+        }
 
         /// <summary>Runs one command line; false once the run has ended (quit).</summary>
         public static bool Execute(string line, TextWriter output)
