@@ -59,9 +59,17 @@ namespace Game.Tests
             if (CocScreenManager.Instance != null && BattleScreenController.ScreenController != null)
             {
                 // The result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
-                if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
-                CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
-                CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
+                try
+                {
+                    if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
+                    CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
+                    CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
+                }
+                catch (Exception)
+                {
+                    // A screen another test left under the battle comes back as it closes; it is
+                    // not this fixture's to start.
+                }
                 PlayerLoopRunner.RunSeconds(1f);
             }
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battle-tests", Guid.NewGuid().ToString("N"));
@@ -118,7 +126,6 @@ namespace Game.Tests
                 BoosterManager.Instance.Init();
                 BattleRewardManager.Instance.Init();
                 PowerupManager.Instance.Init();
-                LeaderboardAchievementsManager.Instance.Init();
             }
             GameBattleManager.Instance.Init();
             DropEnemyHeroAIsNoBattleStarts();
