@@ -27,7 +27,7 @@ namespace Game.Tests
             typeof(FastForwardManager), typeof(LeaderboardAchievementsManager), typeof(RateManager), typeof(CallToActionManager),
             typeof(TaldeNor.Audio.AudioManager), typeof(ClashOfClickers.Tutorial.CocTutorialManager), typeof(PrestigeManager),
             typeof(PluginsTemplate.Managers.AnalyticsManager), typeof(AppsFlyerManager), typeof(TextsInGameData), typeof(TweenManager),
-            typeof(PluginsTemplate.Managers.SocialManager), typeof(PluginsTemplate.Managers.NativeManager), typeof(EventManager),
+            typeof(PluginsTemplate.Managers.SocialManager), typeof(PluginsTemplate.Managers.NativeManager), typeof(OfferingManager), typeof(PluginsTemplate.Managers.AdsManager),
         };
 
         static bool s_initialised;
@@ -63,12 +63,12 @@ namespace Game.Tests
             {
                 s_initialised = true;
                 PluginsTemplate.Managers.AnalyticsManager.Instance.Init();
-                EventManager.Instance.Init();
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
                 GameBuilderManager.Instance.Init();
                 GameBattleManager.Instance.Init();
                 BoosterManager.Instance.Init();
+                OfferingManager.Instance.Init();
                 HeroesManager.Instance.Init();
                 MetaSkillManager.Instance.Init();
                 PowerupManager.Instance.Init();

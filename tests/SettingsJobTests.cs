@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using ClashOfClickers;
+using ClashOfClickers.Documents;
+using ClashOfClickers.Managers;
+using ClashOfClickers.UI;
+using TaldeNor.Audio;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The settings popup (sound, music, notifications, social pages, mail), the languages popup and
+    /// the rating questions asked by RateManager.
+    /// </summary>
+    [Collection("BootData")]
+    public class SettingsJobTests
+    {
+        static UserManager User => UserManager.Instance;
+
+        /// <summary>The popups screen shown, with the HUD a language change updates loaded.</summary>
+        static void BootWithPopups()
+        {
+            MetaJobBoot.Boot();
+            if (!CocScreenManager.Instance.IsScreenVisible<PopupsScreenController>())
+            {
+                bool loaded = false;
+                CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<PopupsScreenController>(new TaldeNor.UI.ScreenManager.ShowParameters(75), null, false);
+                CocScreenManager.Instance.LoadScreenPrefabAsync<BuilderHUDScreenController>(() => loaded = true);
+                PlayerLoopRunner.RunUntil(() => loaded && CocScreenManager.Instance.IsScreenVisible<PopupsScreenController>(), 5f);
+            }
+        }
+
+        static void Tap(string popup, string button)
+        {
+            Assert.True(EventSystem.Click("SCR_Popups/Canvas/" + popup + "(Clone)/" + button), button);
+            PlayerLoopRunner.RunFrame();
+        }
+
+        static List<string> Logged(Action action)
+        {
+            var lines = new List<string>();
+            Application.LogCallback log = (message, stack, type) => lines.Add(message);
+            Application.logMessageReceived += log;
+            try { action(); }
+            finally { Application.logMessageReceived -= log; }
+            return lines;
+        }
+
+        [Fact]
+        public void TheSettingsSwitchSoundMusicAndNotificationsTheProfileKeepsThemAndTheLinksOpen()
+        {
+            BootWithPopups();
+            var audio = AudioManager.Instance;
+            audio.VolumeSoundFX = 1f;
+            audio.VolumeMusic = 1f;
+            PopupsScreenController.GetAndShowPopup(PopupsScreenController.SettingsPopup);
+
+            Tap("PopupSettings", "Sound");
+            Tap("PopupSettings", "Music");
+            Tap("PopupSettings", "Notifications");
+            Assert.False(User.SoundOn);
+            Assert.False(User.MusicOn);
+            Assert.False(User.NotificationOn);
+            Assert.Equal(0f, audio.VolumeSoundFX);
+            Assert.Equal(0f, audio.VolumeMusic);
+            Assert.NotNull(GameObject.Find("SCR_Popups/Canvas/PopupSettings(Clone)/Music/Off"));
+            Tap("PopupSettings", "Sound");
+            Assert.True(User.SoundOn);
+            Assert.Equal(1f, audio.VolumeSoundFX);
+            Assert.Null(GameObject.Find("SCR_Popups/Canvas/PopupSettings(Clone)/Sound/Off"));
+
+            // Written with the profile and read back at the next start.
+            User.SavePlayerData();
+            Application.persistentDataPath = Application.persistentDataPath;
+            User.Init();
+            Assert.True(User.SoundOn);
+            Assert.False(User.MusicOn);
+            Assert.False(User.NotificationOn);
+
+            var opened = Logged(() =>
+            {
+                Tap("PopupSettings", "Facebook");
+                Tap("PopupSettings", "Twitter");
+                Tap("PopupSettings", "GooglePlus");
+                Tap("PopupSettings", "RateUs");
+                Tap("PopupSettings", "Mail");
+            });
+            Assert.Contains("Application.OpenURL: https://www.facebook.com/ExampleStudioGames", opened);
+            Assert.Contains("Application.OpenURL: https://twitter.com/examplestudio", opened);
+            Assert.Contains("Application.OpenURL: https://plus.google.com/+ExampleStudioGames/posts", opened);
+            Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=" + Application.identifier, opened);
+            Assert.Contains(opened, line => line.StartsWith("[Android mail] to support@studio.example: Support v" + Application.version));
+            Tap("PopupSettings", "Close");
+        }
+
+        [Fact]
+        public void AChosenLanguageIsKeptAndTheTextsAreDrawnInIt()
+        {
+            BootWithPopups();
+            I2.Loc.LocalizationManager.CurrentLanguage = "English";
+            int redrawn = 0;
+            I2.Loc.LocalizationManager.OnLocalizeCallback onLocalize = () => redrawn++;
+            I2.Loc.LocalizationManager.OnLocalizeEvent += onLocalize;
+            try
+            {
+                PopupsScreenController.GetAndShowPopup(PopupsScreenController.LanguagesPopup);
+                Assert.Equal(Languages.English, User.Language);
+
+                Tap("PopupLanguages", "Spanish");
+                Assert.Equal(Languages.Spanish, User.Language);
+                Assert.Equal("Spanish", I2.Loc.LocalizationManager.CurrentLanguage);
+                Assert.Equal(1, redrawn);
+                Assert.Equal("Sigue jugando", TextsInGameData.Instance.KEEP_PLAYING);
+                var hud = (BuilderHUDScreenView)BuilderHUDScreenController.ScreenController.View;
+                Assert.Contains(hud.FightButtonDifficultyText.text, new[] { "Fácil", "Normal", "Difícil", "Muy difícil" });
+                // I2 keeps the choice for the next start.
+                Assert.Equal("Spanish", PlayerPrefs.GetString("I2 Language"));
+
+                Tap("PopupLanguages", "English");
+                Assert.Equal(2, redrawn);
+                Assert.Contains(hud.FightButtonDifficultyText.text, new[] { "Easy", "Normal", "Hard", "Very hard" });
+                Tap("PopupLanguages", "Close");
+            }
+            finally
+            {
+                I2.Loc.LocalizationManager.OnLocalizeEvent -= onLocalize;
+                I2.Loc.LocalizationManager.CurrentLanguage = "English";
+            }
+        }
+
+        // ---- The rating, through the host (the HUD shown, its screen transitions) ----
+
+        /// <summary>
+        /// Plays the game from the host (host/) on a save folder; "pause MS" lets real time pass between
+        /// commands (the rating's timers read the device clock). Returns what the host printed.
+        /// </summary>
+        static string Play(string save, params string[] lines)
+        {
+            string root = Directory.GetParent(Resources.RootPath).FullName;
+            var bin = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            string host = Path.Combine(root, "host", "bin", bin.Parent.Name, bin.Name, "Host.dll");
+            Assert.True(File.Exists(host), "The host is built with the solution: " + host);
+            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+            {
+                WorkingDirectory = root, UseShellExecute = false,
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            };
+            foreach (var arg in new[] { host, "--save", save }) start.ArgumentList.Add(arg);
+            var output = new StringBuilder();
+            using (var process = Process.Start(start))
+            {
+                process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+                int shown = 0;
+                foreach (var line in lines)
+                {
+                    if (!line.StartsWith("pause "))
+                    {
+                        process.StandardInput.WriteLine(line);
+                        continue;
+                    }
+                    // Once the commands so far have run (a show printed), real time passes.
+                    process.StandardInput.WriteLine("show");
+                    process.StandardInput.Flush();
+                    shown++;
+                    var clock = Stopwatch.StartNew();
+                    while (Count(output, "== SCR_FX") < shown && clock.Elapsed < TimeSpan.FromSeconds(30)) System.Threading.Thread.Sleep(10);
+                    System.Threading.Thread.Sleep(int.Parse(line.Substring(6)));
+                }
+                process.StandardInput.WriteLine("quit");
+                process.StandardInput.Close();
+                Assert.True(process.WaitForExit(60000));
+                process.WaitForExit();
+            }
+            lock (output) return output.ToString();
+        }
+
+        static int Count(StringBuilder output, string text)
+        {
+            lock (output) return (output.Length - output.ToString().Replace(text, "").Length) / text.Length;
+        }
+
+        /// <summary>The player's profile (past the tutorial) in a save folder, read or changed through UserManager.</summary>
+        static void Profile(string save, Action<UserManager> change)
+        {
+            MetaJobBoot.Boot();
+            Application.persistentDataPath = save;
+            User.Init();
+            while (User.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.DONE) User.GoToNextTutorial();
+            User.InitPostDocumentLoad();
+            BoosterManager.Instance.Init();
+            change(User);
+            User.SavePlayerData(true);
+        }
+
+        /// <summary>A session: the rating is asked once the builder has been calm a moment.</summary>
+        static string Session(string save, params string[] answers)
+        {
+            var lines = new List<string> { "wait 5", "tap SCR_Popups/Canvas/PopupSpecialOffer(Clone)/_closeControlInput", "wait 2", "pause 400", "wait 2", "show" };
+            lines.AddRange(answers);
+            lines.Add("wait 2");
+            return Play(save, lines.ToArray());
+        }
+
+        [Fact]
+        public void TheRatingIsAskedAfterItsDelaysAndTheAnswerIsKeptUntilTheNextDelay()
+        {
+            string save = Path.Combine(Path.GetTempPath(), "meta-job-tests", Guid.NewGuid().ToString("N"));
+            Profile(save, user =>
+            {
+                user.SetStage(EconomyManager.GlobalParameters.RateMinimumStage);
+                user.FirstPlayDate = DateTime.Now.AddDays(-3);
+            });
+
+            // Enjoying? No. Mail us? Yes: the mail is written and the question postponed.
+            string first = Session(save, "tap SCR_Popups/Canvas/PopupEnjoying(Clone)/No", "tap SCR_Popups/Canvas/PopupMail(Clone)/Yes");
+            Assert.Contains("SCR_Popups/Canvas/PopupEnjoying(Clone)/Yes [tap]", first);
+            Assert.Contains("[Android mail] to support@studio.example", first);
+            DateTime asked = DateTime.MinValue;
+            Profile(save, user =>
+            {
+                Assert.True(user.RatePostponed);
+                Assert.False(user.RateCompleted);
+                Assert.Equal(1, user.NumberTimesPopUpRateShown);
+                Assert.Equal(1, user.GetRateComboSolutionTimes(ClashOfClickers.Documents.User.RateComboSolution.No_Yes));
+                asked = user.PopUpRateLastShown;
+            });
+            Assert.True(DateTime.Now - asked < TimeSpan.FromMinutes(5));
+
+            // Not asked again before its delay.
+            Assert.DoesNotContain("PopupEnjoying", Session(save));
+
+            // After it: Enjoying? Yes. Rate us? Yes: the store page, and never asked again.
+            Profile(save, user => user.PopUpRateLastShown = DateTime.Now.AddSeconds(-EconomyManager.GlobalParameters.RateSecondsAfterFirstDayPopUpShown - 60));
+            string third = Session(save, "tap SCR_Popups/Canvas/PopupEnjoying(Clone)/Yes", "tap SCR_Popups/Canvas/PopupRate(Clone)/Yes");
+            Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=", third);
+            Profile(save, user => Assert.True(user.RateCompleted));
+            Profile(save, user => user.PopUpRateLastShown = DateTime.Now.AddDays(-10));
+            Assert.DoesNotContain("PopupEnjoying", Session(save));
+        }
+    }
+}
