@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Linq;
 using ClashOfClickers;
 using ClashOfClickers.Managers;
@@ -86,6 +88,67 @@ namespace Game.Tests
             EconomyManager.Instance.UpdateGlobalResourcesProductionRatio();
             FastForwardManager.Instance.RecalculateFastForward();
         }
+
+        /// <summary>
+        /// Plays the game from the host (host/) on a save folder; "pause MS" lets real time pass between
+        /// commands (the rating's timers read the device clock). Returns what the host printed.
+        /// </summary>
+        internal static string Play(string save, params string[] lines)
+        {
+            var start = new ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = Directory.GetParent(Resources.RootPath).FullName, UseShellExecute = false,
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            };
+            foreach (var arg in new[] { typeof(Host.Boot).Assembly.Location, "--save", save }) start.ArgumentList.Add(arg);
+            var output = new StringBuilder();
+            using (var process = Process.Start(start))
+            {
+                process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+                int shown = 0;
+                foreach (var line in lines)
+                {
+                    if (!line.StartsWith("pause "))
+                    {
+                        process.StandardInput.WriteLine(line);
+                        continue;
+                    }
+                    // Once the commands so far have run (a show printed), real time passes.
+                    process.StandardInput.WriteLine("show");
+                    process.StandardInput.Flush();
+                    shown++;
+                    var clock = Stopwatch.StartNew();
+                    while (Count(output, "== SCR_FX") < shown && clock.Elapsed < TimeSpan.FromSeconds(30)) System.Threading.Thread.Sleep(10);
+                    System.Threading.Thread.Sleep(int.Parse(line.Substring(6)));
+                }
+                process.StandardInput.WriteLine("quit");
+                process.StandardInput.Close();
+                Assert.True(process.WaitForExit(60000));
+                process.WaitForExit();
+            }
+            lock (output) return output.ToString();
+        }
+
+        static int Count(StringBuilder output, string text)
+        {
+            lock (output) return (output.Length - output.ToString().Replace(text, "").Length) / text.Length;
+        }
+
+        /// <summary>The player's profile (past the tutorial) in a save folder, read or changed through UserManager.</summary>
+        internal static void Profile(string save, Action<UserManager> change)
+        {
+            Boot();
+            Application.persistentDataPath = save;
+            UserManager.Instance.Init();
+            while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.DONE) UserManager.Instance.GoToNextTutorial();
+            UserManager.Instance.InitPostDocumentLoad();
+            BoosterManager.Instance.Init();
+            change(UserManager.Instance);
+            UserManager.Instance.SavePlayerData(true);
+        }
     }
 
     /// <summary>
@@ -98,6 +161,48 @@ namespace Game.Tests
         static UserManager User => UserManager.Instance;
 
         internal static double D(CocDouble value) => double.Parse(value.ToStringDouble(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture);
+
+        /// <summary>
+        /// From the builder (through the host): the prestige panel shows the souls a prestige gives,
+        /// the confirmation starts the village over, the result shows them; the skill tree sells a
+        /// skill for souls and refuses its child until then.
+        /// </summary>
+        [Fact]
+        public void APrestigeFromTheBuilderGivesSoulsThatBuyASkillInTheTree()
+        {
+            string save = Path.Combine(Path.GetTempPath(), "meta-job-tests", Guid.NewGuid().ToString("N"));
+            MetaJobBoot.Profile(save, user =>
+            {
+                user.SetStage(12);
+                user.ModifyResource2(400);
+                user.ModifyResource2Total(400);
+            });
+            const string Panel = "SCR_BuilderPrestige/Canvas/Panel/General/", Tree = "SCR_BuilderSkillTree/Canvas/Panel/";
+            string output = MetaJobBoot.Play(save, "wait 5", "tap SCR_Popups/Canvas/PopupSpecialOffer(Clone)/_closeControlInput", "wait 1",
+                "tap SCR_BuilderHUDMenu/Canvas/Buttons/Prestige", "wait 2", "show",
+                "tap " + Panel + "Prestige", "wait 1", "tap SCR_Popups/Canvas/PopupPrestigeConfirmation(Clone)/Accept", "wait 6", "show",
+                "tap SCR_BuilderHUDMenu/Canvas/Buttons/Prestige", "wait 2", "tap " + Panel + "SkillTree", "wait 2",
+                "tap " + Tree + "Tabs/Resources", "tap " + Tree + "Pages/Resources/Skill01", "show",
+                "tap " + Tree + "Pages/Resources/Skill00", "tap " + Tree + "Info/Buy", "tap " + Tree + "Pages/Resources/Skill01", "wait 1", "show");
+
+            Assert.Contains(Panel + "Souls \"20\"", output);
+            Assert.Contains(Panel + "NewBonus \"300%\"", output);
+            Assert.Contains("PopupPrestigeResult(Clone)/_soulsText \"20\"", output);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText \"1\"", output);
+            Assert.Contains(Tree + "Info/Locked/Text \"Learn the previous skill first\"", output);
+            // Bought: the child opens, at a price the 10 souls left can't pay.
+            Assert.Contains(Tree + "Pages/Resources/Skill00/LevelBackground/Level \"1/3\"", output);
+            Assert.Contains(Tree + "Pages/Resources/Skill01/LevelBackground/Level \"0/2\"", output);
+            Assert.Contains(Tree + "Info/Buy [tap, off]\n  " + Tree + "Info/Buy/Price \"20\"", output);
+            // The prestige saved the profile.
+            MetaJobBoot.Profile(save, user =>
+            {
+                Assert.Equal(1, user.NumPrestigeDone);
+                Assert.Equal(1, user.Stage);
+                Assert.Equal(12, user.RecordStage);
+                Assert.Equal(20.0, D(user.LifetimePrestigePoints), 6);
+            });
+        }
 
         /// <summary>
         /// Souls are the square root of the gold earned since the last prestige (none before the

@@ -136,85 +136,20 @@ namespace Game.Tests
 
         // ---- The rating, through the host (the HUD shown, its screen transitions) ----
 
-        /// <summary>
-        /// Plays the game from the host (host/) on a save folder; "pause MS" lets real time pass between
-        /// commands (the rating's timers read the device clock). Returns what the host printed.
-        /// </summary>
-        static string Play(string save, params string[] lines)
-        {
-            string root = Directory.GetParent(Resources.RootPath).FullName;
-            var bin = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            string host = Path.Combine(root, "host", "bin", bin.Parent.Name, bin.Name, "Host.dll");
-            Assert.True(File.Exists(host), "The host is built with the solution: " + host);
-            var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
-            {
-                WorkingDirectory = root, UseShellExecute = false,
-                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-            };
-            foreach (var arg in new[] { host, "--save", save }) start.ArgumentList.Add(arg);
-            var output = new StringBuilder();
-            using (var process = Process.Start(start))
-            {
-                process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-                process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-                process.BeginOutputReadLine();
-                process.BeginErrorReadLine();
-                int shown = 0;
-                foreach (var line in lines)
-                {
-                    if (!line.StartsWith("pause "))
-                    {
-                        process.StandardInput.WriteLine(line);
-                        continue;
-                    }
-                    // Once the commands so far have run (a show printed), real time passes.
-                    process.StandardInput.WriteLine("show");
-                    process.StandardInput.Flush();
-                    shown++;
-                    var clock = Stopwatch.StartNew();
-                    while (Count(output, "== SCR_FX") < shown && clock.Elapsed < TimeSpan.FromSeconds(30)) System.Threading.Thread.Sleep(10);
-                    System.Threading.Thread.Sleep(int.Parse(line.Substring(6)));
-                }
-                process.StandardInput.WriteLine("quit");
-                process.StandardInput.Close();
-                Assert.True(process.WaitForExit(60000));
-                process.WaitForExit();
-            }
-            lock (output) return output.ToString();
-        }
-
-        static int Count(StringBuilder output, string text)
-        {
-            lock (output) return (output.Length - output.ToString().Replace(text, "").Length) / text.Length;
-        }
-
-        /// <summary>The player's profile (past the tutorial) in a save folder, read or changed through UserManager.</summary>
-        static void Profile(string save, Action<UserManager> change)
-        {
-            MetaJobBoot.Boot();
-            Application.persistentDataPath = save;
-            User.Init();
-            while (User.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.DONE) User.GoToNextTutorial();
-            User.InitPostDocumentLoad();
-            BoosterManager.Instance.Init();
-            change(User);
-            User.SavePlayerData(true);
-        }
-
         /// <summary>A session: the rating is asked once the builder has been calm a moment.</summary>
         static string Session(string save, params string[] answers)
         {
             var lines = new List<string> { "wait 5", "tap SCR_Popups/Canvas/PopupSpecialOffer(Clone)/_closeControlInput", "wait 2", "pause 400", "wait 2", "show" };
             lines.AddRange(answers);
             lines.Add("wait 2");
-            return Play(save, lines.ToArray());
+            return MetaJobBoot.Play(save, lines.ToArray());
         }
 
         [Fact]
         public void TheRatingIsAskedAfterItsDelaysAndTheAnswerIsKeptUntilTheNextDelay()
         {
             string save = Path.Combine(Path.GetTempPath(), "meta-job-tests", Guid.NewGuid().ToString("N"));
-            Profile(save, user =>
+            MetaJobBoot.Profile(save, user =>
             {
                 user.SetStage(EconomyManager.GlobalParameters.RateMinimumStage);
                 user.FirstPlayDate = DateTime.Now.AddDays(-3);
@@ -225,7 +160,7 @@ namespace Game.Tests
             Assert.Contains("SCR_Popups/Canvas/PopupEnjoying(Clone)/Yes [tap]", first);
             Assert.Contains("[Android mail] to support@studio.example", first);
             DateTime asked = DateTime.MinValue;
-            Profile(save, user =>
+            MetaJobBoot.Profile(save, user =>
             {
                 Assert.True(user.RatePostponed);
                 Assert.False(user.RateCompleted);
@@ -239,11 +174,11 @@ namespace Game.Tests
             Assert.DoesNotContain("PopupEnjoying", Session(save));
 
             // After it: Enjoying? Yes. Rate us? Yes: the store page, and never asked again.
-            Profile(save, user => user.PopUpRateLastShown = DateTime.Now.AddSeconds(-EconomyManager.GlobalParameters.RateSecondsAfterFirstDayPopUpShown - 60));
+            MetaJobBoot.Profile(save, user => user.PopUpRateLastShown = DateTime.Now.AddSeconds(-EconomyManager.GlobalParameters.RateSecondsAfterFirstDayPopUpShown - 60));
             string third = Session(save, "tap SCR_Popups/Canvas/PopupEnjoying(Clone)/Yes", "tap SCR_Popups/Canvas/PopupRate(Clone)/Yes");
             Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=", third);
-            Profile(save, user => Assert.True(user.RateCompleted));
-            Profile(save, user => user.PopUpRateLastShown = DateTime.Now.AddDays(-10));
+            MetaJobBoot.Profile(save, user => Assert.True(user.RateCompleted));
+            MetaJobBoot.Profile(save, user => user.PopUpRateLastShown = DateTime.Now.AddDays(-10));
             Assert.DoesNotContain("PopupEnjoying", Session(save));
         }
     }
