@@ -15,8 +15,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The settings popup (sound, music, notifications, social pages, mail), the languages popup and
-    /// the rating questions asked by RateManager.
+    /// The settings popup (sound, music, notifications, social pages, mail), the languages popup, the
+    /// quit question and the rating questions asked by RateManager.
     /// </summary>
     [Collection("BootData")]
     public class SettingsJobTests
@@ -97,6 +97,13 @@ namespace Game.Tests
             Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=" + Application.identifier, opened);
             Assert.Contains(opened, line => line.StartsWith("[Android mail] to support@studio.example: Support v" + Application.version));
             Tap("PopupSettings", "Close");
+
+            // Back with no popup open asks whether to quit; "no" goes back to the game.
+            PopupsScreenController.ScreenController.OnBackButtonClicked();
+            PlayerLoopRunner.RunFrame();
+            Tap("PopupCloseGame", "No");
+            Assert.Null(GameObject.Find("SCR_Popups/Canvas/PopupCloseGame(Clone)"));
+            Assert.False(PlayerLoopRunner.HasQuit);
         }
 
         [Fact]
