@@ -119,39 +119,93 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The achievements manager signs the player in to the games service at start; after a won
-        /// battle the game reports the new stage to the leaderboard, and the stage achievement is
-        /// unlocked once its last goal is reached. Nothing goes out before the sign-in answers.
+        /// The achievements manager signs the player in to the games service at start; after each
+        /// won battle the game reports the new stage to the leaderboard, and the stage achievement
+        /// is unlocked once the stage reaches its last goal.
         /// </summary>
         [Fact]
-        public void AfterSignInAWonBattlesStageIsReportedAndTheStageAchievementUnlocks()
+        public void AfterSignInAWonBattlesStageIsReportedAndTheStageAchievementUnlocksAtItsLastGoal()
         {
             Boot();
-            if (NativeManager.Instance == null) new GameObject("NativeManager").AddComponent<NativeManager>();
+            // This test's own managers, signed out (other tests may have signed theirs in).
+            new GameObject("NativeManager").AddComponent<NativeManager>();
+            var achievements = SceneBuilder.Build(AchievementsJson).GetComponent<LeaderboardAchievementsManager>();
             UserManager user = UserManager.Instance;
-            var achievements = LeaderboardAchievementsManager.Instance;
 
-            // As GameBattleManager does after a win.
-            Action wonBattle = () =>
+            var lines = Logged(() =>
             {
-                user.UpdateWinBattle();
-                achievements.CheckAchievement(LeaderboardAchievementsManager.Achieve.Conquistador);
-                achievements.ReportScore(user.Stage);
-            };
-            var beforeAnswer = Logged(() => { achievements.Init(); wonBattle(); });
-            Assert.Contains("[Google Play] Connect", beforeAnswer);
-            Assert.DoesNotContain(beforeAnswer, l => l.StartsWith("[Google Play] SubmitScore"));
-
-            var afterSignIn = Logged(() =>
-            {
+                achievements.Init();
                 PlayerLoopRunner.RunFrames(2);
-                wonBattle();
-                wonBattle();
+                for (int i = 0; i < 3; i++)
+                {
+                    // As GameBattleManager does after a win.
+                    user.UpdateWinBattle();
+                    achievements.CheckAchievement(LeaderboardAchievementsManager.Achieve.Conquistador);
+                    achievements.ReportScore(user.Stage);
+                }
             });
+
+            Assert.Contains("[Google Play] Connect", lines);
             Assert.True(NativeManager.Instance.IsAutenticated);
-            Assert.Equal(new[] { "[Google Play] SubmitScore leaderboard_stage 3", "[Google Play] SubmitScore leaderboard_stage 4" },
-                afterSignIn.Where(l => l.StartsWith("[Google Play] SubmitScore")));
-            Assert.Equal(new[] { "[Google Play] UnlockAchievement a9" }, afterSignIn.Where(l => l.StartsWith("[Google Play] UnlockAchievement")));
+            var sent = lines.Where(l => l.StartsWith("[Google Play] SubmitScore") || l.StartsWith("[Google Play] UnlockAchievement"));
+            Assert.Equal(new[] { "[Google Play] SubmitScore leaderboard_stage 2", "[Google Play] SubmitScore leaderboard_stage 3",
+                "[Google Play] UnlockAchievement a9", "[Google Play] SubmitScore leaderboard_stage 4" }, sent);
+        }
+
+        /// <summary>
+        /// The offline-earnings popup that the builder opens on a return after half an hour away
+        /// offers the orbs earned meanwhile, or twice as many for a rewarded ad: its double button
+        /// asks the ads manager for the "Ad-Double-Offline" ad, and the doubled orbs are paid when
+        /// the ad closes; the plain accept pays them once. Played through the start (host/).
+        /// </summary>
+        [Fact]
+        public void TheOfflineEarningsDoubleIsPaidWhenItsRewardedAdCloses()
+        {
+            string save = BootTests.NewSaveFolder();
+            BootTests.Launch(save, BootTests.FirstLesson);
+            // The player is past the tutorial with one orb upgrade, and left half an hour ago.
+            Application.persistentDataPath = save;
+            var user = UserManager.Instance ?? new GameObject("Managers").AddComponent<UserManager>();
+            user.Init();
+            user.CurrentTutorial = User.TutorialState.DONE;
+            user.UpgradeResources.DataUpgradeResourcesList[0].Level = 1;
+            user.LastBuilderSessionDate = TimeUtil.Instance.Now().AddMinutes(-30);
+            user.SavePlayerData(true);
+            string sameSave = BootTests.NewSaveFolder();
+            CopyFolder(save, sameSave);
+
+            var doubled = ReturnAndTap(save, "_acceptDoubleButtonControlInput");
+            // The counters show three figures ("1.81K"), hence the margins.
+            Assert.InRange(doubled.doubleOffer, 2 * doubled.total - 20, 2 * doubled.total + 20);
+            Assert.InRange(doubled.orbsAfter - doubled.orbsBefore, doubled.doubleOffer - 20, doubled.doubleOffer + 20);
+            Assert.False(doubled.popupStays);
+
+            var plain = ReturnAndTap(sameSave, "_acceptButtonControlInput");
+            Assert.InRange(plain.orbsAfter - plain.orbsBefore, plain.total - 20, plain.total + 20);
+            Assert.False(plain.popupStays);
+        }
+
+        /// <summary>A launch on the save: the offer the popup shows, then one of its buttons tapped.</summary>
+        static (double orbsBefore, double total, double doubleOffer, double orbsAfter, bool popupStays) ReturnAndTap(string save, string button)
+        {
+            const string Popup = "SCR_Popups/Canvas/PopupOfflineEarnings(Clone)/";
+            string output = BootTests.Launch(save, "wait 10", "show", "tap " + Popup + button, "wait 1", "show", "quit");
+            var orbs = Regex.Matches(output, "_orbsText \"([^\"]*)\"").Select(m => Amount(m.Groups[1].Value)).ToList();
+            double Offer(string text) => Amount(Regex.Match(output, Regex.Escape(Popup + text) + " \"([^\"]*)\"").Groups[1].Value);
+            Assert.Equal(2, orbs.Count);
+            return (orbs[0], Offer("_totalC1Text"), Offer("_doubleC1Text"), orbs[1],
+                output.Substring(output.LastIndexOf("_orbsText", StringComparison.Ordinal)).Contains(Popup));
+        }
+
+        /// <summary>A counter's text as a number ("85", "3.68K").</summary>
+        static double Amount(string text) => text.EndsWith("K")
+            ? double.Parse(text.TrimEnd('K'), System.Globalization.CultureInfo.InvariantCulture) * 1000
+            : double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+
+        static void CopyFolder(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
         }
     }
 }

@@ -19,12 +19,12 @@ namespace Game.Tests
         const string TotemTap = "touch 540 1160";
 
         /// <summary>The tutorial's first lesson played: its message dismissed, then the totem tapped for the orbs it asks.</summary>
-        static readonly string[] FirstLesson = new[] { "wait 10", "tap SCR_Tutorial/Canvas/ScreenMask", "wait 2" }
+        internal static readonly string[] FirstLesson = new[] { "wait 10", "tap SCR_Tutorial/Canvas/ScreenMask", "wait 2" }
             .Concat(Enumerable.Repeat(TotemTap, 55)).Concat(new[] { "wait 2", "quit" }).ToArray();
 
-        static string NewSaveFolder() => Path.Combine(Path.GetTempPath(), "boot-tests", Guid.NewGuid().ToString("N"));
+        internal static string NewSaveFolder() => Path.Combine(Path.GetTempPath(), "boot-tests", Guid.NewGuid().ToString("N"));
 
-        static string Launch(string save, params string[] commands)
+        internal static string Launch(string save, params string[] commands)
         {
             var host = typeof(Host.Boot).Assembly.Location;
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
