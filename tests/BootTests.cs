@@ -17,7 +17,7 @@ namespace Game.Tests
 
         static string NewSaveFolder() => Path.Combine(Path.GetTempPath(), "boot-tests", Guid.NewGuid().ToString("N"));
 
-        static string Launch(string save, params string[] commands)
+        internal static string Launch(string save, params string[] commands)
         {
             var host = typeof(Host.Boot).Assembly.Location;
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };

@@ -47,7 +47,7 @@ namespace Game.Tests
         /// A new player with the economy loaded, the builder, and the mission data set to the
         /// given missions (the sheet's own rows come back after the test).
         /// </summary>
-        static MissionSystemManager Boot(List<DocMission> savedDocs, params DocMission[] docs)
+        internal static MissionSystemManager Boot(List<DocMission> savedDocs, params DocMission[] docs)
         {
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "missions-tests", Guid.NewGuid().ToString("N"));
             if (EconomyManager.Instance == null)
@@ -93,7 +93,7 @@ namespace Game.Tests
             return missions;
         }
 
-        static void RestoreData(List<DocMission> savedDocs)
+        internal static void RestoreData(List<DocMission> savedDocs)
         {
             EconomyManager.Instance.Missions.Missions.Clear();
             EconomyManager.Instance.Missions.Missions.AddRange(savedDocs);
