@@ -1,2 +1,39 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
 // The game keeps its managers in static singletons and the engine stand-in runs one world: tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Game.Tests.FreshWorldPerClass]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Each test class starts as a new launch of the game would: the world of the class before it is destroyed, the
+    /// singletons can be made again, and the static events forget the destroyed objects that listened to them.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public class FreshWorldPerClassAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        static Type s_lastClass;
+
+        public override void Before(MethodInfo methodUnderTest)
+        {
+            if (methodUnderTest.DeclaringType == s_lastClass) return;
+            s_lastClass = methodUnderTest.DeclaringType;
+            PlayerLoopRunner.Reset();
+            foreach (var assembly in new[] { typeof(ClashOfClickers.CocDouble).Assembly, typeof(GameObject).Assembly, typeof(GoogleSpreadsheet).Assembly })
+                foreach (var type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+                {
+                    for (var singleton = type.BaseType; singleton != null; singleton = singleton.BaseType)
+                        if (singleton.IsGenericType && singleton.Name == "Singleton`1")
+                            foreach (var field in singleton.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+                                field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : null);
+                    foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (typeof(Delegate).IsAssignableFrom(field.FieldType) && type.GetEvent(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic) != null)
+                            field.SetValue(null, null);
+                }
+        }
+    }
+}
