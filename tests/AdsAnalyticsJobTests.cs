@@ -7,6 +7,7 @@ using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Tutorial;
+using AlleTro.IAPValidator;
 using PluginsTemplate.Managers;
 using UnityEngine;
 using Xunit;
@@ -150,6 +151,113 @@ namespace Game.Tests
             var sent = lines.Where(l => l.StartsWith("[Google Play] SubmitScore") || l.StartsWith("[Google Play] UnlockAchievement"));
             Assert.Equal(new[] { "[Google Play] SubmitScore leaderboard_stage 2", "[Google Play] SubmitScore leaderboard_stage 3",
                 "[Google Play] UnlockAchievement a9", "[Google Play] SubmitScore leaderboard_stage 4" }, sent);
+        }
+
+        /// <summary>
+        /// A store purchase's receipt goes to the validator (here a server on this machine); the
+        /// purchase is counted by its validation: validated ("V"), the server unreachable ("SF",
+        /// the purchase still goes through), or rejected (no purchase, nothing counted). Only a
+        /// validated purchase is sent as revenue to Google Analytics and AppsFlyer.
+        /// </summary>
+        [Fact]
+        public void APurchaseIsCountedByItsReceiptValidationAndOnlyAValidatedOneIsSentAsRevenue()
+        {
+            Boot();
+            AnalyticsManager.Instance.Init();
+            if (UnityEngine.Object.FindObjectOfType<Validator>() == null) new GameObject("Validator").AddComponent<Validator>();
+            var inApps = SceneBuilder.Build("{\"name\": \"InApps\", \"components\": [{\"type\": \"InAppsManager\", \"fields\": " +
+                "{\"_IDs\": [\"Receipt1\", \"Receipt2\", \"Receipt3\"], \"_names\": [\"1\", \"2\", \"3\"]}}]}").GetComponent<InAppsManager>();
+            string validated = inApps.Prefix + "receipt1", unreachable = inApps.Prefix + "receipt2", rejected = inApps.Prefix + "receipt3";
+            // The test's own call: the store sells these and takes the payment.
+            foreach (string product in new[] { validated, unreachable, rejected }) AndroidInAppPurchaseManager.AllowTestPurchase(product);
+            inApps.Init();
+            PlayerLoopRunner.RunFrames(3);
+            int[] Counters() => new[] { "counterValidated", "counterNoValidated", "counterServerFailed" }.Select(k => PlayerPrefs.GetInt(k)).ToArray();
+            int[] before = Counters();
+            var notBought = new List<string>();
+            int ended = 0;
+            Action<string> onNotBought = notBought.Add;
+            Action onEnded = () => ended++;
+            InAppsManager.OnProductNotBought += onNotBought;
+            InAppsManager.OnTransactionCompleted += onEnded;
+            string savedUrl = Validator.ServerUrl;
+            var lines = new List<string>();
+            try
+            {
+                using var server = new ReceiptServer();
+                foreach (var (product, url, status) in new[] { (validated, server.Url, 200), (unreachable, ClosedPortUrl(), 0), (rejected, server.Url, 400) })
+                {
+                    Validator.ServerUrl = url;
+                    server.Status = status;
+                    int endedBefore = ended;
+                    lines.AddRange(Logged(() =>
+                    {
+                        inApps.BuyProduct(product);
+                        // The validator's timeout is in real seconds: frames at a real pace.
+                        var clock = System.Diagnostics.Stopwatch.StartNew();
+                        while (ended == endedBefore && clock.Elapsed < TimeSpan.FromSeconds(20))
+                        {
+                            PlayerLoopRunner.RunFrame();
+                            System.Threading.Thread.Sleep(5);
+                        }
+                        PlayerLoopRunner.RunFrames(2);
+                    }));
+                }
+            }
+            finally
+            {
+                Validator.ServerUrl = savedUrl;
+                InAppsManager.OnProductNotBought -= onNotBought;
+                InAppsManager.OnTransactionCompleted -= onEnded;
+            }
+
+            string[] Counted(string product) => lines.Select(l => Regex.Match(l, @"^\[GoogleAnalytics\] event Purchase / " + Regex.Escape(product) + @" / ([A-Z]+)_")).Where(m => m.Success).Select(m => m.Groups[1].Value).Distinct().ToArray();
+            bool Revenue(string product) => lines.Any(l => l.StartsWith("[AppsFlyer] trackRichEvent af_purchase {af_content_id=" + product + ","))
+                && lines.Any(l => l.StartsWith("[GoogleAnalytics] item ") && l.Contains(" " + product + " ("));
+            Assert.Equal(new[] { "V" }, Counted(validated));
+            Assert.True(Revenue(validated));
+            Assert.Equal(new[] { "SF" }, Counted(unreachable));
+            Assert.False(Revenue(unreachable));
+            Assert.Empty(Counted(rejected));
+            Assert.Equal(new[] { rejected }, notBought.Distinct());
+            int[] after = Counters();
+            Assert.True(after[0] > before[0] && after[1] == before[1] && after[2] > before[2]);
+        }
+
+        /// <summary>A receipt server on this machine answering every receipt with the status set.</summary>
+        sealed class ReceiptServer : IDisposable
+        {
+            readonly System.Net.HttpListener listener = new System.Net.HttpListener();
+            public int Status = 200;
+            public readonly string Url = ClosedPortUrl();
+
+            public ReceiptServer()
+            {
+                listener.Prefixes.Add(Url + "/");
+                listener.Start();
+                listener.BeginGetContext(OnRequest, null);
+            }
+
+            void OnRequest(IAsyncResult result)
+            {
+                System.Net.HttpListenerContext context;
+                try { context = listener.EndGetContext(result); } catch (Exception) { return; }
+                listener.BeginGetContext(OnRequest, null);
+                context.Response.StatusCode = Status;
+                context.Response.Close();
+            }
+
+            public void Dispose() => listener.Close();
+        }
+
+        /// <summary>A loopback URL on a port nothing listens on.</summary>
+        static string ClosedPortUrl()
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return "http://localhost:" + port;
         }
 
         /// <summary>

@@ -16,30 +16,27 @@ namespace AlleTro
         #region Events
 
         /// <summary>(success, product id, error)</summary>
-        public static Action<bool, string, string> OnProductConsumed;
+        public static event Action<bool, string, string> OnProductConsumed;
 
-        public static Action<bool> OnBillingConnected;
+        public static event Action<bool> OnBillingConnected;
 
         /// <summary>(state, product id, error, success)</summary>
-        public static Action<string, string, string, bool> OnTransactionComplete;
+        public static event Action<string, string, string, bool> OnTransactionComplete;
 
-        public static Action<bool> OnRetrieveProductFinished;
+        public static event Action<bool> OnRetrieveProductFinished;
 
-        public static Action<bool> OnGameCenterAuth;
+        public static event Action<bool> OnGameCenterAuth;
 
         /// <summary>(success, score)</summary>
-        public static Action<bool, int> OnScoreLoaded;
+        public static event Action<bool, int> OnScoreLoaded;
 
         /// <summary>(package name, installed)</summary>
-        public static Action<string, bool> OnPackageInstalled;
+        public static event Action<string, bool> OnPackageInstalled;
 
         #endregion
 
         private static readonly HashSet<string> _listenedEvents = new HashSet<string>();
-        private static readonly List<string> _products = new List<string>();
         private static string _base64 = string.Empty;
-        private static bool _billingSubscribed;
-        private static bool _gamesSubscribed;
         private static string _scoreLeaderboardId;
         private static GoogleAnalyticsV3 _googleAnalytics;
 
@@ -71,11 +68,7 @@ namespace AlleTro
 
         public static void addProduct(string productId)
         {
-            if (!_products.Contains(productId))
-            {
-                _products.Add(productId);
-                AndroidInAppPurchaseManager.Client.AddProduct(productId);
-            }
+            AndroidInAppPurchaseManager.Client.AddProduct(productId);
         }
 
         public static void setBase64(string base64)
@@ -84,16 +77,14 @@ namespace AlleTro
         }
 
         /// <summary>
-        /// Hooks the billing results to the Bridge events, once.
+        /// Hooks the billing results to the Bridge events; removing first keeps one subscription.
         /// </summary>
         public static void SubscribeInAppPurchases()
         {
-            if (_billingSubscribed)
-            {
-                return;
-            }
-            _billingSubscribed = true;
-
+            AndroidInAppPurchaseManager.ActionBillingSetupFinished -= onBillingSetupFinished;
+            AndroidInAppPurchaseManager.ActionRetrieveProducsFinished -= onRetrieveProductsFinished;
+            AndroidInAppPurchaseManager.ActionProductPurchased -= onProductPurchased;
+            AndroidInAppPurchaseManager.ActionProductConsumed -= onProductConsumed;
             AndroidInAppPurchaseManager.ActionBillingSetupFinished += onBillingSetupFinished;
             AndroidInAppPurchaseManager.ActionRetrieveProducsFinished += onRetrieveProductsFinished;
             AndroidInAppPurchaseManager.ActionProductPurchased += onProductPurchased;
@@ -259,12 +250,8 @@ namespace AlleTro
 
         private static void subscribeGames()
         {
-            if (_gamesSubscribed)
-            {
-                return;
-            }
-            _gamesSubscribed = true;
-
+            GooglePlayConnection.ActionConnectionResultReceived -= onConnectionResult;
+            GooglePlayManager.ActionLeaderboardsLoaded -= onLeaderboardsLoaded;
             GooglePlayConnection.ActionConnectionResultReceived += onConnectionResult;
             GooglePlayManager.ActionLeaderboardsLoaded += onLeaderboardsLoaded;
         }
