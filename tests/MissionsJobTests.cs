@@ -41,6 +41,7 @@ namespace Game.Tests
             if (DailyLoginManager.Instance == null) build("DailyLoginManager");
             if (MissionSystemManager.Instance == null) build("MissionSystemManager");
             if (TaldeNor.UI.TutorialManager.Instance == null) build("TutorialManager");
+            if (TutorialData.Instance == null) build("TutorialData");
             BoosterManager.Instance.Init();
             OfferingManager.Instance.Init();
             MissionSystemManager.Instance.Init();
@@ -70,6 +71,7 @@ namespace Game.Tests
             user.CurrentTutorial = ClashOfClickers.Documents.User.TutorialState.DONE;
             user.SetStage(5);
             for (int i = 0; i < user.TutorialProgress.CompletedFreeTutorials.Count; i++) user.TutorialProgress.CompletedFreeTutorials[i] = true;
+            user.TutorialMissionsState = Enumerable.Repeat(Mission.State.Claimed, TutorialData.Instance.Missions.Length).ToArray();
             user.CurrentMissions = new[] { Running("M1", 20, 3), Running("M2", 18, 3), Running("M0", 50, 2) };
             user.ChestMission = new ChestMission.PersistenceData { Progress = 4 };
             user.ModifyResource2(new CocDouble(100) - user.Resource2);
