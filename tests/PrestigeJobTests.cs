@@ -32,7 +32,8 @@ namespace Game.Tests
             typeof(PluginsTemplate.Managers.SocialManager), typeof(PluginsTemplate.Managers.NativeManager), typeof(OfferingManager), typeof(PluginsTemplate.Managers.AdsManager),
         };
 
-        static bool s_initialised;
+        /// <summary>The economy of the world whose managers were initialised (each test class has a fresh world).</summary>
+        static EconomyManager s_initialised;
 
         internal static void Boot()
         {
@@ -61,9 +62,9 @@ namespace Game.Tests
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
             EconomyManager.Instance.InitCaches();
-            if (!s_initialised)
+            if (s_initialised != EconomyManager.Instance)
             {
-                s_initialised = true;
+                s_initialised = EconomyManager.Instance;
                 PluginsTemplate.Managers.AnalyticsManager.Instance.Init();
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
