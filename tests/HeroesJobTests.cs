@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Tutorial;
 using PluginsTemplate.Managers;
-using TaldeNor.UI;
 using UnityEngine;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -16,9 +17,22 @@ namespace Game.Tests
     public class HeroesJobTests
     {
         /// <summary>
-        /// The managers the heroes and chests jobs go through, made once on scene objects (a
-        /// singleton can't be made again once destroyed), with the economy data from Resources/
-        /// and a new profile past the tutorial, initialised in Startup's order.
+        /// The boot scene's singletons the heroes and chests jobs reach (Resources/Scenes/Boot.scene.json,
+        /// with their inspector values); only those no earlier test made are built.
+        /// </summary>
+        static readonly (Type type, string name)[] Singletons =
+        {
+            (typeof(CocScreenManager), "CocScreenManager"), (typeof(BehaviourModifiersManager), "BehaviourModifiersManager"),
+            (typeof(GachaManager), "GachaManager"), (typeof(GameBattleManager), "GameBattleManager"), (typeof(BoosterManager), "BoosterManager"),
+            (typeof(PowerupManager), "PowerupManager"), (typeof(CallToActionManager), "CallToActionManager"),
+            (typeof(AnalyticsManager), "AnalyticsManager"), (typeof(CocTutorialManager), "CocTutorialManager"),
+        };
+
+        static bool s_built;
+
+        /// <summary>
+        /// The managers made once (a singleton can't be made again once destroyed), the economy data
+        /// from Resources/, and a new profile initialised in Startup's order.
         /// </summary>
         internal static void Boot()
         {
@@ -31,28 +45,33 @@ namespace Game.Tests
                 managers.AddComponent<UserManager>();
                 EconomyManager.Instance.LoadData();
             }
-            if (HeroesManager.Instance == null) SceneBuilder.Create("HeroesManager", typeof(HeroesManager));
-            if (BehaviourModifiersManager.Instance == null) SceneBuilder.Create("BehaviourModifiersManager", typeof(BehaviourModifiersManager));
-            if (GachaManager.Instance == null) SceneBuilder.Create("GachaManager", typeof(GachaManager));
-            if (GameBuilderManager.Instance == null) SceneBuilder.Create("GameBuilderManager", typeof(GameBuilderManager));
-            if (GameBattleManager.Instance == null) SceneBuilder.Create("GameBattleManager", typeof(GameBattleManager));
-            if (BoosterManager.Instance == null) SceneBuilder.Create("BoosterManager", typeof(BoosterManager));
-            if (PowerupManager.Instance == null) SceneBuilder.Create("PowerupManager", typeof(PowerupManager));
-            if (CallToActionManager.Instance == null) SceneBuilder.Create("CallToActionManager", typeof(CallToActionManager));
-            if (AnalyticsManager.Instance == null) SceneBuilder.Create("AnalyticsManager", typeof(AnalyticsManager));
-            if (CocTutorialManager.Instance == null) SceneBuilder.Create("CocTutorialManager", typeof(CocTutorialManager));
-            if (ScreenManager.Instance == null) SceneBuilder.Create("ScreenManager", typeof(ScreenManager));
-
+            if (GameBuilderManager.Instance == null)
+            {
+                new GameObject("Builder").AddComponent<GameBuilderManager>().Init();
+            }
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
+            var built = new List<Type>();
+            if (!s_built)
+            {
+                s_built = true;
+                var bootManagers = JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
+                    .First(r => (string)r["name"] == "Managers")["children"];
+                foreach (var (type, name) in Singletons)
+                {
+                    var singleton = type;
+                    while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(TaldeNor.DesignPatterns.Singleton<>)) singleton = singleton.BaseType;
+                    if (singleton.GetProperty("Instance").GetValue(null) != null) continue;
+                    SceneBuilder.Build(bootManagers.First(m => (string)m["name"] == name).ToString());
+                    built.Add(type);
+                }
+            }
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
-            AnalyticsManager.Instance.Init();
+            if (built.Contains(typeof(AnalyticsManager))) AnalyticsManager.Instance.Init();
+            if (built.Contains(typeof(BoosterManager))) BoosterManager.Instance.Init();
             BehaviourModifiersManager.Instance.Init();
             GachaManager.Instance.Init();
-            GameBuilderManager.Instance.Init();
-            GameBattleManager.Instance.Init();
-            BoosterManager.Instance.Init();
             HeroesManager.Instance.Init();
             PowerupManager.Instance.Init();
         }
