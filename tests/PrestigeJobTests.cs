@@ -194,6 +194,7 @@ namespace Game.Tests
             Assert.Contains(Tree + "Pages/Resources/Skill00/LevelBackground/Level \"1/3\"", output);
             Assert.Contains(Tree + "Pages/Resources/Skill01/LevelBackground/Level \"0/2\"", output);
             Assert.Contains(Tree + "Info/Buy [tap, off]\n  " + Tree + "Info/Buy/Price \"20\"", output);
+            Assert.Contains("PrestigePoints/_prestigePointsText \"10\"", output.Substring(output.LastIndexOf("== SCR_Builder\n")));
             // The prestige saved the profile.
             MetaJobBoot.Profile(save, user =>
             {
