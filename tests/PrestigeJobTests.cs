@@ -32,7 +32,7 @@ namespace Game.Tests
             typeof(PluginsTemplate.Managers.SocialManager), typeof(PluginsTemplate.Managers.NativeManager), typeof(OfferingManager), typeof(PluginsTemplate.Managers.AdsManager),
         };
 
-        static bool s_initialised;
+        static UnityEngine.Object[] s_initialised;
 
         internal static void Boot()
         {
@@ -47,12 +47,14 @@ namespace Game.Tests
             }
             var scene = JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")));
             var descriptions = scene["roots"].First(r => (string)r["name"] == "Managers")["children"];
-            foreach (var type in Managers)
+            var instances = new UnityEngine.Object[Managers.Length];
+            for (int i = 0; i < Managers.Length; i++)
             {
-                var singleton = type;
+                var singleton = Managers[i];
                 while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
-                if (singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object != null && (type != typeof(CocScreenManager) || CocScreenManager.Instance != null)) continue;
-                SceneBuilder.Build(descriptions.First(d => (string)d["name"] == type.Name).ToString());
+                if (singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object == null || (Managers[i] == typeof(CocScreenManager) && CocScreenManager.Instance == null))
+                    SceneBuilder.Build(descriptions.First(d => (string)d["name"] == Managers[i].Name).ToString());
+                instances[i] = singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object;
             }
 
             UserManager.Instance.Init();
@@ -61,9 +63,10 @@ namespace Game.Tests
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
             EconomyManager.Instance.InitCaches();
-            if (!s_initialised)
+            // Other tests' boots may have put other instances in place: those are initialised too.
+            if (s_initialised == null || !s_initialised.SequenceEqual(instances))
             {
-                s_initialised = true;
+                s_initialised = instances;
                 PluginsTemplate.Managers.AnalyticsManager.Instance.Init();
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
@@ -77,8 +80,11 @@ namespace Game.Tests
                 FastForwardManager.Instance.Init();
                 LeaderboardAchievementsManager.Instance.Init();
                 PrestigeManager.Instance.Init();
-                RateManager.Instance.enabled = false;
                 Sounds.LoadData();
+            }
+            RateManager.Instance.enabled = false;
+            if (!CocScreenManager.Instance.IsScreenLoaded<BuilderHUDFreemiumBarScreenController>())
+            {
                 // The top bar a prestige or a fast forward updates.
                 bool loaded = false;
                 CocScreenManager.Instance.LoadScreenPrefabAsync<BuilderHUDFreemiumBarScreenController>(() => loaded = true);

@@ -99,6 +99,8 @@ namespace Game.Tests
             Tap("PopupSettings", "Close");
 
             // Back with no popup open asks whether to quit; "no" goes back to the game.
+            if (PopupsScreenController.IsAnyPopupActive()) PopupsScreenController.CloseAllPopUps();
+            PlayerLoopRunner.RunFrame();
             PopupsScreenController.ScreenController.OnBackButtonClicked();
             PlayerLoopRunner.RunFrame();
             Tap("PopupCloseGame", "No");
