@@ -18,7 +18,7 @@ namespace Game.Tests
     {
         /// <summary>
         /// The boot scene's singletons the heroes and chests jobs reach (Resources/Scenes/Boot.scene.json,
-        /// with their inspector values); only those no earlier test made are built.
+        /// with their inspector values); only those this world lacks are built.
         /// </summary>
         static readonly (Type type, string name)[] Singletons =
         {
@@ -28,11 +28,9 @@ namespace Game.Tests
             (typeof(AnalyticsManager), "AnalyticsManager"), (typeof(CocTutorialManager), "CocTutorialManager"),
         };
 
-        static bool s_built;
-
         /// <summary>
-        /// The managers made once (a singleton can't be made again once destroyed), the economy data
-        /// from Resources/, and a new profile initialised in Startup's order.
+        /// The managers each test class's world needs, the economy data from Resources/, and a new
+        /// profile initialised in Startup's order.
         /// </summary>
         internal static void Boot()
         {
@@ -52,9 +50,7 @@ namespace Game.Tests
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
             var built = new List<Type>();
-            if (!s_built)
             {
-                s_built = true;
                 var bootManagers = JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
                     .First(r => (string)r["name"] == "Managers")["children"];
                 foreach (var (type, name) in Singletons)
@@ -69,7 +65,8 @@ namespace Game.Tests
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
             if (built.Contains(typeof(AnalyticsManager))) AnalyticsManager.Instance.Init();
-            if (built.Contains(typeof(BoosterManager))) BoosterManager.Instance.Init();
+            // Each Boot loads a new profile, whose booster slots only BoosterManager.Init makes.
+            BoosterManager.Instance.Init();
             BehaviourModifiersManager.Instance.Init();
             GachaManager.Instance.Init();
             HeroesManager.Instance.Init();
