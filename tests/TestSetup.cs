@@ -11,7 +11,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Each test class starts as a new launch of the game would: the world of the class before it is destroyed, the
-    /// singletons can be made again, and the static events forget the destroyed objects that listened to them.
+    /// singletons can be made again, and the static events and delegates forget the destroyed objects that listened to them.
     /// </summary>
     [AttributeUsage(AttributeTargets.Assembly)]
     public class FreshWorldPerClassAttribute : Xunit.Sdk.BeforeAfterTestAttribute
@@ -31,8 +31,8 @@ namespace Game.Tests
                             foreach (var field in singleton.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
                                 field.SetValue(null, field.FieldType == typeof(bool) ? (object)false : null);
                     foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (typeof(Delegate).IsAssignableFrom(field.FieldType) && type.GetEvent(field.Name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic) != null)
-                            field.SetValue(null, null);
+                        if (!field.IsInitOnly && typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate listeners)
+                            field.SetValue(null, Delegate.Combine(listeners.GetInvocationList().Where(d => !(d.Target is UnityEngine.Object)).ToArray()));
                 }
         }
     }
