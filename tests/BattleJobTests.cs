@@ -61,6 +61,8 @@ namespace Game.Tests
                 // The result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
                 try
                 {
+                    // A battle left before its result screen is reset as that screen does.
+                    if (GameBattleManager.Instance.State != GameBattleManager.GameBattleState.Stopped) GameBattleManager.Instance.Reset();
                     if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
                     CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
                     CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
@@ -127,6 +129,7 @@ namespace Game.Tests
                 BattleRewardManager.Instance.Init();
                 PowerupManager.Instance.Init();
             }
+            BoosterManager.Instance.Init();
             GameBattleManager.Instance.Init();
             DropEnemyHeroAIsNoBattleStarts();
             if (!CocScreenManager.Instance.IsScreenVisible<FXScreenController>())
@@ -182,34 +185,6 @@ namespace Game.Tests
 
         static bool Ended() => GameBattleManager.Instance.State == GameBattleManager.GameBattleState.Win || GameBattleManager.Instance.State == GameBattleManager.GameBattleState.Lost;
 
-        [Fact]
-        public void ABattleWonRaisesTheStageAndPaysTheReward()
-        {
-            Boot(1, 20);
-            var user = UserManager.Instance;
-            CocDouble gold = user.Resource2;
-            CocDouble reward = EconomyManager.Instance.GetRewardForStage(0);
-
-            StartBattle();
-            Assert.True(UnityEngine.EventSystems.EventSystem.Click("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/HeroButton"), Errors);
-            PlayerLoopRunner.RunFrame();
-            var hero = Assert.IsType<HeroAlly>(Assert.Single(GameBattleManager.Instance.HeroAlliesSpawned));
-            Assert.Equal(user.IdsDeckPlayerHeroes[0], hero.HeroId);
-            Assert.Equal(BattleHeroDeckButton.HeroState.IN_BATTLE, GameObject.Find("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1").GetComponent<BattleHeroDeckButton>().HeroCurrentState);
-            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
-
-            Assert.Equal(GameBattleManager.GameBattleState.Win, GameBattleManager.Instance.State);
-            Assert.Equal(2, user.Stage);
-            Assert.Equal(2, user.RecordStage);
-            Assert.Equal(1, user.Victories);
-            Assert.Equal(gold + reward, user.Resource2);
-            Assert.Equal(new[] { BattleRewardManager.Instance.GachaIndex }, user.PendingRewards);
-
-            var result = ResultScreen();
-            Assert.True(result.Find("Result/VictoryElements").gameObject.activeSelf);
-            Assert.Equal(reward.ToPrettyString(2), result.Find("Result/Rewards/Gold").GetComponent<UnityEngine.UI.Text>().text);
-        }
-
         /// <summary>
         /// The result screen once the battle has ended (it resets the battle when it shows).
         /// </summary>
@@ -219,28 +194,97 @@ namespace Game.Tests
             return BattleResultScreenController.ScreenController.transform;
         }
 
+        /// <summary>
+        /// A player's save (a first launch wrote it) taken past the tutorial at stage 1, with an
+        /// army recruited at the three buildings and a hero in the deck's first slot.
+        /// </summary>
+        static string PlayerSave(int unitsPerBuilding)
+        {
+            string save = BootTests.NewSaveFolder();
+            BootTests.Launch(save, "wait 10", "quit");
+            Application.persistentDataPath = save;
+            if (EconomyManager.Instance == null)
+            {
+                var managers = new GameObject("Managers");
+                managers.AddComponent<HeroesManager>();
+                managers.AddComponent<EconomyManager>().Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
+                managers.AddComponent<UserManager>();
+                EconomyManager.Instance.LoadData();
+            }
+            var user = UserManager.Instance;
+            user.Init();
+            user.CurrentTutorial = ClashOfClickers.Documents.User.TutorialState.DONE;
+            foreach (var building in new[] { GameBuilderManager.BuildingType.A, GameBuilderManager.BuildingType.B, GameBuilderManager.BuildingType.C })
+                user.IncreaseUnit(building, unitsPerBuilding, 1);
+            user.IdsDeckPlayerHeroes[0] = user.AddHero(PoolManager.HeroType.FREYJA_NORMAL, 1)[0];
+            user.SavePlayerData(true);
+            return save;
+        }
+
+        /// <summary>The profile the game saved in that folder.</summary>
+        static UserManager SavedProfile(string save)
+        {
+            Application.persistentDataPath = save;
+            UserManager.Instance.Init();
+            return UserManager.Instance;
+        }
+
+        /// <summary>The fight button opens the prefight screen, the second press goes to battle, a tap starts the fight.</summary>
+        static readonly string[] ToBattle =
+            { "wait 10", "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 2", "show", "tap Step/Prefight", "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 4", "touch 540 960", "wait 1" };
+
+        static string[] Steps(string output) => output.Split(new[] { "tap: nothing to tap at Step/" }, StringSplitOptions.None);
+
+        [Fact]
+        public void ABattleWonRaisesTheStageAndPaysTheReward()
+        {
+            string save = PlayerSave(20);
+            CocDouble reward = EconomyManager.Instance.GetRewardForStage(0);
+
+            var steps = Steps(BootTests.Launch(save, ToBattle.Concat(new[] {
+                "tap SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/HeroButton", "wait 3", "show", "tap Step/Fight", "wait 60", "show", "quit" }).ToArray()));
+
+            Assert.Contains("SCR_BuilderPrefight/Prefight/Panel/Power/Enemy \"", steps[0]);
+            Assert.Contains("SCR_BuilderPrefight/Prefight/Panel/Deck/HeroCard(Clone) [tap]", steps[0]);
+            // During the fight: the unit counts, and the hero card spent on the hero now fighting.
+            Assert.Contains("SCR_BattleHUD/HUD/TopBar/PlayerUnits \"", steps[1]);
+            Assert.Contains("SCR_BattleHUD/HUD/TopBar/EnemyUnits \"", steps[1]);
+            Assert.Contains("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/DeckNumber/Level \"1\"", steps[1]);
+            Assert.DoesNotContain("Hero1/HeroButton [tap]", steps[1]);
+            Assert.Contains("SCR_BattleResult/Result/Rewards/Gold \"" + reward.ToPrettyString(2) + "\"", steps[2]);
+            Assert.Contains("SCR_BattleResult/Result/Continue [tap]", steps[2]);
+
+            var user = SavedProfile(save);
+            Assert.Equal(2, user.Stage);
+            Assert.Equal(2, user.RecordStage);
+            Assert.Equal(1, user.Victories);
+            Assert.Equal(reward, user.Resource2);
+            Assert.Single(user.PendingRewards);
+        }
+
         [Fact]
         public void ABattleLostCountsTheTryAndPaysNothing()
         {
-            Boot(1, 1);
-            var user = UserManager.Instance;
-            CocDouble gold = user.Resource2;
+            string save = PlayerSave(1);
 
-            StartBattle();
-            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
+            var steps = Steps(BootTests.Launch(save, ToBattle.Concat(new[] {
+                "wait 70", "show", "tap Step/Result", "tap SCR_BattleResult/Result/Continue", "wait 6", "show", "quit" }).ToArray()));
 
-            Assert.Equal(GameBattleManager.GameBattleState.Lost, GameBattleManager.Instance.State);
+            Assert.Contains("SCR_BattleResult/Result/Continue [tap]", steps[1]);
+            Assert.DoesNotContain("SCR_BattleResult/Result/Rewards/Gold", steps[1]);
+            // Continue takes the player back to the builder.
+            Assert.Contains("== SCR_Builder\n", steps[2]);
+            Assert.DoesNotContain("== SCR_Battle", steps[2]);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText \"1\"", steps[2]);
+            // The army went to battle: the buildings hold no units.
+            Assert.Contains("SCR_Builder/Builder/Canvas/BuildingA/Rate \"0%\"", steps[2]);
+
+            var user = SavedProfile(save);
             Assert.Equal(1, user.Stage);
             Assert.Equal(1, user.StageTries);
             Assert.Equal(1, user.Loses);
-            Assert.Equal(0, user.Victories);
-            Assert.Equal(gold, user.Resource2);
+            Assert.Equal(CocDouble.Zero, user.Resource2);
             Assert.Empty(user.PendingRewards);
-
-            var result = ResultScreen();
-            Assert.True(result.Find("Result/DefeatElements").gameObject.activeSelf);
-            Assert.False(result.Find("Result/Rewards").gameObject.activeSelf);
-            Assert.Equal(0, user.UnitAAmount + user.UnitBAmount + user.UnitCAmount);
         }
 
         /// <summary>
