@@ -12,11 +12,12 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// A battle through the game's own joins: the battle screen loaded from Resources/ by the screen
-    /// manager, troops spawned in groups from the pools, fighters searching, approaching and hitting
-    /// each other under AIManager (their attack clips' events deal the damage), the end of the
-    /// battle, the result screen and the reward. The singletons are process-wide, so these run with
-    /// the other boot tests.
+    /// A battle as the player fights it, through the start (host/) from a save: the fight button,
+    /// the prefight screen, the battle (troops spawned in groups from the pools, fighters under
+    /// AIManager whose attack clips' events deal the damage, a hero card spent), the result screen
+    /// and the reward. The rules it rests on (damage, how a battle ends) are checked in this
+    /// process on the boot scene's battle singletons, which are process-wide, so these run with the
+    /// other boot tests.
     /// </summary>
     [Collection("BootData")]
     public class BattleJobTests
@@ -48,7 +49,7 @@ namespace Game.Tests
                 if (type == LogType.Error || type == LogType.Exception) s_errors.Add(message + "\n" + stack);
             };
         }
-        static string Errors => string.Join("\n", s_errors.Take(5));
+        static string Errors => string.Join("\n", s_errors.Skip(Math.Max(0, s_errors.Count - 5)));
 
         /// <summary>
         /// The boot scene's battle part, made and initialised once in Startup's order, then a new
