@@ -24,20 +24,16 @@ namespace Game.Tests
     {
         /// <summary>
         /// The boot scene's singletons that the battle reaches (Resources/Scenes/Boot.scene.json,
-        /// with their inspector values). Only those not made by an earlier test are built.
+        /// with their inspector values); each test class starts from a fresh world.
         /// </summary>
-        static readonly (Type type, string name)[] Singletons =
+        static readonly string[] Singletons =
         {
-            (typeof(CocScreenManager), "CocScreenManager"), (typeof(BehaviourModifiersManager), "BehaviourModifiersManager"),
-            (typeof(GachaManager), "GachaManager"), (typeof(GameBattleManager), "GameBattleManager"), (typeof(BoosterManager), "BoosterManager"), (typeof(OfferingManager), "OfferingManager"),
-            (typeof(BattleRewardManager), "BattleRewardManager"), (typeof(PowerupManager), "PowerupManager"),
-            (typeof(PluginsTemplate.Managers.NativeManager), "NativeManager"), (typeof(LeaderboardAchievementsManager), "LeaderboardAchievementsManager"),
-            (typeof(TaldeNor.Audio.AudioManager), "AudioManager"), (typeof(ClashOfClickers.Tutorial.CocTutorialManager), "CocTutorialManager"),
-            (typeof(PluginsTemplate.Managers.AnalyticsManager), "AnalyticsManager"), (typeof(AppsFlyerManager), "AppsFlyerManager"),
-            (typeof(TextsInGameData), "TextsInGameData"), (typeof(AIManager), "AIManager"), (typeof(PondMaskController), "PondMaskController"),
-            (typeof(HeroSkillsAssetsController), "HeroSkillsAssetsController"), (typeof(InputManager), "InputManager"),
-            (typeof(TaldeNor.UI.TweenManager), "TweenManager"), (typeof(BattleData), "BattleData"), (typeof(UnitAssetsManager), "UnitAssetsManager"),
-            (typeof(HeroAssetsManager), "HeroAssetsManager"), (typeof(PoolManager), "PoolManager"),
+            "CocScreenManager", "BehaviourModifiersManager", "GachaManager", "GameBuilderManager",
+            "GameBattleManager", "BoosterManager", "OfferingManager", "BattleRewardManager", "PowerupManager",
+            "NativeManager", "LeaderboardAchievementsManager", "AudioManager", "CocTutorialManager",
+            "AnalyticsManager", "AppsFlyerManager", "TextsInGameData", "AIManager", "PondMaskController",
+            "HeroSkillsAssetsController", "InputManager", "TweenManager", "BattleData", "UnitAssetsManager",
+            "HeroAssetsManager", "PoolManager",
         };
 
         static bool s_booted;
@@ -59,20 +55,12 @@ namespace Game.Tests
         {
             if (CocScreenManager.Instance != null && BattleScreenController.ScreenController != null)
             {
-                // The result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
-                try
-                {
-                    // A battle left before its result screen is reset as that screen does.
-                    if (GameBattleManager.Instance.State != GameBattleManager.GameBattleState.Stopped) GameBattleManager.Instance.Reset();
-                    if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
-                    CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
-                    CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
-                }
-                catch (Exception)
-                {
-                    // A screen another test left under the battle comes back as it closes; it is
-                    // not this fixture's to start.
-                }
+                // A battle left before its result screen is reset as that screen does; then the
+                // result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
+                if (GameBattleManager.Instance.State != GameBattleManager.GameBattleState.Stopped) GameBattleManager.Instance.Reset();
+                if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
+                CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
+                CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
                 PlayerLoopRunner.RunSeconds(1f);
             }
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battle-tests", Guid.NewGuid().ToString("N"));
@@ -85,31 +73,12 @@ namespace Game.Tests
                 economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
                 economy.LoadData();
             }
-            if (GameBuilderManager.Instance == null)
+            if (!s_booted)
             {
-                new GameObject("Builder").AddComponent<GameBuilderManager>();
-            }
-            if (GameBuilderManager.Instance.NotificationSpawnManager == null)
-            {
-                // The boot scene's builder carries its notifications (the battle HUD releases them).
-                GameBuilderManager.Instance.gameObject.AddComponent<NotificationSpawnManager>();
-                GameBuilderManager.Instance.Init();
-            }
-            var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
-                .First(r => (string)r["name"] == "Managers")["children"];
-            foreach (var (type, name) in Singletons)
-            {
-                var singleton = type;
-                while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
-                if (singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object != null && (type != typeof(CocScreenManager) || CocScreenManager.Instance != null)) continue;
-                SceneBuilder.Build(bootManagers.First(m => (string)m["name"] == name).ToString());
-            }
-            // An earlier test may have made the battle manager alone: it gets the boot scene's siblings.
-            if (GameBattleManager.Instance.GetComponent<AlliesSpawnManager>() == null)
-            {
-                foreach (var component in bootManagers.First(m => (string)m["name"] == "GameBattleManager")["components"].Skip(1))
-                    if (GameBattleManager.Instance.GetComponent((string)component) == null)
-                        GameBattleManager.Instance.gameObject.AddComponent(typeof(GameBattleManager).Assembly.GetTypes().First(t => t.Name == (string)component));
+                var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
+                    .First(r => (string)r["name"] == "Managers")["children"];
+                foreach (var name in Singletons)
+                    SceneBuilder.Build(bootManagers.First(m => (string)m["name"] == name).ToString());
             }
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
@@ -125,19 +94,15 @@ namespace Game.Tests
                 PlayerLoopRunner.RunUntil(() => PoolManager.Instance.LoadingFinished(), 10f);
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
+                GameBuilderManager.Instance.Init();
+                GameBattleManager.Instance.Init();
                 OfferingManager.Instance.Init();
-                BoosterManager.Instance.Init();
                 BattleRewardManager.Instance.Init();
                 PowerupManager.Instance.Init();
-            }
-            BoosterManager.Instance.Init();
-            GameBattleManager.Instance.Init();
-            DropEnemyHeroAIsNoBattleStarts();
-            if (!CocScreenManager.Instance.IsScreenVisible<FXScreenController>())
-            {
                 CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<FXScreenController>(new TaldeNor.UI.ScreenManager.ShowParameters(95));
                 Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenVisible<FXScreenController>(), 5f), Errors);
             }
+            BoosterManager.Instance.Init();
 
             while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.FREE_TIME) UserManager.Instance.GoToNextTutorial();
             UserManager.Instance.SetStage(stage);
@@ -147,22 +112,6 @@ namespace Game.Tests
             UserManager.Instance.IdsDeckPlayerHeroes[0] = UserManager.Instance.AddHero(PoolManager.HeroType.FREYJA_NORMAL, 1)[0];
             HeroesManager.Instance.Init();
             BattleRewardManager.Instance.Init();
-        }
-
-        /// <summary>
-        /// Startup calls GameBattleManager.Init once; other tests' fixtures call it on each boot, and
-        /// each call leaves an enemy-hero AI (IAUseInBattle) listening to the battle that no battle
-        /// will start. Only the manager's current one may listen.
-        /// </summary>
-        static void DropEnemyHeroAIsNoBattleStarts()
-        {
-            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            var current = typeof(GameBattleManager).GetField("_iaUseHeroes", flags).GetValue(GameBattleManager.Instance);
-            foreach (var owner in new object[] { GameBattleManager.Instance, PowerupManager.Instance })
-                foreach (var field in owner.GetType().GetFields(flags).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                    if (field.GetValue(owner) is Delegate handlers)
-                        foreach (var handler in handlers.GetInvocationList().Where(h => h.Target is IAUseInBattle && h.Target != current))
-                            field.SetValue(owner, Delegate.Remove((Delegate)field.GetValue(owner), handler));
         }
 
         /// <summary>
