@@ -12,31 +12,28 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// A battle through the game's own joins: the battle screen loaded from Resources/ by the screen
-    /// manager, troops spawned in groups from the pools, fighters searching, approaching and hitting
-    /// each other under AIManager (their attack clips' events deal the damage), the end of the
-    /// battle, the result screen and the reward. The singletons are process-wide, so these run with
-    /// the other boot tests.
+    /// A battle as the player fights it, through the start (host/) from a save: the fight button,
+    /// the prefight screen, the battle (troops spawned in groups from the pools, fighters under
+    /// AIManager whose attack clips' events deal the damage, a hero card spent), the result screen
+    /// and the reward. The rules it rests on (damage, how a battle ends) are checked in this
+    /// process on the boot scene's battle singletons, which are process-wide, so these run with the
+    /// other boot tests.
     /// </summary>
     [Collection("BootData")]
     public class BattleJobTests
     {
         /// <summary>
         /// The boot scene's singletons that the battle reaches (Resources/Scenes/Boot.scene.json,
-        /// with their inspector values). Only those not made by an earlier test are built.
+        /// with their inspector values); each test class starts from a fresh world.
         /// </summary>
-        static readonly (Type type, string name)[] Singletons =
+        static readonly string[] Singletons =
         {
-            (typeof(CocScreenManager), "CocScreenManager"), (typeof(BehaviourModifiersManager), "BehaviourModifiersManager"),
-            (typeof(GachaManager), "GachaManager"), (typeof(GameBattleManager), "GameBattleManager"), (typeof(BoosterManager), "BoosterManager"), (typeof(OfferingManager), "OfferingManager"),
-            (typeof(BattleRewardManager), "BattleRewardManager"), (typeof(PowerupManager), "PowerupManager"),
-            (typeof(PluginsTemplate.Managers.NativeManager), "NativeManager"), (typeof(LeaderboardAchievementsManager), "LeaderboardAchievementsManager"),
-            (typeof(TaldeNor.Audio.AudioManager), "AudioManager"), (typeof(ClashOfClickers.Tutorial.CocTutorialManager), "CocTutorialManager"),
-            (typeof(PluginsTemplate.Managers.AnalyticsManager), "AnalyticsManager"), (typeof(AppsFlyerManager), "AppsFlyerManager"),
-            (typeof(TextsInGameData), "TextsInGameData"), (typeof(AIManager), "AIManager"), (typeof(PondMaskController), "PondMaskController"),
-            (typeof(HeroSkillsAssetsController), "HeroSkillsAssetsController"), (typeof(InputManager), "InputManager"),
-            (typeof(TaldeNor.UI.TweenManager), "TweenManager"), (typeof(BattleData), "BattleData"), (typeof(UnitAssetsManager), "UnitAssetsManager"),
-            (typeof(HeroAssetsManager), "HeroAssetsManager"), (typeof(PoolManager), "PoolManager"),
+            "CocScreenManager", "BehaviourModifiersManager", "GachaManager", "GameBuilderManager",
+            "GameBattleManager", "BoosterManager", "OfferingManager", "BattleRewardManager", "PowerupManager",
+            "NativeManager", "LeaderboardAchievementsManager", "AudioManager", "CocTutorialManager",
+            "AnalyticsManager", "AppsFlyerManager", "TextsInGameData", "AIManager", "PondMaskController",
+            "HeroSkillsAssetsController", "InputManager", "TweenManager", "BattleData", "UnitAssetsManager",
+            "HeroAssetsManager", "PoolManager",
         };
 
         static bool s_booted;
@@ -48,7 +45,7 @@ namespace Game.Tests
                 if (type == LogType.Error || type == LogType.Exception) s_errors.Add(message + "\n" + stack);
             };
         }
-        static string Errors => string.Join("\n", s_errors.Take(5));
+        static string Errors => string.Join("\n", s_errors.Skip(Math.Max(0, s_errors.Count - 5)));
 
         /// <summary>
         /// The boot scene's battle part, made and initialised once in Startup's order, then a new
@@ -58,18 +55,12 @@ namespace Game.Tests
         {
             if (CocScreenManager.Instance != null && BattleScreenController.ScreenController != null)
             {
-                // The result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
-                try
-                {
-                    if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
-                    CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
-                    CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
-                }
-                catch (Exception)
-                {
-                    // A screen another test left under the battle comes back as it closes; it is
-                    // not this fixture's to start.
-                }
+                // A battle left before its result screen is reset as that screen does; then the
+                // result screen's way back (SwitchToBuilderDelayed) closes the battle's screens.
+                if (GameBattleManager.Instance.State != GameBattleManager.GameBattleState.Stopped) GameBattleManager.Instance.Reset();
+                if (CocScreenManager.Instance.IsScreenVisible<BattleResultScreenController>()) CocScreenManager.Instance.CloseScreen(15);
+                CocScreenManager.Instance.CloseScreen(BattleHUDScreenController.ScreenController);
+                CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
                 PlayerLoopRunner.RunSeconds(1f);
             }
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battle-tests", Guid.NewGuid().ToString("N"));
@@ -82,31 +73,12 @@ namespace Game.Tests
                 economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
                 economy.LoadData();
             }
-            if (GameBuilderManager.Instance == null)
+            if (!s_booted)
             {
-                new GameObject("Builder").AddComponent<GameBuilderManager>();
-            }
-            if (GameBuilderManager.Instance.NotificationSpawnManager == null)
-            {
-                // The boot scene's builder carries its notifications (the battle HUD releases them).
-                GameBuilderManager.Instance.gameObject.AddComponent<NotificationSpawnManager>();
-                GameBuilderManager.Instance.Init();
-            }
-            var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
-                .First(r => (string)r["name"] == "Managers")["children"];
-            foreach (var (type, name) in Singletons)
-            {
-                var singleton = type;
-                while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
-                if (singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object != null && (type != typeof(CocScreenManager) || CocScreenManager.Instance != null)) continue;
-                SceneBuilder.Build(bootManagers.First(m => (string)m["name"] == name).ToString());
-            }
-            // An earlier test may have made the battle manager alone: it gets the boot scene's siblings.
-            if (GameBattleManager.Instance.GetComponent<AlliesSpawnManager>() == null)
-            {
-                foreach (var component in bootManagers.First(m => (string)m["name"] == "GameBattleManager")["components"].Skip(1))
-                    if (GameBattleManager.Instance.GetComponent((string)component) == null)
-                        GameBattleManager.Instance.gameObject.AddComponent(typeof(GameBattleManager).Assembly.GetTypes().First(t => t.Name == (string)component));
+                var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]
+                    .First(r => (string)r["name"] == "Managers")["children"];
+                foreach (var name in Singletons)
+                    SceneBuilder.Build(bootManagers.First(m => (string)m["name"] == name).ToString());
             }
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
@@ -122,18 +94,15 @@ namespace Game.Tests
                 PlayerLoopRunner.RunUntil(() => PoolManager.Instance.LoadingFinished(), 10f);
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
+                GameBuilderManager.Instance.Init();
+                GameBattleManager.Instance.Init();
                 OfferingManager.Instance.Init();
-                BoosterManager.Instance.Init();
                 BattleRewardManager.Instance.Init();
                 PowerupManager.Instance.Init();
-            }
-            GameBattleManager.Instance.Init();
-            DropEnemyHeroAIsNoBattleStarts();
-            if (!CocScreenManager.Instance.IsScreenVisible<FXScreenController>())
-            {
                 CocScreenManager.Instance.LoadAndShowScreenPrefabAsync<FXScreenController>(new TaldeNor.UI.ScreenManager.ShowParameters(95));
                 Assert.True(PlayerLoopRunner.RunUntil(() => CocScreenManager.Instance.IsScreenVisible<FXScreenController>(), 5f), Errors);
             }
+            BoosterManager.Instance.Init();
 
             while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.FREE_TIME) UserManager.Instance.GoToNextTutorial();
             UserManager.Instance.SetStage(stage);
@@ -143,22 +112,6 @@ namespace Game.Tests
             UserManager.Instance.IdsDeckPlayerHeroes[0] = UserManager.Instance.AddHero(PoolManager.HeroType.FREYJA_NORMAL, 1)[0];
             HeroesManager.Instance.Init();
             BattleRewardManager.Instance.Init();
-        }
-
-        /// <summary>
-        /// Startup calls GameBattleManager.Init once; other tests' fixtures call it on each boot, and
-        /// each call leaves an enemy-hero AI (IAUseInBattle) listening to the battle that no battle
-        /// will start. Only the manager's current one may listen.
-        /// </summary>
-        static void DropEnemyHeroAIsNoBattleStarts()
-        {
-            var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            var current = typeof(GameBattleManager).GetField("_iaUseHeroes", flags).GetValue(GameBattleManager.Instance);
-            foreach (var owner in new object[] { GameBattleManager.Instance, PowerupManager.Instance })
-                foreach (var field in owner.GetType().GetFields(flags).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                    if (field.GetValue(owner) is Delegate handlers)
-                        foreach (var handler in handlers.GetInvocationList().Where(h => h.Target is IAUseInBattle && h.Target != current))
-                            field.SetValue(owner, Delegate.Remove((Delegate)field.GetValue(owner), handler));
         }
 
         /// <summary>
@@ -182,34 +135,6 @@ namespace Game.Tests
 
         static bool Ended() => GameBattleManager.Instance.State == GameBattleManager.GameBattleState.Win || GameBattleManager.Instance.State == GameBattleManager.GameBattleState.Lost;
 
-        [Fact]
-        public void ABattleWonRaisesTheStageAndPaysTheReward()
-        {
-            Boot(1, 20);
-            var user = UserManager.Instance;
-            CocDouble gold = user.Resource2;
-            CocDouble reward = EconomyManager.Instance.GetRewardForStage(0);
-
-            StartBattle();
-            Assert.True(UnityEngine.EventSystems.EventSystem.Click("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/HeroButton"), Errors);
-            PlayerLoopRunner.RunFrame();
-            var hero = Assert.IsType<HeroAlly>(Assert.Single(GameBattleManager.Instance.HeroAlliesSpawned));
-            Assert.Equal(user.IdsDeckPlayerHeroes[0], hero.HeroId);
-            Assert.Equal(BattleHeroDeckButton.HeroState.IN_BATTLE, GameObject.Find("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1").GetComponent<BattleHeroDeckButton>().HeroCurrentState);
-            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
-
-            Assert.Equal(GameBattleManager.GameBattleState.Win, GameBattleManager.Instance.State);
-            Assert.Equal(2, user.Stage);
-            Assert.Equal(2, user.RecordStage);
-            Assert.Equal(1, user.Victories);
-            Assert.Equal(gold + reward, user.Resource2);
-            Assert.Equal(new[] { BattleRewardManager.Instance.GachaIndex }, user.PendingRewards);
-
-            var result = ResultScreen();
-            Assert.True(result.Find("Result/VictoryElements").gameObject.activeSelf);
-            Assert.Equal(reward.ToPrettyString(2), result.Find("Result/Rewards/Gold").GetComponent<UnityEngine.UI.Text>().text);
-        }
-
         /// <summary>
         /// The result screen once the battle has ended (it resets the battle when it shows).
         /// </summary>
@@ -219,28 +144,97 @@ namespace Game.Tests
             return BattleResultScreenController.ScreenController.transform;
         }
 
+        /// <summary>
+        /// A player's save (a first launch wrote it) taken past the tutorial at stage 1, with an
+        /// army recruited at the three buildings and a hero in the deck's first slot.
+        /// </summary>
+        static string PlayerSave(int unitsPerBuilding)
+        {
+            string save = BootTests.NewSaveFolder();
+            BootTests.Launch(save, "wait 10", "quit");
+            Application.persistentDataPath = save;
+            if (EconomyManager.Instance == null)
+            {
+                var managers = new GameObject("Managers");
+                managers.AddComponent<HeroesManager>();
+                managers.AddComponent<EconomyManager>().Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
+                managers.AddComponent<UserManager>();
+                EconomyManager.Instance.LoadData();
+            }
+            var user = UserManager.Instance;
+            user.Init();
+            user.CurrentTutorial = ClashOfClickers.Documents.User.TutorialState.DONE;
+            foreach (var building in new[] { GameBuilderManager.BuildingType.A, GameBuilderManager.BuildingType.B, GameBuilderManager.BuildingType.C })
+                user.IncreaseUnit(building, unitsPerBuilding, 1);
+            user.IdsDeckPlayerHeroes[0] = user.AddHero(PoolManager.HeroType.FREYJA_NORMAL, 1)[0];
+            user.SavePlayerData(true);
+            return save;
+        }
+
+        /// <summary>The profile the game saved in that folder.</summary>
+        static UserManager SavedProfile(string save)
+        {
+            Application.persistentDataPath = save;
+            UserManager.Instance.Init();
+            return UserManager.Instance;
+        }
+
+        /// <summary>The fight button opens the prefight screen, the second press goes to battle, a tap starts the fight.</summary>
+        static readonly string[] ToBattle =
+            { "wait 10", "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 2", "show", "tap Step/Prefight", "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 4", "touch 540 960", "wait 1" };
+
+        static string[] Steps(string output) => output.Split(new[] { "tap: nothing to tap at Step/" }, StringSplitOptions.None);
+
+        [Fact]
+        public void ABattleWonRaisesTheStageAndPaysTheReward()
+        {
+            string save = PlayerSave(20);
+            CocDouble reward = EconomyManager.Instance.GetRewardForStage(0);
+
+            var steps = Steps(BootTests.Launch(save, ToBattle.Concat(new[] {
+                "tap SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/HeroButton", "wait 3", "show", "tap Step/Fight", "wait 60", "show", "quit" }).ToArray()));
+
+            Assert.Contains("SCR_BuilderPrefight/Prefight/Panel/Power/Enemy \"", steps[0]);
+            Assert.Contains("SCR_BuilderPrefight/Prefight/Panel/Deck/HeroCard(Clone) [tap]", steps[0]);
+            // During the fight: the unit counts, and the hero card spent on the hero now fighting.
+            Assert.Contains("SCR_BattleHUD/HUD/TopBar/PlayerUnits \"", steps[1]);
+            Assert.Contains("SCR_BattleHUD/HUD/TopBar/EnemyUnits \"", steps[1]);
+            Assert.Contains("SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/DeckNumber/Level \"1\"", steps[1]);
+            Assert.DoesNotContain("Hero1/HeroButton [tap]", steps[1]);
+            Assert.Contains("SCR_BattleResult/Result/Rewards/Gold \"" + reward.ToPrettyString(2) + "\"", steps[2]);
+            Assert.Contains("SCR_BattleResult/Result/Continue [tap]", steps[2]);
+
+            var user = SavedProfile(save);
+            Assert.Equal(2, user.Stage);
+            Assert.Equal(2, user.RecordStage);
+            Assert.Equal(1, user.Victories);
+            Assert.Equal(reward, user.Resource2);
+            Assert.Single(user.PendingRewards);
+        }
+
         [Fact]
         public void ABattleLostCountsTheTryAndPaysNothing()
         {
-            Boot(1, 1);
-            var user = UserManager.Instance;
-            CocDouble gold = user.Resource2;
+            string save = PlayerSave(1);
 
-            StartBattle();
-            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
+            var steps = Steps(BootTests.Launch(save, ToBattle.Concat(new[] {
+                "wait 70", "show", "tap Step/Result", "tap SCR_BattleResult/Result/Continue", "wait 6", "show", "quit" }).ToArray()));
 
-            Assert.Equal(GameBattleManager.GameBattleState.Lost, GameBattleManager.Instance.State);
+            Assert.Contains("SCR_BattleResult/Result/Continue [tap]", steps[1]);
+            Assert.DoesNotContain("SCR_BattleResult/Result/Rewards/Gold", steps[1]);
+            // Continue takes the player back to the builder.
+            Assert.Contains("== SCR_Builder\n", steps[2]);
+            Assert.DoesNotContain("== SCR_Battle", steps[2]);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText \"1\"", steps[2]);
+            // The army went to battle: the buildings hold no units.
+            Assert.Contains("SCR_Builder/Builder/Canvas/BuildingA/Rate \"0%\"", steps[2]);
+
+            var user = SavedProfile(save);
             Assert.Equal(1, user.Stage);
             Assert.Equal(1, user.StageTries);
             Assert.Equal(1, user.Loses);
-            Assert.Equal(0, user.Victories);
-            Assert.Equal(gold, user.Resource2);
+            Assert.Equal(CocDouble.Zero, user.Resource2);
             Assert.Empty(user.PendingRewards);
-
-            var result = ResultScreen();
-            Assert.True(result.Find("Result/DefeatElements").gameObject.activeSelf);
-            Assert.False(result.Find("Result/Rewards").gameObject.activeSelf);
-            Assert.Equal(0, user.UnitAAmount + user.UnitBAmount + user.UnitCAmount);
         }
 
         /// <summary>
