@@ -193,7 +193,9 @@ namespace ClashOfClickers.Tutorial
 
 		protected void						AddSteps_WaitSeconds					( float seconds)
 		{
-			_timeline.AddTutorialStep( new TutorialStepWaitSeconds( seconds, false
+			// Real time: UseHeroTutorial hides its masks (a 0.3 s wait) while it holds the time
+			// scale at 0, so a scaled wait would never end.
+			_timeline.AddTutorialStep( new TutorialStepWaitSeconds( seconds, true
 			));
 		}
 
