@@ -63,6 +63,8 @@ namespace Game.Tests
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
             EconomyManager.Instance.InitCaches();
+            // Startup's per-launch padding of the profile's booster states.
+            BoosterManager.Instance.Init();
             // Other tests' boots may have put other instances in place: those are initialised too.
             if (s_initialised == null || !s_initialised.SequenceEqual(instances))
             {
@@ -72,7 +74,6 @@ namespace Game.Tests
                 GachaManager.Instance.Init();
                 GameBuilderManager.Instance.Init();
                 GameBattleManager.Instance.Init();
-                BoosterManager.Instance.Init();
                 OfferingManager.Instance.Init();
                 HeroesManager.Instance.Init();
                 MetaSkillManager.Instance.Init();

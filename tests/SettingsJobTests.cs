@@ -27,6 +27,9 @@ namespace Game.Tests
         static void BootWithPopups()
         {
             MetaJobBoot.Boot();
+            // The event starts with an empty listener in the game; a new test world empties the static events.
+            PopupsScreenController.OnPopUpClosed -= OnPopUpClosed;
+            PopupsScreenController.OnPopUpClosed += OnPopUpClosed;
             if (!CocScreenManager.Instance.IsScreenVisible<PopupsScreenController>())
             {
                 bool loaded = false;
@@ -34,6 +37,10 @@ namespace Game.Tests
                 CocScreenManager.Instance.LoadScreenPrefabAsync<BuilderHUDScreenController>(() => loaded = true);
                 PlayerLoopRunner.RunUntil(() => loaded && CocScreenManager.Instance.IsScreenVisible<PopupsScreenController>(), 5f);
             }
+        }
+
+        static void OnPopUpClosed()
+        {
         }
 
         static void Tap(string popup, string button)
