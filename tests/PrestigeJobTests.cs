@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Linq;
 using ClashOfClickers;
 using ClashOfClickers.Managers;
@@ -27,10 +29,10 @@ namespace Game.Tests
             typeof(FastForwardManager), typeof(LeaderboardAchievementsManager), typeof(RateManager), typeof(CallToActionManager),
             typeof(TaldeNor.Audio.AudioManager), typeof(ClashOfClickers.Tutorial.CocTutorialManager), typeof(PrestigeManager),
             typeof(PluginsTemplate.Managers.AnalyticsManager), typeof(AppsFlyerManager), typeof(TextsInGameData), typeof(TweenManager),
-            typeof(PluginsTemplate.Managers.SocialManager), typeof(PluginsTemplate.Managers.NativeManager), typeof(EventManager),
+            typeof(PluginsTemplate.Managers.SocialManager), typeof(PluginsTemplate.Managers.NativeManager), typeof(OfferingManager), typeof(PluginsTemplate.Managers.AdsManager),
         };
 
-        static bool s_initialised;
+        static UnityEngine.Object[] s_initialised;
 
         internal static void Boot()
         {
@@ -45,42 +47,114 @@ namespace Game.Tests
             }
             var scene = JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")));
             var descriptions = scene["roots"].First(r => (string)r["name"] == "Managers")["children"];
-            foreach (var type in Managers)
+            var instances = new UnityEngine.Object[Managers.Length];
+            for (int i = 0; i < Managers.Length; i++)
             {
-                var singleton = type;
+                var singleton = Managers[i];
                 while (!singleton.IsGenericType || singleton.GetGenericTypeDefinition() != typeof(Singleton<>)) singleton = singleton.BaseType;
-                if (singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object != null && (type != typeof(CocScreenManager) || CocScreenManager.Instance != null)) continue;
-                SceneBuilder.Build(descriptions.First(d => (string)d["name"] == type.Name).ToString());
+                if (singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object == null || (Managers[i] == typeof(CocScreenManager) && CocScreenManager.Instance == null))
+                    SceneBuilder.Build(descriptions.First(d => (string)d["name"] == Managers[i].Name).ToString());
+                instances[i] = singleton.GetProperty("Instance").GetValue(null) as UnityEngine.Object;
             }
 
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
-            while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.FREE_TIME) UserManager.Instance.GoToNextTutorial();
+            while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.DONE) UserManager.Instance.GoToNextTutorial();
             EconomyManager.Instance.InitPostDocumentLoad();
             UserManager.Instance.InitPostDocumentLoad();
             EconomyManager.Instance.InitCaches();
-            if (!s_initialised)
+            // Startup's per-launch padding of the profile's booster states.
+            BoosterManager.Instance.Init();
+            // Other tests' boots may have put other instances in place: those are initialised too.
+            if (s_initialised == null || !s_initialised.SequenceEqual(instances))
             {
-                s_initialised = true;
+                s_initialised = instances;
                 PluginsTemplate.Managers.AnalyticsManager.Instance.Init();
-                EventManager.Instance.Init();
                 BehaviourModifiersManager.Instance.Init();
                 GachaManager.Instance.Init();
                 GameBuilderManager.Instance.Init();
                 GameBattleManager.Instance.Init();
-                BoosterManager.Instance.Init();
+                OfferingManager.Instance.Init();
                 HeroesManager.Instance.Init();
                 MetaSkillManager.Instance.Init();
                 PowerupManager.Instance.Init();
                 FastForwardManager.Instance.Init();
                 LeaderboardAchievementsManager.Instance.Init();
                 PrestigeManager.Instance.Init();
-                RateManager.Instance.enabled = false;
                 Sounds.LoadData();
+            }
+            RateManager.Instance.enabled = false;
+            if (!CocScreenManager.Instance.IsScreenLoaded<BuilderHUDFreemiumBarScreenController>())
+            {
+                // The top bar a prestige or a fast forward updates.
+                bool loaded = false;
+                CocScreenManager.Instance.LoadScreenPrefabAsync<BuilderHUDFreemiumBarScreenController>(() => loaded = true);
+                PlayerLoopRunner.RunUntil(() => loaded, 5f);
             }
             BehaviourModifiersManager.Instance.ComputeGlobalModifiers();
             EconomyManager.Instance.UpdateGlobalResourcesProductionRatio();
             FastForwardManager.Instance.RecalculateFastForward();
+        }
+
+        /// <summary>
+        /// Plays the game from the host (host/) on a save folder; "pause MS" lets real time pass between
+        /// commands (the rating's timers read the device clock). Returns what the host printed.
+        /// </summary>
+        internal static string Play(string save, params string[] lines)
+        {
+            var start = new ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = Directory.GetParent(Resources.RootPath).FullName, UseShellExecute = false,
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            };
+            foreach (var arg in new[] { typeof(Host.Boot).Assembly.Location, "--save", save }) start.ArgumentList.Add(arg);
+            var output = new StringBuilder();
+            using (var process = Process.Start(start))
+            {
+                process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+                int shown = 0;
+                foreach (var line in lines)
+                {
+                    if (!line.StartsWith("pause "))
+                    {
+                        process.StandardInput.WriteLine(line);
+                        continue;
+                    }
+                    // Once the commands so far have run (a show printed), real time passes.
+                    process.StandardInput.WriteLine("show");
+                    process.StandardInput.Flush();
+                    shown++;
+                    var clock = Stopwatch.StartNew();
+                    while (Count(output, "== SCR_FX") < shown && clock.Elapsed < TimeSpan.FromSeconds(30)) System.Threading.Thread.Sleep(10);
+                    System.Threading.Thread.Sleep(int.Parse(line.Substring(6)));
+                }
+                process.StandardInput.WriteLine("quit");
+                process.StandardInput.Close();
+                Assert.True(process.WaitForExit(60000));
+                process.WaitForExit();
+            }
+            lock (output) return output.ToString();
+        }
+
+        static int Count(StringBuilder output, string text)
+        {
+            lock (output) return (output.Length - output.ToString().Replace(text, "").Length) / text.Length;
+        }
+
+        /// <summary>The player's profile (past the tutorial) in a save folder, read or changed through UserManager.</summary>
+        internal static void Profile(string save, Action<UserManager> change)
+        {
+            Boot();
+            Application.persistentDataPath = save;
+            UserManager.Instance.Init();
+            while (UserManager.Instance.CurrentTutorial < ClashOfClickers.Documents.User.TutorialState.DONE) UserManager.Instance.GoToNextTutorial();
+            UserManager.Instance.InitPostDocumentLoad();
+            BoosterManager.Instance.Init();
+            change(UserManager.Instance);
+            UserManager.Instance.SavePlayerData(true);
         }
     }
 
@@ -94,6 +168,49 @@ namespace Game.Tests
         static UserManager User => UserManager.Instance;
 
         internal static double D(CocDouble value) => double.Parse(value.ToStringDouble(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture);
+
+        /// <summary>
+        /// From the builder (through the host): the prestige panel shows the souls a prestige gives,
+        /// the confirmation starts the village over, the result shows them; the skill tree sells a
+        /// skill for souls and refuses its child until then.
+        /// </summary>
+        [Fact]
+        public void APrestigeFromTheBuilderGivesSoulsThatBuyASkillInTheTree()
+        {
+            string save = Path.Combine(Path.GetTempPath(), "meta-job-tests", Guid.NewGuid().ToString("N"));
+            MetaJobBoot.Profile(save, user =>
+            {
+                user.SetStage(12);
+                user.ModifyResource2(400);
+                user.ModifyResource2Total(400);
+            });
+            const string Panel = "SCR_BuilderPrestige/Canvas/Panel/General/", Tree = "SCR_BuilderSkillTree/Canvas/Panel/";
+            string output = MetaJobBoot.Play(save, "wait 5", "tap SCR_Popups/Canvas/PopupSpecialOffer(Clone)/_closeControlInput", "wait 1",
+                "tap SCR_BuilderHUDMenu/Canvas/Buttons/Prestige", "wait 2", "show",
+                "tap " + Panel + "Prestige", "wait 1", "tap SCR_Popups/Canvas/PopupPrestigeConfirmation(Clone)/Accept", "wait 6", "show",
+                "tap SCR_BuilderHUDMenu/Canvas/Buttons/Prestige", "wait 2", "tap " + Panel + "SkillTree", "wait 2",
+                "tap " + Tree + "Tabs/Resources", "tap " + Tree + "Pages/Resources/Skill01", "show",
+                "tap " + Tree + "Pages/Resources/Skill00", "tap " + Tree + "Info/Buy", "tap " + Tree + "Pages/Resources/Skill01", "wait 1", "show");
+
+            Assert.Contains(Panel + "Souls \"20\"", output);
+            Assert.Contains(Panel + "NewBonus \"300%\"", output);
+            Assert.Contains("PopupPrestigeResult(Clone)/_soulsText \"20\"", output);
+            Assert.Contains("SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText \"1\"", output);
+            Assert.Contains(Tree + "Info/Locked/Text \"Learn the previous skill first\"", output);
+            // Bought: the child opens, at a price the 10 souls left can't pay.
+            Assert.Contains(Tree + "Pages/Resources/Skill00/LevelBackground/Level \"1/3\"", output);
+            Assert.Contains(Tree + "Pages/Resources/Skill01/LevelBackground/Level \"0/2\"", output);
+            Assert.Contains(Tree + "Info/Buy [tap, off]\n  " + Tree + "Info/Buy/Price \"20\"", output);
+            Assert.Contains("PrestigePoints/_prestigePointsText \"10\"", output.Substring(output.LastIndexOf("== SCR_Builder\n")));
+            // The prestige saved the profile.
+            MetaJobBoot.Profile(save, user =>
+            {
+                Assert.Equal(1, user.NumPrestigeDone);
+                Assert.Equal(1, user.Stage);
+                Assert.Equal(12, user.RecordStage);
+                Assert.Equal(20.0, D(user.LifetimePrestigePoints), 6);
+            });
+        }
 
         /// <summary>
         /// Souls are the square root of the gold earned since the last prestige (none before the
@@ -212,6 +329,8 @@ namespace Game.Tests
             fastForward.DoFastForwardSpendingC1();
             Assert.Equal(0.0, D(User.Resource1), 3);
             Assert.Equal(3, User.Stage);
+            var topBar = (BuilderHUDFreemiumBarScreenView)BuilderHUDFreemiumBarScreenController.ScreenController.View;
+            Assert.Equal("3", topBar.WidgetStage.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
             Assert.Equal(D(gold + reward), D(User.Resource2), 6);
             Assert.Equal(6, economy.GetFastForwardTargetStage());
 
