@@ -250,10 +250,10 @@ namespace Game.Tests
 
         internal static void End()
         {
-            AlleTro.Bridge.OnBillingConnected = null;
-            AlleTro.Bridge.OnRetrieveProductFinished = null;
-            AlleTro.Bridge.OnTransactionComplete = null;
-            AlleTro.Bridge.OnProductConsumed = null;
+            // The store's callbacks as a launch starts them: without the InAppsManagers other tests
+            // made (each one hears every purchase and would grant it again).
+            foreach (var name in new[] { "OnBillingConnected", "OnRetrieveProductFinished", "OnTransactionComplete", "OnProductConsumed" })
+                typeof(AlleTro.Bridge).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
             InAppsManager.OnProductBought = null;
             InAppsManager.OnProductConsumed = null;
             InAppsManager.OnProductRetrieved = null;
