@@ -66,6 +66,32 @@ namespace Game.Tests
             Assert.Equal(3, shows[3].Split("MerchantCell(Clone)/Title").Length - 1);
         }
 
+        /// <summary>
+        /// A crow crosses the sky (y 6) within two minutes: a touch on its way drops its bag, a
+        /// touch on the bag brings the crow's offer in the crow popup.
+        /// </summary>
+        [Fact]
+        public void ACrowTouchedDropsItsBagWhoseTouchOpensTheCrowPopup()
+        {
+            // No merchant offers (a full merchant opens at the start).
+            var save = HostPlay.SavePastTheTutorial(gems: 0, stage: 1, edit: user =>
+            {
+                user.PendingMerchantOfferings.Clear();
+                user.LastTimeMerchantRefreshed = TimeUtil.Instance.Now();
+            });
+            var touches = Enumerable.Repeat(new[] { "touch 540 1560", "wait 0.2" }, 400).SelectMany(c => c);
+
+            // The start shows the merchant (no battle won yet): closed first.
+            var output = HostPlay.Launch(save, new[] { "wait 10", "tap " + Merchant + "CloseButton", "wait 50" }.Concat(touches)
+                .Concat(new[] { "show", "tap SCR_Popups/Canvas/PopupCrowRewards(Clone)/_freeButtonControlInput", "wait 2", "show" }).ToArray());
+
+            string[] shows = output.Split("== SCR_Builder\n").Skip(1).ToArray();
+            Assert.Contains("SCR_Popups/Canvas/PopupCrowRewards(Clone)/_rewardDescription", shows[0]);
+            Assert.Contains("SCR_Popups/Canvas/PopupCrowRewards(Clone)/_freeButtonControlInput [tap]", shows[0]);
+            // Taken free: the popup closes.
+            Assert.DoesNotContain("PopupCrowRewards", shows[1]);
+        }
+
         static OfferingMerchantManager Merchant0 => OfferingManager.Instance.OfferingMerchant;
 
         static void SetGems(int gems) => GameBuilderManager.Instance.ModifyResource3Hard((CocDouble)(double)gems - UserManager.Instance.Resource3Hard, "Test");
