@@ -286,7 +286,7 @@ namespace ClashOfClickers.UI
                     showMode: ScreenManager.ShowMode.Push), () =>
                 {
                     CocScreenManager.Instance.GetScreen<BuilderGachaScreenController>().GivePendingGachas();
-                });
+                }, false, new CocScreenManager.ScreenAssetType[1]);
 
             AudioManager.Instance.PlayAudioNewInstance(Sounds.AudioUIButtonSelectMenu);
         }
@@ -313,7 +313,7 @@ namespace ClashOfClickers.UI
                         showMode: ScreenManager.ShowMode.Push), () =>
                     {
                         CocScreenManager.Instance.GetScreen<BuilderGachaScreenController>().GivePendingGachas();
-                    });
+                    }, false, new CocScreenManager.ScreenAssetType[1]);
 
                 AudioManager.Instance.PlayAudioNewInstance(Sounds.AudioUIButtonSelectMenu);
             }
