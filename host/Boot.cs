@@ -73,6 +73,13 @@ namespace Host
                     if (!EventSystem.Click(arg)) output.WriteLine("tap: nothing to tap at " + arg);
                     else PlayerLoopRunner.RunFrame();
                     break;
+                case "hold":
+                    // The finger stays down on the object for that long (a tap-and-hold, e.g. picking up a hero card); the
+                    // next tap lifts it first, so "hold 1.5 CARD" then "tap SLOT" drops the card on the slot.
+                    var hold = arg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+                    if (hold.Length == 2 && float.TryParse(hold[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var held) && EventSystem.Press(hold[1])) PlayerLoopRunner.RunSeconds(held);
+                    else output.WriteLine("hold: SECONDS and a path to hold are needed, or nothing to hold at " + arg);
+                    break;
                 case "touch":
                     var xy = arg.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                     if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
@@ -90,7 +97,7 @@ namespace Host
                     Quit();
                     break;
                 default:
-                    output.WriteLine("unknown command: " + parts[0] + " (wait SECONDS, tap PATH, touch X Y, show, quit)");
+                    output.WriteLine("unknown command: " + parts[0] + " (wait SECONDS, tap PATH, hold SECONDS PATH, touch X Y, show, quit)");
                     break;
             }
             return !PlayerLoopRunner.HasQuit;
