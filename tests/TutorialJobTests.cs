@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ClashOfClickers.Managers;
+using ClashOfClickers.Tutorial;
+using TaldeNor.UI;
+using UnityEngine;
+using Xunit;
+using static ClashOfClickers.Documents.User;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The forced tutorial played through the start as a player plays it, from a save at its second lesson: the giants
+    /// the recruit lesson asks for, the battle the next one points at, the chest it rewards; then the second orbs lesson.
+    /// </summary>
+    [Collection("BootData")]
+    public class TutorialJobTests
+    {
+        static List<string> Shown(string output, string path) =>
+            Regex.Matches(output, "^  " + Regex.Escape(path) + " \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
+
+        [Fact]
+        public void TheRecruitBattleAndChestLessonsPlayInOrderAndTheSaveGoesOn()
+        {
+            HeroesJobTests.Boot();
+            UserManager.Instance.CurrentTutorial = TutorialState.RECRUIT_UNITS_1;
+            UserManager.Instance.SavePlayerData(true);
+            string save = Application.persistentDataPath;
+            const string Continue = "tap SCR_BuilderGacha/Gacha/Animation/AfterSpin/Continue";
+
+            var commands = new List<string> { "wait 10", "show" };
+            commands.AddRange(Enumerable.Repeat(new[] { "touch 840 760", "wait 0.2" }, 12).SelectMany(c => c));
+            commands.AddRange(new[] { "wait 3", "show", "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 5", "touch 540 960", "wait 60", "show",
+                "tap SCR_BattleResult/Result/Continue", "wait 5", "show", "tap SCR_BuilderGacha/Gacha/Animation/TapToSummon", "wait 3", "show" });
+            commands.AddRange(Enumerable.Repeat(new[] { Continue, "wait 3" }, 6).SelectMany(c => c));
+            commands.AddRange(new[] { "wait 3", "show", "quit" });
+            string output = BootTests.Launch(save, commands.ToArray());
+
+            // Each lesson's mission, in order, with its progress when the lesson starts and ends.
+            const string Panel = "SCR_Tutorial/Canvas/MissionPanel/";
+            Assert.Equal(new[] { "Recruit giants", "Win the battle", "Win the battle", "Win the battle", "Win the battle", "Collect orbs" }, Shown(output, Panel + "Name"));
+            Assert.Equal(new[] { "0/10", "0/1", "1/1", "1/1", "1/1", "0/55" }, Shown(output, Panel + "Progress"));
+            // Ten giants recruited: a third of the ship's 30 units.
+            Assert.Contains("SCR_Builder/Builder/Canvas/BuildingC/Rate \"33%\"", output);
+            // The battle won, its gold and chest; the reward lesson's message, then the first victory's hero in the chest.
+            Assert.Equal("10", Shown(output, "SCR_BattleResult/Result/Rewards/Gold").Single());
+            Assert.Contains("SCR_Tutorial/Canvas/Message/Text \"Victory brings gold. Collect your reward!\"", output);
+            Assert.Contains("Berserker", Shown(output, "SCR_BuilderGacha/Gacha/Animation/Rewards/Hero/Name"));
+            // The first victory raised the stage; its gold and the chest's are in.
+            Assert.Equal("2", Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText").Last());
+            Assert.Equal("20", Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_goldText").Last());
+
+            // A second start on the save goes on at the lesson reached.
+            output = BootTests.Launch(save, "wait 10", "show", "quit");
+            Assert.Equal("0/55", Shown(output, Panel + "Progress").Single());
+            Assert.Equal("2", Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText").Single());
+        }
+
+        /// <summary>A lesson that hides its mask and pointer (a 0.3 s pause) and then ends.</summary>
+        class HideMaskLesson : CocTutorial
+        {
+            public HideMaskLesson(CocTutorialParams p) : base(p) { }
+            protected override void Configure() => AddSteps_WaitSeconds(0.3f);
+        }
+
+        [Fact]
+        public void ALessonsPauseEndsWhileTheGameTimeIsStopped()
+        {
+            if (TutorialManager.Instance == null) SceneBuilder.Create("TutorialManager", typeof(TutorialManager));
+            var finished = new List<CocTutorial>();
+            var lesson = new HideMaskLesson(new CocTutorial.CocTutorialParams { State = TutorialState.USE_HERO, OnFinished = finished.Add });
+            float timeScale = Time.timeScale;
+            try
+            {
+                // The hero lesson holds the time scale at 0 while it points at the hero and its power-up.
+                Time.timeScale = 0f;
+                lesson.Run();
+                Assert.True(PlayerLoopRunner.RunUntil(() => finished.Count == 1, 1f));
+                Assert.Same(lesson, finished[0]);
+            }
+            finally
+            {
+                Time.timeScale = timeScale;
+            }
+        }
+    }
+}
