@@ -17,12 +17,17 @@ namespace Game.Tests
     public class FreshWorldPerClassAttribute : Xunit.Sdk.BeforeAfterTestAttribute
     {
         static Type s_lastClass;
+        static RecordsService.RecordsListener s_services;
 
         public override void Before(MethodInfo methodUnderTest)
         {
             if (methodUnderTest.DeclaringType == s_lastClass) return;
             s_lastClass = methodUnderTest.DeclaringType;
             PlayerLoopRunner.Reset();
+            // The services the game calls answer from this machine, as in the start.
+            s_services = s_services ?? new RecordsService.RecordsListener();
+            AlleTro.Analytics.NetworkManager.EndPoint = s_services.Url;
+            PluginsTemplate.Managers.SocialManager.AppInfoUrl = s_services.Url;
             foreach (var assembly in new[] { typeof(ClashOfClickers.CocDouble).Assembly, typeof(GameObject).Assembly, typeof(GoogleSpreadsheet).Assembly })
                 foreach (var type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
                 {

@@ -153,11 +153,16 @@ namespace PluginsTemplate.Managers
             AlleTro.Bridge.sendMail(subject, email);
         }
 
+        /// <summary>
+        /// The app lookup service; a run or test points it at this machine.
+        /// </summary>
+        public static string AppInfoUrl = "http://itunes.apple.com/lookup";
+
         private IEnumerator GetAppInfo()
         {
             // Looks up this bundle id with the public iTunes lookup service. appID stays 0 until
             // it succeeds.
-            WWW www = new WWW("http://itunes.apple.com/lookup?bundleId=" + Application.identifier);
+            WWW www = new WWW(AppInfoUrl + "?bundleId=" + Application.identifier);
             yield return www;
             try
             {
