@@ -2,6 +2,7 @@
 // endpoint taking PutRecord requests). A small HTTP listener on a loopback port that keeps
 // every request it receives (headers and body), logs its target, stream and record data, and
 // answers as PutRecord does. It checks no signature and stores nothing beyond this process.
+// A GET is the app lookup that SocialManager makes: it answers that no app is found.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,6 +59,15 @@ namespace RecordsService
                 return; // stopped
             }
             listener.BeginGetContext(OnRequest, null);
+
+            if (context.Request.HttpMethod == "GET")
+            {
+                // The app lookup that SocialManager makes (its setting points here): no app found.
+                byte[] none = Encoding.UTF8.GetBytes("{\"resultCount\":0,\"results\":[]}");
+                context.Response.OutputStream.Write(none, 0, none.Length);
+                context.Response.Close();
+                return;
+            }
 
             var record = new ReceivedRecord();
             foreach (string name in context.Request.Headers.AllKeys)
