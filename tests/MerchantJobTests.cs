@@ -217,6 +217,14 @@ namespace Game.Tests
             PlayerLoopRunner.RunFrames(2);
             Assert.True(user.Resource1 > orbs);
             Assert.False(BoosterManager.Instance.IsBoosterActive(1));
+            // Taken free: its booster starts (half an hour) and the popup closes.
+            newCrowOffer(2);
+            PlayerLoopRunner.RunFrames(2);
+            tap("_freeButtonControlInput");
+            PlayerLoopRunner.RunFrames(2);
+            Assert.True(BoosterManager.Instance.IsBoosterActive(1));
+            Assert.Null(GameObject.Find(popup + "_freeParent"));
+            Assert.False(PopupsScreenController.IsAnyPopupActive());
         }
 
         /// <summary>
