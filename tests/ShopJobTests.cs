@@ -19,7 +19,10 @@ namespace Game.Tests
     /// </summary>
     internal static class HostPlay
     {
-        /// <summary>What the launch printed: the screens shown, then the log (the store's and the SDKs' lines).</summary>
+        /// <summary>
+        /// BootTests.Launch keeping the log too: what the launch printed (the screens shown), then its
+        /// standard error (the store's and the SDKs' lines).
+        /// </summary>
         internal static string Launch(string save, params string[] commands)
         {
             var log = new System.Text.StringBuilder();
@@ -41,7 +44,7 @@ namespace Game.Tests
         /// <summary>A save launched once, then finished the tutorial with some gems at a stage.</summary>
         internal static string SavePastTheTutorial(int gems, int stage, Action<UserManager> edit = null)
         {
-            var save = Path.Combine(Path.GetTempPath(), "job-shop-tests", Guid.NewGuid().ToString("N"));
+            var save = BootTests.NewSaveFolder();
             Launch(save, "wait 10");
             Application.persistentDataPath = save;
             if (AnalyticsManager.Instance == null) SceneBuilder.Create("AnalyticsManager", typeof(AnalyticsManager));
