@@ -30,16 +30,7 @@ namespace Game.Tests
         /// </summary>
         static void Boot()
         {
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "ads-analytics-tests", Guid.NewGuid().ToString("N"));
-            if (EconomyManager.Instance == null)
-            {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<HeroesManager>();
-                var economy = managers.AddComponent<EconomyManager>();
-                managers.AddComponent<UserManager>();
-                economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
-                economy.LoadData();
-            }
+            TestWorld.LoadEconomy("ads-analytics-tests");
             UserManager.Instance.Init();
             if (BehaviourModifiersManager.Instance == null) new GameObject("BehaviourModifiers").AddComponent<BehaviourModifiersManager>().Init();
             EconomyManager.Instance.InitPostDocumentLoad();

@@ -63,16 +63,7 @@ namespace Game.Tests
                 CocScreenManager.Instance.CloseScreen(BattleScreenController.ScreenController);
                 PlayerLoopRunner.RunSeconds(1f);
             }
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "battle-tests", Guid.NewGuid().ToString("N"));
-            if (EconomyManager.Instance == null)
-            {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<HeroesManager>();
-                var economy = managers.AddComponent<EconomyManager>();
-                managers.AddComponent<UserManager>();
-                economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
-                economy.LoadData();
-            }
+            TestWorld.LoadEconomy("battle-tests");
             if (!s_booted)
             {
                 var bootManagers = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")))["roots"]

@@ -20,16 +20,7 @@ namespace Game.Tests
 
         static void Boot()
         {
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "builder-tests", Guid.NewGuid().ToString("N"));
-            if (EconomyManager.Instance == null)
-            {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<HeroesManager>();
-                var economy = managers.AddComponent<EconomyManager>();
-                managers.AddComponent<UserManager>();
-                economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
-                economy.LoadData();
-            }
+            TestWorld.LoadEconomy("builder-tests");
             if (GameBuilderManager.Instance == null)
             {
                 new GameObject("Builder").AddComponent<GameBuilderManager>().Init();

@@ -34,15 +34,7 @@ namespace Game.Tests
         /// </summary>
         internal static void Boot()
         {
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "heroes-job-tests", Guid.NewGuid().ToString("N"));
-            if (EconomyManager.Instance == null)
-            {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<HeroesManager>();
-                managers.AddComponent<EconomyManager>().Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
-                managers.AddComponent<UserManager>();
-                EconomyManager.Instance.LoadData();
-            }
+            TestWorld.LoadEconomy("heroes-job-tests");
             if (GameBuilderManager.Instance == null)
             {
                 new GameObject("Builder").AddComponent<GameBuilderManager>().Init();

@@ -49,16 +49,7 @@ namespace Game.Tests
         /// </summary>
         internal static MissionSystemManager Boot(List<DocMission> savedDocs, params DocMission[] docs)
         {
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "missions-tests", Guid.NewGuid().ToString("N"));
-            if (EconomyManager.Instance == null)
-            {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<HeroesManager>();
-                var economy = managers.AddComponent<EconomyManager>();
-                managers.AddComponent<UserManager>();
-                economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
-                economy.LoadData();
-            }
+            TestWorld.LoadEconomy("missions-tests");
             if (GameBuilderManager.Instance == null)
             {
                 new GameObject("Builder").AddComponent<GameBuilderManager>().Init();

@@ -36,15 +36,7 @@ namespace Game.Tests
 
         internal static void Boot()
         {
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "meta-job-tests", Guid.NewGuid().ToString("N"));
-            if (EconomyManager.Instance == null)
-            {
-                var managers = new GameObject("Managers");
-                managers.AddComponent<HeroesManager>();
-                managers.AddComponent<EconomyManager>().Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
-                managers.AddComponent<UserManager>();
-                EconomyManager.Instance.LoadData();
-            }
+            TestWorld.LoadEconomy("meta-job-tests");
             var scene = JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")));
             var descriptions = scene["roots"].First(r => (string)r["name"] == "Managers")["children"];
             var instances = new UnityEngine.Object[Managers.Length];

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -39,6 +40,25 @@ namespace Game.Tests
                         if (!field.IsInitOnly && typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate listeners)
                             field.SetValue(null, Delegate.Combine(listeners.GetInvocationList().Where(d => !(d.Target is UnityEngine.Object)).ToArray()));
                 }
+        }
+    }
+
+    public static class TestWorld
+    {
+        /// <summary>
+        /// A new profile folder under that name, and the economy data loaded from Resources/ into the boot scene's data
+        /// managers (once a world), as Startup's first steps leave them.
+        /// </summary>
+        public static void LoadEconomy(string folder)
+        {
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), folder, Guid.NewGuid().ToString("N"));
+            if (EconomyManager.Instance != null) return;
+            var managers = new GameObject("Managers");
+            managers.AddComponent<ClashOfClickers.Managers.HeroesManager>();
+            var economy = managers.AddComponent<EconomyManager>();
+            managers.AddComponent<ClashOfClickers.Managers.UserManager>();
+            economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
+            economy.LoadData();
         }
     }
 }
