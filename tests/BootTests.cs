@@ -24,19 +24,30 @@ namespace Game.Tests
 
         internal static string NewSaveFolder() => Path.Combine(Path.GetTempPath(), "boot-tests", Guid.NewGuid().ToString("N"));
 
-        internal static string Launch(string save, params string[] commands)
+        internal static string Launch(string save, params string[] commands) => Run(save, commands, null);
+
+        /// <summary>What the launch printed, then its standard error (the store's and the SDKs' lines).</summary>
+        internal static string LaunchWithLog(string save, params string[] commands)
+        {
+            var log = new System.Text.StringBuilder();
+            var output = Run(save, commands, log);
+            lock (log) return output + log;
+        }
+
+        static string Run(string save, string[] commands, System.Text.StringBuilder log)
         {
             var host = typeof(Host.Boot).Assembly.Location;
             var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
             foreach (var arg in new[] { host, "--save", save }) start.ArgumentList.Add(arg);
             using (var process = Process.Start(start))
             {
-                process.ErrorDataReceived += (sender, e) => { };
+                process.ErrorDataReceived += (sender, e) => { if (log != null) lock (log) log.AppendLine(e.Data); };
                 process.BeginErrorReadLine();
                 process.StandardInput.Write(string.Join("\n", commands) + "\n");
                 process.StandardInput.Close();
                 var output = process.StandardOutput.ReadToEnd();
                 Assert.True(process.WaitForExit(120000));
+                process.WaitForExit();
                 Assert.Equal(0, process.ExitCode);
                 return output;
             }

@@ -20,26 +20,11 @@ namespace Game.Tests
     internal static class HostPlay
     {
         /// <summary>
-        /// BootTests.Launch keeping the log too: what the launch printed (the screens shown), then its
-        /// standard error (the store's and the SDKs' lines).
+        /// A launch of the start with these commands, then quit: what it printed (the screens shown),
+        /// then its standard error (the store's and the SDKs' lines).
         /// </summary>
-        internal static string Launch(string save, params string[] commands)
-        {
-            var log = new System.Text.StringBuilder();
-            var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            foreach (var arg in new[] { typeof(Host.Boot).Assembly.Location, "--save", save }) start.ArgumentList.Add(arg);
-            using (var process = Process.Start(start))
-            {
-                process.ErrorDataReceived += (sender, e) => { lock (log) log.AppendLine(e.Data); };
-                process.BeginErrorReadLine();
-                process.StandardInput.Write(string.Join("\n", commands) + "\nquit\n");
-                process.StandardInput.Close();
-                var output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(120000));
-                process.WaitForExit();
-                lock (log) return output + log;
-            }
-        }
+        internal static string Launch(string save, params string[] commands) =>
+            BootTests.LaunchWithLog(save, commands.Concat(new[] { "quit" }).ToArray());
 
         /// <summary>A save launched once, then finished the tutorial with some gems at a stage.</summary>
         internal static string SavePastTheTutorial(int gems, int stage, Action<UserManager> edit = null)
