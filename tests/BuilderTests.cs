@@ -26,18 +26,7 @@ namespace Game.Tests
                 new GameObject("Builder").AddComponent<GameBuilderManager>().Init();
             }
             UserManager.Instance.Init();
-            if (BehaviourModifiersManager.Instance == null)
-            {
-                new GameObject("BehaviourModifiers").AddComponent<BehaviourModifiersManager>().Init();
-            }
-            // Startup's order once the data and the profile are in.
-            EconomyManager.Instance.InitPostDocumentLoad();
-            UserManager.Instance.InitPostDocumentLoad();
-            EconomyManager.Instance.InitCaches();
-            if (BoosterManager.Instance == null)
-            {
-                new GameObject("Boosters").AddComponent<BoosterManager>().Init();
-            }
+            TestWorld.InitAfterData();
             if (InputManager.Instance == null)
             {
                 new GameObject("Input").AddComponent<InputManager>();

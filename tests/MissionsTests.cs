@@ -57,17 +57,7 @@ namespace Game.Tests
             UserManager.Instance.Init();
             UserManager.Instance.ActiveSave = true;
             // Startup's order once the data and the profile are in; a tap's orbs need them.
-            if (BehaviourModifiersManager.Instance == null)
-            {
-                new GameObject("BehaviourModifiers").AddComponent<BehaviourModifiersManager>().Init();
-            }
-            EconomyManager.Instance.InitPostDocumentLoad();
-            UserManager.Instance.InitPostDocumentLoad();
-            EconomyManager.Instance.InitCaches();
-            if (BoosterManager.Instance == null)
-            {
-                new GameObject("Boosters").AddComponent<BoosterManager>().Init();
-            }
+            TestWorld.InitAfterData();
             // Paying a currency reports it to analytics.
             if (AnalyticsManager.Instance == null)
             {

@@ -60,5 +60,20 @@ namespace Game.Tests
             economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
             economy.LoadData();
         }
+
+        /// <summary>
+        /// Startup's order once the data and the profile are in: the modifiers, the documents' and the profile's
+        /// post-load set-up, the caches and the boosters (the managers this world lacks are made).
+        /// </summary>
+        public static void InitAfterData()
+        {
+            if (ClashOfClickers.Managers.BehaviourModifiersManager.Instance == null)
+                new GameObject("BehaviourModifiers").AddComponent<ClashOfClickers.Managers.BehaviourModifiersManager>().Init();
+            EconomyManager.Instance.InitPostDocumentLoad();
+            ClashOfClickers.Managers.UserManager.Instance.InitPostDocumentLoad();
+            EconomyManager.Instance.InitCaches();
+            if (ClashOfClickers.Managers.BoosterManager.Instance == null)
+                new GameObject("Boosters").AddComponent<ClashOfClickers.Managers.BoosterManager>().Init();
+        }
     }
 }
