@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -71,14 +72,14 @@ namespace Host
                     else output.WriteLine("wait: a number of seconds is needed");
                     break;
                 case "tap":
-                    if (!EventSystem.Click(arg)) output.WriteLine("tap: nothing to tap at " + arg);
+                    if (!EventSystem.Click(Find(arg))) output.WriteLine("tap: nothing to tap at " + arg);
                     else PlayerLoopRunner.RunFrame();
                     break;
                 case "hold":
                     // The finger stays down on the object for that long (a tap-and-hold, e.g. picking up a hero card); the
                     // next tap lifts it first, so "hold 1.5 CARD" then "tap SLOT" drops the card on the slot.
                     var hold = arg.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
-                    if (hold.Length == 2 && float.TryParse(hold[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var held) && EventSystem.Press(hold[1])) PlayerLoopRunner.RunSeconds(held);
+                    if (hold.Length == 2 && float.TryParse(hold[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var held) && EventSystem.Press(Find(hold[1]))) PlayerLoopRunner.RunSeconds(held);
                     else output.WriteLine("hold: SECONDS and a path to hold are needed, or nothing to hold at " + arg);
                     break;
                 case "touch":
@@ -113,6 +114,29 @@ namespace Host
         }
 
         /// <summary>
+        /// The active object at a path as show prints it: "Name[2]" is the second active child of that name where its
+        /// parent has several (the first needs no index).
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            if (!path.Contains("[")) return GameObject.Find(path);
+            var parts = path.Split('/');
+            var go = GameObject.Find(parts[0]);
+            for (int i = 1; i < parts.Length && go != null; i++)
+            {
+                var name = parts[i];
+                int nth = 1, open = name.LastIndexOf('[');
+                if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth)) name = name.Substring(0, open);
+                else nth = 1;
+                GameObject found = null;
+                foreach (Transform child in go.transform)
+                    if (child.gameObject.activeSelf && child.name == name && --nth == 0) { found = child.gameObject; break; }
+                go = found;
+            }
+            return go;
+        }
+
+        /// <summary>
         /// The active screens (and other active canvases, such as the loading bar), each with its active objects that
         /// show a text or take a tap, by the path a tap command names.
         /// </summary>
@@ -132,15 +156,27 @@ namespace Host
         static void ShowTree(StringBuilder sb, GameObject root, string path)
         {
             sb.Append("== ").Append(path).AppendLine();
-            foreach (Transform child in root.transform) ShowObject(sb, child.gameObject, path + "/" + child.name);
+            ShowChildren(sb, root, path);
+        }
+
+        // Each active child, the second and later of one name with its index.
+        static void ShowChildren(StringBuilder sb, GameObject parent, string path)
+        {
+            var seen = new Dictionary<string, int>();
+            foreach (Transform child in parent.transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                seen.TryGetValue(child.name, out var n);
+                seen[child.name] = ++n;
+                ShowObject(sb, child.gameObject, path + "/" + child.name + (n > 1 ? "[" + n + "]" : ""));
+            }
         }
 
         static void ShowObject(StringBuilder sb, GameObject go, string path)
         {
-            if (!go.activeSelf) return;
             var state = State(go);
             if (state.Length > 0) sb.Append("  ").Append(path).Append(state).AppendLine();
-            foreach (Transform child in go.transform) ShowObject(sb, child.gameObject, path + "/" + child.name);
+            ShowChildren(sb, go, path);
         }
 
         static string State(GameObject go)

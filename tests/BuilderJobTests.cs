@@ -51,16 +51,12 @@ namespace Game.Tests
         static string Play(string save, params string[] commands) =>
             BootTests.Launch(save, Start.Concat(commands).Concat(new[] { "quit" }).ToArray());
 
-        /// <summary>The texts shown at a path, in the order of the `show`s.</summary>
-        static List<string> Shown(string output, string path) =>
-            Regex.Matches(output, "^  " + Regex.Escape(path) + " \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
-
         /// <summary>
         /// The orbs counter of each `show`. Below 1000 it shows the whole part, so a sum that
         /// lands a hair under a whole number (97.999...) reads one lower.
         /// </summary>
         static List<double> ShownOrbs(string output) =>
-            Shown(output, Orbs).Select(t => t.EndsWith("K") ? double.Parse(t.TrimEnd('K')) * 1000 : double.Parse(t)).ToList();
+            HostPlay.Shown(output, Orbs).Select(t => t.EndsWith("K") ? double.Parse(t.TrimEnd('K')) * 1000 : double.Parse(t)).ToList();
 
         static void AssertOrbs(double expected, double shown) => Assert.InRange(shown, expected - 1, expected);
 
@@ -107,7 +103,7 @@ namespace Game.Tests
             string output = Play(SavePastTheTutorial(0),
                 Repeat(Totem, 9).Concat(new[] { "show", Totem, "show" }).Concat(Repeat(Totem, 4)).Concat(new[] { "wait 0.5", "show" }).ToArray());
 
-            Assert.Equal(new[] { "x1.5", "x1.5" }, Shown(output, Canvas + "ComboInfo/Label"));
+            Assert.Equal(new[] { "x1.5", "x1.5" }, HostPlay.Shown(output, Canvas + "ComboInfo/Label"));
             var orbs = ShownOrbs(output);
             AssertOrbs(9, orbs[0]);
             AssertOrbs(10, orbs[1]);
@@ -171,14 +167,14 @@ namespace Game.Tests
 
             string output = Play(SavePastTheTutorial(0, away), "show", "tap " + Popup + "_acceptButtonControlInput", "wait 1", "show");
 
-            Assert.Equal(new[] { "1.80K" }, Shown(output, Popup + "_totalC1Text"));
-            Assert.Equal(new[] { "3.60K" }, Shown(output, Popup + "_doubleC1Text"));
-            Assert.Equal("1.80K", Shown(output, Orbs).Last());
+            Assert.Equal(new[] { "1.80K" }, HostPlay.Shown(output, Popup + "_totalC1Text"));
+            Assert.Equal(new[] { "3.60K" }, HostPlay.Shown(output, Popup + "_doubleC1Text"));
+            Assert.Equal("1.80K", HostPlay.Shown(output, Orbs).Last());
 
             // The double: a rewarded ad, whose close pays twice.
             output = Play(SavePastTheTutorial(0, away), "tap " + Popup + "_acceptDoubleButtonControlInput", "wait 1", "show");
-            Assert.Equal("3.60K", Shown(output, Orbs).Last());
-            Assert.Empty(Shown(output, Popup + "_totalC1Text"));
+            Assert.Equal("3.60K", HostPlay.Shown(output, Orbs).Last());
+            Assert.Empty(HostPlay.Shown(output, Popup + "_totalC1Text"));
         }
 
         // ---- Troops (issue 15) --------------------------------------------------------------
@@ -198,14 +194,14 @@ namespace Game.Tests
             string output = Play(SavePastTheTutorial(100), commands.ToArray());
 
             // The rate is the units over the ship's strength (30); one unit shows as two.
-            Assert.Equal(new[] { "6%", "0%", "33%" }, Shown(output, Canvas + "BuildingA/Rate"));
-            Assert.Equal(new[] { "6%", "6%", "6%" }, Shown(output, Canvas + "BuildingB/Rate"));
-            Assert.Equal(new[] { "6%", "6%", "6%" }, Shown(output, Canvas + "BuildingC/Rate"));
+            Assert.Equal(new[] { "6%", "0%", "33%" }, HostPlay.Shown(output, Canvas + "BuildingA/Rate"));
+            Assert.Equal(new[] { "6%", "6%", "6%" }, HostPlay.Shown(output, Canvas + "BuildingB/Rate"));
+            Assert.Equal(new[] { "6%", "6%", "6%" }, HostPlay.Shown(output, Canvas + "BuildingC/Rate"));
             var orbs = ShownOrbs(output);
             AssertOrbs(100 - 3 * 2, orbs[0]);
             AssertOrbs(100 - 2 * 2, orbs[1]);
             AssertOrbs(100 - 12 * 2, orbs[2]);
-            Assert.Equal(new[] { "Hard", "Very hard", "Easy" }, Shown(output, "SCR_BuilderHUD/Canvas/HUDRoot/Fight/Difficulty"));
+            Assert.Equal(new[] { "Hard", "Very hard", "Easy" }, HostPlay.Shown(output, "SCR_BuilderHUD/Canvas/HUDRoot/Fight/Difficulty"));
         }
 
         /// <summary>
@@ -219,7 +215,7 @@ namespace Game.Tests
             string full = Play(SavePastTheTutorial(100, user => user.IncreaseUnit(GameBuilderManager.BuildingType.A, 29, 29)),
                 "touch 540 560", "wait 0.2", "show", "touch 540 560", "wait 0.2", "show");
 
-            Assert.Equal(new[] { "6%", "6%" }, Shown(full, Canvas + "BuildingB/Rate"));
+            Assert.Equal(new[] { "6%", "6%" }, HostPlay.Shown(full, Canvas + "BuildingB/Rate"));
             var orbs = ShownOrbs(full);
             AssertOrbs(98, orbs[0]);
             Assert.Equal(orbs[0], orbs[1]);
@@ -227,7 +223,7 @@ namespace Game.Tests
 
             string poor = Play(SavePastTheTutorial(1), "touch 540 560", "wait 0.2", "show");
 
-            Assert.Equal(new[] { "0%" }, Shown(poor, Canvas + "BuildingB/Rate"));
+            Assert.Equal(new[] { "0%" }, HostPlay.Shown(poor, Canvas + "BuildingB/Rate"));
             AssertOrbs(1, ShownOrbs(poor).Single());
             Assert.Single(Regex.Matches(poor, "NotificationElementText[^ ]*/Text \"Not enough orbs\""));
         }
@@ -256,7 +252,7 @@ namespace Game.Tests
             Assert.Equal(new[] { "10", "10", "39", "271" }, shows.Select(x => First(x, "Buy/Cost")));
             Assert.Equal(new[] { "", "", "Evolve", "" }, shows.Select(x => First(x, "Buy/Evolve")));
             Assert.Equal(new[] { "", "Level\\n10", "Level\\n10", "" }, shows.Select(x => First(x, "Perk0/Text")));
-            Assert.Equal(new[] { "x1", "x1", "x10", "x10" }, Shown(output, "SCR_BuilderPanelUpgrades/Upgrades/Panel/Multiplier/Text"));
+            Assert.Equal(new[] { "x1", "x1", "x10", "x10" }, HostPlay.Shown(output, "SCR_BuilderPanelUpgrades/Upgrades/Panel/Multiplier/Text"));
             var orbs = ShownOrbs(output);
             AssertOrbs(300 - 10, orbs[1]);
             // Levels 1 to 9 at 10 * 1.07^level: 128.2; the evolve: 10 * 1.07^10 * 2 = 39.3, less
@@ -270,10 +266,10 @@ namespace Game.Tests
             Assert.Equal("Level 0", First(poor, "Level"));
             AssertOrbs(5, ShownOrbs(poor).Single());
             const string Info = "SCR_BuilderPanelUpgrades/Upgrades/Panel/Info/";
-            Assert.Equal(new[] { "Upgrade 1", "Level 0", "0/s" }, new[] { "Title", "Level", "Ratio" }.Select(f => Shown(poor, Info + f).Single()));
+            Assert.Equal(new[] { "Upgrade 1", "Level 0", "0/s" }, new[] { "Title", "Level", "Ratio" }.Select(f => HostPlay.Shown(poor, Info + f).Single()));
             // Perk texts by perk type: upgrade 1's first perk raises the orbs of every upgrade.
-            Assert.Equal("+10% orbs of every upgrade", Shown(poor, Info + "Perk0/Description").Single());
-            Assert.Equal(5, Enumerable.Range(0, 5).Count(i => Shown(poor, Info + "Perk" + i + "/Description").Single().StartsWith("+10% ")));
+            Assert.Equal("+10% orbs of every upgrade", HostPlay.Shown(poor, Info + "Perk0/Description").Single());
+            Assert.Equal(5, Enumerable.Range(0, 5).Count(i => HostPlay.Shown(poor, Info + "Perk" + i + "/Description").Single().StartsWith("+10% ")));
         }
 
         /// <summary>
@@ -290,13 +286,13 @@ namespace Game.Tests
                 new[] { Menu, "wait 2", "tap " + Ship + "Upgrade", "wait 1", "show", Menu, "wait 2" }.Concat(Repeat(Totem, 5))
                     .Concat(new[] { Menu, "wait 2", "tap " + Ship + "Upgrade", "wait 3", "show" }).ToArray());
 
-            Assert.Equal(new[] { "1", "2" }, Shown(output, Ship + "Current/Level"));
-            Assert.Equal(new[] { "2", "4" }, Shown(output, Ship + "Current/UnitCost"));
-            Assert.Equal(new[] { "10" }, Shown(output, Ship + "Upgrade/Cost"));
-            Assert.Equal(new[] { "Unlocks at stage 5" }, Shown(output, Ship + "Locked/Text"));
-            Assert.Equal(new[] { "1", "2" }, Shown(output, Bar + "Ship/_shipLevelText"));
-            Assert.Equal(new[] { "4" }, Shown(output, "SCR_Popups/Canvas/PopupDisband(Clone)/_resourceC1Text"));
-            Assert.Equal(new[] { "6%", "0%" }, Shown(output, Canvas + "BuildingA/Rate"));
+            Assert.Equal(new[] { "1", "2" }, HostPlay.Shown(output, Ship + "Current/Level"));
+            Assert.Equal(new[] { "2", "4" }, HostPlay.Shown(output, Ship + "Current/UnitCost"));
+            Assert.Equal(new[] { "10" }, HostPlay.Shown(output, Ship + "Upgrade/Cost"));
+            Assert.Equal(new[] { "Unlocks at stage 5" }, HostPlay.Shown(output, Ship + "Locked/Text"));
+            Assert.Equal(new[] { "1", "2" }, HostPlay.Shown(output, Bar + "Ship/_shipLevelText"));
+            Assert.Equal(new[] { "4" }, HostPlay.Shown(output, "SCR_Popups/Canvas/PopupDisband(Clone)/_resourceC1Text"));
+            Assert.Equal(new[] { "6%", "0%" }, HostPlay.Shown(output, Canvas + "BuildingA/Rate"));
             var orbs = ShownOrbs(output);
             AssertOrbs(5, orbs[0]);
             AssertOrbs(5 + 5 - 10 + 2 * 2, orbs[1]);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
@@ -76,6 +77,55 @@ namespace Game.Tests
             User.SetVictory(3);
             DocExtraStageGachaReward extra = EconomyManager.Instance.GetExtraStageGachaReward(2).Single();
             Assert.Contains(Gacha.GiveGacha(totem), r => r.Type == extra.Type && r.SubType == extra.SubType && r.Count == extra.Count);
+        }
+
+        [Fact]
+        public void ChestsBoughtWithGoldAndGemsAndAFreeOneAreRevealedAndAChestWithoutItsPriceOpensTheMoreGoldPopup()
+        {
+            int heroes = 0, items = 0;
+            var save = HostPlay.SavePastTheTutorial(gems: 60, stage: 3, user =>
+            {
+                user.ModifyResource2(new CocDouble(250) - user.Resource2);
+                heroes = user.GetAllyHeroDataCount();
+                items = user.GetInventoryTotalItems();
+            });
+            const string Cell = "SCR_BuilderShopMain/Canvas/Panel/Scroll/Viewport/Content/Sections/ShopGachaCell(Clone)";
+            const string Gacha = "SCR_BuilderGacha/Gacha/";
+            // Each reward revealed, then the summary, until the screen closes.
+            var reveal = Enumerable.Repeat(new[] { "tap " + Gacha + "Animation/AfterSpin/Continue", "wait 3", "show" }, 8).SelectMany(c => c);
+            string[] Buy(string cell) => new[] { "tap " + Cell + cell + "/_payButton", "wait 2", "tap SCR_Popups/Canvas/PopupBuyGacha(Clone)/Buy", "wait 3" };
+
+            // The shop's cells in the sheet's order: gems (the shop chest), gold, souls, free.
+            var output = HostPlay.Launch(save, new[] { "wait 10", "tap SCR_BuilderHUDMenu/Canvas/Buttons/Shop", "wait 3", "show" }
+                .Concat(Buy("[2]")).Concat(reveal).Concat(Buy("")).Concat(reveal)
+                .Concat(new[] { "tap " + Cell + "[4]/_freeButton", "wait 3" }).Concat(reveal)
+                .Concat(Buy("[2]")).Concat(new[] { "show" }).ToArray());
+
+            Assert.Equal(new[] { "Shop chest", "Gold chest", "Soul chest", "Free chest" },
+                new[] { "", "[2]", "[3]", "[4]" }.Select(c => HostPlay.Shown(output, Cell + c + "/_gachaTitleText").First()));
+            // The gold chest takes its 200 gold, the gems chest its 50 gems (the balance left after each).
+            Assert.Contains("event BalanceCurrency_Spent / GachaGold_C2 / -200_50_", output);
+            int gemsLeft = int.Parse(Regex.Match(output, "event BalanceCurrency_Spent / GachaShop_HC / -50_([0-9]+)_").Groups[1].Value);
+            Assert.Contains((gemsLeft + 50).ToString(), HostPlay.Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gems/_gemsText"));
+            // The three chests are revealed one reward at a time, each summed up at the end.
+            Assert.Equal(3, Regex.Matches(output, "RoundsLeft \"0\"\n(.*\n)*?.*Summary/SummaryRow\\(Clone\\)/SummaryElement\\(Clone\\)/Hero/Amount").Count);
+            // The free chest (through its rewarded ad) spends one of its two saved charges; the next waits for the cooldown.
+            Assert.Contains("[Heyzap] show incentivized Ad-Free-Gacha", output);
+            Assert.Equal(new[] { "Open", "1/2" }, HostPlay.Shown(output, Cell + "[4]/_savedGachasText").Distinct());
+            Assert.StartsWith("3h 59m", HostPlay.Shown(output, Cell + "[4]/_freeNextInTimerText").Last());
+            // The gold chest now costs 300: short of it, the more-gold popup asks for the rest and nothing is taken.
+            var gold = HostPlay.Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_goldText");
+            Assert.Equal("300", HostPlay.Shown(output, Cell + "[2]/_payPriceText").Last());
+            Assert.Equal((300 - int.Parse(gold.Last())).ToString(), HostPlay.Shown(output, "SCR_Popups/Canvas/PopupMoreGold(Clone)/_goldLeftText").Single());
+            Assert.Equal(gold[gold.Count - 2], gold.Last());
+            Assert.DoesNotContain("GachaGold_C2 / -300", output);
+
+            // The saved profile holds the heroes and items the chests gave.
+            HeroesJobTests.Boot();
+            UnityEngine.Application.persistentDataPath = save;
+            User.Init();
+            Assert.True(User.GetAllyHeroDataCount() > heroes);
+            Assert.True(User.GetInventoryTotalItems() > items);
         }
 
         [Fact]

@@ -59,11 +59,11 @@ namespace Game.Tests
             Assert.Contains(Merchant + "NewOffers/Timer \"3h 59m", shows[1]);
             // A refresh for 10 gems fills the three slots again.
             Assert.Contains("Gems/_gemsText \"7\"", shows[2]);
-            Assert.Equal(3, shows[2].Split("MerchantCell(Clone)/Title").Length - 1);
+            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(shows[2], "MerchantCell\\(Clone\\)(\\[\\d\\])?/Title").Count);
             // 7 gems are short of another refresh: the buy-gems popup opens, the offers stay.
             Assert.Contains("Gems/_gemsText \"7\"", shows[3]);
             Assert.Contains("SCR_Popups/Canvas/PopupBuyGems(Clone)/", shows[3]);
-            Assert.Equal(3, shows[3].Split("MerchantCell(Clone)/Title").Length - 1);
+            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(shows[3], "MerchantCell\\(Clone\\)(\\[\\d\\])?/Title").Count);
         }
 
         /// <summary>

@@ -104,7 +104,7 @@ namespace Game.Tests
             // Claimed: its gems paid, the one mission not running in its place, the chest full.
             Assert.Contains(Gems + "\"3\"", steps[1]);
             Assert.DoesNotContain("\"Collect 20 orbs\"", steps[1]);
-            Assert.Matches("MissionRow\\(Clone\\)/_description \"Open \\d chests\"", steps[1]);
+            Assert.Matches("MissionRow\\(Clone\\)(\\[\\d\\])?/_description \"Open \\d chests\"", steps[1]);
             Assert.Contains(Tab + "_chestMissionProgressText \"5/5\"", steps[1]);
 
             // The gold star: 10 gems, then the next goal and reward.
@@ -122,8 +122,8 @@ namespace Game.Tests
             // Skipped: the chests mission gone, the orbs mission running again in its place; the
             // completed gold mission waits, its claim held while the full chest waits.
             Assert.DoesNotContain(" chests\"", steps[4]);
-            Assert.Matches("MissionRow\\(Clone\\)/_description \"Collect \\d+ orbs\"", steps[4]);
-            Assert.Contains(Row + "Claim [tap, off]", steps[4]);
+            Assert.Matches("MissionRow\\(Clone\\)(\\[\\d\\])?/_description \"Collect \\d+ orbs\"", steps[4]);
+            Assert.Matches("MissionRow\\(Clone\\)(\\[\\d\\])?/Claim \\[tap, off\\]", steps[4]);
 
             // Launched again: the skip paid, the day still claimed; the full chest claimed, the next
             // chest of the data starts from nothing.
@@ -132,7 +132,7 @@ namespace Game.Tests
             Assert.Contains(Gems + "\"3\"", again[0]);
             Assert.Matches("TabDailyLogin\\(Clone\\)/Claim/Text \"[0-9hms ]+\"", again[0]);
             Assert.Contains(Tab + "_chestMissionProgressText \"0/10\"", again[1]);
-            Assert.Contains(Row + "Claim [tap]", again[1]);
+            Assert.Matches("MissionRow\\(Clone\\)(\\[\\d\\])?/Claim \\[tap\\]", again[1]);
         }
 
         /// <summary>The day's deadline passes: the manager's once-a-second check sees it.</summary>

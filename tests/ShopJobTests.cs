@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ClashOfClickers;
 using ClashOfClickers.Managers;
 using ClashOfClickers.UI;
@@ -25,6 +27,10 @@ namespace Game.Tests
         /// </summary>
         internal static string Launch(string save, params string[] commands) =>
             BootTests.LaunchWithLog(save, commands.Concat(new[] { "quit" }).ToArray());
+
+        /// <summary>The texts shown at a path, in the order of the `show`s.</summary>
+        internal static List<string> Shown(string output, string path) =>
+            Regex.Matches(output, "^  " + Regex.Escape(path) + " \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
 
         /// <summary>A save launched once, then finished the tutorial with some gems at a stage.</summary>
         internal static string SavePastTheTutorial(int gems, int stage, Action<UserManager> edit = null)

@@ -17,9 +17,6 @@ namespace Game.Tests
     [Collection("BootData")]
     public class TutorialJobTests
     {
-        static List<string> Shown(string output, string path) =>
-            Regex.Matches(output, "^  " + Regex.Escape(path) + " \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
-
         [Fact]
         public void TheRecruitBattleAndChestLessonsPlayInOrderAndTheSaveGoesOn()
         {
@@ -39,22 +36,22 @@ namespace Game.Tests
 
             // Each lesson's mission, in order, with its progress when the lesson starts and ends.
             const string Panel = "SCR_Tutorial/Canvas/MissionPanel/";
-            Assert.Equal(new[] { "Recruit giants", "Win the battle", "Win the battle", "Win the battle", "Win the battle", "Collect orbs" }, Shown(output, Panel + "Name"));
-            Assert.Equal(new[] { "0/10", "0/1", "1/1", "1/1", "1/1", "0/55" }, Shown(output, Panel + "Progress"));
+            Assert.Equal(new[] { "Recruit giants", "Win the battle", "Win the battle", "Win the battle", "Win the battle", "Collect orbs" }, HostPlay.Shown(output, Panel + "Name"));
+            Assert.Equal(new[] { "0/10", "0/1", "1/1", "1/1", "1/1", "0/55" }, HostPlay.Shown(output, Panel + "Progress"));
             // Ten giants recruited: a third of the ship's 30 units.
             Assert.Contains("SCR_Builder/Builder/Canvas/BuildingC/Rate \"33%\"", output);
             // The battle won, its gold and chest; the reward lesson's message, then the first victory's hero in the chest.
-            Assert.Equal("10", Shown(output, "SCR_BattleResult/Result/Rewards/Gold").Single());
+            Assert.Equal("10", HostPlay.Shown(output, "SCR_BattleResult/Result/Rewards/Gold").Single());
             Assert.Contains("SCR_Tutorial/Canvas/Message/Text \"Victory brings gold. Collect your reward!\"", output);
-            Assert.Contains("Berserker", Shown(output, "SCR_BuilderGacha/Gacha/Animation/Rewards/Hero/Name"));
+            Assert.Contains("Berserker", HostPlay.Shown(output, "SCR_BuilderGacha/Gacha/Animation/Rewards/Hero/Name"));
             // The first victory raised the stage; its gold and the chest's are in.
-            Assert.Equal("2", Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText").Last());
-            Assert.Equal("20", Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_goldText").Last());
+            Assert.Equal("2", HostPlay.Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText").Last());
+            Assert.Equal("20", HostPlay.Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_goldText").Last());
 
             // A second start on the save goes on at the lesson reached.
             output = BootTests.Launch(save, "wait 10", "show", "quit");
-            Assert.Equal("0/55", Shown(output, Panel + "Progress").Single());
-            Assert.Equal("2", Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText").Single());
+            Assert.Equal("0/55", HostPlay.Shown(output, Panel + "Progress").Single());
+            Assert.Equal("2", HostPlay.Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText").Single());
         }
 
         /// <summary>A lesson that hides its mask and pointer (a 0.3 s pause) and then ends.</summary>

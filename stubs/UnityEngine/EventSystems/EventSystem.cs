@@ -79,10 +79,12 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Puts the finger down on the active object at a hierarchy path; false when there is no such object
         /// or a CanvasGroup above it blocks raycasts.</summary>
-        public static bool Press(string path)
+        public static bool Press(string path) => Press(GameObject.Find(path));
+
+        /// <summary>Puts the finger down on an active object; false when there is none or a CanvasGroup above it blocks raycasts.</summary>
+        public static bool Press(GameObject go)
         {
-            var go = GameObject.Find(path);
-            if (go == null || !ReachesRaycasts(go)) return false;
+            if (go == null || !go.activeInHierarchy || !ReachesRaycasts(go)) return false;
             if (s_Pointer != null) Release();
             var es = current;
             var ped = new PointerEventData(es) { pointerId = 0, button = PointerEventData.InputButton.Left };
@@ -165,9 +167,12 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>Presses and releases the object at a hierarchy path; false when it could not be pressed.</summary>
-        public static bool Click(string path)
+        public static bool Click(string path) => Click(GameObject.Find(path));
+
+        /// <summary>Presses and releases an active object; false when it could not be pressed.</summary>
+        public static bool Click(GameObject go)
         {
-            if (!Press(path)) return false;
+            if (!Press(go)) return false;
             Release();
             return true;
         }
