@@ -92,6 +92,10 @@ namespace Host
                     }
                     else output.WriteLine("touch: X and Y are needed");
                     break;
+                case "back":
+                    Input.PressKey(KeyCode.Escape);
+                    PlayerLoopRunner.RunFrames(2);
+                    break;
                 case "show":
                     output.Write(Show());
                     break;
@@ -99,7 +103,7 @@ namespace Host
                     Quit();
                     break;
                 default:
-                    output.WriteLine("unknown command: " + parts[0] + " (wait SECONDS, tap PATH, hold SECONDS PATH, touch X Y, show, quit)");
+                    output.WriteLine("unknown command: " + parts[0] + " (wait SECONDS, tap PATH, hold SECONDS PATH, touch X Y, back, show, quit)");
                     break;
             }
             return !PlayerLoopRunner.HasQuit;

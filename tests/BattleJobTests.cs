@@ -174,15 +174,13 @@ namespace Game.Tests
         static readonly string[] ToBattle =
             { "wait 10", "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 2", "show", "tap Step/Prefight", "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 4", "touch 540 960", "wait 1" };
 
-        static string[] Steps(string output) => output.Split(new[] { "tap: nothing to tap at Step/" }, StringSplitOptions.None);
-
         [Fact]
         public void ABattleWonRaisesTheStageAndPaysTheReward()
         {
             string save = PlayerSave(20);
             CocDouble reward = EconomyManager.Instance.GetRewardForStage(0);
 
-            var steps = Steps(BootTests.Launch(save, ToBattle.Concat(new[] {
+            var steps = HostPlay.Steps(BootTests.Launch(save, ToBattle.Concat(new[] {
                 "tap SCR_BattleHUD/HUD/HeroesBar/Bar/Hero1/HeroButton", "wait 3", "show", "tap Step/Fight", "wait 60", "show", "quit" }).ToArray()));
 
             Assert.Contains("SCR_BuilderPrefight/Prefight/Panel/Power/Enemy \"", steps[0]);
@@ -208,7 +206,7 @@ namespace Game.Tests
         {
             string save = PlayerSave(1);
 
-            var steps = Steps(BootTests.Launch(save, ToBattle.Concat(new[] {
+            var steps = HostPlay.Steps(BootTests.Launch(save, ToBattle.Concat(new[] {
                 "wait 70", "show", "tap Step/Result", "tap SCR_BattleResult/Result/Continue", "wait 6", "show", "quit" }).ToArray()));
 
             Assert.Contains("SCR_BattleResult/Result/Continue [tap]", steps[1]);

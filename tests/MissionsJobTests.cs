@@ -53,8 +53,6 @@ namespace Game.Tests
             new Mission.PersistenceData { Id = id, State = Mission.State.InProgress, CurrentAmount = CocDouble.Zero, TargetAmount = new CocDouble(target), RewardAmount = new CocDouble(reward) };
 
         /// <summary>The output of each step, split at the "tap Step/N" lines the commands carry.</summary>
-        static string[] Steps(string output) => output.Split(new[] { "tap: nothing to tap at Step/" }, StringSplitOptions.None);
-
         /// <summary>
         /// From a save past the tutorial (three missions running, the chest one mission short, 100
         /// gold): totem taps complete the orbs mission, which is claimed for its gems and replaced,
@@ -90,7 +88,7 @@ namespace Game.Tests
                 "tap " + Panel + "Close", "wait 2", "tap " + Widget + "_openPanelButton", "wait 2",
                 "tap " + Row + "Skip", "wait 1", "tap SCR_Popups/Canvas/PopupConfirmSkipMission(Clone)/_acceptButtonControlInput", "wait 2", "show", "quit",
             });
-            string[] steps = Steps(BootTests.Launch(save, commands.ToArray()));
+            string[] steps = HostPlay.Steps(BootTests.Launch(save, commands.ToArray()));
 
             // The completed mission waits to be claimed, badged on the widget and its tab.
             Assert.Equal(5, steps.Length);
@@ -127,7 +125,7 @@ namespace Game.Tests
 
             // Launched again: the skip paid, the day still claimed; the full chest claimed, the next
             // chest of the data starts from nothing.
-            string[] again = Steps(BootTests.Launch(save, "wait 10", "tap " + Widget + "_openPanelButton", "wait 2", "tap " + Panel + "Tabs/Daily", "wait 1", "show", "tap Step/1",
+            string[] again = HostPlay.Steps(BootTests.Launch(save, "wait 10", "tap " + Widget + "_openPanelButton", "wait 2", "tap " + Panel + "Tabs/Daily", "wait 1", "show", "tap Step/1",
                 "tap " + Panel + "Tabs/Missions", "wait 1", "tap " + Tab + "_claimChestButton", "wait 3", "show", "quit"));
             Assert.Contains(Gems + "\"3\"", again[0]);
             Assert.Matches("TabDailyLogin\\(Clone\\)/Claim/Text \"[0-9hms ]+\"", again[0]);

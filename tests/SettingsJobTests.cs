@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
@@ -49,18 +50,8 @@ namespace Game.Tests
             PlayerLoopRunner.RunFrame();
         }
 
-        static List<string> Logged(Action action)
-        {
-            var lines = new List<string>();
-            Application.LogCallback log = (message, stack, type) => lines.Add(message);
-            Application.logMessageReceived += log;
-            try { action(); }
-            finally { Application.logMessageReceived -= log; }
-            return lines;
-        }
-
         [Fact]
-        public void TheSettingsSwitchSoundMusicAndNotificationsTheProfileKeepsThemAndTheLinksOpen()
+        public void TheSettingsSwitchSoundMusicAndNotificationsAndTheProfileKeepsThem()
         {
             BootWithPopups();
             var audio = AudioManager.Instance;
@@ -89,30 +80,50 @@ namespace Game.Tests
             Assert.True(User.SoundOn);
             Assert.False(User.MusicOn);
             Assert.False(User.NotificationOn);
-
-            var opened = Logged(() =>
-            {
-                Tap("PopupSettings", "Facebook");
-                Tap("PopupSettings", "Twitter");
-                Tap("PopupSettings", "GooglePlus");
-                Tap("PopupSettings", "RateUs");
-                Tap("PopupSettings", "Mail");
-            });
-            Assert.Contains("Application.OpenURL: https://www.facebook.com/ExampleStudioGames", opened);
-            Assert.Contains("Application.OpenURL: https://twitter.com/examplestudio", opened);
-            Assert.Contains("Application.OpenURL: https://plus.google.com/+ExampleStudioGames/posts", opened);
-            Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=" + Application.identifier, opened);
-            Assert.Contains(opened, line => line.StartsWith("[Android mail] to support@studio.example: Support v" + Application.version));
             Tap("PopupSettings", "Close");
+        }
 
-            // Back with no popup open asks whether to quit; "no" goes back to the game.
-            if (PopupsScreenController.IsAnyPopupActive()) PopupsScreenController.CloseAllPopUps();
-            PlayerLoopRunner.RunFrame();
-            PopupsScreenController.ScreenController.OnBackButtonClicked();
-            PlayerLoopRunner.RunFrame();
-            Tap("PopupCloseGame", "No");
-            Assert.Null(GameObject.Find("SCR_Popups/Canvas/PopupCloseGame(Clone)"));
-            Assert.False(PlayerLoopRunner.HasQuit);
+        [Fact]
+        public void ScriptsSwitchMusicAndSoundKeptAcrossARestartChangeTheLanguageOpenTheLinksAndTheBackKeyAsksToQuit()
+        {
+            // Some units recruited: a fight needs them.
+            var save = HostPlay.SavePastTheTutorial(gems: 0, stage: 3, user => user.IncreaseUnit(GameBuilderManager.BuildingType.A, 10, 1));
+            const string Settings = "SCR_Popups/Canvas/PopupSettings(Clone)/";
+            const string OpenSettings = "tap SCR_BuilderHUDFreemiumBar/Canvas/Settings/_settingsControlInput";
+            const string Difficulty = "SCR_BuilderHUD/Canvas/HUDRoot/Fight/Difficulty";
+
+            // The back key closes the offer popup, then asks to quit; "no" goes on. Music and sound off, the
+            // links, the mail, Spanish; then a fight, which saves the profile as the game does before a battle.
+            var first = HostPlay.Steps(HostPlay.Launch(save, "wait 10", "back", "wait 1", "back", "wait 1", "show", "tap Step/1",
+                "tap SCR_Popups/Canvas/PopupCloseGame(Clone)/No", "wait 1", OpenSettings, "wait 2",
+                "tap " + Settings + "Music", "tap " + Settings + "Sound", "show", "tap Step/2",
+                "tap " + Settings + "Facebook", "tap " + Settings + "Twitter", "tap " + Settings + "GooglePlus", "tap " + Settings + "RateUs", "tap " + Settings + "Mail",
+                "tap " + Settings + "Language", "wait 2", "tap SCR_Popups/Canvas/PopupLanguages(Clone)/Spanish", "wait 2",
+                "tap SCR_Popups/Canvas/PopupLanguages(Clone)/Close", "wait 1", "back", "wait 1", "show", "tap Step/3",
+                "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 2", "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 4"));
+            Assert.Contains("SCR_Popups/Canvas/PopupCloseGame(Clone)/No [tap]", first[0]);
+            Assert.DoesNotContain("PopupSpecialOffer", first[0]);
+            Assert.Contains(Settings + "Music/Off/Label \"off\"", first[1]);
+            Assert.Contains(Settings + "Sound/Off/Label \"off\"", first[1]);
+            Assert.Equal(new[] { "Very hard", "Muy difícil" }, HostPlay.Shown(first[0] + first[2], Difficulty));
+            Assert.DoesNotContain("PopupSettings", first[2]);
+            var log = first[3];
+            Assert.Contains("Application.OpenURL: https://www.facebook.com/ExampleStudioGames", log);
+            Assert.Contains("Application.OpenURL: https://twitter.com/examplestudio", log);
+            Assert.Contains("Application.OpenURL: https://plus.google.com/+ExampleStudioGames/posts", log);
+            Assert.Contains("Application.OpenURL: https://play.google.com/store/apps/details?id=" + Application.identifier, log);
+            Assert.Contains("[Android mail] to support@studio.example: Support v" + Application.version, log);
+
+            // Launched again: still off, still in Spanish; switched on. Back twice closes the settings and asks to
+            // quit, and "yes" ends the run before its last show.
+            var second = HostPlay.Steps(HostPlay.Launch(save, "wait 10", "back", "wait 1", OpenSettings, "wait 2", "show", "tap Step/1",
+                "tap " + Settings + "Music", "tap " + Settings + "Sound", "show", "tap Step/2",
+                "back", "wait 1", "back", "wait 1", "tap SCR_Popups/Canvas/PopupCloseGame(Clone)/Yes", "wait 1", "show"));
+            Assert.Contains(Settings + "Music/Off/Label \"off\"", second[0]);
+            Assert.Contains(Settings + "Sound/Off/Label \"off\"", second[0]);
+            Assert.Equal("Muy difícil", HostPlay.Shown(second[0], Difficulty).Single());
+            Assert.DoesNotContain("/Off/Label", second[1]);
+            Assert.DoesNotContain("== SCR_", second[2]);
         }
 
         [Fact]

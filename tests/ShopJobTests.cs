@@ -32,6 +32,9 @@ namespace Game.Tests
         internal static List<string> Shown(string output, string path) =>
             Regex.Matches(output, "^  " + Regex.Escape(path) + " \"(.*)\"$", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
 
+        /// <summary>The output cut at each "tap Step/N" (a path that names nothing, printed as such).</summary>
+        internal static string[] Steps(string output) => output.Split(new[] { "tap: nothing to tap at Step/" }, StringSplitOptions.None);
+
         /// <summary>A save launched once, then finished the tutorial with some gems at a stage.</summary>
         internal static string SavePastTheTutorial(int gems, int stage, Action<UserManager> edit = null)
         {

@@ -25,6 +25,9 @@ namespace UnityEngine
         public Quaternion attitude { get; set; } = Quaternion.identity;
     }
 
+    /// <summary>The keys the game reads: Escape is the device's back button.</summary>
+    public enum KeyCode { None = 0, Escape = 27 }
+
     public static class Input
     {
         // Touches by the frame (Time.frameCount) that sees them.
@@ -63,6 +66,11 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => FirstTouchIs(button, TouchPhase.Began);
 
+        // Keys pressed, by the frame that sees them.
+        static readonly Dictionary<int, List<KeyCode>> KeysDown = new Dictionary<int, List<KeyCode>>();
+
+        public static bool GetKeyDown(KeyCode key) => KeysDown.TryGetValue(Time.frameCount, out var keys) && keys.Contains(key);
+
         static bool FirstTouchIs(int button, TouchPhase phase)
         {
             var touches = Current;
@@ -70,7 +78,7 @@ namespace UnityEngine
         }
 
         /// <summary>Forgets every fed touch (when the world starts over).</summary>
-        internal static void Reset() { Scheduled.Clear(); _mousePosition = Vector3.zero; }
+        internal static void Reset() { Scheduled.Clear(); KeysDown.Clear(); _mousePosition = Vector3.zero; }
 
         // ---- Host side: what the player's fingers do ----
 
@@ -83,6 +91,15 @@ namespace UnityEngine
             list.RemoveAll(t => t.fingerId == fingerId);
             list.Add(new Touch { fingerId = fingerId, position = position, phase = phase, deltaPosition = deltaPosition });
             foreach (var old in new List<int>(Scheduled.Keys)) if (old < Time.frameCount) Scheduled.Remove(old);
+        }
+
+        /// <summary>A key (the device's back button is Escape) goes down on the next frame.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            int frame = Time.frameCount + 1;
+            if (!KeysDown.TryGetValue(frame, out var keys)) KeysDown[frame] = keys = new List<KeyCode>();
+            keys.Add(key);
+            foreach (var old in new List<int>(KeysDown.Keys)) if (old < Time.frameCount) KeysDown.Remove(old);
         }
 
         /// <summary>A tap at a screen point: the finger goes down on the next frame and up on the one after.</summary>

@@ -656,6 +656,12 @@ namespace ClashOfClickers.Managers
 
         }
         #region StackedScreenManagement
+        private void LateUpdate()
+        {
+            // The device's back button goes back from the latest stacked screen.
+            if (Input.GetKeyDown(KeyCode.Escape)) CheckCloseLatestScene();
+        }
+
         public void StackScene(StackedScreenController screenController)
         {
             _openedScenesStack.Push(screenController);
