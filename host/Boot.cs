@@ -142,7 +142,7 @@ namespace Host
 
         /// <summary>
         /// The active screens (and other active canvases, such as the loading bar), each with its active objects that
-        /// show a text or take a tap, by the path a tap command names.
+        /// show a text or take a tap, by the path a tap command names; then the audio volumes.
         /// </summary>
         public static string Show()
         {
@@ -154,6 +154,8 @@ namespace Host
                 if ((object)canvas.transform.parent != null || canvas.GetComponentInParent<ScreenController>() != null) continue;
                 if (canvas.gameObject.activeInHierarchy) ShowTree(sb, canvas.gameObject, canvas.name);
             }
+            var audio = UnityEngine.Object.FindObjectOfType<TaldeNor.Audio.AudioManager>();
+            if (audio != null) sb.AppendFormat(CultureInfo.InvariantCulture, "== Audio music={0} sound={1}", audio.VolumeMusic, audio.VolumeSoundFX).AppendLine();
             return sb.ToString();
         }
 

@@ -105,6 +105,8 @@ namespace Game.Tests
             Assert.DoesNotContain("PopupSpecialOffer", first[0]);
             Assert.Contains(Settings + "Music/Off/Label \"off\"", first[1]);
             Assert.Contains(Settings + "Sound/Off/Label \"off\"", first[1]);
+            Assert.Contains("== Audio music=1 sound=1", first[0]);
+            Assert.Contains("== Audio music=0 sound=0", first[1]);
             Assert.Equal(new[] { "Very hard", "Muy difícil" }, HostPlay.Shown(first[0] + first[2], Difficulty));
             Assert.DoesNotContain("PopupSettings", first[2]);
             var log = first[3];
@@ -122,7 +124,9 @@ namespace Game.Tests
             Assert.Contains(Settings + "Music/Off/Label \"off\"", second[0]);
             Assert.Contains(Settings + "Sound/Off/Label \"off\"", second[0]);
             Assert.Equal("Muy difícil", HostPlay.Shown(second[0], Difficulty).Single());
+            Assert.Contains("== Audio music=0 sound=0", second[0]);
             Assert.DoesNotContain("/Off/Label", second[1]);
+            Assert.Contains("== Audio music=1 sound=1", second[1]);
             Assert.DoesNotContain("== SCR_", second[2]);
         }
 
