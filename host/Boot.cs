@@ -130,8 +130,11 @@ namespace Host
             {
                 var name = parts[i];
                 int nth = 1, open = name.LastIndexOf('[');
-                if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth)) name = name.Substring(0, open);
-                else nth = 1;
+                if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out var index))
+                {
+                    nth = index;
+                    name = name.Substring(0, open);
+                }
                 GameObject found = null;
                 foreach (Transform child in go.transform)
                     if (child.gameObject.activeSelf && child.name == name && --nth == 0) { found = child.gameObject; break; }

@@ -23,6 +23,9 @@ namespace Game.Tests
 
         public void Dispose() => ShopBoot.End();
 
+        /// <summary>How many offer cells a `show` lists, the first and the later ones (`MerchantCell(Clone)[2]`).</summary>
+        static int Offers(string shown) => System.Text.RegularExpressions.Regex.Matches(shown, "MerchantCell\\(Clone\\)(\\[\\d\\])?/Title").Count;
+
         /// <summary>The merchant's three offers in the save: orbs free, an apple for 5 gems, a small potion after an ad.</summary>
         static void ThreeOffers(UserManager user)
         {
@@ -59,11 +62,11 @@ namespace Game.Tests
             Assert.Contains(Merchant + "NewOffers/Timer \"3h 59m", shows[1]);
             // A refresh for 10 gems fills the three slots again.
             Assert.Contains("Gems/_gemsText \"7\"", shows[2]);
-            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(shows[2], "MerchantCell\\(Clone\\)(\\[\\d\\])?/Title").Count);
+            Assert.Equal(3, Offers(shows[2]));
             // 7 gems are short of another refresh: the buy-gems popup opens, the offers stay.
             Assert.Contains("Gems/_gemsText \"7\"", shows[3]);
             Assert.Contains("SCR_Popups/Canvas/PopupBuyGems(Clone)/", shows[3]);
-            Assert.Equal(3, System.Text.RegularExpressions.Regex.Matches(shows[3], "MerchantCell\\(Clone\\)(\\[\\d\\])?/Title").Count);
+            Assert.Equal(3, Offers(shows[3]));
         }
 
         /// <summary>

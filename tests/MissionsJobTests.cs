@@ -24,6 +24,8 @@ namespace Game.Tests
         const string Panel = "SCR_BuilderPanelMissions/Canvas/";
         const string Tab = Panel + "Contents/TabMissions(Clone)/";
         const string Row = Tab + "Rows/MissionRow(Clone)/";
+        /// <summary>A pattern for a mission row, the first or a later one (`MissionRow(Clone)[2]/`).</summary>
+        const string AnyRow = "MissionRow\\(Clone\\)(\\[\\d\\])?/";
         const string Widget = "SCR_BuilderHUDFreemiumBar/Canvas/Missions/";
         const string Gems = "SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gems/_gemsText ";
 
@@ -52,7 +54,6 @@ namespace Game.Tests
         static Mission.PersistenceData Running(string id, int target, int reward) =>
             new Mission.PersistenceData { Id = id, State = Mission.State.InProgress, CurrentAmount = CocDouble.Zero, TargetAmount = new CocDouble(target), RewardAmount = new CocDouble(reward) };
 
-        /// <summary>The output of each step, split at the "tap Step/N" lines the commands carry.</summary>
         /// <summary>
         /// From a save past the tutorial (three missions running, the chest one mission short, 100
         /// gold): totem taps complete the orbs mission, which is claimed for its gems and replaced,
@@ -102,7 +103,7 @@ namespace Game.Tests
             // Claimed: its gems paid, the one mission not running in its place, the chest full.
             Assert.Contains(Gems + "\"3\"", steps[1]);
             Assert.DoesNotContain("\"Collect 20 orbs\"", steps[1]);
-            Assert.Matches("MissionRow\\(Clone\\)(\\[\\d\\])?/_description \"Open \\d chests\"", steps[1]);
+            Assert.Matches(AnyRow + "_description \"Open \\d chests\"", steps[1]);
             Assert.Contains(Tab + "_chestMissionProgressText \"5/5\"", steps[1]);
 
             // The gold star: 10 gems, then the next goal and reward.
@@ -120,8 +121,8 @@ namespace Game.Tests
             // Skipped: the chests mission gone, the orbs mission running again in its place; the
             // completed gold mission waits, its claim held while the full chest waits.
             Assert.DoesNotContain(" chests\"", steps[4]);
-            Assert.Matches("MissionRow\\(Clone\\)(\\[\\d\\])?/_description \"Collect \\d+ orbs\"", steps[4]);
-            Assert.Matches("MissionRow\\(Clone\\)(\\[\\d\\])?/Claim \\[tap, off\\]", steps[4]);
+            Assert.Matches(AnyRow + "_description \"Collect \\d+ orbs\"", steps[4]);
+            Assert.Matches(AnyRow + "Claim \\[tap, off\\]", steps[4]);
 
             // Launched again: the skip paid, the day still claimed; the full chest claimed, the next
             // chest of the data starts from nothing.
@@ -130,7 +131,7 @@ namespace Game.Tests
             Assert.Contains(Gems + "\"3\"", again[0]);
             Assert.Matches("TabDailyLogin\\(Clone\\)/Claim/Text \"[0-9hms ]+\"", again[0]);
             Assert.Contains(Tab + "_chestMissionProgressText \"0/10\"", again[1]);
-            Assert.Matches("MissionRow\\(Clone\\)(\\[\\d\\])?/Claim \\[tap\\]", again[1]);
+            Assert.Matches(AnyRow + "Claim \\[tap\\]", again[1]);
         }
 
         /// <summary>The day's deadline passes: the manager's once-a-second check sees it.</summary>

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using ClashOfClickers.Managers;
 using ClashOfClickers.Tutorial;
 using TaldeNor.UI;

@@ -66,10 +66,10 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => FirstTouchIs(button, TouchPhase.Began);
 
-        // Keys pressed, by the frame that sees them.
-        static readonly Dictionary<int, List<KeyCode>> KeysDown = new Dictionary<int, List<KeyCode>>();
+        // Each pressed key, by the frame that sees it go down.
+        static readonly Dictionary<KeyCode, int> KeyDownFrames = new Dictionary<KeyCode, int>();
 
-        public static bool GetKeyDown(KeyCode key) => KeysDown.TryGetValue(Time.frameCount, out var keys) && keys.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => KeyDownFrames.TryGetValue(key, out var frame) && frame == Time.frameCount;
 
         static bool FirstTouchIs(int button, TouchPhase phase)
         {
@@ -78,7 +78,7 @@ namespace UnityEngine
         }
 
         /// <summary>Forgets every fed touch (when the world starts over).</summary>
-        internal static void Reset() { Scheduled.Clear(); KeysDown.Clear(); _mousePosition = Vector3.zero; }
+        internal static void Reset() { Scheduled.Clear(); KeyDownFrames.Clear(); _mousePosition = Vector3.zero; }
 
         // ---- Host side: what the player's fingers do ----
 
@@ -94,13 +94,7 @@ namespace UnityEngine
         }
 
         /// <summary>A key (the device's back button is Escape) goes down on the next frame.</summary>
-        public static void PressKey(KeyCode key)
-        {
-            int frame = Time.frameCount + 1;
-            if (!KeysDown.TryGetValue(frame, out var keys)) KeysDown[frame] = keys = new List<KeyCode>();
-            keys.Add(key);
-            foreach (var old in new List<int>(KeysDown.Keys)) if (old < Time.frameCount) KeysDown.Remove(old);
-        }
+        public static void PressKey(KeyCode key) => KeyDownFrames[key] = Time.frameCount + 1;
 
         /// <summary>A tap at a screen point: the finger goes down on the next frame and up on the one after.</summary>
         public static void Tap(Vector2 position)

@@ -84,7 +84,7 @@ namespace UnityEngine.EventSystems
         /// <summary>Puts the finger down on an active object; false when there is none or a CanvasGroup above it blocks raycasts.</summary>
         public static bool Press(GameObject go)
         {
-            if (go == null || !go.activeInHierarchy || !ReachesRaycasts(go)) return false;
+            if (go == null || !ReachesRaycasts(go)) return false;
             if (s_Pointer != null) Release();
             var es = current;
             var ped = new PointerEventData(es) { pointerId = 0, button = PointerEventData.InputButton.Left };
