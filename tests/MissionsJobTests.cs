@@ -117,6 +117,8 @@ namespace Game.Tests
             Assert.DoesNotContain("TabDailyLogin(Clone)/Claim [tap]", steps[3]);
             Assert.Matches("TabDailyLogin\\(Clone\\)/Claim/Text \"[0-9hms ]+\"", steps[3]);
             Assert.DoesNotContain(Panel + "Tabs/Daily/Badge", steps[3]);
+            // At record stage 5 the hero card day asks for a rarity-1 text; the days after it still show.
+            Assert.Contains("TabDailyLogin(Clone)/Day21/Day \"21\"", steps[3]);
 
             // Skipped: the chests mission gone, the orbs mission running again in its place; the
             // completed gold mission waits, its claim held while the full chest waits.
