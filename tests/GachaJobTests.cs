@@ -129,6 +129,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AChestShortOfGoldIsPaidAndGivenAfterTheMoreGoldPopupBuysTheRest()
+        {
+            // The gold chest (sheet id 3) shot once costs 300; the player holds 150.
+            var save = HostPlay.SavePastTheTutorial(gems: 60, stage: 3, user =>
+            {
+                user.ModifyResource2(new CocDouble(150) - user.Resource2);
+                user.SetGachaNumShots(3, 1);
+            });
+            const string Cell = "SCR_BuilderShopMain/Canvas/Panel/Scroll/Viewport/Content/Sections/ShopGachaCell(Clone)[2]/";
+
+            var output = HostPlay.Launch(save, "wait 10", "tap SCR_BuilderHUDMenu/Canvas/Buttons/Shop", "wait 3",
+                "tap " + Cell + "_payButton", "wait 2", "tap SCR_Popups/Canvas/PopupBuyGacha(Clone)/Buy", "wait 2", "show",
+                "tap SCR_Popups/Canvas/PopupMoreGold(Clone)/_buyGoldControlInput", "wait 3", "show");
+
+            // The missing 150 gold for 50 gems, then the chest's 300: the next shot costs 450 and the chest opens.
+            Assert.Equal("150", HostPlay.Shown(output, "SCR_Popups/Canvas/PopupMoreGold(Clone)/_goldLeftText").Single());
+            Assert.Contains("event BalanceCurrency_Spent / GoldPopUp_HC / -50_10_", output);
+            Assert.Contains("event BalanceCurrency_Spent / GachaGold_C2 / -300_0_", output);
+            Assert.Equal(new[] { "150", "0" }, HostPlay.Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_goldText"));
+            Assert.Equal(new[] { "300", "450" }, HostPlay.Shown(output, Cell + "_payPriceText"));
+            Assert.Contains("== SCR_BuilderGacha\n", output);
+        }
+
+        [Fact]
         public void PriceAndFreeChargeRules()
         {
             HeroesJobTests.Boot();

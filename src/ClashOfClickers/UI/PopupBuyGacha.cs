@@ -291,9 +291,14 @@ namespace ClashOfClickers.UI
                 {
                     PopupMoreGold moreGold = (PopupMoreGold)
                         PopupsScreenController.GetAndShowPopup(PopupsScreenController.MoreGoldPopup, open: true, animate: true, Singleton<GachaManager>.Instance.GetGachaPrice(_parameters.GachaIndex));
-                    // After gold is bought, the chest is granted through the same path as a direct
-                    // purchase.
-                    moreGold.SetSuccessAction(GiveGachaAndOpenGachaScreen);
+                    // After gold is bought, the chest is paid and then given, as a direct purchase is.
+                    moreGold.SetSuccessAction(delegate ()
+                    {
+                        if (Singleton<GachaManager>.Instance.TryToPayGacha(_parameters.Gacha.GachaId))
+                        {
+                            GiveGachaAndOpenGachaScreen();
+                        }
+                    });
                 }
             }
         }
