@@ -216,7 +216,7 @@ namespace Game.Tests
             PlayerLoopRunner.RunFrames(2);
             Assert.NotNull(GameObject.Find(popup + "_extraOptionParent"));
             CocDouble orbs = user.Resource1;
-            tap("_extraOptionButtonControlInput");
+            tap("_extraOptionParent/_extraOptionButtonControlInput");
             PlayerLoopRunner.RunFrames(2);
             Assert.True(user.Resource1 > orbs);
             Assert.False(BoosterManager.Instance.IsBoosterActive(1));
