@@ -123,6 +123,8 @@ namespace Game.Tests
             Assert.DoesNotContain(" chests\"", steps[4]);
             Assert.Matches(AnyRow + "_description \"Collect \\d+ orbs\"", steps[4]);
             Assert.Matches(AnyRow + "Claim \\[tap, off\\]", steps[4]);
+            // The counter shows the skip's 10 gems paid at once.
+            Assert.Contains(Gems + "\"3\"", steps[4]);
 
             // Launched again: the skip paid, the day still claimed; the full chest claimed, the next
             // chest of the data starts from nothing.

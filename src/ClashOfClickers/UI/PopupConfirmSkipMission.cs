@@ -73,7 +73,7 @@ namespace ClashOfClickers.UI
             if (UserManager.Instance.Resource3Hard >= price)
             {
                 AudioManager.Instance.PlayAudio(Sounds.AudioUIButtonSelectMenu);
-                Singleton<GameBuilderManager>.Instance.ModifyResource3Hard(-price, SkipMissionSource);
+                Singleton<GameBuilderManager>.Instance.UpdateResource3Hard(-price, SkipMissionSource);
                 Singleton<MissionSystemManager>.Instance.SkipMission(_mission);
 
                 Show(false, true);
