@@ -145,6 +145,20 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The games service keeps what it was told: on a save with 20,000 gold the first launch
+        /// unlocks the gold achievement once, and the next launch (the service answers it unlocked)
+        /// sends it no more. Played through the start (host/).
+        /// </summary>
+        [Fact]
+        public void AnUnlockedAchievementIsSentOnceAndNotAgainAtTheNextLaunch()
+        {
+            var save = HostPlay.SavePastTheTutorial(0, 3, user => user.ModifyResource2(new CocDouble(20000)));
+            int Unlocks() => Regex.Matches(BootTests.LaunchWithLog(save, "wait 10", "quit"), @"\[Google Play\] UnlockAchievement achievement_zillionaire").Count;
+            Assert.Equal(1, Unlocks());
+            Assert.Equal(0, Unlocks());
+        }
+
+        /// <summary>
         /// A store purchase's receipt goes to the validator (here a server on this machine); the
         /// purchase is counted by its validation: validated ("V"), the server unreachable ("SF",
         /// the purchase still goes through), or rejected (no purchase, nothing counted). Only a

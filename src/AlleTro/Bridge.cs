@@ -233,6 +233,15 @@ namespace AlleTro
             GooglePlayManager.Instance.LoadAchievements();
         }
 
+        /// <summary>
+        /// The player's progress on an achievement among the loaded ones, in percent: 100 once unlocked.
+        /// </summary>
+        public static float GetAchievementProgress(string achievementId)
+        {
+            GPAchievement achievement = GooglePlayManager.Instance.GetAchievement(achievementId);
+            return achievement != null && achievement.State == GPAchievementState.STATE_UNLOCKED ? 100f : 0f;
+        }
+
         public static void ShowAchievements()
         {
             GooglePlayManager.Instance.ShowAchievementsUI();

@@ -2,10 +2,14 @@
 // GooglePlayManager and their result types), as AlleTro.Bridge calls them. No games service is
 // reached: connecting signs the player in on the next frame, a submitted score is kept as the
 // player's all-time score on that leaderboard (a better one replaces it), and loading the
-// leaderboards answers those scores on the next frame while signed in. The UI calls, score
-// submits and achievement calls are logged.
+// leaderboards answers those scores on the next frame while signed in. An unlocked achievement is
+// kept for the player (one id a line in GooglePlayAchievements.txt under persistentDataPath, as the
+// service keeps it across launches); loading the achievements answers the kept ones at once, as
+// the service's local cache does. ResetAllAchievements forgets them. The UI calls, score submits
+// and achievement calls are logged.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public enum GPConnectionState
@@ -52,6 +56,14 @@ public class GPLeaderBoard
         CurrentPlayerScores.TryGetValue(timeSpan, out GPScore score);
         return score;
     }
+}
+
+public enum GPAchievementState { STATE_UNLOCKED, STATE_REVEALED, STATE_HIDDEN }
+
+public class GPAchievement
+{
+    public string Id;
+    public GPAchievementState State;
 }
 
 public class GooglePlayConnection : SA.Common.Pattern.Singleton<GooglePlayConnection>
@@ -107,10 +119,39 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
         GPScore best = board.GetCurrentPlayerScore(GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL);
         if (best == null || score > best.LongScore) board.CurrentPlayerScores[GPBoardTimeSpan.ALL_TIME] = new GPScore { LongScore = score };
     }
-    public void LoadAchievements() { Debug.Log("[Google Play] LoadAchievements"); }
+
+    /// <summary>The achievements loaded last.</summary>
+    public List<GPAchievement> Achievements { get; } = new List<GPAchievement>();
+
+    public GPAchievement GetAchievement(string achievementId)
+    {
+        return Achievements.Find(a => a.Id == achievementId);
+    }
+
+    private static string UnlockedFile => Path.Combine(Application.persistentDataPath, "GooglePlayAchievements.txt");
+
+    public void LoadAchievements()
+    {
+        Debug.Log("[Google Play] LoadAchievements");
+        Achievements.Clear();
+        if (File.Exists(UnlockedFile))
+            foreach (string id in File.ReadAllLines(UnlockedFile)) Achievements.Add(new GPAchievement { Id = id, State = GPAchievementState.STATE_UNLOCKED });
+    }
     public void ShowAchievementsUI() { Debug.Log("[Google Play] ShowAchievementsUI"); }
-    public void UnlockAchievementById(string achievementId) { Debug.Log("[Google Play] UnlockAchievement " + achievementId); }
-    public void ResetAllAchievements() { Debug.Log("[Google Play] ResetAllAchievements"); }
+    public void UnlockAchievementById(string achievementId)
+    {
+        Debug.Log("[Google Play] UnlockAchievement " + achievementId);
+        if (GetAchievement(achievementId) == null) Achievements.Add(new GPAchievement { Id = achievementId, State = GPAchievementState.STATE_UNLOCKED });
+        if (File.Exists(UnlockedFile) && Array.IndexOf(File.ReadAllLines(UnlockedFile), achievementId) >= 0) return;
+        Directory.CreateDirectory(Application.persistentDataPath);
+        File.AppendAllLines(UnlockedFile, new[] { achievementId });
+    }
+    public void ResetAllAchievements()
+    {
+        Debug.Log("[Google Play] ResetAllAchievements");
+        File.Delete(UnlockedFile);
+        Achievements.Clear();
+    }
 
     private void Update()
     {

@@ -292,7 +292,7 @@ namespace PluginsTemplate.Managers
         }
 
         public static float BridgeGetAchievementProgress(string id) {
-            return 0.0f;
+            return AlleTro.Bridge.GetAchievementProgress(id);
         }
 
         //-------------------------------
