@@ -29,10 +29,11 @@ namespace Host
             Loading.OnAllLoaded -= OnAllLoaded;
             Loading.OnAllLoaded += OnAllLoaded;
             AllLoaded = false;
-            // The analytics records and the app lookup go to the records-service stand-in on this machine, never to the default remote URLs.
+            // The analytics records, the app lookup and the receipts go to the records-service stand-in on this machine, never to the default remote URLs.
             s_records = s_records ?? new RecordsService.RecordsListener();
             AlleTro.Analytics.NetworkManager.EndPoint = s_records.Url;
             PluginsTemplate.Managers.SocialManager.AppInfoUrl = s_records.Url;
+            AlleTro.IAPValidator.Validator.ServerUrl = s_records.Url.TrimEnd('/');
             var roots = SceneBuilder.LoadSceneFile("Boot");
             if (roots == null) throw new FileNotFoundException("No Scenes/Boot.scene.json under " + Resources.RootPath);
             return roots;

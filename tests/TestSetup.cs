@@ -29,6 +29,7 @@ namespace Game.Tests
             s_services = s_services ?? new RecordsService.RecordsListener();
             AlleTro.Analytics.NetworkManager.EndPoint = s_services.Url;
             PluginsTemplate.Managers.SocialManager.AppInfoUrl = s_services.Url;
+            AlleTro.IAPValidator.Validator.ServerUrl = s_services.Url.TrimEnd('/');
             foreach (var assembly in new[] { typeof(ClashOfClickers.CocDouble).Assembly, typeof(GameObject).Assembly, typeof(GoogleSpreadsheet).Assembly })
                 foreach (var type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
                 {

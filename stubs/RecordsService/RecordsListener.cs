@@ -3,6 +3,9 @@
 // every request it receives (headers and body), logs its target, stream and record data, and
 // answers as PutRecord does. It checks no signature and stores nothing beyond this process.
 // A GET is the app lookup that SocialManager makes: it answers that no app is found.
+// A POST to /receiptAndroid is the receipt check that AlleTro.IAPValidator.Validator makes: the
+// receipt is valid (200) when its purchase data is a purchase (state 0) of the receipt's game
+// bundle, else rejected (400). It checks no signature (the billing stand-in signs nothing).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -69,6 +72,13 @@ namespace RecordsService
                 return;
             }
 
+            if (context.Request.Url.AbsolutePath.EndsWith("/receiptAndroid"))
+            {
+                context.Response.StatusCode = CheckReceipt(context.Request.InputStream) ? 200 : 400;
+                context.Response.Close();
+                return;
+            }
+
             var record = new ReceivedRecord();
             foreach (string name in context.Request.Headers.AllKeys)
                 record.Headers[name.ToLowerInvariant()] = context.Request.Headers[name];
@@ -82,6 +92,26 @@ namespace RecordsService
             context.Response.ContentType = "application/x-amz-json-1.1";
             context.Response.OutputStream.Write(answer, 0, answer.Length);
             context.Response.Close();
+        }
+
+        /// <summary>Whether the receipt's purchase data names a purchase of the receipt's game bundle (logged).</summary>
+        private static bool CheckReceipt(Stream body)
+        {
+            string product = null;
+            bool valid = false;
+            try
+            {
+                using (var reader = new StreamReader(body, Encoding.UTF8))
+                {
+                    var receipt = Newtonsoft.Json.Linq.JObject.Parse(reader.ReadToEnd())["receipt"];
+                    var data = Newtonsoft.Json.Linq.JObject.Parse((string)receipt["data"]);
+                    product = (string)data["productId"];
+                    valid = (string)data["packageName"] == (string)receipt["gameBundle"] && (int?)data["purchaseState"] == 0;
+                }
+            }
+            catch (Exception) { }
+            Console.Error.WriteLine("[Receipts] " + product + (valid ? " valid" : " rejected"));
+            return valid;
         }
 
         /// <summary>The target header, the stream and the record's data (base64 in the body) as text.</summary>
