@@ -177,6 +177,37 @@ namespace Game.Tests
             Assert.Empty(HostPlay.Shown(output, Popup + "_totalC1Text"));
         }
 
+        /// <summary>
+        /// The app sent to the background from the builder ends the builder session (offline
+        /// minutes count from then) and saves the profile; out of the builder it moves nothing,
+        /// and during a lesson (saving off) the profile is not written.
+        /// </summary>
+        [Fact]
+        public void GoingToTheBackgroundFromTheBuilderEndsTheSessionAndSaves()
+        {
+            HeroesJobTests.Boot();
+            UserManager user = UserManager.Instance;
+            DateTime away = TimeUtil.Instance.Now().AddMinutes(-30);
+            user.LastBuilderSessionDate = away;
+            user.SavePlayerData();
+            PlayerLoopRunner.Pause(true);
+            Assert.Equal(away, user.LastBuilderSessionDate);
+
+            GameBuilderManager.Instance.ResumePlaying();
+            user.ModifyResource1(new CocDouble(7));
+            CocDouble orbs = user.Resource1;
+            PlayerLoopRunner.Pause(true);
+            user.Init();
+            Assert.InRange(user.GetOfflineMinutes(), 0, 0.1);
+            Assert.Equal(orbs, user.Resource1);
+
+            user.ActiveSave = false;
+            user.ModifyResource1(new CocDouble(5));
+            PlayerLoopRunner.Pause(true);
+            user.Init();
+            Assert.Equal(orbs, user.Resource1);
+        }
+
         // ---- Troops (issue 15) --------------------------------------------------------------
 
         /// <summary>

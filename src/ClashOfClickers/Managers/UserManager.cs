@@ -964,6 +964,22 @@ namespace ClashOfClickers.Managers
             }
         }
 
+        /// <summary>
+        /// The app going to the background or quitting from the builder ends the builder session, as
+        /// going to a fight does (offline minutes count from now), and saves the profile.
+        /// </summary>
+        private void OnApplicationPause(bool paused)
+        {
+            if (paused) OnApplicationQuit();
+        }
+
+        private void OnApplicationQuit()
+        {
+            if (GameBuilderManager.Instance == null || GameBuilderManager.Instance.State == GameBuilderManager.GameBuilderState.Stopped) return;
+            LastBuilderSessionDate = TimeUtil.Instance.Now();
+            SavePlayerData();
+        }
+
         #endregion
 
         #region Public Methods (Data management (User & Player's Heroes data))
