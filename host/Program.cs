@@ -6,7 +6,7 @@ namespace Host
     /// <summary>
     /// The start: plays the Unity player's part for the game's boot scene.
     /// Usage: Host [--save DIR] [commands-file]; commands, one a line, come from the file or standard input:
-    /// wait SECONDS, tap PATH, touch X Y, show, quit.
+    /// wait SECONDS, tap PATH, hold SECONDS PATH, touch X Y, back, show, quit.
     /// </summary>
     public static class Program
     {

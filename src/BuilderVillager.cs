@@ -45,7 +45,7 @@ public class BuilderVillager : BuilderUnits
     {
         base.OnEnableInit();
 
-        // Setup runs only during the Init builder state; enabling in another state leaves the
+        // Setup runs only during the Playing builder state; enabling in another state leaves the
         // animator and particles as they were.
         if (GameBuilderManager.Instance.State == GameBuilderManager.GameBuilderState.Playing)
         {

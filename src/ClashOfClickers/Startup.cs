@@ -8,6 +8,7 @@ using System;
 using Facebook.Unity;
 using ClashOfClickers.Tutorial;
 using static ClashOfClickers.Documents.User;
+using Parse;
 using System.Collections;
 using Tapdaq;
 using TaldeNor.UI;

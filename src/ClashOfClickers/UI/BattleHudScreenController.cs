@@ -5,6 +5,7 @@ using System.Linq;
 using TaldeNor.Audio;
 using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
+using Parse;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;

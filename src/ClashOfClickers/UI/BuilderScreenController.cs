@@ -14,6 +14,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Reports;
 using ClashOfClickers.Documents;
+using Facebook.Unity;
+using Parse;
 
 namespace ClashOfClickers.UI
 {

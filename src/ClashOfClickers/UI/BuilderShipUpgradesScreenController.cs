@@ -8,6 +8,7 @@ using PluginsTemplate.Managers;
 using Reports;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using I2.Loc;
 using static ClashOfClickers.Documents.User;
 
 namespace ClashOfClickers.UI

@@ -5,6 +5,7 @@ using TaldeNor.DesignPatterns;
 using TaldeNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using I2.Loc;
 using ClashOfClickers.Managers;
 
 namespace ClashOfClickers.UI

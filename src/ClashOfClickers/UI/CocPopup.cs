@@ -1,3 +1,4 @@
+using Facebook.Unity;
 using TaldeNor.UI;
 using UnityEngine;
 
