@@ -151,6 +151,7 @@ namespace Game.Tests
                 managers.AddComponent<EconomyManager>().Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
                 managers.AddComponent<UserManager>();
                 EconomyManager.Instance.LoadData();
+                PlayerLoopRunner.RunFrame();
             }
             var user = UserManager.Instance;
             user.Init();

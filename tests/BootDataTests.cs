@@ -47,7 +47,8 @@ namespace Game.Tests
             }
 
             var managers = new GameObject("Managers");
-            managers.AddComponent<HeroesManager>();
+            // Its Update needs the tutorial manager this world lacks, and a frame runs for the data.
+            managers.AddComponent<HeroesManager>().enabled = false;
             s_economy = managers.AddComponent<EconomyManager>();
             s_user = managers.AddComponent<UserManager>();
             var gss = new GameObject("Startup").AddComponent<GoogleSpreadsheet>();
@@ -60,6 +61,7 @@ namespace Game.Tests
             };
             Application.logMessageReceived += onLog;
             s_economy.LoadData();
+            PlayerLoopRunner.RunFrame();
             Application.logMessageReceived -= onLog;
         }
 

@@ -35,12 +35,14 @@ namespace Game.Tests
         /// </summary>
         static void Boot()
         {
-            MetaJobBoot.Boot();
             var scene = JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")));
             var descriptions = scene["roots"].First(r => (string)r["name"] == "Managers")["children"];
             Action<string> build = name => SceneBuilder.Build(descriptions.First(d => (string)d["name"] == name).ToString());
+            // As in the boot scene, the daily login manager has started (it listens for the data a
+            // frame later) when the data load begins.
+            if (DailyLoginManager.Instance == null) { build("DailyLoginManager"); PlayerLoopRunner.RunFrame(); }
+            MetaJobBoot.Boot();
             if (OfferingManager.Instance == null) build("OfferingManager");
-            if (DailyLoginManager.Instance == null) build("DailyLoginManager");
             if (MissionSystemManager.Instance == null) build("MissionSystemManager");
             if (TaldeNor.UI.TutorialManager.Instance == null) build("TutorialManager");
             if (TutorialData.Instance == null) build("TutorialData");

@@ -46,8 +46,8 @@ namespace Game.Tests
     public static class TestWorld
     {
         /// <summary>
-        /// A new profile folder under that name, and the economy data loaded from Resources/ into the boot scene's data
-        /// managers (once a world), as Startup's first steps leave them.
+        /// A new profile folder under that name, and the profile read and the economy data loaded from Resources/ into the boot
+        /// scene's data managers (once a world; the data comes on the next frame), as Startup's first steps leave them.
         /// </summary>
         public static void LoadEconomy(string folder)
         {
@@ -56,9 +56,10 @@ namespace Game.Tests
             var managers = new GameObject("Managers");
             managers.AddComponent<ClashOfClickers.Managers.HeroesManager>();
             var economy = managers.AddComponent<EconomyManager>();
-            managers.AddComponent<ClashOfClickers.Managers.UserManager>();
+            managers.AddComponent<ClashOfClickers.Managers.UserManager>().Init();
             economy.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
             economy.LoadData();
+            PlayerLoopRunner.RunFrame();
         }
 
         /// <summary>

@@ -1,9 +1,10 @@
 // Stands in for the GoogleSpreadsheet plugin's component, which downloads the economy sheets from a
 // server. Here GetData reads them from Resources/EconomyData.json:
 //   {"version": "1", "build": "1", "sheets": {"SheetName": [{"Column": value, ...}, ...], ...}}
-// and hands them to onSuccess, or calls onError when the file is missing or broken. No server is
-// asked, so onNewVersionEvent never fires.
+// and hands them to onSuccess, or calls onError when the file is missing or broken, on the next frame
+// (a download answers later, never within the call). No server is asked, so onNewVersionEvent never fires.
 using System;
+using System.Collections;
 using GSSNiceJson;
 using UnityEngine;
 using UnityEngine.Events;
@@ -29,6 +30,12 @@ public class GoogleSpreadsheet : MonoBehaviour
 
     public void GetData(Action<Data> onSuccess, Action onError)
     {
+        StartCoroutine(Answer(onSuccess, onError));
+    }
+
+    private IEnumerator Answer(Action<Data> onSuccess, Action onError)
+    {
+        yield return null;
         Data data;
         try
         {
@@ -38,7 +45,7 @@ public class GoogleSpreadsheet : MonoBehaviour
         {
             Debug.LogError("GoogleSpreadsheet: cannot read Resources/" + DataFile + ".json: " + e.Message);
             onError();
-            return;
+            yield break;
         }
         onSuccess(data);
     }

@@ -27,17 +27,11 @@ namespace ClashOfClickers.DailyLogin
 #region Want to test
         /// <summary>
         /// Waits one frame before subscribing, so the EconomyManager instance is in place first.
-        /// Startup loads the data in that same frame, so a load that answers at once has already
-        /// finished: the deadline checks then start here (they never started before).
         /// </summary>
         private IEnumerator Start()
         {
             yield return null;
             Singleton<EconomyManager>.Instance.OnLoadDataFinish += OnLoadDataFinishHandler;
-            if (!string.IsNullOrEmpty(Singleton<EconomyManager>.Instance.CurrentDataVersion))
-            {
-                OnLoadDataFinishHandler();
-            }
         }
 #endregion
 
