@@ -148,8 +148,7 @@ namespace ClashOfClickers.Managers
                 (docOffering, paymentType, isRewardX2) =>
                 {
                     float val = docOffering.GetValue(paymentType, isRewardX2);
-                    // Truncated to whole gems before the bonus, as the description shows it.
-                    Singleton<GameBuilderManager>.Instance.ModifyResource3Hard(CalculateResource3Hc((int)val, docOffering.Dealer), GetOfferingDealerString(docOffering.Dealer));
+                    Singleton<GameBuilderManager>.Instance.ModifyResource3Hard(CalculateResource3Hc(val, docOffering.Dealer), GetOfferingDealerString(docOffering.Dealer));
                     return new RewardInfo(docOffering, val);
                 },
                 (docOffering, paymentType, isRewardX2) =>

@@ -53,6 +53,29 @@ namespace ClashOfClickers.Managers
             RESURRECTION_POWERUP = 3
         } ;
 
+        // Indexes into a power-up's values at a level (DocHeroPowerup.GetValuesAtLevel).
+        public enum MeteorPowerupValuesTypes
+        {
+            MEG_THROW_PERCENTAGE = 2,
+            MEG_THROW_ERRATIC_PERCENTAGE = 3
+        }
+
+        public enum PondPoisonPowerupValuesTypes
+        {
+            DAMAGE_PERCENTAGE = 3,
+            DAMAGE_ERRATIC_PERCENTAGE = 4
+        }
+
+        public enum DivineHealingPowerupValuesTypes
+        {
+            HP_PERECENTAGE = 3
+        }
+
+        public enum ResurrectionPowerupValuesTypes
+        {
+            DURATION = 2
+        }
+
         private CombatPowerup[] _combatPowerupsPlayer;
 
         public CombatPowerup[] CombatPowerupsPlayer

@@ -46,8 +46,6 @@ namespace ClashOfClickers.Pooling
         ResurrectFXAlly,
         ResurrectFXEnemy,
         ResurrectSpawnPointFX,
-        NormalAllyZone,
-        NormalEnemyZone,
 
         // Notifications
         NotificationElementText,

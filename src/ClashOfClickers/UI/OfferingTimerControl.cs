@@ -89,15 +89,9 @@ namespace ClashOfClickers.UI
         public void Hide()
         {
             // Counts the out animations still running, so the parent is deactivated only when the
-            // last one reports back. With no out animations (no entry in the table) it hides at once.
-            List<CocAnimation> outAnimations;
-            if (!_animations.TryGetValue(CocAnimation.AnimationTypes.PANEL_OUT, out outAnimations))
-            {
-                outAnimations = new List<CocAnimation>();
-                _parent.SetActive(false);
-            }
-            _outAnimationsCounter = outAnimations.Count;
-            foreach (CocAnimation a in outAnimations)
+            // last one reports back. With no out animations the parent stays active.
+            _outAnimationsCounter = _animations[CocAnimation.AnimationTypes.PANEL_OUT].Count;
+            foreach (CocAnimation a in _animations[CocAnimation.AnimationTypes.PANEL_OUT])
             {
                 a.Play(DeactivateAtLastAnimation, true);
             }

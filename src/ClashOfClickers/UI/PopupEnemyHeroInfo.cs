@@ -151,28 +151,28 @@ namespace ClashOfClickers.UI
                     case PowerupManager.PowerupList.METEOR_POWERUP:
                         // The value becomes a percent rounded to two decimals and shown without
                         // sign, e.g. -0.12345 → 12.35.
-                        float meteorDiscoveryPercentage = Mathf.Abs(Mathf.RoundToInt(powerUpValues[2] * 100 * 100) / 100f);
-                        float meteorErraticDiscoveryPercentage = Mathf.Abs(Mathf.RoundToInt(powerUpValues[3] * 100 * 100) / 100f);
+                        float meteorDiscoveryPercentage = Mathf.Abs(Mathf.RoundToInt(powerUpValues[(int)PowerupManager.MeteorPowerupValuesTypes.MEG_THROW_PERCENTAGE] * 100 * 100) / 100f);
+                        float meteorErraticDiscoveryPercentage = Mathf.Abs(Mathf.RoundToInt(powerUpValues[(int)PowerupManager.MeteorPowerupValuesTypes.MEG_THROW_ERRATIC_PERCENTAGE] * 100 * 100) / 100f);
                         _skillsDescription[skillIndex].text = string.Format(TextsInGameData.Instance.GetHeroPowerUpDescription(powerUpInfo.Id),
                                                                             meteorDiscoveryPercentage,
                                                                             meteorErraticDiscoveryPercentage);
                         break;
                     case PowerupManager.PowerupList.POND_POISON_POWERUP:
-                        float pondPoisonDamage = Mathf.Abs(Mathf.RoundToInt(powerUpValues[3] * 100 * 100) / 100f);
-                        float pondPoisonDamageErratic = Mathf.Abs(Mathf.RoundToInt(powerUpValues[4] * 100 * 100) / 100f);
+                        float pondPoisonDamage = Mathf.Abs(Mathf.RoundToInt(powerUpValues[(int)PowerupManager.PondPoisonPowerupValuesTypes.DAMAGE_PERCENTAGE] * 100 * 100) / 100f);
+                        float pondPoisonDamageErratic = Mathf.Abs(Mathf.RoundToInt(powerUpValues[(int)PowerupManager.PondPoisonPowerupValuesTypes.DAMAGE_ERRATIC_PERCENTAGE] * 100 * 100) / 100f);
                         _skillsDescription[skillIndex].text = string.Format(TextsInGameData.Instance.GetHeroPowerUpDescription(powerUpInfo.Id),
                                                                             pondPoisonDamage,
                                                                             pondPoisonDamageErratic);
                         break;
                     case PowerupManager.PowerupList.DIVINE_HEALING_POWERUP:
-                        float divineHealingDiscovery = Mathf.Abs(Mathf.RoundToInt(powerUpValues[3] * 100 * 100) / 100f);
+                        float divineHealingDiscovery = Mathf.Abs(Mathf.RoundToInt(powerUpValues[(int)PowerupManager.DivineHealingPowerupValuesTypes.HP_PERECENTAGE] * 100 * 100) / 100f);
                         _skillsDescription[skillIndex].text = string.Format(TextsInGameData.Instance.GetHeroPowerUpDescription(powerUpInfo.Id),
                                                                             divineHealingDiscovery);
                         break;
                     case PowerupManager.PowerupList.RESURRECTION_POWERUP:
                         // The same scaling as the percentages is also applied to the duration
                         // value.
-                        float resurectionDiscovery = Mathf.Abs(Mathf.RoundToInt(powerUpValues[2] * 100 * 100) / 100f);
+                        float resurectionDiscovery = Mathf.Abs(Mathf.RoundToInt(powerUpValues[(int)PowerupManager.ResurrectionPowerupValuesTypes.DURATION] * 100 * 100) / 100f);
                         _skillsDescription[skillIndex].text = string.Format(TextsInGameData.Instance.GetHeroPowerUpDescription(powerUpInfo.Id),
                                                                             resurectionDiscovery);
                         break;
