@@ -165,7 +165,6 @@ public class FastForwardManager : Singleton<FastForwardManager>
     {
         Singleton<GameBuilderManager>.Instance.UpdateResource2(Singleton<EconomyManager>.Instance.GetFastForwardReward(), true, true, SourceTag);
         Singleton<UserManager>.Instance.SetStage(Singleton<EconomyManager>.Instance.GetFastForwardTargetStage());
-        ClashOfClickers.UI.BuilderHUDFreemiumBarScreenController.ScreenController.UpdateProgress(true);
         Singleton<HeroesManager>.Instance.ChooseNewHeroes();
         Singleton<UserManager>.Instance.SavePlayerData(false);
         RecalculateFastForward();

@@ -317,6 +317,10 @@ namespace Game.Tests
             GameBuilderManager.Instance.UpdateResource1(1);
             Assert.True(fastForward.CanDoFastForwardSpendingC1());
 
+            // The HUD, whose fast forward listener shows the new stage on the top bar.
+            bool hud = CocScreenManager.Instance.IsScreenLoaded<BuilderHUDScreenController>();
+            if (!hud) CocScreenManager.Instance.LoadScreenPrefabAsync<BuilderHUDScreenController>(() => hud = true);
+            PlayerLoopRunner.RunUntil(() => hud, 5f);
             CocDouble gold = User.Resource2;
             fastForward.DoFastForwardSpendingC1();
             Assert.Equal(0.0, D(User.Resource1), 3);

@@ -715,6 +715,7 @@ namespace ClashOfClickers.UI
 		{
 			UserManager.Instance.CalculateUnitsWeight();
 			UpdateBalanceSignal();
+			BuilderHUDFreemiumBarScreenController.ScreenController.UpdateProgress(true);
 		}
 
 		void OnGachaScreenDeactivateEventHandler(object sender, EventArgs e) {
