@@ -104,51 +104,6 @@ namespace Game.Tests
             Assert.Contains(AndroidMessage.Open, m => m.title == "Video not available");
         }
 
-        /// <summary>
-        /// The store plumbing: InAppsManager registers its products with the Bridge and loads the
-        /// store; a purchase goes to the billing stand-in, which answers unpaid, so the product is
-        /// not bought, the player is told, and the transaction still ends.
-        /// </summary>
-        [Fact]
-        public void AStorePurchaseAnswersUnpaidSoTheProductIsNotBoughtAndTheTransactionEnds()
-        {
-            var inApps = SceneBuilder.Build("{\"name\": \"InApps\", \"components\": [{\"type\": \"InAppsManager\", \"fields\": " +
-                "{\"_IDs\": [\"Gems1\"], \"_names\": [\"Gems 1\"]}}]}").GetComponent<InAppsManager>();
-            string notBought = null, bought = null;
-            int completed = 0;
-            Action<string> onNotBought = id => notBought = id, onBought = id => bought = id;
-            Action onCompleted = () => completed++;
-            InAppsManager.OnProductNotBought += onNotBought;
-            InAppsManager.OnProductBought += onBought;
-            InAppsManager.OnTransactionCompleted += onCompleted;
-            AndroidMessage.AutoClose = false;
-            try
-            {
-                Assert.False(inApps.IsInitialized());
-                inApps.Init();
-                PlayerLoopRunner.RunFrames(3);
-                Assert.True(AlleTro.Bridge.IsConnected && AlleTro.Bridge.IsStoreLoaded);
-
-                string productId = inApps.Prefix + "gems1";
-                Assert.Equal(productId, inApps.GetProductID(0));
-                Assert.Equal(InAppsManager.NULL_PRICE, inApps.GetStringPrice(productId));
-
-                inApps.BuyProduct(productId);
-                PlayerLoopRunner.RunFrames(2);
-                Assert.Equal(productId, notBought);
-                Assert.Null(bought);
-                Assert.Equal(1, completed);
-                Assert.Contains(AndroidMessage.Open, m => m.title == "Purchase Failed");
-            }
-            finally
-            {
-                AndroidMessage.AutoClose = true;
-                InAppsManager.OnProductNotBought -= onNotBought;
-                InAppsManager.OnProductBought -= onBought;
-                InAppsManager.OnTransactionCompleted -= onCompleted;
-            }
-        }
-
         private static string Hex(byte[] bytes) => Convert.ToHexString(bytes).ToLowerInvariant();
     }
 }

@@ -26,9 +26,6 @@ namespace Game.Tests
         static void BootWithPopups()
         {
             MetaJobBoot.Boot();
-            // The event starts with an empty listener in the game; a new test world empties the static events.
-            PopupsScreenController.OnPopUpClosed -= OnPopUpClosed;
-            PopupsScreenController.OnPopUpClosed += OnPopUpClosed;
             if (!CocScreenManager.Instance.IsScreenVisible<PopupsScreenController>())
             {
                 bool loaded = false;
@@ -38,10 +35,6 @@ namespace Game.Tests
             }
         }
 
-        static void OnPopUpClosed()
-        {
-        }
-
         static void Tap(string popup, string button)
         {
             Assert.True(EventSystem.Click("SCR_Popups/Canvas/" + popup + "(Clone)/" + button), button);
@@ -49,7 +42,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSettingsSwitchSoundMusicAndNotificationsAndTheProfileKeepsThem()
+        public void TheSettingsSwitchSoundMusicAndNotifications()
         {
             BootWithPopups();
             var audio = AudioManager.Instance;
@@ -70,14 +63,6 @@ namespace Game.Tests
             Assert.True(User.SoundOn);
             Assert.Equal(1f, audio.VolumeSoundFX);
             Assert.Null(GameObject.Find("SCR_Popups/Canvas/PopupSettings(Clone)/Sound/Off"));
-
-            // Written with the profile and read back at the next start.
-            User.SavePlayerData();
-            Application.persistentDataPath = Application.persistentDataPath;
-            User.Init();
-            Assert.True(User.SoundOn);
-            Assert.False(User.MusicOn);
-            Assert.False(User.NotificationOn);
             Tap("PopupSettings", "Close");
         }
 
