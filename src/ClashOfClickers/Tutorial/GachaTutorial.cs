@@ -70,8 +70,8 @@ namespace ClashOfClickers.Tutorial
 			/// OBTENER GACHA MAGICO
 			AddSteps_Custom(delegate(object a) {
 				BuilderShopMainScreenController.ScreenController.UseRotationsInPlayInAnimation = true;
-				// Position of the shop cell used by the tutorial among the shop chests; the price
-				// is looked up by the chest the cell sells (the position is not an economy index).
+				// Index of the shop cell used by the tutorial; the same index is used both to find
+				// the cell and to look up its price.
 				int gachaIndexReplaced = TutorialData.Instance.GachaIndexReplaced;
 
 				Transform gachaCell = (BuilderShopMainScreenController.ScreenController.View as BuilderShopMainScreenView).GetGachaCellTransform(gachaIndexReplaced);
@@ -82,9 +82,9 @@ namespace ClashOfClickers.Tutorial
 
 				// Tops up the hard resource by the full price whenever the player holds less, so
 				// the guided purchase cannot fail for lack of funds.
-				if (GachaManager.Instance.GetGachaPrice(gachaRowControl.GachaIndex) > UserManager.Instance.Resource3Hard)
+				if (GachaManager.Instance.GetGachaPrice(gachaIndexReplaced) > UserManager.Instance.Resource3Hard)
 					UserManager.Instance.ModifyResource3Hard(
-						GachaManager.Instance.GetGachaPrice(gachaRowControl.GachaIndex));
+						GachaManager.Instance.GetGachaPrice(gachaIndexReplaced));
 			});
 
 			AddSteps_AnalyticsEvents(
