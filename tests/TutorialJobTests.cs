@@ -53,6 +53,49 @@ namespace Game.Tests
             Assert.Equal("2", HostPlay.Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Stage/_stageText").Single());
         }
 
+        /// <summary>
+        /// The last free-time lesson played through the start from a save at stage 6 with the apples and potions lessons
+        /// done: a prestige, the shop's soul chest given free (the lesson finds its cell by the chest's economy row), a
+        /// skill bought; the tutorial is then DONE and its screen closed, in that run and the next.
+        /// </summary>
+        [Fact]
+        public void ThePrestigeLessonGivesTheSoulChestAndTheTutorialEndsDone()
+        {
+            HeroesJobTests.Boot();
+            var user = UserManager.Instance;
+            user.CurrentTutorial = TutorialState.FREE_TIME;
+            user.TutorialProgress.CompletedFreeTutorials[(int)PotionTutorialTrigger.APPLES_BUILDING_POPUP] = true;
+            user.TutorialProgress.CompletedFreeTutorials[(int)PotionTutorialTrigger.BATTERIES_BUILDING_POPUP] = true;
+            user.SetStage(6);
+            user.ModifyResource2Total(400);
+            user.SavePlayerData(true);
+            string save = Application.persistentDataPath;
+            const string Souls = "SCR_BuilderHUDFreemiumBar/Canvas/PrestigePoints/_prestigePointsText";
+
+            var commands = new List<string> { "wait 10", "show", "tap SCR_BuilderHUDMenu/Canvas/Buttons/Prestige", "wait 3",
+                "tap SCR_BuilderPrestige/Canvas/Panel/General/Prestige", "wait 2", "tap SCR_Popups/Canvas/PopupPrestigeConfirmation(Clone)/Accept", "wait 8",
+                "tap SCR_Popups/Canvas/PopupPrestigeResult(Clone)/_runesButtonControlInput", "wait 5", "tap Step/Shop",
+                "tap SCR_BuilderShopMain/Canvas/Panel/Scroll/Viewport/Content/Sections/ShopGachaCell(Clone)[3]/_payButton", "wait 5", "show", "tap Step/Chest" };
+            commands.AddRange(Enumerable.Repeat(new[] { "tap SCR_BuilderGacha/Gacha/Animation/AfterSpin/Continue", "wait 3" }, 8).SelectMany(c => c));
+            commands.AddRange(new[] { "tap SCR_BuilderHUDMenu/Canvas/Buttons/Prestige", "wait 3", "tap SCR_BuilderPrestige/Canvas/Panel/General/SkillTree", "wait 3",
+                "tap SCR_BuilderSkillTree/Canvas/Panel/Info/Buy", "wait 3", "show", "quit" });
+            var steps = HostPlay.Steps(BootTests.Launch(save, commands.ToArray()));
+
+            Assert.Contains("SCR_Tutorial/Canvas/Message/Text \"Your village can start over stronger.\"", steps[0]);
+            // The soul chest's cell, pointed at by the lesson, opened the chest without taking the prestige's souls.
+            Assert.Contains("ShopGachaCell(Clone)[3]/_gachaTitleText \"Soul chest\"", steps[1]);
+            Assert.Contains("== SCR_BuilderGacha", steps[1]);
+            Assert.Equal("20", HostPlay.Shown(steps[1], Souls).Single());
+            // The skill bought for 10 of them; the tutorial's screen closed at DONE.
+            Assert.Equal("10", HostPlay.Shown(steps[2], Souls).Single());
+            Assert.DoesNotContain("== SCR_Tutorial", steps[2]);
+
+            Assert.DoesNotContain("== SCR_Tutorial", BootTests.Launch(save, "wait 10", "show", "quit"));
+            Application.persistentDataPath = save;
+            user.Init();
+            Assert.Equal(TutorialState.DONE, user.CurrentTutorial);
+        }
+
         /// <summary>A lesson that hides its mask and pointer (a 0.3 s pause) and then ends.</summary>
         class HideMaskLesson : CocTutorial
         {

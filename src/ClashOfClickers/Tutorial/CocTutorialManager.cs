@@ -269,6 +269,12 @@ namespace ClashOfClickers.Tutorial
 			{
 				RunTutorial(UserManager.Instance.CurrentTutorial);
 			}
+			else
+			{
+				// The last free lesson moved the state on to DONE: the tutorial screen shown again
+				// for it closes.
+				EndTutorial();
+			}
 		}
 
 		void RunNextTutorial()
