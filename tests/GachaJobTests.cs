@@ -131,11 +131,11 @@ namespace Game.Tests
         [Fact]
         public void AChestShortOfGoldIsPaidAndGivenAfterTheMoreGoldPopupBuysTheRest()
         {
-            // The gold chest (sheet id 3) shot once costs 300; the player holds 150.
+            // The gold chest (sheet id 1) shot once costs 300; the player holds 150.
             var save = HostPlay.SavePastTheTutorial(gems: 60, stage: 3, user =>
             {
                 user.ModifyResource2(new CocDouble(150) - user.Resource2);
-                user.SetGachaNumShots(3, 1);
+                user.SetGachaNumShots(1, 1);
             });
             const string Cell = "SCR_BuilderShopMain/Canvas/Panel/Scroll/Viewport/Content/Sections/ShopGachaCell(Clone)[2]/";
 
