@@ -202,6 +202,18 @@ namespace Game.Tests
             Assert.Single(user.PendingRewards);
         }
 
+        /// <summary>At stage 7 the prefight's enemy hero card opens its popup, each skill described with its values.</summary>
+        [Fact]
+        public void AnEnemyHerosSkillsShowTheirValues()
+        {
+            string save = HostPlay.SavePastTheTutorial(0, 7);
+            string shown = BootTests.Launch(save, "wait 10", "tap SCR_Popups/Canvas/PopupSpecialOffer(Clone)/_closeControlInput", "wait 1",
+                "tap SCR_BuilderHUD/Canvas/HUDRoot/Fight", "wait 3", "tap SCR_BuilderPrefight/Prefight/Panel/Enemy/HeroCard(Clone)", "wait 2", "show", "quit");
+            const string Skills = "SCR_Popups/Canvas/PopupEnemyHeroInfo(Clone)/Skills/";
+            Assert.Contains(Skills + "Skill1/Description \"+5% speed for all units\"", shown);
+            Assert.Contains(Skills + "Skill2/Description \"Meteor strikes the enemy: 50% to heroes, 10% to units\"", shown);
+        }
+
         [Fact]
         public void ABattleLostCountsTheTryAndPaysNothing()
         {

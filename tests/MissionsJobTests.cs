@@ -140,6 +140,25 @@ namespace Game.Tests
             Assert.Matches(AnyRow + "Claim \\[tap\\]", again[1]);
         }
 
+        /// <summary>
+        /// The tutorial's three missions, complete on a save past the tutorial, stay on their rows
+        /// after the Daily tab and after the panel is reopened; a claim replaces its row.
+        /// </summary>
+        [Fact]
+        public void TheTutorialMissionsKeepTheirRowsUntilClaimed()
+        {
+            string save = HostPlay.SavePastTheTutorial(0, 5);
+            string[] steps = HostPlay.Steps(BootTests.Launch(save, "wait 10", "tap SCR_Popups/Canvas/PopupSpecialOffer(Clone)/_closeControlInput", "wait 1",
+                "tap " + Widget + "_openPanelButton", "wait 2", "tap " + Panel + "Tabs/Daily", "wait 1", "tap " + Panel + "Tabs/Missions", "wait 1", "show", "tap Step/1",
+                "tap " + Panel + "Close", "wait 2", "tap " + Widget + "_openPanelButton", "wait 2", "show", "tap Step/2",
+                "tap " + Row + "Claim", "wait 3", "show", "quit"));
+            int TutorialRows(string step) => System.Text.RegularExpressions.Regex.Matches(step, AnyRow + "_progressText \"1/1\"").Count;
+            Assert.Equal(3, TutorialRows(steps[0]));
+            Assert.Equal(3, TutorialRows(steps[1]));
+            Assert.Equal(2, TutorialRows(steps[2]));
+            Assert.Contains(Gems + "\"5\"", steps[2]);
+        }
+
         /// <summary>The day's deadline passes: the manager's once-a-second check sees it.</summary>
         static void DeadlinePasses()
         {

@@ -78,8 +78,10 @@ namespace Game.Tests
                 "tap SCR_BuilderShopMain/Canvas/Panel/Scroll/Viewport/Content/Sections/ShopGachaCell(Clone)[3]/_payButton", "wait 5", "show", "tap Step/Chest" };
             commands.AddRange(Enumerable.Repeat(new[] { "tap SCR_BuilderGacha/Gacha/Animation/AfterSpin/Continue", "wait 3" }, 8).SelectMany(c => c));
             commands.AddRange(new[] { "tap SCR_BuilderHUDMenu/Canvas/Buttons/Prestige", "wait 3", "tap SCR_BuilderPrestige/Canvas/Panel/General/SkillTree", "wait 3",
-                "tap SCR_BuilderSkillTree/Canvas/Panel/Info/Buy", "wait 3", "show", "quit" });
-            var steps = HostPlay.Steps(BootTests.Launch(save, commands.ToArray()));
+                "tap SCR_BuilderSkillTree/Canvas/Panel/Info/Buy", "wait 3", "show", "tap Step/Close",
+                "tap SCR_BuilderSkillTree/Canvas/Panel/Close", "wait 3", "show", "quit" });
+            var run = BootTests.LaunchWithLog(save, commands.ToArray());
+            var steps = HostPlay.Steps(run);
 
             Assert.Contains("SCR_Tutorial/Canvas/Message/Text \"Your village can start over stronger.\"", steps[0]);
             // The soul chest's cell, pointed at by the lesson, opened the chest without taking the prestige's souls.
@@ -89,6 +91,10 @@ namespace Game.Tests
             // The skill bought for 10 of them; the tutorial's screen closed at DONE.
             Assert.Equal("10", HostPlay.Shown(steps[2], Souls).Single());
             Assert.DoesNotContain("== SCR_Tutorial", steps[2]);
+            // The skill tree's close after the prestige closes it and the prestige panel beneath, with no exception.
+            Assert.DoesNotContain("== SCR_BuilderSkillTree", steps[3]);
+            Assert.DoesNotContain("== SCR_BuilderPrestige", steps[3]);
+            Assert.DoesNotContain("Exception", run);
 
             Assert.DoesNotContain("== SCR_Tutorial", BootTests.Launch(save, "wait 10", "show", "quit"));
             Application.persistentDataPath = save;

@@ -557,10 +557,12 @@ namespace ClashOfClickers.UI
         {
             for (int i = 0; i < _missionRows.Length; i++)
             {
-                // The same search runs for every row. Each match is marked as showing and so drops
-                // out of the next search, which hands waiting tutorial missions to the top rows in
+                // A row keeps the unclaimed tutorial mission already showing at it. Otherwise the
+                // same search runs for every row: each match is marked as showing and so drops out
+                // of the next search, which hands waiting tutorial missions to the top rows in
                 // order. A row falls back to a regular mission only when none is left waiting.
                 TutorialData.Mission mission = TutorialData.Instance.Missions.Find(m =>
+                    m.Showing && m.Position == i && m.CurrentState == Mission.State.Complete) ?? TutorialData.Instance.Missions.Find(m =>
                 {
                     return !m.Showing && m.CurrentState == Mission.State.Complete;
                 });
