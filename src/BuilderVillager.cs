@@ -121,4 +121,9 @@ public class BuilderVillager : BuilderUnits
             }
         }
     }
+
+    private void OnDestroy()
+    {
+        BuilderScreenController.OnTapZone -= OnTapZoneHandler;
+    }
 }
