@@ -35,7 +35,9 @@ namespace ClashOfClickers
             var str = RemoveNotNumericCharacters(number);
             // If parsing fails, ConstructFrom is skipped and the fields keep their default of
             // zero.
-            if (double.TryParse(str.Replace(',', '.'), out output))
+            if (double.TryParse(str.Replace(',', '.'),
+                    System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                    System.Globalization.CultureInfo.InvariantCulture, out output))
                 ConstructFrom(output);
         }
 
@@ -148,7 +150,7 @@ namespace ClashOfClickers
         public CocDouble Round()
         {
             return order <= IntegerMaxOrder
-                ? new CocDouble((int) System.Math.Round(mantissa * System.Math.Pow(10, order)))
+                ? new CocDouble(System.Math.Round(mantissa * System.Math.Pow(10, order)))
                 : new CocDouble((double) mantissa, (int) order);
         }
 
@@ -159,11 +161,12 @@ namespace ClashOfClickers
             // 1.25.
             var copy = Truncate(digit + 1);
             var mulipy = System.Math.Pow(10, digit - 1) * 2;
-            // The fields are set directly without ConstructFrom, so 9.99 rounded this way stays as
-            // mantissa 10.
+            // The fields are scaled directly, then ConstructFrom renormalizes, so 9.99 rounded this
+            // way becomes mantissa 1 at the next order.
             copy.mantissa *= mulipy;
             copy.mantissa = Mathf.Round((float) copy.mantissa);
             copy.mantissa /= mulipy;
+            copy.ConstructFrom(copy.mantissa, copy.order);
             return copy;
         }
 

@@ -16,7 +16,7 @@ namespace ClashOfClickers.MissionSystem
             : base(parameters)
         {
             _allyUnitType = parameters[0];
-            _allyUnitsRate = Single.Parse(parameters[1]);
+            _allyUnitsRate = Single.Parse(parameters[1], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public override bool EventMeetsRestriction(Mission.EventArgs eventArgs)
