@@ -657,6 +657,7 @@ namespace ClashOfClickers.Managers {
 					ModifyXpLevelModifierValue(value);
 					break;
 				case "META_XP_INCREASE_VIDEO":
+					ModifyXpPerVideoModifierValue(value);
 					break;
 				case "META_RES_INCREASE_C1_PASSIVE":
 					ModifyPassiveProductionValue(value, isPlayer);
