@@ -291,15 +291,14 @@ namespace ClashOfClickers.Managers
 			for(int i =0;i < loadAssets.Length;i++)
                 {
 					assetType = (int)loadAssets[i];
-					// Only the screen that first loads an asset is recorded as its dependent;
-					// later screens requesting an already loaded asset are not added.
+					// Every screen requesting an asset is recorded as its dependent.
+					_screenAssetDepencencies[assetType].Add(controller);
 					if(!IsAssetLoaded(loadAssets[i]))
                     {
 						GameObject prefab = Resources.Load(_screenAssetsPaths[assetType]) as GameObject;
 						_screenAssetsLoaded[assetType] = GameObject.Instantiate(prefab);
 						_screenAssetsLoaded[assetType].transform.parent = _rootScreens.transform;
 						_screenAssetsLoaded[assetType].name = prefab.name;
-						_screenAssetDepencencies[assetType].Add(controller);
 						// The instantiated asset's view is handed to the matching assets
 						// controller; CloseScreenAssets clears it again.
 						if (assetType == (int)ScreenAssetType.Collect)
@@ -344,8 +343,8 @@ namespace ClashOfClickers.Managers
 		{
 			// Check if any scene is loaded for each pending async loaded scene
 			List<KeyValuePair<ScreenController, AsyncOperation>> finishedLoadingControllers = null;
-			// Any exception thrown while processing finished loads is swallowed, so the remaining
-			// finished screens in that pass are skipped silently.
+			// Any exception thrown while processing finished loads is logged, and the remaining
+			// finished screens in that pass are skipped.
 			try
 			{
 				foreach (KeyValuePair<ScreenController, AsyncOperation> pair in _asyncLoadingScenes)
@@ -384,8 +383,9 @@ namespace ClashOfClickers.Managers
 				}
 
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				Debug.LogException(e);
             }
 		}
 
