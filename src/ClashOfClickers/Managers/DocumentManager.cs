@@ -594,9 +594,8 @@ namespace ClashOfClickers.Managers
             ReadDataFromCacheWorksheet(jsonNode, "HeroesAscendRequisites", ReadDataBaseHeroesAscendRequisites);
 
             ReadDataFromCacheWorksheet(jsonNode, "IAEnemyUseHeroOptions", ReadDatabaseIAEnemyUseHero);
-            // UnitStats gets its target list passed in and appends without clearing, so reading
-            // again duplicates the rows.
-            ReadDataFromCacheWorksheet(jsonNode, "UnitStats", data => ReadDatabaseUnitStats(data, _unitStats));
+            // UnitStats gets a fresh target list passed in, and the reader appends to it.
+            ReadDataFromCacheWorksheet(jsonNode, "UnitStats", data => ReadDatabaseUnitStats(data, _unitStats = new List<DocUnitStats>()));
             ReadDataFromCacheWorksheet(jsonNode, "Global Parameters", ReadGlobalParameters);
             ReadDataFromCacheWorksheet(jsonNode, "Combo - Totem", ReadDatabaseComboTotem);
             ReadDataFromCacheWorksheet(jsonNode, "Builder Crow Reward", ReadDatabaseBuilderCrowReward);
@@ -712,7 +711,7 @@ namespace ClashOfClickers.Managers
                             else
                             {
                                 float floatNumber;
-                                if (float.TryParse(value, out floatNumber))
+                                if (float.TryParse(value, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out floatNumber))
                                 {
                                     obj.SetValue(_globalParameters, floatNumber, null);
                                 }
@@ -1529,6 +1528,7 @@ namespace ClashOfClickers.Managers
 
         private void ReadDataBaseHeroesAffinity(JsonArray database)
         {
+            _heroesAffinity = new List<List<DocHeroesAffinity>>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
@@ -1562,8 +1562,8 @@ namespace ClashOfClickers.Managers
 
 
                 // The same padding is done per HeroId, so an affinity lookup for a hero with no
-                // rows returns an empty list and not null. Unlike the other readers, this list is
-                // never recreated here, so a second read appends to the existing rows.
+                // rows returns an empty list and not null. The list is recreated at the start of
+                // each read.
                 while (docHeroesAffinity.HeroId >= _heroesAffinity.Count)
                 {
                     _heroesAffinity.Add(new List<DocHeroesAffinity>());
@@ -1576,6 +1576,7 @@ namespace ClashOfClickers.Managers
 
         private void ReadDataBaseHeroesAscendRequisites(JsonArray database)
         {
+            _hereosAscendRequisites = new List<List<DocHeroesAscendRequisites>>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
@@ -1593,8 +1594,8 @@ namespace ClashOfClickers.Managers
                     throw e;
                 }
 
-                // Pads by HeroId like the affinity table. This list is also never reset, so a
-                // second read appends to it.
+                // Pads by HeroId like the affinity table. This list is also reset at the start
+                // of each read.
                 while (docHeroesAscendRequisites.HeroId >= _hereosAscendRequisites.Count)
                 {
                     _hereosAscendRequisites.Add(new List<DocHeroesAscendRequisites>());
@@ -1646,11 +1647,12 @@ namespace ClashOfClickers.Managers
         }
 
         /// <summary>
-        /// Appends without clearing, unlike most readers. Shop, collectible and daily-login tables
-        /// only stay correct if they are loaded once per Init.
+        /// Recreates its list before reading, like most readers, as do the shop, collectible and
+        /// daily-login readers.
         /// </summary>
         private void ReadDatabaseShopGems(JsonArray database)
         {
+            _shopGems = new List<DocShopGems>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
@@ -1697,6 +1699,7 @@ namespace ClashOfClickers.Managers
 
         private void ReadDatabaseShopItems(JsonArray database)
         {
+            _shopItems = new List<DocShopItems>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
@@ -1733,6 +1736,7 @@ namespace ClashOfClickers.Managers
 
         private void ReadDatabaseShopGold(JsonArray database)
         {
+            _shopGold = new List<DocShopGold>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
@@ -1759,6 +1763,7 @@ namespace ClashOfClickers.Managers
         // So you could have extra data here that you don't need.
         private void ReadDatabaseShopSections(JsonArray database)
         {
+            _shopSections = new List<DocShopSection>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
@@ -1781,6 +1786,7 @@ namespace ClashOfClickers.Managers
 
         private void ReadDatabaseCollectibles(JsonArray database)
         {
+            _collectibles = new List<DocCollectible>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
@@ -1803,6 +1809,7 @@ namespace ClashOfClickers.Managers
 
         private void ReadDatabaseCollectiblesRarities(JsonArray database)
         {
+            _collectiblesRarities = new List<DocCollectibleRarity>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
@@ -1854,6 +1861,7 @@ namespace ClashOfClickers.Managers
 
         private void ReadDatabaseDailyLoginRewards(JsonArray database)
         {
+            _dailyLoginRewards = new List<DocOfferingDailyLogin>();
             JsonNode jsonNode;
             for (int j = 0; j < database.Count; j++)
             {
