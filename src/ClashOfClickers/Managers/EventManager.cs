@@ -120,9 +120,8 @@ namespace ClashOfClickers.Managers
                     }
                 }
                 
-                // Assumes at least one active, unlocked offer has a start date; otherwise
-                // nextPendingOfferStart is null and .Value throws.
-                runningEnd = runningEnd > nextPendingOfferStart.Value ? runningEnd : nextPendingOfferStart.Value;
+                // When no active, unlocked offer has a start date, runningEnd is kept as it is.
+                runningEnd = nextPendingOfferStart == null || runningEnd > nextPendingOfferStart.Value ? runningEnd : nextPendingOfferStart.Value;
             }
 
             return runningEnd;
