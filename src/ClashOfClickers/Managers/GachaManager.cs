@@ -666,15 +666,20 @@ namespace ClashOfClickers.Managers
 		private void NotifyGachaAvailability(int gachaIndex, bool isAvailable)
 		{
 			GachaAvailabilityChangeEventArgs e = new GachaAvailabilityChangeEventArgs(isAvailable, gachaIndex);
-			// This is invoked without a null check, so it throws if nothing is subscribed when a
-			// change is detected.
-			OnGachaAvailabilityChange(this, e);
+			// Nothing is raised when no handler is subscribed at the time a change is detected.
+			if (OnGachaAvailabilityChange != null)
+			{
+				OnGachaAvailabilityChange(this, e);
+			}
 		}
 
 		private void NotifyGachaAffordability(int gachaIndex, bool isAvailable)
 		{
 			GachaAvailabilityChangeEventArgs e = new GachaAvailabilityChangeEventArgs(isAvailable, gachaIndex);
-			OnGachaAffordabilityChange(this, e);
+			if (OnGachaAffordabilityChange != null)
+			{
+				OnGachaAffordabilityChange(this, e);
+			}
 		}
 
 		private void NotifyGachaRewardGiven(DocGachaReward reward)
