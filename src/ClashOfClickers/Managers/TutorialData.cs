@@ -124,17 +124,18 @@ namespace ClashOfClickers.Managers {
 
         /// <summary>
         /// Lazily creates the saved state array sized to Missions.Length with every entry Complete,
-        /// so tutorial missions start claimable. A saved array shorter than Missions is not
-        /// resized, so adding missions later can index past its end.
+        /// so tutorial missions start claimable. A saved array shorter than Missions is extended,
+        /// keeping its entries and marking the added ones Complete.
         /// </summary>
         public MissionSystem.Mission.State GetMissionState(Mission mission) {
             // The index in Missions is the key into the saved state array, so reordering Missions
             // remaps which saved state belongs to which mission.
             int i = Missions.IndexOf(mission);
-            if(UserManager.Instance.TutorialMissionsState == null) {
+            var saved = UserManager.Instance.TutorialMissionsState;
+            if(saved == null || saved.Length < Missions.Length) {
                 UserManager.Instance.TutorialMissionsState = new MissionSystem.Mission.State[Missions.Length];
                 for(int j = 0; j < UserManager.Instance.TutorialMissionsState.Length; j++) {
-                    UserManager.Instance.TutorialMissionsState[j] = MissionSystem.Mission.State.Complete;
+                    UserManager.Instance.TutorialMissionsState[j] = saved != null && j < saved.Length ? saved[j] : MissionSystem.Mission.State.Complete;
                 }
             }
             return UserManager.Instance.TutorialMissionsState[i];
