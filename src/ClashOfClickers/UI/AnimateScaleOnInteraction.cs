@@ -69,6 +69,7 @@ namespace ClashOfClickers.UI
             if (_graphic != null && Singleton<TweenManager>.Instance != null)
             {
                 Singleton<TweenManager>.Instance.TryStopScaleCurve(_graphic);
+                _graphic.transform.localScale = _scaleFactor;
             }
 
             _controlInput.OnInputDownEvent -= OnInputDownEventHandler;
