@@ -437,9 +437,9 @@ namespace ClashOfClickers.UI
         /// <summary>
         /// Runs once per frame until powerupWaitState returns to NONE. Only one instance runs at a
         /// time, because StartPowerupUseMode stops the previous coroutine before it starts a new
-        /// one. Some exits happen outside this loop: EndGame and DeadAllyHandler hide the cursor
-        /// and cancel areas without resetting the state, so the loop keeps polling until something
-        /// else sets it back to NONE.
+        /// one. Some exits happen outside this loop: EndGame hides the cursor and cancel areas
+        /// without resetting the state, so the loop keeps polling until something else sets it
+        /// back to NONE.
         /// </summary>
         private IEnumerator PowerupWaitInputCoroutine(int deckInd, ControlInput cancelPowerup)
         {
@@ -758,6 +758,7 @@ namespace ClashOfClickers.UI
                     _battleHUDScreenView.PowerupCancelControlInput1.gameObject.SetActive(false);
                     _battleHUDScreenView.PowerupCancelControlInput2.gameObject.SetActive(false);
                     _battleHUDScreenView.PowerupCancelControlInput3.gameObject.SetActive(false);
+                    powerupWaitState = PowerupWaitState.NONE;
                 }
             }
         }
