@@ -89,7 +89,9 @@ namespace ClashOfClickers.UI
 		{
 			// The set is switched only when showing, so a later hide acts on the same set that was
 			// shown.
-			if(show) _currentPowerupMask = onlyDefensiveArea ? _resurrectionPowerupModeSprite : _powerupModeSprite;
+			SpriteRenderer[] nextMask = onlyDefensiveArea ? _resurrectionPowerupModeSprite : _powerupModeSprite;
+			if(show && _currentPowerupMask != nextMask) ShowMaskGameobject(false);
+			if(show) _currentPowerupMask = nextMask;
 
 			if (animate) 
 			{
@@ -99,6 +101,13 @@ namespace ClashOfClickers.UI
 			} 
 			else 
 			{
+				if(_showPowerupModeCoroutine != null) StopCoroutine(_showPowerupModeCoroutine);
+				if(show)
+				{
+					Color color = _currentPowerupMask[0].color;
+					color.a = _powerupModeSpriteMaxAlpha;
+					SetMaskColor(color);
+				}
 				ShowMaskGameobject(show);
 			}
 		}
