@@ -502,6 +502,7 @@ namespace ClashOfClickers.UI
             // leaves, because timer can step past duration without t ever reaching 1.
             _animBarAbsoluteFill = fillAmount + toLevel;
             _animBarCurrentLevel = (int)_animBarAbsoluteFill;
+            nextLevelExperienceNeeded = Singleton<EconomyManager>.Instance.CalculateExperiencePointsThresholdForLevelAndRank(_animBarCurrentLevel, heroSim.Rank);
             // At the rarity's level cap, the bar is forced full and the max-level label is shown
             // instead of an experience ratio.
             if (_animBarCurrentLevel == GlobalConstants.NumLevelsInRarity[heroSim.Rank])
