@@ -198,7 +198,7 @@ namespace ClashOfClickers.UI
 		private void SetStatImprovement(AnimatedText improvementLabel, int previousStat, int currentStat, float lerpValue)
 		{
 			// Shows only the gain: previous 100 and current 130 at lerp 0.5 give "+15".
-			int lerpImprovement = (int)((currentStat - previousStat) * lerpValue);
+			int lerpImprovement = (int)((currentStat - previousStat) * Mathf.Clamp01(lerpValue));
 			improvementLabel.Text = string.Format(StatImprovementFormat, lerpImprovement);
 		}
 
@@ -214,8 +214,8 @@ namespace ClashOfClickers.UI
 			_level.StartCountingUp();
 			_levelImprovement.StartCountingUp();
 
-			// The last frame can push lerpValue past 1, so the label may briefly show a value past
-			// the target; this is not clamped. A duration of 0 skips the loop and leaves the start
+			// The last frame can push lerpValue past 1; the labels clamp it so they stop at
+			// the target. A duration of 0 skips the loop and leaves the start
 			// values shown.
 			while (time < _statsCountAnimationDuration)
 			{
