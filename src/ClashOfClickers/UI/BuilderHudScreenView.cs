@@ -460,8 +460,12 @@ namespace ClashOfClickers.UI
             else
             {
                 // This takes the first slot whose BoosterId is -1. If every slot is taken, it
-                // yields null and the calls below fail.
+                // yields null and the offering is not shown.
                 offeringTimer = GetFreeOfferingTimer();
+            }
+            if (offeringTimer == null)
+            {
+                return;
             }
             offeringTimer.ConfigOffering(boosterId, offeringValue, dealer);
             offeringTimer.Show();
