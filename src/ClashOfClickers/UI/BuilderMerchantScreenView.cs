@@ -251,8 +251,8 @@ namespace ClashOfClickers.UI
 			{
 				MerchantCellControl merchantCell;
 
-				// A null entry, such as a destroyed cell, is never overwritten. A new cell is
-				// appended instead.
+				// A null entry, such as a destroyed cell, is replaced in place by a new cell. Past
+				// the list end, a new cell is appended.
 				if (i < _merchantCells.Count && _merchantCells[i] != null)
 				{
 					merchantCell = _merchantCells[i];
@@ -261,7 +261,14 @@ namespace ClashOfClickers.UI
 				else
 				{
 					merchantCell = Instantiate(_merchantCellPrefab);
-					_merchantCells.Add(merchantCell);
+					if (i < _merchantCells.Count)
+					{
+						_merchantCells[i] = merchantCell;
+					}
+					else
+					{
+						_merchantCells.Add(merchantCell);
+					}
 				}
 
 				merchantCell.Configure(i, OfferingManager.Instance.OfferingMerchant.GetPendingOffer(i), UserManager.Instance.PendingMerchantOfferings[i], _onCellClickAction, _onCellRemoveAction, _merchantScrollRect);
@@ -282,7 +289,7 @@ namespace ClashOfClickers.UI
 				{
 					if (animateFirstCell)
 					{
-						_merchantCells[0].Animator.Play(null, null, true);
+						merchantCell.Animator.Play(null, null, true);
 					}
 				}
 				
@@ -313,7 +320,10 @@ namespace ClashOfClickers.UI
 
 			for (int c = numCells; c < _merchantCells.Count; c++)
 			{
-				_merchantCells[c].gameObject.SetActive(false);
+				if (_merchantCells[c] != null)
+				{
+					_merchantCells[c].gameObject.SetActive(false);
+				}
 			}
 
 			yield return null;
