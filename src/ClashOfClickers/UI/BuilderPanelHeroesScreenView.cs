@@ -94,6 +94,7 @@ namespace ClashOfClickers.UI
 
         private int _currentPage;
         private bool _cardsInitialized;
+        private bool _scrollCardsReady;
 
 
         #region Properties
@@ -128,6 +129,7 @@ namespace ClashOfClickers.UI
                          CocInfiniteScroll.ItemConfigurer itemConfigure, bool cascade = true)
         {
             _cardsInitialized = false;
+            _scrollCardsReady = false;
 
             _currentPage = 0;
 
@@ -343,6 +345,7 @@ namespace ClashOfClickers.UI
             if (OnHeroesCascadeInitFinished != null)
             {
                 _cardsInitialized = true;
+                _scrollCardsReady = true;
                 OnHeroesCascadeInitFinished();
             }
         }
@@ -414,6 +417,8 @@ namespace ClashOfClickers.UI
                     }
                 }
             }
+
+            _cardsInitialized = _scrollCardsReady;
 
             yield return null;
         }
