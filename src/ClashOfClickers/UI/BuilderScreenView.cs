@@ -202,6 +202,29 @@ namespace ClashOfClickers.UI
             }
         }
 
+        private void OnEnable()
+        {
+            if (_startAnimatedTempleChange)
+            {
+                StartTempleAnimation(_animatedTempleIndex);
+                _startAnimatedTempleChange = false;
+            }
+        }
+
+        private void OnDisable()
+        {
+            // A running temple animation stops with the object, so its state is restored and the
+            // animation is replayed when the object is enabled again.
+            if (_animatedTempleChanging)
+            {
+                _animatedTempleChanging = false;
+                _templeAnimationCoroutine = null;
+                if (_templeRenderers != null)
+                    SetTempleMaterial(_templeDefaultMaterial);
+                _startAnimatedTempleChange = true;
+            }
+        }
+
         #endregion
 
         #region PUBLIC METHODS
@@ -251,7 +274,7 @@ namespace ClashOfClickers.UI
             }
 
             // Coroutines cannot start on an inactive object, so the request is deferred and
-            // replayed in Start.
+            // replayed in OnEnable.
             if (gameObject.activeInHierarchy)
             {
                 StartTempleAnimation(stage);
@@ -450,6 +473,7 @@ namespace ClashOfClickers.UI
         #region PRIVATE METHODS
         private void StartTempleAnimation(int stage)
         {
+            _animatedTempleIndex = stage;
             _templeAnimationCoroutine = StartCoroutine(TempleAnimationCoroutine(stage));
         }
         #endregion
@@ -495,8 +519,8 @@ namespace ClashOfClickers.UI
                 timer += Time.deltaTime;
             }
 
-            // The default material is restored only when the loop finishes. If the coroutine is
-            // stopped midway, the animation material stays on the temple.
+            // The default material is restored when the loop finishes, or by OnDisable if the
+            // object is disabled midway.
             SetTempleMaterial(_templeDefaultMaterial);
             _animatedTempleChanging = false;
         }
