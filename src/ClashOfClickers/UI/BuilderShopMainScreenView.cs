@@ -111,9 +111,8 @@ namespace ClashOfClickers.UI
         {
             Canvas.ForceUpdateCanvases();
             ShopSection section = _shop.GetSectionWithId(sectionId);
-            // The normalized direction means the target is at most one world unit from the current
-            // position per call, not the section itself.
-            Vector3 direction = (_shop.RectTransform.position - section.RectTransform.position).normalized;
+            // The full offset moves the shop so the section lands where the shop currently sits.
+            Vector3 direction = _shop.RectTransform.position - section.RectTransform.position;
             Vector3 newPosition = _shop.RectTransform.position + direction;
             // x and z are forced to 0, so the shop moves only vertically.
             newPosition = new Vector3(0.0f, newPosition.y, 0.0f);
