@@ -143,12 +143,11 @@ namespace ClashOfClickers.UI
 			}
 			else
 			{
+				// Counted in full before any Play because Play can call back synchronously when an
+				// animation has nothing to tween.
+				_runningAnimations = _currentAnimationsList.Count;
 				for (int i = 0; i < _currentAnimationsList.Count; i++)
 				{
-					// Incremented before Play because Play can call back synchronously when an
-					// animation has nothing to tween.
-					_runningAnimations++;
-
 					if (_looping)
 					{
 						_currentAnimationsList[i].Play(AnimationLoopFinished, useRotations);
