@@ -106,8 +106,8 @@ namespace ClashOfClickers.UI
 
         public void MoveToTop()
         {
-            _currentFirstVisibleRow = 0;
             _contentRectTransform.anchoredPosition = new Vector2(_contentRectTransform.anchoredPosition.x, GetPosYFromRow(0));
+            OnScrollRectValueChanged(_scrollRect.normalizedPosition);
             RefreshItems();
         }
 
@@ -267,7 +267,7 @@ namespace ClashOfClickers.UI
                         // True means the row is already placed from the previous window; only rows
                         // newly entering the window are moved and reconfigured.
                         bool outOfBounds = i >= _currentFirstVisibleRow && i < _currentFirstVisibleRow + _numRows;
-                        if (i < _maxRows && !outOfBounds)
+                        if (i < _maxRows && !outOfBounds && i % _numRows * _numCols + j < _itemsList.Count)
                         { 
                             // Row i lives in pool slot i mod _numRows; with 6 pool rows, row 8
                             // reuses the cells of row 2.
@@ -346,7 +346,7 @@ namespace ClashOfClickers.UI
             float leftMargin = 0;
             if (_centerItems)
             {
-                Vector2 scrollSize = _scrollRectTransform.sizeDelta;
+                Vector2 scrollSize = _scrollRectTransform.rect.size;
                 // Centres the whole grid horizontally; with a 600 wide view, 3 cells of 180 and
                 // spacing 10, the margin is 300 - 280 = 20.
                 leftMargin = scrollSize.x / 2f - (_numCols * _cellSize.x + (_numCols - 1) * _cellSpacing.x) / 2f;

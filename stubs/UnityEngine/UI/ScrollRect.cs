@@ -79,7 +79,7 @@ namespace UnityEngine.UI
 
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 
-        Vector2 normalizedPosition => new Vector2(GetNormalized(0), GetNormalized(1));
+        public Vector2 normalizedPosition => new Vector2(GetNormalized(0), GetNormalized(1));
 
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) { }
 
