@@ -100,12 +100,12 @@ namespace ClashOfClickers.UI
 				else
 				{
 					PanelState = State.Opening;
+					// All counted before any Play since an animation with nothing to tween finishes
+					// inside Play; counting one at a time would reach zero early and fire more than
+					// once.
+					_runningInAnimations = _inAnimations.Count;
 					for (int i = 0; i < _inAnimations.Count; i++)
 					{
-						// Counted before Play since an animation with nothing to tween finishes
-						// inside Play; counting after would reach zero early and fire more than
-						// once.
-						_runningInAnimations++;
 						_inAnimations[i].Play(AnimationInFinished, useRotations);
 					}
 				}
@@ -129,9 +129,9 @@ namespace ClashOfClickers.UI
 					// The object is not deactivated here; hiding it is left to the caller's
 					// callback.
 					PanelState = State.Closing;
+					_runningOutAnimations = _outAnimations.Count;
 					for (int i = 0; i < _outAnimations.Count; i++)
 					{
-						_runningOutAnimations++;
 						_outAnimations[i].Play(AnimationOutFinished);
 					}
 				}
