@@ -79,6 +79,7 @@ public class HorgrController : MonoBehaviour
 	private int _lastRunesCount;
 	private int _lastColorCount;
 	private bool _startCoroutinesOnEnable;
+	private Coroutine _totemSpritesAnimation;
 
 	private List<int> _totemIndexesAvailable;
 
@@ -173,9 +174,10 @@ public class HorgrController : MonoBehaviour
 	public void AddRunes(int level)
 	{
 		// Combo level 1 maps to the first rune sound; higher levels clamp to the last. The looped
-		// sound is switched only when the index changes, avoiding a restart every call.
+		// sound is switched when the index changes, or started when it is not playing (a first
+		// combo, or after a fade or stop), avoiding a restart every call.
 		int index = Mathf.Clamp(level - 1, 0, Sounds.ComboRunes.Length - 1);
-		if (_lastPlayedAudio != index)
+		if (_lastPlayedAudio != index || !Sounds.ComboRunes[index].AudioSource.isPlaying)
 		{
 			AudioManager.Instance.StopAudio(Sounds.ComboRunes[_lastPlayedAudio]);
 			AudioManager.Instance.PlayAudio(Sounds.ComboRunes[index], true, 1f, 0f);
@@ -362,7 +364,8 @@ public class HorgrController : MonoBehaviour
 			// has changed since it was last shown.
 			if (_lastRunesCount != newRunesCount || _lastColorCount != newColorCount)
 			{
-				StartCoroutine(UpdateTotemSpritesAnimated(newRunesCount, newColorCount));
+				if (_totemSpritesAnimation != null) { StopCoroutine(_totemSpritesAnimation); UpdateTotemSprites(true); UpdateHorgrAnimationSpritesColor(); }
+				_totemSpritesAnimation = StartCoroutine(UpdateTotemSpritesAnimated(newRunesCount, newColorCount));
 			}
 		}
 	}
