@@ -387,10 +387,9 @@ namespace ClashOfClickers.UI
 
         public static void CloseAllPopUps()
         {
-            _closeAll = true;
-
             if (_popupsStack.Count > 0)
             {
+                _closeAll = true;
                 _popupsStack.Peek().Show(false);
             }
         }
@@ -447,11 +446,15 @@ namespace ClashOfClickers.UI
                 // creates a new one from the prefab.
                 popup.OnClosePopup -= OnClosePopup;
                 _currentPopups.Remove(popupType);
-                // A popup is popped only when it is on top of the stack. A popup that closes from
-                // lower down leaves the stack as it is.
+                // A popup on top of the stack is popped. A popup that closes from lower down is
+                // taken out of the stack while the others keep their order.
                 if (_popupsStack.Count > 0 && _popupsStack.Peek() == sender)
                 {
                     _popupsStack.Pop();
+                }
+                else if (_popupsStack.Contains(sender))
+                {
+                    RemoveFromStack(sender);
                 }
 
                 // Matches the StackScene that was done when the popup was pushed. It also runs for
@@ -481,6 +484,14 @@ namespace ClashOfClickers.UI
             OnPopUpClosed();
         }
 
+        private static void RemoveFromStack(CocPopup popup)
+        {
+            var kept = new List<CocPopup>(_popupsStack);
+            kept.Remove(popup);
+            kept.Reverse();
+            _popupsStack = new Stack<CocPopup>(kept);
+        }
+
         private static void AddPopupToPendingQueue(CocPopup popupPrefab)
         {
             // The same prefab is queued at most once, so repeated requests while the screen is
@@ -497,11 +508,11 @@ namespace ClashOfClickers.UI
 
         private static void OpenPendingPopup()
         {
-            // Showing the popup first and then removing it matters. If it still cannot open,
-            // GetAndShowPopup adds it again, which does nothing because it is still listed, and
-            // the Remove then drops it for good.
-            PopupsScreenController.GetAndShowPopup(_pendingPopups[0]);
-            _pendingPopups.Remove(_pendingPopups[0]);
+            // Removing the popup first and then showing it matters. If it still cannot open,
+            // GetAndShowPopup adds it again, so it keeps waiting in the pending list.
+            var pendingPopup = _pendingPopups[0];
+            _pendingPopups.Remove(pendingPopup);
+            PopupsScreenController.GetAndShowPopup(pendingPopup);
         }
 
         private static bool CanOpenPopup(System.Type popupType)
