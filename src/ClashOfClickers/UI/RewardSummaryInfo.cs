@@ -56,6 +56,8 @@ namespace ClashOfClickers.UI
         public void Configure(DocGachaReward reward, float boosterDelay)
         {
 			gameObject.SetActive(true);
+			StopAllCoroutines();
+			_boosterGameObject.SetActive(false);
 			ConfigureWidgets((GachaManager.GachaRewardType)reward.Type);
 
 			if (reward.Type == (int)GachaManager.GachaRewardType.HERO)
@@ -66,9 +68,9 @@ namespace ClashOfClickers.UI
 					// shows x7, since 7.5 is truncated to 7.
 					int bonusRewardValue = (int)(reward.Count.ToInt() * (1 + BoosterManager.Instance.GetBonusValue(DocBooster.EnumType.ExtraHeroCards)));
 					_boosterAmount.text = string.Format(RewardAmountFormat, bonusRewardValue.ToString());
-					// The booster amount is only ever switched on, never off, here. If a reused
-					// entry was set up for a non-boosted reward it may still show the earlier
-					// booster, because only Init hides it.
+					// The booster amount is switched on here after the delay. It is hidden at the
+					// start of Configure, so a reused entry set up for a non-boosted reward does
+					// not show the earlier booster.
 					StartCoroutine(ActivateBoosterAnim(boosterDelay));
 				}
 
