@@ -52,6 +52,8 @@ namespace ClashOfClickers.UI
 
         [SerializeField] private GameObject[] _separatorsGameObjects;
 
+        private readonly List<ShopSpecialOfferSlotControl> _createdSlots = new List<ShopSpecialOfferSlotControl>();
+
         #endregion Special Offer Items
 
         #region Special Offer Styles
@@ -220,6 +222,13 @@ namespace ClashOfClickers.UI
             var itemsTypes  = new[] { _offerDoc.Item1Type, _offerDoc.Item2Type, _offerDoc.Item3Type };
             var itemsIDs    = new[] { _offerDoc.Item1Id, _offerDoc.Item2Id, _offerDoc.Item3Id };
 
+            foreach (var createdSlot in _createdSlots)
+            {
+                if (createdSlot != null)
+                    Destroy(createdSlot.gameObject);
+            }
+            _createdSlots.Clear();
+
 
             // Slot i shows item i; parents beyond the three item fields, or typed "None", are
             // hidden. Unknown types stay visible but empty.
@@ -234,8 +243,8 @@ namespace ClashOfClickers.UI
                     if (itemsTypes[i] == "Gacha")
                     {
                         var gachaDoc = EconomyManager.Instance.GetGacha(itemsIDs[i]);
-                        // New slots are instantiated on every call, so reconfiguring the same card
-                        // adds more slot objects under each parent.
+                        // Slots from a previous call are destroyed above before new ones are
+                        // instantiated.
                         InstantiateAndConfigureSlot(_itemChestSlotReference, _itemsParentsTransform[i],
                         GachaManager.Instance.ChestPieces[gachaDoc.IconIndex].BottomChestPiece,
                         TextsInGameData.Instance.GetShopGachaName(gachaDoc.LocName),
@@ -309,6 +318,7 @@ namespace ClashOfClickers.UI
             (slot.transform as RectTransform).localRotation = Quaternion.identity;
 
             slot.Configure(sprite, text, spriteSecondary);
+            _createdSlots.Add(slot);
         }
 
         private void UpdateCallToAction()
