@@ -835,7 +835,10 @@ public abstract class Fighter : MonoBehaviour
         {
             // This clears the target, so a fighter whose target ends the fight goes looking for
             // another one.
-            EndAttack();
+            if (_attackerAimed == null || _attackerAimed == sender)
+            {
+                EndAttack();
+            }
             RemoveAttacker(sender);
         }
     }
