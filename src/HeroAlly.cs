@@ -98,10 +98,11 @@ public sealed class HeroAlly : Hero
 
         _defenseModifier = EconomyManager.GlobalParameters.DefenseModifier;
 
-        // Max hp leaves out the _heroData.Hp factor that _initialHP includes, so the two can
-        // differ.
+        // Max hp takes the same life modifier as the starting hp but leaves out the _heroData.Hp
+        // factor, so _hp / _maxHp is the fraction of life that SetPersistentLife stores.
         _maxHp = unitStats.Hp *
-            EconomyManager.Instance.GetDocTierHeroes(_heroData.Rank, docHero.Id, _heroData.Level).Health;
+            EconomyManager.Instance.GetDocTierHeroes(_heroData.Rank, docHero.Id, _heroData.Level).Health *
+            (1.0f + BehaviourModifiersManager.Instance.LifePlayerHeroesModifierValue);
 
         _currentState = AIManager.Instance.SearchingState;
 

@@ -107,9 +107,8 @@ public sealed class HeroEnemy : Hero
         _damageModifier = EconomyManager.GlobalParameters.DamageModifier;
         _defenseModifier = EconomyManager.GlobalParameters.DefenseModifier;
 
-        // Max HP has no life modifier, so the starting HP can exceed it until a clamp in the
-        // modifier handler.
-        _maxHp = heroStats.Hp * EconomyManager.Instance.GetDocTierHeroes(rang, HeroType, level).Health;
+        // Max HP includes the life modifier, so the starting HP is full life.
+        _maxHp = _hp;
         _currentState = AIManager.Instance.SearchingState;
         InitRarityGraphics(rang);
     }
