@@ -124,7 +124,7 @@ public class NotificationElement : MonoBehaviour
     private void CheckTweens()
     {
         _remainActiveTweens--;
-        if (_remainActiveTweens < 1)
+        if (_remainActiveTweens == 0)
         {
             ReleaseNotification();
         }
@@ -135,6 +135,12 @@ public class NotificationElement : MonoBehaviour
         // Removing the listener first keeps a later release of all notifications from releasing
         // this element again after it is back in the pool.
         RemoveListeners();
+        // Stopping a tween runs its finish callback, CheckTweens; the count is cleared first so
+        // those calls take it below zero and do not release this element a second time.
+        _remainActiveTweens = 0;
+        Singleton<TweenManager>.Instance.TryStopPositionCurve(_graphicParent);
+        Singleton<TweenManager>.Instance.TryStopCanvasGroupAlphaCurve(_canvasGroup);
+        Singleton<TweenManager>.Instance.TryStopScaleCurve(_graphicParent);
         transform.SetParent(_restoreParent);
         _notificationSpawnManager.ReleaseNotification(_poolSelfReference);
     }
