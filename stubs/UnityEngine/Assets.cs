@@ -14,6 +14,7 @@ namespace UnityEngine
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public static Texture2D whiteTexture { get; } = new Texture2D(4, 4);
     }
 
     public class Sprite : Object

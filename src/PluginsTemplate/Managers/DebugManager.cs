@@ -82,6 +82,11 @@ namespace PluginsTemplate.Managers
 		{
 			// GUI.backgroundColor is global, so it is restored after the box to leave later GUI
 			// calls unchanged.
+			if (textureStyle == null)
+			{
+				backgroundTexture = Texture2D.whiteTexture;
+				textureStyle = new GUIStyle { normal = new GUIStyleState { background = backgroundTexture } };
+			}
 			var backgroundColor = GUI.backgroundColor;
 			GUI.backgroundColor = color;
 			GUI.Box(position, content ?? GUIContent.none, textureStyle);
