@@ -54,10 +54,9 @@ public class ShakeEffect : MonoBehaviour
         // _shakeTime grows only inside MovementCoroutine, so the last hop can run past Duration.
         while (_shakeTime < parameters.Duration)
         {
-            // Only x and y are randomised. Offsets are measured from the parent's origin, not from
-            // _originalPosition.
-            _target.x = UnityEngine.Random.Range(-parameters.MaxHorizontalMovement, parameters.MaxHorizontalMovement);
-            _target.y = UnityEngine.Random.Range(-parameters.MaxVerticalMovement, parameters.MaxVerticalMovement);
+            // Only x and y are randomised. Offsets are measured from _originalPosition.
+            _target.x = _originalPosition.x + UnityEngine.Random.Range(-parameters.MaxHorizontalMovement, parameters.MaxHorizontalMovement);
+            _target.y = _originalPosition.y + UnityEngine.Random.Range(-parameters.MaxVerticalMovement, parameters.MaxVerticalMovement);
             
             // Every hop moves at the same speed. For example, a 0.5 distance at speed 2 takes 0.25
             // s.
