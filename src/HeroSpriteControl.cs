@@ -101,8 +101,9 @@ public class HeroSpriteControl : SpriteControl
         }
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         // Glow setters do nothing without a cached renderer, so the reset only runs when a cache
         // exists.
         if (_cachedDragonBoneSlots != null)

@@ -41,6 +41,15 @@ public class SpriteControl : MonoBehaviour
 		Init();
 	}
 
+	protected virtual void OnDestroy()
+	{
+		if (Singleton<GameBattleManager>.Instance != null)
+		{
+			Singleton<GameBattleManager>.Instance.OnPause -= OnPauseEventHandler;
+			Singleton<GameBattleManager>.Instance.OnUnpause -= OnUnpauseEventHandler;
+		}
+	}
+
 	private void Init()
 	{
 		_spriteRenderer = GetComponent<SpriteRenderer>();
