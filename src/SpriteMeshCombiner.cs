@@ -61,6 +61,7 @@ public class SpriteMeshCombiner : MonoBehaviour
 
         foreach (var renderer in _childrenRenderers)
         {
+            if (renderer == null) continue;
             foreach (var s in renderer.sprite.uv) _uvList.Add(s);
             // Indices are shifted by the vertices already added. Each sprite's triangles then
             // point at its own vertices inside the merged arrays.
