@@ -331,8 +331,7 @@ namespace TaldeNor.Debug
 		}
 		
 		/// <summary>
-		/// indexStart is used twice: the loop starts at it, and then it skips the first indexStart
-		/// matches. With indexStart 2, entries 2 and 3 are skipped even when they match. Only the
+		/// The loop starts at indexStart and returns every matching entry up to indexEnd. Only the
 		/// channels of returned entries that are registered get added to the channels map.
 		/// </summary>
 		public static List<LogEntry> GetLogEntries(int indexStart, int indexEnd, bool includeNormal, bool includeWarnings,
@@ -348,7 +347,6 @@ namespace TaldeNor.Debug
 				return result;
 			}
 
-			int n = 0;
 			for (int i = indexStart; i < s_logEntries.Count && i <= indexEnd; ++i)
 			{
 				if ((s_logEntries[i].LogType == LogType.Log && includeNormal) ||
@@ -369,15 +367,11 @@ namespace TaldeNor.Debug
 
 					if (exclude == false)
 					{
-						++n;
-						if (n > indexStart)
+						result.Add(s_logEntries[i]);
+						if (channels.ContainsKey(s_logEntries[i].Channel) == false &&
+						    s_channels.ContainsKey(s_logEntries[i].Channel))
 						{
-							result.Add(s_logEntries[i]);
-							if (channels.ContainsKey(s_logEntries[i].Channel) == false &&
-							    s_channels.ContainsKey(s_logEntries[i].Channel))
-							{
-								channels.Add(s_logEntries[i].Channel, s_channels[s_logEntries[i].Channel]);
-							}
+							channels.Add(s_logEntries[i].Channel, s_channels[s_logEntries[i].Channel]);
 						}
 					}
 				}
