@@ -45,16 +45,19 @@ namespace TaldeNor.DesignPatterns
 			}
 
 			s_instance = this as T;
+			s_isDestroyed = false;
 		}
 
 		/// <summary>
-		/// After any instance is destroyed, Instance returns null for the rest of the run, even if
-		/// a new one wakes.
+		/// After the current instance is destroyed, Instance returns null until a new one wakes.
 		/// </summary>
 		private void OnDestroy()
 		{
-			s_instance = null;
-			s_isDestroyed = true;
+			if (s_instance == this as T)
+			{
+				s_instance = null;
+				s_isDestroyed = true;
+			}
 		}
 	}
 }

@@ -12,8 +12,8 @@ namespace AlleTro.Analytics.DesignPatterns
         {
             get
             {
-                // s_isDestroyed is never cleared, so after the first OnDestroy every access logs
-                // and returns null.
+                // After the current instance is destroyed, every access logs and returns null
+                // until a new one wakes.
                 if (s_isDestroyed)
                 {
                     Debug.LogError($"Error -> Trying to access to singleton type {(typeof(T))} after have been destroyed");
@@ -39,12 +39,16 @@ namespace AlleTro.Analytics.DesignPatterns
                 Debug.LogError($"Error -> One or more instance exists: {GetType().Name}");
             }
             s_instance = this as T;
+            s_isDestroyed = false;
         }
 
         private void OnDestroy()
         {
-            s_instance = null;
-            s_isDestroyed = true;
+            if (s_instance == this as T)
+            {
+                s_instance = null;
+                s_isDestroyed = true;
+            }
         }
     }
 }
