@@ -107,8 +107,8 @@ namespace TaldeNor.Instancing
 			if (_arrayFinal != null)
 			{
 				// The array cast only works when the stored array's runtime type is compatible
-				// with T[]. Otherwise it returns null.
-				return _arrayFinal as T[];
+				// with T[]. Otherwise the elements of type T are copied into a new array.
+				return _arrayFinal as T[] ?? _arrayFinal.OfType<T>().ToArray();
 			}
 
 			if (_request != null)
