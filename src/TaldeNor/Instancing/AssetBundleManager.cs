@@ -255,8 +255,11 @@ namespace TaldeNor.Instancing
 
             if (_assetsBundlesRef.TryGetValue(assetBundleName, out bundle))
             {
-                // Expects a loaded bundle; the reference is not checked for null before unloading.
-                bundle.AssetBundle.Unload(allObjects);
+                // A bundle that is not loaded is left as it is.
+                if (bundle.AssetBundle != null)
+                {
+                    bundle.AssetBundle.Unload(allObjects);
+                }
                 bundle.AssetBundle = null;
             }
         }
@@ -271,9 +274,24 @@ namespace TaldeNor.Instancing
 
             if (_assetsBundlesRef.TryGetValue(assetBundleName, out bundle))
             {
-                bundle.AssetBundle.Unload(unloadAllObjects);
+                if (bundle.AssetBundle != null)
+                {
+                    bundle.AssetBundle.Unload(unloadAllObjects);
+                }
                 bundle.AssetBundle = null;
                 _assetsBundlesRef.Remove(assetBundleName);
+
+                for (int i = _downloads.Count - 1; i >= 0; --i)
+                {
+                    if (_downloads[i].Key == assetBundleName)
+                    {
+                        if (_downloads[i].Value != null)
+                        {
+                            _downloads[i].Value.Dispose();
+                        }
+                        _downloads.RemoveAt(i);
+                    }
+                }
             }
         }
 
@@ -428,7 +446,10 @@ namespace TaldeNor.Instancing
                     else if (_downloads[i].Value.isDone == true)
                     {
                         AssetBundleRef bundle = _assetsBundlesRef[_downloads[i].Key];
-                        bundle.AssetBundle = _downloads[i].Value.assetBundle;
+                        if (bundle.AssetBundle == null)
+                        {
+                            bundle.AssetBundle = _downloads[i].Value.assetBundle;
+                        }
 
                         _downloads.RemoveAt(i);
                     }
