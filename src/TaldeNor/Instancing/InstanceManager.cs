@@ -240,12 +240,26 @@ namespace TaldeNor.Instancing
                         entry.PrefabInstanceCount[path]++;
                     }
                 
-                    // Added once per fresh instance; reused objects keep the component from their
-                    // first creation.
-                    Instance inst = newObj.AddComponent<Instance>();
-                    inst.OnDestroyInstance += OnDestroyInstance;
+                    PoolableGameObjectEntry previous;
+                    // An object released by another scene is moved over to this scene.
+                    if (_dynamicGameObjects.TryGetValue(newObj, out previous))
+                    {
+                        SceneEntry previousScene;
+                        if (_scenes.TryGetValue(previous.SceneRoot, out previousScene))
+                        {
+                            previousScene.ReleasedGameObjects.Remove(newObj);
+                        }
+                        _dynamicGameObjects[newObj] = new PoolableGameObjectEntry(sceneRoot, path);
+                    }
+                    else
+                    {
+                        // Added once per fresh instance; reused objects keep the component from their
+                        // first creation.
+                        Instance inst = newObj.AddComponent<Instance>();
+                        inst.OnDestroyInstance += OnDestroyInstance;
 
-                    _dynamicGameObjects.Add(newObj, new PoolableGameObjectEntry(sceneRoot, path));
+                        _dynamicGameObjects.Add(newObj, new PoolableGameObjectEntry(sceneRoot, path));
+                    }
                 }
 
                 // Pool release disables objects, so this reactivates reused ones.
