@@ -145,7 +145,7 @@ namespace TaldeNor.Instancing
             {
                 // Only slots not already free get the release message; objects are not deactivated
                 // here.
-                if(_indexTable.Contains(i) == false)
+                if(_indexTable.Contains(i) == false && _indexTableNull.Contains(i) == false)
                 {
                     _elements[i].SendMessage(OnReleaseMethod, null, SendMessageOptions.DontRequireReceiver);
                     _indexTable.Add(i);
