@@ -68,12 +68,13 @@ namespace TaldeNor.Rendering.Components
                 }
 
                 float angle = this._angleOffset;
-                if (numDivisions > 0)
+                if (i < numDivisions)
                 {
-                    // Streaks are spaced evenly from the offset. For example, an offset of 45 with
-                    // 4 divisions puts streaks at 45, 135, 225 and 315 degrees. With 0 divisions
-                    // only the core is built, at the offset angle.
-                    angle += i * (360f / (float)numDivisions);
+                    // Streaks are spaced evenly from the offset over half a turn, since each one
+                    // spans both sides of the center. For example, an offset of 45 with 4
+                    // divisions puts streaks at 45, 90, 135 and 180 degrees. The core stays at
+                    // the offset angle.
+                    angle += i * (180f / (float)numDivisions);
                 }
                 Matrix4x4 trs = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, 0f, angle), Vector3.one);
 
