@@ -906,15 +906,23 @@ namespace TaldeNor.UI
                 {
                     for (int i = 0, count = sceneLoadedList.Count; i < count; ++i)
                     {
-                        OnScreenLoaded(sceneLoadedList[i]);
-                        // If OnScreenLoaded throws, the screen stays in _asyncLoadingScenes, and
-                        // the catch below drops the exception, so it is retried next frame.
+                        try
+                        {
+                            OnScreenLoaded(sceneLoadedList[i]);
+                        }
+                        catch (Exception e)
+                        {
+                            UnityEngine.Debug.LogException(e);
+                        }
+                        // If OnScreenLoaded throws, the exception is logged and the screen is
+                        // still removed from _asyncLoadingScenes, so it is not retried next frame.
                         _asyncLoadingScenes.Remove(sceneLoadedList[i]);
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                UnityEngine.Debug.LogException(e);
             }
         }
 
@@ -1194,11 +1202,12 @@ namespace TaldeNor.UI
             }
             else if (mode == ShowMode.Replace)
             {
-                if (channelEntry.ScreenStack.Count > 0)
+                int indexToClose = channelEntry.ScreenStack.FindLastIndex(entry => entry.Controller == screenController);
+
+                if (indexToClose >= 0)
                 {
-                    ScreenController screenControllerToClose = channelEntry.ScreenStack[channelEntry.ScreenStack.Count - 1].Controller;
-                    channelEntry.ScreenStack.RemoveAt(channelEntry.ScreenStack.Count - 1);
-                    CloseScreenInternal(channel, screenControllerToClose);
+                    channelEntry.ScreenStack.RemoveAt(indexToClose);
+                    CloseScreenInternal(channel, screenController);
                 }
             }
             else if (mode == ShowMode.ReplaceAll) // Remove all screens from the first one
