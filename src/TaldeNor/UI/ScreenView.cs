@@ -170,7 +170,10 @@ namespace TaldeNor.UI
             {
                 if (control != null)
                 {
-                    _controlInputsState.Add(control, control.Enabled);
+                    if (!_controlInputsState.ContainsKey(control))
+                    {
+                        _controlInputsState.Add(control, control.Enabled);
+                    }
                     control.Enabled = false;
                 }
             }
