@@ -133,8 +133,9 @@ namespace TaldeNor.UI
 
         public void Clear()
         {
-            // Labels are kept, so they still hold indices from before the clear.
+            // Labels are cleared with the steps, since their indices point into the old list.
             _steps.Clear();
+            _labels.Clear();
         }
 
         public void AddTutorialStep(TutorialStep newStep)
