@@ -75,6 +75,9 @@ public class TrailFinger : MonoBehaviour
 			else
 			{
 				// A new touch clears the old trail, so it never joins the previous stroke.
+				Vector2 position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+				_fingerPos = sceneCamera.ScreenToWorldPoint(position);
+				_fingerPos.z = 0f;
 				_controlPoints.Clear();
 				_mesh.Clear();
 				_cachedMeshFilter.mesh = _mesh;
