@@ -88,6 +88,10 @@ public class WarriorSpriteControl : SpriteControl
 	protected override void Awake()
 	{
 		base.Awake();
+		if (_mask == null)
+		{
+			return;
+		}
 		// The mask starts hidden, and the component lookups need _mask to be assigned.
 		_mask.SetActive(value: false);
 		_maskComp = _mask.GetComponent<SpriteMask>();
