@@ -295,6 +295,55 @@ namespace Game.Tests
             ResultScreen();
         }
 
+        /// <summary>
+        /// Aiming a power-up while the resurrection mask still fades out (that aim just ended)
+        /// leaves only the new aim's mask on the battlefield.
+        /// </summary>
+        [Fact]
+        public void APowerupAimedWhileTheOtherMaskFadesOutShowsOnlyItsOwnMask()
+        {
+            Boot(1, 1);
+            StartBattle();
+            var battle = BattleScreenController.ScreenController;
+            battle.ShowPowerupModeSprite(true, true, true);
+            PlayerLoopRunner.RunSeconds(1f);
+            battle.ShowPowerupModeSprite(false, true);
+            PlayerLoopRunner.RunFrame();
+            battle.ShowPowerupModeSprite(true, true, false);
+            PlayerLoopRunner.RunSeconds(1f);
+
+            Assert.False(battle.transform.Find("Battle/ResurrectionPowerupMode").gameObject.activeSelf);
+            Assert.True(battle.transform.Find("Battle/PowerupMode").gameObject.activeSelf);
+            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
+            ResultScreen();
+        }
+
+        /// <summary>A unit fighting one enemy keeps it as its target when another enemy that was attacking the unit dies.</summary>
+        [Fact]
+        public void AUnitKeepsItsTargetWhenAnotherAttackerDies()
+        {
+            Boot(1, 1);
+            StartBattle();
+            var ally = Unit<WarriorAlly>(Fighter.FighterArquetype.A, 50);
+            var target = Unit<WarriorEnemy>(Fighter.FighterArquetype.A, 52);
+            var attacker = Unit<WarriorEnemy>(Fighter.FighterArquetype.A, 54);
+            // As SearchOpponent starts a fight: the ally on its target, then the other enemy on the ally.
+            foreach (var (from, to) in new (Fighter, Fighter)[] { (ally, target), (attacker, ally) })
+            {
+                from.BeginAttack(to);
+                from.AddAttacker(to);
+                GameBattleManager.Instance.NotifyBeginAttack(from, to.GetInstanceID());
+            }
+
+            var killer = Unit<WarriorAlly>(Fighter.FighterArquetype.A, 56);
+            while (attacker.Hp > 0) Hit(killer, attacker);
+            attacker.UpdateMethod();
+
+            Assert.Same(target, ally.AttackerAimed);
+            Assert.True(PlayerLoopRunner.RunUntil(Ended, 70f));
+            ResultScreen();
+        }
+
         [Fact]
         public void TheBattleIsLostWhenTheClockRunsOutAndAlwaysWonInTheTutorial()
         {

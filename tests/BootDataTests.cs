@@ -141,6 +141,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSheetsDecimalsReadAlikeOnAMachineWithADecimalComma()
+        {
+            Boot();
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var formulas = new FormulaManager();
+                formulas.Init(new GameObject("Startup").AddComponent<GoogleSpreadsheet>());
+                formulas.LoadData();
+                PlayerLoopRunner.RunFrame();
+
+                var upgrade = Sheets["Upgrade Resources"][0];
+                Assert.Equal(new CocDouble(double.Parse((string)upgrade["MultFactorC1"], System.Globalization.CultureInfo.InvariantCulture)), formulas.GetUpgradeResources(0).MultFactorC1);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void AnUnreadableSaveGivesANewProfile()
         {
             Boot();

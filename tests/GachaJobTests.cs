@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using ClashOfClickers;
 using ClashOfClickers.Documents;
 using ClashOfClickers.Managers;
+using ClashOfClickers.UI;
 using Xunit;
 using static ClashOfClickers.Managers.GachaManager;
 
@@ -150,6 +151,29 @@ namespace Game.Tests
             Assert.Equal(new[] { "150", "0" }, HostPlay.Shown(output, "SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gold/_goldText"));
             Assert.Equal(new[] { "300", "450" }, HostPlay.Shown(output, Cell + "_payPriceText"));
             Assert.Contains("== SCR_BuilderGacha\n", output);
+        }
+
+        [Fact]
+        public void ASummaryEntryReusedForAHeroRewardAfterTheHeroCardsBoosterEndsHidesTheBooster()
+        {
+            MetaJobBoot.Boot();
+            if (HeroAssetsManager.Instance == null) UnityEngine.SceneBuilder.Build(ShopBoot.Description("HeroAssetsManager"));
+            var entry = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("Gacha/SummaryElement")).GetComponent<RewardSummaryInfo>();
+            entry.Init(null, null, new UnityEngine.Sprite[0]);
+            var booster = entry.transform.Find("Booster").gameObject;
+            var hero = new DocGachaReward { Type = (int)GachaRewardType.HERO, Count = new CocDouble(2) };
+
+            // Booster 2 is the sheet's ExtraHeroCards: the entry shows the doubled cards.
+            BoosterManager.Instance.ActivateBooster(2);
+            entry.Configure(hero, 0f);
+            UnityEngine.PlayerLoopRunner.RunSeconds(2);
+            Assert.True(booster.activeSelf);
+
+            // The booster ended: the same entry, reused for the next chest, shows no booster.
+            User.BoostersStatus.Boosters[2].Active = false;
+            entry.Configure(hero, 0f);
+            UnityEngine.PlayerLoopRunner.RunSeconds(2);
+            Assert.False(booster.activeSelf);
         }
 
         [Fact]

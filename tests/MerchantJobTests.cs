@@ -231,6 +231,26 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Three boosters that each take one of the HUD's two timers, running at once, bring no
+        /// exception at the builder's start.
+        /// </summary>
+        [Fact]
+        public void ThreeRunningBoostersWithTwoHudTimersStartTheBuilderWithoutAnException()
+        {
+            string save = HostPlay.SavePastTheTutorial(0, 1, user =>
+            {
+                while (user.BoostersStatus.Boosters.Count < 5) user.BoostersStatus.Boosters.Add(new BoostersData.BoosterData());
+                foreach (int id in new[] { 2, 3, 4 })
+                    user.BoostersStatus.Boosters[id] = new BoostersData.BoosterData { Active = true, BonusValue = 1f, EndTime = TimeUtil.Instance.Now().AddMinutes(30) };
+            });
+
+            string run = HostPlay.Launch(save, "wait 10", "show");
+
+            Assert.Contains("(Loading.OnAllLoaded", run);
+            Assert.DoesNotContain("Exception", run);
+        }
+
+        /// <summary>
         /// A booster (the crow's or the offer's) runs for its minutes, adds its bonus to its target
         /// (offline earnings doubled), adds time when given again, and ends on its time.
         /// </summary>

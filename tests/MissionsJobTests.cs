@@ -159,6 +159,20 @@ namespace Game.Tests
             Assert.Contains(Gems + "\"5\"", steps[2]);
         }
 
+        /// <summary>
+        /// A save from a build with fewer tutorial missions, its first claimed: the panel shows the
+        /// second and the added one, complete.
+        /// </summary>
+        [Fact]
+        public void ASaveWithFewerTutorialMissionsShowsTheAddedOne()
+        {
+            string save = HostPlay.SavePastTheTutorial(0, 5, user => user.TutorialMissionsState = new[] { Mission.State.Claimed, Mission.State.Complete });
+            string output = HostPlay.Launch(save, "wait 10", "tap SCR_Popups/Canvas/PopupSpecialOffer(Clone)/_closeControlInput", "wait 1",
+                "tap " + Widget + "_openPanelButton", "wait 2", "show");
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(output, AnyRow + "_progressText \"1/1\"").Count);
+            Assert.DoesNotContain("Exception", output);
+        }
+
         /// <summary>The day's deadline passes: the manager's once-a-second check sees it.</summary>
         static void DeadlinePasses()
         {

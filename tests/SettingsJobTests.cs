@@ -113,6 +113,23 @@ namespace Game.Tests
             Assert.DoesNotContain("== SCR_", second[2]);
         }
 
+        /// <summary>
+        /// The gems widget goes to the shop, closing all popups when none is open; back in the builder,
+        /// closing the languages popup leaves the settings popup under it open.
+        /// </summary>
+        [Fact]
+        public void AfterTheShopClosingTheLanguagesKeepsTheSettingsOpen()
+        {
+            var save = HostPlay.SavePastTheTutorial(gems: 0, stage: 3);
+            var steps = HostPlay.Steps(HostPlay.Launch(save, "wait 10", "back", "wait 1",
+                "tap SCR_BuilderHUDFreemiumBar/Canvas/Resources/Gems/_moreGemsControlInput", "wait 3", "back", "wait 2",
+                "tap SCR_BuilderHUDFreemiumBar/Canvas/Settings/_settingsControlInput", "wait 2",
+                "tap SCR_Popups/Canvas/PopupSettings(Clone)/Language", "wait 2",
+                "tap SCR_Popups/Canvas/PopupLanguages(Clone)/Close", "wait 2", "show", "tap Step/1"));
+            Assert.DoesNotContain("PopupLanguages", steps[0]);
+            Assert.Contains("SCR_Popups/Canvas/PopupSettings(Clone)/Close [tap]", steps[0]);
+        }
+
         [Fact]
         public void AChosenLanguageIsKeptAndTheTextsAreDrawnInIt()
         {

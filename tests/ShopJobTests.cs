@@ -258,7 +258,7 @@ namespace Game.Tests
             InAppsManager.OnTransactionCompleted = () => { };
         }
 
-        static string Description(string name)
+        internal static string Description(string name)
         {
             var scene = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Resources.RootPath, "Scenes", "Boot.scene.json")));
             return scene["roots"].First(r => (string)r["name"] == "Managers")["children"].First(d => (string)d["name"] == name).ToString();
