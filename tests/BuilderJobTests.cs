@@ -62,7 +62,7 @@ namespace Game.Tests
 
         static IEnumerable<string> Repeat(string command, int times) => Enumerable.Repeat(command, times);
 
-        // ---- Orbs (issue 14) ----------------------------------------------------------------
+        // ---- Orbs -----------------------------------------------------------------------
 
         /// <summary>
         /// Each touch on the totem gives the tap value (1 orb with nothing bought) and floats a
@@ -208,7 +208,7 @@ namespace Game.Tests
             Assert.Equal(orbs, user.Resource1);
         }
 
-        // ---- Troops (issue 15) --------------------------------------------------------------
+        // ---- Troops ---------------------------------------------------------------------
 
         /// <summary>
         /// A touch on each building recruits a unit of its type for 2 orbs (ship level 1); the
@@ -259,7 +259,7 @@ namespace Game.Tests
             Assert.Single(Regex.Matches(poor, "NotificationElementText[^ ]*/Text \"Not enough orbs\""));
         }
 
-        // ---- Upgrades and the ship (issue 16) ------------------------------------------------
+        // ---- Upgrades and the ship ------------------------------------------------------
 
         /// <summary>
         /// The upgrades panel buys upgrade 1 at x1, then at x10 up to its evolve level (10),
