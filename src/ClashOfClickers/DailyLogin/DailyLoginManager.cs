@@ -225,7 +225,7 @@ namespace ClashOfClickers.DailyLogin
         {
             var rewardInfo = GetRewardForDay(day);
             
-            if (rewardInfo.OfferKind == 7)
+            if (rewardInfo.OfferKind == GlobalConstants.OfferHeroCard)
             {
                 // The rarity is resolved and stored at claim time, so later changes to the hero
                 // data do not change what was recorded.

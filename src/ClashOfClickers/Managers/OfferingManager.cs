@@ -356,7 +356,7 @@ namespace ClashOfClickers.Managers
         public string GetOfferingLocalizedDescription(int offeringKind, int subType, float val, float val2, OfferingDealer dealer)
         {
             // Gatcha are over the regular offerings
-            if (offeringKind == 8)
+            if (offeringKind == GlobalConstants.OfferGacha)
                 return Singleton<TextsInGameData>.Instance.GetShopGachaName(subType);
 
             // Get offering

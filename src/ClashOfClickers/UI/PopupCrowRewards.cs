@@ -275,7 +275,7 @@ namespace ClashOfClickers.UI
 
                 // Offer kind 10 is the only kind that also shows the extra, alternative-reward
                 // option.
-                bool extraOption = _offering.DocOffer.OfferKind == 10;
+                bool extraOption = _offering.DocOffer.OfferKind == GlobalConstants.OfferBooster;
 
                 //Extra option
                 _extraOptionParent.gameObject.SetActive(extraOption);
@@ -290,7 +290,7 @@ namespace ClashOfClickers.UI
                 //Extra option parent
                 if (_extraOptionParent.gameObject.activeSelf)
                 {
-                    RewardsAssetsManager.Instance.AddRewardSpriteCompositionTo(_extraOptionIconRectTransform, 0, 0);
+                    RewardsAssetsManager.Instance.AddRewardSpriteCompositionTo(_extraOptionIconRectTransform, GlobalConstants.OfferOrbs, 0);
                     // The extra option always shows the MONEYS reward scaled by the global
                     // alternative-reward multiplier, whatever the offer kind. Its icon uses kind
                     // 0, subtype 0.

@@ -144,7 +144,7 @@ namespace ClashOfClickers.UI
         {
             Singleton<AudioManager>.Instance.PlayAudio(Sounds.AudioUIButtonSelectMenu);
 
-			FXScreenController.ScreenController.ConfigureFeedbackInformation(0, 0);
+			FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferOrbs, 0);
             FXScreenController.ScreenController.StartFeedbackAnimation(initialRectTransform);
 
             Show(false, true);

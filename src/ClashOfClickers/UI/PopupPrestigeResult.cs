@@ -86,7 +86,7 @@ namespace ClashOfClickers.UI
                 // Hiding always records the economy notification state and plays the feedback
                 // effect aimed at the souls display.
                 Singleton<EconomyManager>.Instance.SetLastEconomyNotify(Singleton<EconomyManager>.Instance.CheckIfPPEconomyChanged);
-                FXScreenController.ScreenController.ConfigureFeedbackInformation(11, 0, _focusOnSouls.rectTransform);
+                FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferSouls, 0, _focusOnSouls.rectTransform);
                 FXScreenController.ScreenController.StartFeedbackAnimation();
             }
             base.Show(show, animate);

@@ -181,7 +181,7 @@ namespace ClashOfClickers.UI
                 // receive the event.
                 if (_docShopItems.Id == 1)
                 {
-                    FXScreenController.ScreenController.ConfigureFeedbackInformation(2);
+                    FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferSmallPotion);
                     FXScreenController.ScreenController.StartFeedbackAnimation(_itemSprite.rectTransform, null, null, null);
                 }
             }
@@ -196,7 +196,7 @@ namespace ClashOfClickers.UI
 
                 if (_docShopItems.Id == 2)
                 {
-                    FXScreenController.ScreenController.ConfigureFeedbackInformation(5);
+                    FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferBigPotion);
                     FXScreenController.ScreenController.StartFeedbackAnimation(_itemSprite.rectTransform, null, null, null);
                 }
             }
@@ -211,7 +211,7 @@ namespace ClashOfClickers.UI
 
                 if (_docShopItems.Id == 0)
                 {
-                    FXScreenController.ScreenController.ConfigureFeedbackInformation(1);
+                    FXScreenController.ScreenController.ConfigureFeedbackInformation(GlobalConstants.OfferApples);
                     FXScreenController.ScreenController.StartFeedbackAnimation(_itemSprite.rectTransform, null, null, null);
                 }
             }
