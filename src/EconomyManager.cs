@@ -224,7 +224,7 @@ public class EconomyManager : Singleton<EconomyManager>
 
 		// Perk rows are stored five per upgrade, so row upgradeIndex * 5 + PerksLevel is the next
 		// evolve of this upgrade. Example: upgrade 2 at perk level 3 reads row 13.
-		var upgradePerk = formulaManager.GetUpgradePerks(upgradeIndex * 5 + user.PerksLevel);
+		var upgradePerk = formulaManager.GetUpgradePerks(upgradeIndex * GlobalConstants.NumPerksPerUpgrade + user.PerksLevel);
 		// The evolve price is the current level-up price scaled by the perk row's FactorCost, so
 		// it grows with the upgrade's level as well as with its perk tier.
 		CocDouble cost = _resourcesUpgradesCost1AccumulatedRatios[upgradeIndex] * upgradePerk.FactorCost;
@@ -343,9 +343,9 @@ public class EconomyManager : Singleton<EconomyManager>
 		DataSingleUpgradeResources user = UserManager.Instance.UpgradeResources.DataUpgradeResourcesList[upgradeIndex];
 		// Five evolves per upgrade is the cap, matching the five perk rows per upgrade. Past it,
 		// -1 means no further evolve.
-		if (user.PerksLevel == 5)
+		if (user.PerksLevel == GlobalConstants.NumPerksPerUpgrade)
 			return -1;
-		return formulaManager.GetUpgradePerks((upgradeIndex * 5) + user.PerksLevel).RequiredUpgradeLevel;
+		return formulaManager.GetUpgradePerks((upgradeIndex * GlobalConstants.NumPerksPerUpgrade) + user.PerksLevel).RequiredUpgradeLevel;
 	}
 
 	public void NotifyOnInventoryItemObtained(UserInventory.Items subType, CocDouble count)
@@ -453,7 +453,7 @@ public class EconomyManager : Singleton<EconomyManager>
 	private bool TryToBuyEvolve(int upgradeIndex)
 	{
 		DataSingleUpgradeResources user = UserManager.Instance.UpgradeResources.DataUpgradeResourcesList[upgradeIndex];
-		DocUpgradePerk upgradePerk = formulaManager.GetUpgradePerks((upgradeIndex * 5) + user.PerksLevel);
+		DocUpgradePerk upgradePerk = formulaManager.GetUpgradePerks((upgradeIndex * GlobalConstants.NumPerksPerUpgrade) + user.PerksLevel);
 		CocDouble buyCost = GetUpgradeEvolveCost(upgradeIndex);
 		if (HasUserEnoughC1(buyCost))
 		{
@@ -1311,7 +1311,7 @@ public class EconomyManager : Singleton<EconomyManager>
 			var data = UserManager.Instance.UpgradeResources.DataUpgradeResourcesList[i];
 			for (int j = 0; j < data.PerksLevel; j++)
 			{
-				DocUpgradePerk docUpgradePerk = formulaManager.GetUpgradePerks((i * 5) + j);
+				DocUpgradePerk docUpgradePerk = formulaManager.GetUpgradePerks((i * GlobalConstants.NumPerksPerUpgrade) + j);
 				AddPerkBonusToTotal(docUpgradePerk, i);
 			}
 		}

@@ -885,7 +885,7 @@ namespace ClashOfClickers.Managers
             // New entries continue numbering from the current count. For example, 22 stored
             // entries get indexes 22, 23 and 24, bringing the list to 25.
             int index = _userData.UpgradeResources.DataUpgradeResourcesList.Count;
-            while (_userData.UpgradeResources.DataUpgradeResourcesList.Count < 25)
+            while (_userData.UpgradeResources.DataUpgradeResourcesList.Count < GlobalConstants.NumberUpgradeResources)
             {
                 _userData.UpgradeResources.DataUpgradeResourcesList.Add(new User.DataSingleUpgradeResources(index, 0, 0, 0, false, false));
                 index++;

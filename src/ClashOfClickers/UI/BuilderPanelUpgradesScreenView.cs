@@ -135,7 +135,7 @@ namespace ClashOfClickers.UI
         {
             // Creates rows up to a fixed 25, starting after any that already exist, so
             // reactivating the screen does not duplicate rows. One row is created per frame.
-            for (int i = _upgradeRowsList.Count; i < 25; i++)
+            for (int i = _upgradeRowsList.Count; i < GlobalConstants.NumberUpgradeResources; i++)
             {
                 yield return null;
 
