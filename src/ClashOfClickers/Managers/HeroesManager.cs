@@ -343,7 +343,7 @@ namespace ClashOfClickers.Managers
             {
                 return false;
             }
-            return hero.Level == GlobalConstants.NumLevelsInRarity[hero.Rank] && hero.Rank < 5 && HasUserTheRequiredAscendItems(hero);
+            return hero.Level == GlobalConstants.NumLevelsInRarity[hero.Rank] && hero.Rank < GlobalConstants.MaxHeroRank && HasUserTheRequiredAscendItems(hero);
         }
 
         public bool HasUserTheRequiredAscendItems(HeroData hero)

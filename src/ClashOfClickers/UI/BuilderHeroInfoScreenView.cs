@@ -298,7 +298,7 @@ namespace ClashOfClickers.UI
             _tabManager.UnlockTab(0);
             // Rank 5 moves the view back to the upgrade page; other ranks only scroll the hero
             // list to the top.
-            if (_heroData.Rank == 5)
+            if (_heroData.Rank == GlobalConstants.MaxHeroRank)
             {
                 ChangeToPage(HeroPages.UPGRADE);
             }

@@ -168,7 +168,7 @@ namespace ClashOfClickers.UI
                 
                 // Rank 5 and above has no further rarity, so the stage and level requirement panel
                 // is only shown below it.
-                _ascendRequirementsPanel.SetActive(_heroInfoView.CurrentHeroData.Rank < 5);
+                _ascendRequirementsPanel.SetActive(_heroInfoView.CurrentHeroData.Rank < GlobalConstants.MaxHeroRank);
                 
                 // The unlock stage is shown plus one, turning the stored index into the battle
                 // number the player sees.
