@@ -151,7 +151,7 @@ namespace ClashOfClickers
         {
             return order <= IntegerMaxOrder
                 ? new CocDouble(System.Math.Round(mantissa * System.Math.Pow(10, order)))
-                : new CocDouble((double) mantissa, (int) order);
+                : new CocDouble(mantissa, order);
         }
 
         public CocDouble RoundMantissa(int digit)
@@ -178,7 +178,7 @@ namespace ClashOfClickers
             // Orders up to 37 are routed through float. Larger values are returned as a copy.
             return order <= FloatMaxOrder
                 ? new CocDouble(Mathf.Ceil((float) (mantissa * System.Math.Pow(10, order))))
-                : new CocDouble((double) mantissa, order);
+                : new CocDouble(mantissa, order);
         }
 
         /// <summary>

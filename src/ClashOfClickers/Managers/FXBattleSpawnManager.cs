@@ -141,7 +141,7 @@ namespace ClashOfClickers.Managers
             {
                 if (sender == _listPoolWarriors[i].warriors[0] || sender == _listPoolWarriors[i].warriors[1])
                 {
-                    pool = _listPoolWarriors[i] as FinishFX;
+                    pool = _listPoolWarriors[i];
                 }
             }
 
@@ -168,7 +168,7 @@ namespace ClashOfClickers.Managers
             {
                 if(sender.Equals(_listPoolWarriors[i].warriors[0]) || sender.Equals(_listPoolWarriors[i].warriors[1]))
                 {
-                    pool = _listPoolWarriors[i] as FinishFX;
+                    pool = _listPoolWarriors[i];
                 }
             }
 

@@ -80,7 +80,7 @@ namespace ClashOfClickers.Managers
             {
                 CocDouble metaSkillPrice = GetMetaSkillPriceForNextLevel(metaSkillIndex);
 
-                Singleton<UserManager>.Instance.MetaSkillState[(int)metaSkillIndex]++;
+                Singleton<UserManager>.Instance.MetaSkillState[metaSkillIndex]++;
 
                 // Price is passed negated so the same update routine can subtract the cost.
                 Singleton<GameBuilderManager>.Instance.UpdatePrestigePoints(-metaSkillPrice, false);
@@ -100,23 +100,19 @@ namespace ClashOfClickers.Managers
 
         public float GetSkillValueAtCurrentLevel(int metaSkill)
         {
-            int metaSkillIndex = (int)metaSkill;
-
-            int currentLevel = Singleton<UserManager>.Instance.MetaSkillState[metaSkillIndex];
+            int currentLevel = Singleton<UserManager>.Instance.MetaSkillState[metaSkill];
             if (currentLevel < 0)
                 return 0f; // not bought yet! Always return 0, because zero is the "do nothing" factor, so it's like the skill doesn't exists
             else
-                return Singleton<EconomyManager>.Instance.GetMetaSkills(metaSkillIndex).Values[currentLevel];
+                return Singleton<EconomyManager>.Instance.GetMetaSkills(metaSkill).Values[currentLevel];
         }
 
         public float GetSkillValueAtLevel(int metaSkill, int level)
         {
-            int metaSkillIndex = (int)metaSkill;
-
             if (level < 0)
                 return 0f; // not bought yet! Always return 0, because zero is the "do nothing" factor, so it's like the skill doesn't exists
             else
-                return Singleton<EconomyManager>.Instance.GetMetaSkills(metaSkillIndex).Values[level];
+                return Singleton<EconomyManager>.Instance.GetMetaSkills(metaSkill).Values[level];
         }
 
         /// <summary>
@@ -125,7 +121,7 @@ namespace ClashOfClickers.Managers
         /// </summary>
         public bool IsMetaSkillMaxed(int metaSkill)
         {
-            return Singleton<UserManager>.Instance.MetaSkillState[(int)metaSkill] == Singleton<EconomyManager>.Instance.GetMetaSkills(metaSkill).Values.Length - 1;
+            return Singleton<UserManager>.Instance.MetaSkillState[metaSkill] == Singleton<EconomyManager>.Instance.GetMetaSkills(metaSkill).Values.Length - 1;
         }
 
         #endregion

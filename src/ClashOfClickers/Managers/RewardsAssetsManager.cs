@@ -54,7 +54,7 @@ namespace ClashOfClickers.Managers
 				}
 			}
 
-			GameObject item = GameObject.Instantiate(_RewardSpriteCompos[offerKind].SubTypes[subType].Payments[paymentType]) as GameObject;
+			GameObject item = GameObject.Instantiate(_RewardSpriteCompos[offerKind].SubTypes[subType].Payments[paymentType]);
 		    RectTransform rt = item.GetComponent<RectTransform>();
             rt.SetParent(parent);
 			// Resets the layout after parenting so the prefab's own transform values do not offset

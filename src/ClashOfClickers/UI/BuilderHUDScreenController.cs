@@ -80,7 +80,7 @@ namespace ClashOfClickers.UI
 
 		public static BuilderHUDScreenController ScreenController
 		{
-			get { return ScreenManager.Instance.GetScreen<BuilderHUDScreenController>() as BuilderHUDScreenController; }
+			get { return ScreenManager.Instance.GetScreen<BuilderHUDScreenController>(); }
 		}
 
         public bool IsBalanceShowing

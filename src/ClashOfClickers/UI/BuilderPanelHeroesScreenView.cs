@@ -382,7 +382,7 @@ namespace ClashOfClickers.UI
                             // In cascade mode each new card waits one frame, so new cards show up
                             // one after another instead of all in a single frame.
                             if (cascade) yield return null; //Wait until next frame
-                            _heroCardsInDeck[iHero] = Instantiate(_heroCardControlPrefab) as HeroCardControl;
+                            _heroCardsInDeck[iHero] = Instantiate(_heroCardControlPrefab);
                         }
 
                         var hero = UserManager.Instance.GetAllyHeroDataById(UserManager.Instance.IdsDeckPlayerHeroes[iHero]);

@@ -208,7 +208,7 @@ namespace ClashOfClickers.UI
         private void ShowHeroInfo(int heroIndex)
         {
             // If no hero info screen is registered, nothing happens, and neither sound plays.
-            var heroInfoPanel = CocScreenManager.Instance.GetScreen<BuilderHeroInfoScreenController>() as BuilderHeroInfoScreenController;
+            var heroInfoPanel = CocScreenManager.Instance.GetScreen<BuilderHeroInfoScreenController>();
             if (heroInfoPanel != null)
             {
                 heroInfoPanel.ConfigurePanel(heroIndex);

@@ -218,7 +218,7 @@ namespace ClashOfClickers.UI
                 _contentRectTransform.sizeDelta = new Vector2(_contentRectTransform.sizeDelta.x, _topMargin + (row + 1) * _cellSize.y + row * _cellSpacing.y);
                 for (int col = 0; col < _numCols; col++)
                 {
-                    GameObject item = (GameObject)Instantiate(_itemPrefab, _contentRectTransform);
+                    GameObject item = Instantiate(_itemPrefab, _contentRectTransform);
                     RectTransform itemRT = item.transform as RectTransform;
                     itemRT.anchorMin = _itemsAnchor;
                     itemRT.anchorMax = _itemsAnchor;

@@ -865,13 +865,13 @@ namespace TaldeNor.UI
       // 4-character end string, t = 0.3 gives charT = (0.3 mod 0.25) * 4 = 0.2. An empty end
       // string makes this division by zero and the index below invalid.
       float charT = Mathf.Clamp01(Mathf.Repeat(t, 1/(float)strLengthEnd) * strLengthEnd);
-      int lastCharIndex = (int)Mathf.Max(0, strCurrentLength - 1);
+      int lastCharIndex = Mathf.Max(0, strCurrentLength - 1);
       char lastCharStart = char.IsUpper(strEnd[lastCharIndex]) ? 'A' : 'a';
       char lastCharEnd = char.IsUpper(strEnd[lastCharIndex]) ? 'Z' : 'z';
      
       // All but the last character come from the end string. The last character is the cycling
       // letter.
-      interpolatedArgs[i] = strEnd.Substring(0, (int)Mathf.Max(0, strCurrentLength - 1)) + (char)(lastCharStart + charT * (lastCharEnd - lastCharStart)); 
+      interpolatedArgs[i] = strEnd.Substring(0, Mathf.Max(0, strCurrentLength - 1)) + (char)(lastCharStart + charT * (lastCharEnd - lastCharStart)); 
      }
     }
    }
