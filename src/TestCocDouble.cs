@@ -133,36 +133,36 @@ public class TestCocDouble : MonoBehaviour {
 			new CocDouble("0").ToPrettyString(2) + "\n" +
 			new CocDouble("0").ToPrettyString(2) + "\n"
 		);
-		string hahaha = "Versus Time! FIGHT!";
+		string report = "Versus Time! FIGHT!";
 
-		System.DateTime hahahaha_time;
-		CocInt foo_1 = new CocInt((long)1);
-		CocDouble foo_2 = new CocDouble(1, 0);
-		int causeameos = 1000;
+		System.DateTime startTime;
+		CocInt cocIntValue = new CocInt((long)1);
+		CocDouble cocDoubleValue = new CocDouble(1, 0);
+		int iterations = 1000;
 
 		// DateTime.Now has coarse resolution, so short loops can read as 0 ms. The first loop also
 		// pays any first-call cost.
-		hahahaha_time = System.DateTime.Now;
-		for (int i = 0; i < causeameos; i ++) {
+		startTime = System.DateTime.Now;
+		for (int i = 0; i < iterations; i ++) {
 			// CocInt is multiplied by a float and CocDouble by an int, so the two loops use
 			// different operator overloads.
-			foo_1 *= 2f;
+			cocIntValue *= 2f;
 		}
-		hahaha += "\n 2 elevado a " + causeameos + " con CocInt:";
-		hahaha += "\n Tiempo: " + (System.DateTime.Now - hahahaha_time).TotalMilliseconds + " milisegundos.";
+		report += "\n 2 elevado a " + iterations + " con CocInt:";
+		report += "\n Tiempo: " + (System.DateTime.Now - startTime).TotalMilliseconds + " milisegundos.";
 
-		hahahaha_time = System.DateTime.Now;
-		for (int i = 0; i < causeameos; i ++) {
-			foo_2 *= 2;
+		startTime = System.DateTime.Now;
+		for (int i = 0; i < iterations; i ++) {
+			cocDoubleValue *= 2;
 		}
-		hahaha += "\n 2 elevado a " + causeameos + " con CocDouble:";
-		hahaha += "\n Tiempo: " + (System.DateTime.Now - hahahaha_time).TotalMilliseconds + " milisegundos.";
+		report += "\n 2 elevado a " + iterations + " con CocDouble:";
+		report += "\n Tiempo: " + (System.DateTime.Now - startTime).TotalMilliseconds + " milisegundos.";
 
-		hahaha += "\n Resultado CocInt: \n";
-		hahaha += foo_1.ToString();
-		hahaha += "\n Resultado CocDouble: \n";
-		hahaha += foo_2.ToString();
-		Debug.Log(hahaha);
+		report += "\n Resultado CocInt: \n";
+		report += cocIntValue.ToString();
+		report += "\n Resultado CocDouble: \n";
+		report += cocDoubleValue.ToString();
+		Debug.Log(report);
 
 	}
 }

@@ -350,14 +350,14 @@ namespace ClashOfClickers.UI
             // read. Stock ids keep that order, so the view shows the best merge candidates in
             // sequence.
             Singleton<UserManager>.Instance.SortHeroSortedListForMerge(_builderHeroInfoScreenView.CurrentHeroData);
-            foreach (UserManager.HeroSortData IHS in Singleton<UserManager>.Instance.SortedHeroList)
+            foreach (UserManager.HeroSortData heroSortData in Singleton<UserManager>.Instance.SortedHeroList)
             {
                 // The hero being upgraded can never be its own merge material. Deck heroes are
                 // excluded so they are never consumed by a merge.
-                if (IHS.Id != _builderHeroInfoScreenView.CurrentHeroId &&
-                    !Singleton<UserManager>.Instance.IsHeroInDeck(IHS.Id))
+                if (heroSortData.Id != _builderHeroInfoScreenView.CurrentHeroId &&
+                    !Singleton<UserManager>.Instance.IsHeroInDeck(heroSortData.Id))
                 {
-                    _stockHeroIds.Add(IHS.Id);
+                    _stockHeroIds.Add(heroSortData.Id);
                 }
             }
         }

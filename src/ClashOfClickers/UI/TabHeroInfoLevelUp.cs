@@ -147,8 +147,8 @@ namespace ClashOfClickers.UI
 				var heroData = Singleton<UserManager>.Instance.GetAllyHeroDataById(_heroInfoController.StockHeroIds[index]);
 				// Merge bonus is shown as a whole percentage, e.g. 0.25 becomes 25; a zero bonus
 				// hides the label.
-				var bonusSime = _heroInfoView.CurrentHeroData != null ? (int)(Singleton<EconomyManager>.Instance.CalculateBonusByMerge(_heroInfoView.CurrentHeroData, heroData) * 100) : 0;
-				heroCardControl.Configure(_heroInfoController.StockHeroIds[index], heroData, scrollRect: _heroesScroll.ScrollRect, onCardClickAction: HeroCardClicked, bonusByMerge: bonusSime != 0 ? bonusSime.ToString() : null);
+				var bonusByMerge = _heroInfoView.CurrentHeroData != null ? (int)(Singleton<EconomyManager>.Instance.CalculateBonusByMerge(_heroInfoView.CurrentHeroData, heroData) * 100) : 0;
+				heroCardControl.Configure(_heroInfoController.StockHeroIds[index], heroData, scrollRect: _heroesScroll.ScrollRect, onCardClickAction: HeroCardClicked, bonusByMerge: bonusByMerge != 0 ? bonusByMerge.ToString() : null);
 				heroCardControl.ShowGlow(_heroesIdsToMerge.Contains(_heroInfoController.StockHeroIds[index]));
 
 				if (_heroInfoView.SimulatedHero != null)
