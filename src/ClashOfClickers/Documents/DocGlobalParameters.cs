@@ -4,7 +4,7 @@ using UnityEngine;
 namespace ClashOfClickers.Documents
 {
 	/// <summary>
-	/// Global balance settings read as one record; the per-rank arrays stay null until CachaValues
+	/// Global balance settings read as one record; the per-rank arrays stay null until CacheValues
 	/// runs after the individual rank values are set.
 	/// </summary>
 	public class DocGlobalParameters
@@ -170,7 +170,7 @@ namespace ClashOfClickers.Documents
         public int HeroExperiencePointsParameterForRank5             { set; get; }
         public int HeroExperiencePointsParameterForRank6             { set; get; }
         /// <summary>
-        /// Filled only by CachaValues, with seven entries: ranks 1 to 6 at index 0 to 5 and -1 at
+        /// Filled only by CacheValues, with seven entries: ranks 1 to 6 at index 0 to 5 and -1 at
         /// index 6.
         /// </summary>
         public int[] HeroExperiencePointsParameterForAllRanks        { get; private set; }
@@ -426,7 +426,7 @@ namespace ClashOfClickers.Documents
         /// every rank property is set, because later changes to the single properties are not
         /// reflected in the arrays.
         /// </summary>
-        public void CachaValues()
+        public void CacheValues()
         {
             // Each array ends with a -1 entry at index 6, after the six ranks, so a lookup one
             // past the last rank gets -1 rather than going out of range.

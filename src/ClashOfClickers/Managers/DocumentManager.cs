@@ -739,7 +739,7 @@ namespace ClashOfClickers.Managers
                 catch (Exception e)
                 {
                     LogDocError("Error asignando parametro global: " + (string)node["Name"] + ". El valor en string es " + value + ". Excepción: " + e.Message + ". StackTrace: " + e.StackTrace);
-                    // Rethrowing stops the remaining rows and skips CachaValues.
+                    // Rethrowing stops the remaining rows and skips CacheValues.
                     // ReadDataFromCacheWorksheet catches the exception and logs the sheet as
                     // failed.
                     throw e;
@@ -747,7 +747,7 @@ namespace ClashOfClickers.Managers
             }
             // Called only after every row has been assigned, so any values it derives use the
             // final set of parameters.
-            _globalParameters.CachaValues();
+            _globalParameters.CacheValues();
         }
 
         private void ReadDatabaseUpgradeResources(JsonArray database)
