@@ -19,8 +19,9 @@ namespace TaldeNor.UI
 
         public abstract void BeginTransition();
         /// <summary>
-        /// t is the transition progress, where 0 is the start and 1 the end; lastFrame is true on
-        /// the final call, which must leave the screen in its resting state.
+        /// t is how far the screen is shown: an in-transition runs it from 0 up to 1, an
+        /// out-transition from 1 down to 0. lastFrame is true on the final call, which must leave
+        /// the screen in its resting state.
         /// </summary>
         public abstract void DoTransition(float t, bool lastFrame);
 
