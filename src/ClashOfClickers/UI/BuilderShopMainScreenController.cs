@@ -150,7 +150,7 @@ namespace ClashOfClickers.UI
 
         public void FocusOn(string sectionId)
         {
-            // An elasticity of 0 makes the lerp factor 0, so the shop position stays where it is.
+            // No animation delay: the shop scrolls to the section as soon as the focus runs.
             _builderShopMainScreenView.FocusOnSection(sectionId, 0f);
         }
         #endregion
