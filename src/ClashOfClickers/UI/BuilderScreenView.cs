@@ -193,17 +193,11 @@ namespace ClashOfClickers.UI
             {
                 _environmentBattleClouds[i].Init();
             }
-
-            // This replays an animation that was requested while the object was inactive.
-            if (_startAnimatedTempleChange)
-            {
-                StartTempleAnimation(_animatedTempleIndex);
-                _startAnimatedTempleChange = false;
-            }
         }
 
         private void OnEnable()
         {
+            // This replays an animation that was requested while the object was inactive.
             if (_startAnimatedTempleChange)
             {
                 StartTempleAnimation(_animatedTempleIndex);
