@@ -38,6 +38,11 @@ namespace ClashOfClickers.UI
         /// decreases, so its negation is the height used so far.
         /// </summary>
         float _yPositionPointer;
+        /// <summary>
+        /// Set when the build has placed every section and cell, so a build stopped midway by a
+        /// new Init is started again.
+        /// </summary>
+        bool _shopBuilt;
 
         [Header("Special Offers")]
         [SerializeField] private ShopSpecialOfferCellControl _specialOfferShopCellPrefab;
@@ -179,10 +184,14 @@ namespace ClashOfClickers.UI
 
         private IEnumerator InitCoroutine(string sectionIdToFocus)
         {
-            // The lists double as the "already built" flag. Later calls skip the build and only
-            // focus and raise OnShopOpen.
-            if (_shopGachaCells == null) // Initialize shop only at first time
+            // Later calls skip a finished build and only focus and raise OnShopOpen. A build that
+            // an earlier Init left midway is started again, without the cells it had placed.
+            if (!_shopBuilt) // Initialize shop only at first time
             {
+                DestroyCells(_shopGachaCells);
+                DestroyCells(_shopItemsCells);
+                DestroyCells(_shopGemsCells);
+                DestroyCells(_shopGoldCells);
                 SetupSectionTitles();
                 ConfigureSectionTitlesOrder();
                 _shopGachaCells = new List<ShopGachaCellControl>();
@@ -230,6 +239,7 @@ namespace ClashOfClickers.UI
                 }
                 _yPositionPointer -= _bottomMargin;
                 RefreshContentSize();
+                _shopBuilt = true;
             }
             if (!string.IsNullOrEmpty(sectionIdToFocus))
             {
@@ -242,6 +252,18 @@ namespace ClashOfClickers.UI
             {
                 // Raised on every Init, not only the first build.
                 OnShopOpen();
+            }
+        }
+
+        private void DestroyCells<T>(List<T> cells) where T : Component
+        {
+            if (cells == null)
+            {
+                return;
+            }
+            foreach (T cell in cells)
+            {
+                Destroy(cell.gameObject);
             }
         }
 
