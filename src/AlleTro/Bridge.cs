@@ -30,6 +30,8 @@ namespace AlleTro
         /// <summary>(success, score)</summary>
         public static event Action<bool, int> OnScoreLoaded;
 
+        public static event Action<List<PluginsTemplate.AchievementInfo>> OnAchievementsLoaded;
+
         /// <summary>(package name, installed)</summary>
         public static event Action<string, bool> OnPackageInstalled;
 
@@ -228,8 +230,12 @@ namespace AlleTro
             GooglePlayManager.Instance.SubmitScoreById(leaderboardId, score);
         }
 
+        /// <summary>
+        /// The player's achievements come as OnAchievementsLoaded.
+        /// </summary>
         public static void LoadAchievements()
         {
+            subscribeGames();
             GooglePlayManager.Instance.LoadAchievements();
         }
 
@@ -261,8 +267,10 @@ namespace AlleTro
         {
             GooglePlayConnection.ActionConnectionResultReceived -= onConnectionResult;
             GooglePlayManager.ActionLeaderboardsLoaded -= onLeaderboardsLoaded;
+            GooglePlayManager.ActionAchievementsLoaded -= onAchievementsLoaded;
             GooglePlayConnection.ActionConnectionResultReceived += onConnectionResult;
             GooglePlayManager.ActionLeaderboardsLoaded += onLeaderboardsLoaded;
+            GooglePlayManager.ActionAchievementsLoaded += onAchievementsLoaded;
         }
 
         private static void onConnectionResult(GooglePlayConnectionResult result)
@@ -283,6 +291,21 @@ namespace AlleTro
             GPLeaderBoard leaderboard = result.IsSucceeded ? GooglePlayManager.Instance.GetLeaderBoard(_scoreLeaderboardId) : null;
             GPScore score = leaderboard != null ? leaderboard.GetCurrentPlayerScore(GPBoardTimeSpan.ALL_TIME, GPCollectionType.GLOBAL) : null;
             OnScoreLoaded(score != null, score != null ? (int)score.LongScore : 0);
+        }
+
+        private static void onAchievementsLoaded(GooglePlayResult result)
+        {
+            if (!result.IsSucceeded || !listens("GAME_CENTER_ACHIEVEMENTS_LOADED") || OnAchievementsLoaded == null)
+            {
+                return;
+            }
+
+            var achievements = new List<PluginsTemplate.AchievementInfo>();
+            foreach (GPAchievement achievement in GooglePlayManager.Instance.Achievements)
+            {
+                achievements.Add(new PluginsTemplate.AchievementInfo { Id = achievement.Id, Progress = GetAchievementProgress(achievement.Id) });
+            }
+            OnAchievementsLoaded(achievements);
         }
 
         #endregion

@@ -4,8 +4,8 @@
 // player's all-time score on that leaderboard (a better one replaces it), and loading the
 // leaderboards answers those scores on the next frame while signed in. An unlocked achievement is
 // kept for the player (one id a line in GooglePlayAchievements.txt under persistentDataPath, as the
-// service keeps it across launches); loading the achievements answers the kept ones at once, as
-// the service's local cache does. ResetAllAchievements forgets them. The UI calls, score submits
+// service keeps it across launches); loading the achievements answers the kept ones on the next
+// frame while signed in. ResetAllAchievements forgets them. The UI calls, score submits
 // and achievement calls are logged.
 using System;
 using System.Collections.Generic;
@@ -94,6 +94,7 @@ public class GooglePlayConnection : SA.Common.Pattern.Singleton<GooglePlayConnec
 public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
 {
     public static event Action<GooglePlayResult> ActionLeaderboardsLoaded = delegate { };
+    public static event Action<GooglePlayResult> ActionAchievementsLoaded = delegate { };
 
     private readonly Queue<Action> _pending = new Queue<Action>();
     private readonly List<GPLeaderBoard> _leaderBoards = new List<GPLeaderBoard>();
@@ -133,9 +134,17 @@ public class GooglePlayManager : SA.Common.Pattern.Singleton<GooglePlayManager>
     public void LoadAchievements()
     {
         Debug.Log("[Google Play] LoadAchievements");
-        Achievements.Clear();
-        if (File.Exists(UnlockedFile))
-            foreach (string id in File.ReadAllLines(UnlockedFile)) Achievements.Add(new GPAchievement { Id = id, State = GPAchievementState.STATE_UNLOCKED });
+        _pending.Enqueue(() =>
+        {
+            bool connected = GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED;
+            if (connected)
+            {
+                Achievements.Clear();
+                if (File.Exists(UnlockedFile))
+                    foreach (string id in File.ReadAllLines(UnlockedFile)) Achievements.Add(new GPAchievement { Id = id, State = GPAchievementState.STATE_UNLOCKED });
+            }
+            ActionAchievementsLoaded(new GooglePlayResult(connected, "LoadAchievements"));
+        });
     }
     public void ShowAchievementsUI() { Debug.Log("[Google Play] ShowAchievementsUI"); }
     public void UnlockAchievementById(string achievementId)

@@ -51,8 +51,7 @@ namespace PluginsTemplate.Managers
             // _maxConnectionAttemps covers all sessions together.
             _connectionAttemps = PlayerPrefs.GetInt("ConnectionAttemps", 0);
 
-            // Asks the bridge to forward these native events. The handlers below receive only auth
-            // and score results.
+            // Asks the bridge to forward these native events, received by the handlers below.
             AlleTro.Bridge.addEventListener("GAME_CENTER_PLAYER_AUTHENTICATED");
             AlleTro.Bridge.addEventListener("GAME_CENTER_LEADERBOARD_SCORE_LOADED");
             AlleTro.Bridge.addEventListener("GAME_CENTER_ACHIEVEMENTS_LOADED");
@@ -60,8 +59,7 @@ namespace PluginsTemplate.Managers
 
             AlleTro.Bridge.OnGameCenterAuth += onGameCenterAuth;
             AlleTro.Bridge.OnScoreLoaded += onScoreLoaded;
-
-            AchievementsLoaded = true;
+            AlleTro.Bridge.OnAchievementsLoaded += onAchievementsLoaded;
         }
 
         //-------------------------------
