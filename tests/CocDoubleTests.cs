@@ -25,5 +25,13 @@ namespace Game.Tests
             Assert.True(new CocDouble(-5, 6) < new CocDouble(-5));
             Assert.Equal(CocDouble.Zero, orbs - 1000);
         }
+
+        [Fact]
+        public void NThRootTakesTheRootOfItsIndexWhetherOrNotTheIndexDividesTheOrder()
+        {
+            Assert.Equal("632", CocDouble.NThRoot(new CocDouble(4, 5), 2).ToPrettyString());
+            Assert.Equal("2.00K", CocDouble.NThRoot(new CocDouble(8, 9), 3).ToPrettyString());
+            Assert.Equal("2.32K", CocDouble.NThRoot(new CocDouble(125, 8), 3).ToPrettyString());
+        }
     }
 }

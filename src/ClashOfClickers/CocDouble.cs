@@ -182,27 +182,27 @@ namespace ClashOfClickers
         }
 
         /// <summary>
-        /// Square root
+        /// N-th root
         /// </summary>
         /// <param name="c"> Value to take the root of </param>
         /// <param name="nthRoot"> Root Index </param>
-        /// <returns>Square root of c</returns>
+        /// <returns>N-th root of c</returns>
         public static CocDouble NThRoot(CocDouble c, int nthRoot)
         {
             int order;
             double mantissa;
-            // Order is never negative, so an odd order is detected here. A ten is borrowed into
-            // the mantissa so the halved order stays whole: 4e5 gives sqrt(40) = 6.32 at order 2,
-            // about 632.
-            if (c.order % 2 == 1)
+            // Order is never negative, so an order that the index doesn't divide is detected here.
+            // The remainder's tens are borrowed into the mantissa so the divided order stays whole:
+            // the square root of 4e5 is sqrt(40) = 6.32 at order 2, about 632.
+            if (c.order % nthRoot != 0)
             {
-                order = (c.order - 1) / 2;
-                mantissa = System.Math.Sqrt(c.mantissa * 10);
+                order = (c.order - c.order % nthRoot) / nthRoot;
+                mantissa = System.Math.Pow(c.mantissa * System.Math.Pow(10, c.order % nthRoot), 1.0 / nthRoot);
                 return new CocDouble(mantissa, order);
             }
             
-            order = c.order / 2;
-            mantissa = System.Math.Sqrt(c.mantissa);
+            order = c.order / nthRoot;
+            mantissa = System.Math.Pow(c.mantissa, 1.0 / nthRoot);
             return new CocDouble(mantissa, order);
         }
 
